@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class UIBtnResolution : MonoBehaviour,
+IPointerClickHandler {
+	public UISettingsWindow settingsManager;
+	public Text txt;
+	public int id;
+
+	public void OnPointerClick( PointerEventData eventData ) {
+
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UIAlphaScreen : MonoBehaviour {
+	public void Close() {
+		gameObject.SetActive( false );
+	}
+}

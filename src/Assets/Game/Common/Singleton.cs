@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Singleton : MonoBehaviour
+{
+
+    public static Singleton instance = null;
+    public string id = "";
+
+    void Awake()
+    {
+        SingletonRegister.singletons.Add(id);
+
+        if (!instance)
+        {
+            instance = this;
+            DontDestroyOnLoad(this.gameObject);
+        }
+        else
+        {
+            int _c = 0;
+            int index = 0;
+            for (var i = 0; i < SingletonRegister.singletons.Count; i++)
+            {
+                if (SingletonRegister.singletons[i] == id)
+                {
+                    _c += 1;
+                    index = i;
+                }
+            }
+
+            if (_c > 1)
+            {
+                SingletonRegister.singletons.RemoveAt(index);
+                Destroy(this.gameObject);
+            }
+        }
+    }
+
+}
+
+public static class SingletonRegister
+{
+
+    public static List<string> singletons = new List<string>();
+
+}

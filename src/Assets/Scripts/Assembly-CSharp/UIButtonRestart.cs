@@ -1,0 +1,36 @@
+using DarkTonic.MasterAudio;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class UIButtonRestart : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IEventSystemHandler
+{
+	public RectTransform rect;
+
+	public void OnPointerEnter(PointerEventData eventData)
+	{
+		MasterAudio.PlaySoundAndForget("buttonOver02");
+		rect.DOScale(new Vector3(1.2f, 1.2f, 1.2f), 0.2f).SetUpdate(isIndependentUpdate: true);
+	}
+
+	public void OnPointerExit(PointerEventData eventData)
+	{
+		rect.DOScale(new Vector3(1f, 1f, 1f), 0.2f).SetUpdate(isIndependentUpdate: true);
+	}
+
+	public void OnPointerDown(PointerEventData eventData)
+	{
+		if (eventData.button == PointerEventData.InputButton.Left)
+		{
+			rect.DOScale(new Vector3(0.8f, 0.8f, 0.8f), 0.1f).SetUpdate(isIndependentUpdate: true);
+		}
+		MasterAudio.PlaySoundAndForget("buttonPress02");
+		MasterAudio.StopBus("MUSIC");
+		StartCoroutine(LevelManager.Instance.RestartGame());
+	}
+
+	public void OnPointerUp(PointerEventData eventData)
+	{
+		rect.DOScale(new Vector3(1f, 1f, 1f), 0.1f).SetUpdate(isIndependentUpdate: true);
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DataGameObjects : MonoBehaviour
+{
+    public DataGameObjectsPool pool;
+}

@@ -1,0 +1,50 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using DarkTonic.MasterAudio;
+using DG.Tweening;
+#if MASTERAUDIO
+#endif
+
+public class UIBtnMainMenuBack : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler {
+    public CanvasGroup canvasGrp;
+    public RectTransform rect;
+
+    public void OnPointerEnter(PointerEventData eventData) {
+        MasterAudio.PlaySoundAndForget("buttonOver02");
+        rect.DOScale(new Vector3(1.2f, 1.2f, 1.2f), 0.2f).SetUpdate(true);
+    }
+
+    public void OnPointerExit(PointerEventData eventData) {
+        rect.DOScale(new Vector3(1f, 1f, 1f), 0.2f).SetUpdate(true);
+    }
+
+    public void OnPointerDown(PointerEventData eventData) {
+        if (eventData.button == PointerEventData.InputButton.Left) {
+            rect.DOScale(new Vector3(0.8f, 0.8f, 0.8f), 0.1f).SetUpdate(true);
+        }
+        MasterAudio.PlaySoundAndForget("buttonPress02");
+        FlowReactorEvents.DoEvent("BACK");
+
+    }
+
+    public void OnPointerUp(PointerEventData eventData) {
+        rect.DOScale(new Vector3(1f, 1f, 1f), 0.1f).SetUpdate(true);
+    }
+
+    public void LateUpdate() {
+        if (canvasGrp != null) {
+            if (canvasGrp.alpha == 0) {
+                return;
+            }
+        } else {
+            return;
+        }
+
+        if (Input.GetKeyUp(KeyCode.Escape)) {
+            FlowReactorEvents.DoEvent("BACK");
+        }
+    }
+
+
+
+}

@@ -1,0 +1,71 @@
+using DarkTonic.MasterAudio;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Commands;
+using BuildingFunctionality;
+using Lander;
+
+public class UIRingInstallMinesButton : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler
+{
+	public RingCardManager ringCardManager;
+	public RectTransform ringMenuRect;
+	public UIButton button;
+	public RingMenu ringMenu;
+	public string ID;
+
+	public void Click()
+	{
+		OnPointerClick (null);
+	}
+
+	public void OnPointerClick (PointerEventData eventData)
+	{
+		if ((eventData != null) && (eventData.button != PointerEventData.InputButton.Left))
+		{
+			return;
+		}
+
+		if (button.buttonState == UIButton.ButtonStates.Normal) {
+			int buildCosts = (int)DBSystemManager.Instance.ReturnFloatValue ("DBDefence", "MINES", "_BuildCosts");
+			if (ResourcesManager.Instance.prop.credits >= buildCosts) {
+				Command.CommandParams param = new Command.CommandParams (UIManager.Instance.selectedScript, ID, 0, false);
+				CommandManager.Instance.Execute (CommandManager.Instance.cmdInstallSpecialUpgrades, param);
+				EventManager.instance.Raise (new SubtractResourcesEvent (0, 0, 0, 0));
+				UIManager.Instance.CloseRingMenu ();
+				button.SetFreezed ();
+			}
+		}
+		if (button.buttonState == UIButton.ButtonStates.Deactive) {
+			int buildCosts = (int)DBSystemManager.Instance.ReturnFloatValue ("DBDefence", "MINES", "_BuildCosts");
+			if (ResourcesManager.Instance.prop.credits < buildCosts) {
+				MasterAudio.PlaySoundAndForget ("notenoughmass");
+			}
+		}
+	}
+
+	public void OnPointerEnter(PointerEventData eventData)
+	{
+		if (button.buttonState == UIButton.ButtonStates.Locked) {
+		} else if (button.buttonState != UIButton.ButtonStates.Freezed) {
+			int buildCosts = (int)DBSystemManager.Instance.ReturnFloatValue ("DBDefence", "MINES", "_BuildCosts");
+			EventManager.instance.Raise (new SubtractResourcesEvent (buildCosts, 0, 0, 0));
+			if (button.buttonState == UIButton.ButtonStates.Normal) {
+				ringCardManager.ShowCard ("MINES", "DBDefence", true, false, ringMenuRect);
+			}
+			if (button.buttonState == UIButton.ButtonStates.Deactive) {
+				ringCardManager.ShowCard ("MINES", "DBDefence", false, false, ringMenuRect);
+			}
+		} else if (button.buttonState == UIButton.ButtonStates.Freezed) {
+			ringCardManager.ShowCard ("MINES", "DBDefence", true, false, true, ringMenuRect);
+		}
+	}
+
+	public void OnPointerExit(PointerEventData eventData)
+	{
+		ringMenu.HideInfo ();
+		ringCardManager.HideCard ();
+		EventManager.instance.Raise (new SubtractResourcesEvent (0, 0, 0, 0));
+	}
+}

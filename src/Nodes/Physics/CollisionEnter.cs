@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CollisionEnter : MonoBehaviour
+{
+    public string eventID;
+
+    private void OnCollisionEnter()
+    {
+        FlowReactorEvents.DoEvent(eventID);
+    }
+}

@@ -1,0 +1,53 @@
+using UnityEngine;
+
+namespace calnelio.FlowReactor
+{
+	[NodeData("Event","Listen to a game event", false, 1)]
+	public class OnStartGameEventListener : Node
+	{
+		public bool registerBeforeCurrent = false;
+		public string id = string.Empty;
+		public OnStartGameEventListener()
+		{
+
+		}
+		public void OnEnable()
+		{
+			EventManager.instance.AddListener<OnStartGameEvent>(CallEvent);
+		}
+		public void OnDisable()
+		{
+			EventManager.instance.RemoveListener<OnStartGameEvent>(CallEvent);
+		}
+		public override void Init (FlowReactor _fr, int _nodeIndex)
+		{
+			windowSize = new Vector2(200,70);
+		}
+		public void CallEvent(OnStartGameEvent _event)
+		{
+			if(registerBeforeCurrent)
+				flowReactor.AddEventToStack(nextNode[0],id);
+			else if(nextNode[0] == flowReactor.currentNode && flowReactor.runSerialSequenceIndex == sequenceIndex)
+					nextNode[0].OnEvent(id);
+		}
+		public override void DoGUI (int _id,GUISkin _editorSkin)
+		{
+			windowRect = GUILayout.Window(_id, windowRect, DoWindow, "OnStartGameEvent",_editorSkin.GetStyle("Node"));
+		}
+		public override void DoNode<T> (T param)
+		{
+			if(registerBeforeCurrent)
+				flowReactor.AddEventToStack(nextNode[0],id);
+			else
+					nextNode[0].OnEvent(id);
+		}
+		void DoWindow (int _id)
+		{
+			GUILayout.Label("event ID:");
+			id = GUILayout.TextField(id);
+			registerBeforeCurrent = GUILayout.Toggle(registerBeforeCurrent,"Register before current");
+			DefaultGUI(_id,windowRect,flowReactor);
+			GUI.DragWindow();
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class RingMenuTest : MonoBehaviour
+{
+    public RingMenu menu;
+
+    private void OnGUI()
+    {
+    }
+}

@@ -1,0 +1,40 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using DG.Tweening;
+using DarkTonic.MasterAudio;
+
+public class UIBtnMainMenuDeleteNo : MonoBehaviour,IPointerEnterHandler,IPointerExitHandler,IPointerDownHandler,IPointerUpHandler {
+
+	public RectTransform rect;
+
+	public void OnPointerEnter(PointerEventData eventData)
+	{
+		MasterAudio.PlaySoundAndForget("buttonOver02");
+
+		rect.DOScale(new Vector3(1.2f,1.2f,1.2f),0.2f);
+	}
+	public void OnPointerExit(PointerEventData eventData)
+	{
+		rect.DOScale(new Vector3(1.0f,1.0f,1.0f),0.2f);
+	}
+	public void OnPointerDown(PointerEventData eventData)
+	{
+		if (eventData.button == PointerEventData.InputButton.Left) {
+			rect.DOScale (new Vector3 (0.8f, 0.8f, 0.8f), 0.1f);
+		}
+		MasterAudio.PlaySoundAndForget("buttonPress02");
+		FlowReactorEvents.DoEvent ("NO");
+	}
+	public void OnPointerUp(PointerEventData eventData)
+	{
+		rect.DOScale(new Vector3(1.0f,1.0f,1.0f),0.1f);
+	}
+	public void LateUpdate()
+	{
+		if (Input.GetKeyUp (KeyCode.Escape)) {
+			FlowReactorEvents.DoEvent ("NO");
+		}
+	}
+
+}
