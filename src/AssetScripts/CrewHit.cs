@@ -94,7 +94,7 @@ public class CrewHit : MonoBehaviour {
         }
     }
 
-    public void Hit(float _strength, float _shieldAttack, Transform _sender, HitEvent.SenderID _senderID, RankingSystem _rankingSystem)
+    public void Hit(float _strength, float _shieldAttack, Transform _sender, HitEvent.SenderID _senderID, RankingSystem _rankingSystem = null)
     {
         Hit(new HitEvent(_strength, _shieldAttack, gameObject.GetInstanceID(), _sender, _senderID, _rankingSystem));
     }

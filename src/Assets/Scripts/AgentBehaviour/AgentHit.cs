@@ -119,7 +119,7 @@ namespace AgentBehaviour
             healthbarUpdate = false;
         }
 
-        public void Hit(float strength, float _shieldAttack, Transform _sender, HitEvent.SenderID _senderID, RankingSystem _rankingSystem)
+        public void Hit(float strength, float _shieldAttack, Transform _sender, HitEvent.SenderID _senderID, RankingSystem _rankingSystem = null)
         {
             Hit(new HitEvent(strength, _shieldAttack, agent.instanceIDINT, _sender, _senderID, _rankingSystem));
         }

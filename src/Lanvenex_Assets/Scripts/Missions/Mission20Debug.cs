@@ -161,7 +161,7 @@ public class Mission20Debug : MonoBehaviour
             audioMusic = FindObjectOfType<AudioMusicStreamer>();
         }
         
-        audioMusic.StopStream();
+        audioMusic.StopStream(null);
         if (_index == 1)
         {
             mission20music = DarkTonic.MasterAudio.MasterAudio.PlaySound("SuspeciousMusic");
@@ -223,7 +223,7 @@ public class Mission20Debug : MonoBehaviour
     #region MUSIC
     void StartMusicStream()
     {
-        audioMusic.StartStream();
+        audioMusic.StartStream(null);
     }
     #endregion
 

@@ -1,0 +1,72 @@
+// The start: plays the Unity player's part. Registers the scenes, loads scene 0 and runs the frame loop (60 frames a second),
+// taking typed lines from standard input as the player's keyboard and mouse:
+//   key <KeyCode>      press and release a key (e.g. key Escape)
+//   click <name>       click the active object with that name (pointer enter/down/up/click)
+//   gui <label>        press the IMGUI button with that label
+//   frames <n>         let n frames pass
+//   quit               Application.Quit()
+// With input from a file or pipe the frames run only as the commands ask, and the end of the input ends the program.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public static class Program
+{
+	public static void Main()
+	{
+		Scenes.Register();
+		Engine.LoadScene(0);
+		bool piped = Console.IsInputRedirected;
+		var lines = new BlockingCollection<string>();
+		new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+		var clock = Stopwatch.StartNew();
+		while (!Engine.QuitRequested)
+		{
+			if (lines.TryTake(out string line, piped ? -1 : 0)) Command(line.Trim());
+			else if (piped || lines.IsCompleted) break;
+			else
+			{
+				Engine.Frame();
+				int wait = (int)(Time.unscaledTime * 1000f - clock.ElapsedMilliseconds);
+				if (wait > 0) Thread.Sleep(wait);
+			}
+		}
+	}
+
+	static void Command(string line)
+	{
+		string[] p = line.Split(new[] { ' ' }, 2);
+		string arg = p.Length > 1 ? p[1].Trim() : "";
+		switch (p[0])
+		{
+		case "": return;
+		case "key":
+			if (!Enum.TryParse(arg, true, out KeyCode key)) { Console.Error.WriteLine("unknown key: " + arg); return; }
+			Input.SimulateKeyDown(key);
+			Engine.RunFrames(2);
+			return;
+		case "click":
+			GameObject go = GameObject.Find(arg);
+			if (go == null) { Console.Error.WriteLine("no active object named " + arg); return; }
+			PointerInput.Click(go);
+			Engine.RunFrames(1);
+			return;
+		case "gui":
+			GUI.PressButton(arg);
+			Engine.RunFrames(1);
+			return;
+		case "frames":
+			Engine.RunFrames(int.TryParse(arg, out int n) ? n : 1);
+			return;
+		case "quit":
+			Application.Quit();
+			return;
+		default:
+			Console.Error.WriteLine("commands: key <KeyCode> | click <object name> | gui <label> | frames <n> | quit");
+			return;
+		}
+	}
+}

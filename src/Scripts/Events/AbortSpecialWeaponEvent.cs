@@ -1,0 +1,11 @@
+using Events;
+
+public class AbortSpecialWeaponEvent : GameEvent
+{
+	public string id;
+
+	public AbortSpecialWeaponEvent(string _id)
+	{
+		this.id = _id;
+	}
+}

@@ -1,0 +1,11 @@
+using Events;
+
+public class CrewInActionEvent : GameEvent
+{
+	public int count;
+
+	public CrewInActionEvent(int _count)
+	{
+		this.count = _count;
+	}
+}

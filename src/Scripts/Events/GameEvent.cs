@@ -1,0 +1,7 @@
+namespace Events
+{
+	// Base of every event sent through EventManager.
+	public class GameEvent
+	{
+	}
+}

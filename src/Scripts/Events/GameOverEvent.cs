@@ -1,0 +1,11 @@
+using Events;
+
+public class GameOverEvent : GameEvent
+{
+	public bool defeat;
+
+	public GameOverEvent(bool _defeat)
+	{
+		this.defeat = _defeat;
+	}
+}

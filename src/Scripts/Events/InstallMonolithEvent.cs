@@ -1,0 +1,11 @@
+using Events;
+
+public class InstallMonolithEvent : GameEvent
+{
+	public int id;
+
+	public InstallMonolithEvent(int _id)
+	{
+		this.id = _id;
+	}
+}

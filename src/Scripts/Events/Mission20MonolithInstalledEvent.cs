@@ -1,0 +1,11 @@
+using Events;
+
+public class Mission20MonolithInstalledEvent : GameEvent
+{
+	public int monolithCount;
+
+	public Mission20MonolithInstalledEvent(int _monolithCount)
+	{
+		this.monolithCount = _monolithCount;
+	}
+}

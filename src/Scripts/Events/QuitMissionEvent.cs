@@ -1,0 +1,5 @@
+using Events;
+
+public class QuitMissionEvent : GameEvent
+{
+}

@@ -1,0 +1,11 @@
+using Events;
+
+public class ResearchFinishEvent : GameEvent
+{
+	public string researchedID;
+
+	public ResearchFinishEvent(string _researchedID)
+	{
+		this.researchedID = _researchedID;
+	}
+}

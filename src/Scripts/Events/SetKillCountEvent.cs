@@ -1,0 +1,11 @@
+using Events;
+
+public class SetKillCountEvent : GameEvent
+{
+	public int count;
+
+	public SetKillCountEvent(int _count)
+	{
+		this.count = _count;
+	}
+}

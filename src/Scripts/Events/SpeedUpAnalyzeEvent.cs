@@ -1,0 +1,11 @@
+using Events;
+
+public class SpeedUpAnalyzeEvent : GameEvent
+{
+	public int speedUpValue;
+
+	public SpeedUpAnalyzeEvent(int _speedUpValue)
+	{
+		this.speedUpValue = _speedUpValue;
+	}
+}

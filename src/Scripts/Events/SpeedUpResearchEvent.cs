@@ -1,0 +1,11 @@
+using Events;
+
+public class SpeedUpResearchEvent : GameEvent
+{
+	public int speedUpValue;
+
+	public SpeedUpResearchEvent(int _speedUpValue)
+	{
+		this.speedUpValue = _speedUpValue;
+	}
+}

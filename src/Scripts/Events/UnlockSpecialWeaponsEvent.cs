@@ -1,0 +1,11 @@
+using Events;
+
+public class UnlockSpecialWeaponsEvent : GameEvent
+{
+	public string id;
+
+	public UnlockSpecialWeaponsEvent(string _id)
+	{
+		this.id = _id;
+	}
+}

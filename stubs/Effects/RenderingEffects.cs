@@ -1,0 +1,20 @@
+// Stand-ins for rendering asset packages (renderers, not rebuilt): Amplify Color, Amplify Bloom,
+// Volumetric Light, MK Glow, FOW volume, DFVolumetricTextFx, The Vegetation Engine. Components that hold their settings.
+using UnityEngine;
+
+public class AmplifyColorBase : MonoBehaviour { public float BlendAmount; public Texture LutTexture; public float Exposure = 1f; }
+public class VolumetricLightRenderer : MonoBehaviour { }
+public class FOWVolume : MonoBehaviour { }
+
+namespace AmplifyBloom
+{
+	public class AmplifyBloomBase : MonoBehaviour { public float OverallIntensity = 1f; public float OverallThreshold; }
+}
+
+namespace MK.Glow.Legacy
+{
+	public class MKGlow : MonoBehaviour { }
+}
+
+namespace DFVolumetricTextFx { }
+namespace TheVegetationEngine { }
