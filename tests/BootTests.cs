@@ -48,7 +48,9 @@ public class BootTests
 		Engine.RunFrames(2);
 		Assert.Equal("01_main", SceneManager.GetActiveScene().name);
 		Assert.True(loader == null);
-		Assert.NotNull(UnityEngine.Object.FindObjectOfType<OptionsManager>());
+		GameObject options = GameObject.Find("OptionsManager");
+		Assert.NotNull(options);
+		Assert.NotNull(options.GetComponent("OptionsManager"));
 	}
 
 	[Fact]

@@ -19,9 +19,9 @@ namespace DG.Tweening
 		internal int loops = 1, completedLoops;
 		internal LoopType loopType;
 		internal Ease ease;
-		internal bool active = true, playing = true, started, complete, autoKill = true, independent, speedBased;
+		internal bool active = true, playing = true, started, complete, independent, speedBased;
 		internal Sequence owner;
-		internal TweenCallback onComplete, onUpdate, onStepComplete;
+		internal TweenCallback onComplete, onUpdate;
 
 		internal Tween(Ease ease) { this.ease = ease; DOTween.Add(this); }
 
@@ -58,7 +58,6 @@ namespace DG.Tweening
 			{
 				this.Apply(this.completedLoops, d);
 				this.completedLoops++;
-				this.onStepComplete?.Invoke();
 				if (this.loopType != LoopType.Yoyo && (this.completedLoops < done || !end)) this.Restarted();
 			}
 			if (!this.active) return;
@@ -70,7 +69,7 @@ namespace DG.Tweening
 			{
 				if (this.owner == null) this.playing = false;
 				this.onComplete?.Invoke();
-				if (this.owner == null && this.autoKill) this.KillCore();
+				if (this.owner == null) this.KillCore();
 			}
 		}
 

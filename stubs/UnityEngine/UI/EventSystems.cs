@@ -22,11 +22,10 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left, Right, Middle }
+		public enum InputButton { Left, Right }
 		public InputButton button;
 		public int clickCount;
 		public Vector2 position, pressPosition;
-		public GameObject pointerEnter, pointerPress;
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 	}
 
@@ -50,12 +49,11 @@ namespace UnityEngine.EventSystems
 		protected override void OnDisable() { systems.Remove(this); }
 	}
 
-	public abstract class BaseRaycaster : UIBehaviour { }
-	public class PhysicsRaycaster : BaseRaycaster { }
+	public class PhysicsRaycaster : UIBehaviour { }
 
-	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+	public enum EventTriggerType { PointerEnter, PointerExit, PointerClick }
 
-	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
+	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerClickHandler
 	{
 		[Serializable] public class TriggerEvent : UnityEvent<BaseEventData> { }
 		[Serializable] public class Entry
@@ -72,22 +70,22 @@ namespace UnityEngine.EventSystems
 		}
 		public virtual void OnPointerEnter(PointerEventData eventData) { this.Fire(EventTriggerType.PointerEnter, eventData); }
 		public virtual void OnPointerExit(PointerEventData eventData) { this.Fire(EventTriggerType.PointerExit, eventData); }
-		public virtual void OnPointerDown(PointerEventData eventData) { this.Fire(EventTriggerType.PointerDown, eventData); }
-		public virtual void OnPointerUp(PointerEventData eventData) { this.Fire(EventTriggerType.PointerUp, eventData); }
 		public virtual void OnPointerClick(PointerEventData eventData) { this.Fire(EventTriggerType.PointerClick, eventData); }
 	}
 
-	// Stand-in extra: what the input module does on a pointer over / click on a UI object, for the start program and tests.
+	// Stand-in extra: what the input module does when the pointer goes over / clicks a UI object, for the start program and tests.
 	public static class PointerInput
 	{
 		// The object the simulated pointer is over (null: none); EventSystem.IsPointerOverGameObject reads it.
 		public static GameObject Over;
 
-		static PointerEventData Data(GameObject go, PointerEventData.InputButton button)
+		static PointerEventData Data(PointerEventData.InputButton button, int clickCount)
 		{
-			return new PointerEventData(EventSystem.current) { button = button, pointerEnter = go, pointerPress = go, position = Input.mousePosition, pressPosition = Input.mousePosition };
+			Vector2 p = Input.mousePosition;
+			return new PointerEventData(EventSystem.current) { button = button, clickCount = clickCount, position = p, pressPosition = p };
 		}
 
+		// Sends to the active and enabled behaviours of go that implement the handler.
 		static void Send<T>(GameObject go, PointerEventData data, Action<T, PointerEventData> call) where T : class
 		{
 			if (go == null || !go.activeInHierarchy) return;
@@ -99,20 +97,20 @@ namespace UnityEngine.EventSystems
 		{
 			if (Over != null && Over != go) Exit(Over);
 			Over = go;
-			Send<IPointerEnterHandler>(go, Data(go, PointerEventData.InputButton.Left), (h, d) => h.OnPointerEnter(d));
+			Send<IPointerEnterHandler>(go, Data(PointerEventData.InputButton.Left, 0), (h, d) => h.OnPointerEnter(d));
 		}
 
 		public static void Exit(GameObject go)
 		{
 			if (Over == go) Over = null;
-			Send<IPointerExitHandler>(go, Data(go, PointerEventData.InputButton.Left), (h, d) => h.OnPointerExit(d));
+			Send<IPointerExitHandler>(go, Data(PointerEventData.InputButton.Left, 0), (h, d) => h.OnPointerExit(d));
 		}
 
-		// Enter, down, up, click, exit on go, as a press and release of the given button over it.
-		public static void Click(GameObject go, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
+		// Enter, down, up, click and exit on go: a press and release of the button over it (clickCount 2: a double click).
+		public static void Click(GameObject go, PointerEventData.InputButton button = PointerEventData.InputButton.Left, int clickCount = 1)
 		{
 			Enter(go);
-			var data = Data(go, button);
+			var data = Data(button, clickCount);
 			Send<IPointerDownHandler>(go, data, (h, d) => h.OnPointerDown(d));
 			Send<IPointerUpHandler>(go, data, (h, d) => h.OnPointerUp(d));
 			Send<IPointerClickHandler>(go, data, (h, d) => h.OnPointerClick(d));

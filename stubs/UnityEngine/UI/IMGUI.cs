@@ -5,9 +5,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum EventType { MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, KeyUp, ScrollWheel, Repaint, Layout }
+	public enum TextAnchor { UpperLeft, MiddleCenter }
+	public enum FontStyle { Normal, Bold }
+	public enum EventType { MouseDown, MouseUp, MouseDrag, KeyUp, Repaint }
 
 	public class Event
 	{
@@ -22,8 +22,8 @@ namespace UnityEngine
 
 	public class GUIContent
 	{
-		public string text, tooltip;
-		public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
+		public string text;
+		public GUIContent(string text, string tooltip) { this.text = text; }
 	}
 
 	public class GUIStyleState
@@ -124,7 +124,6 @@ namespace UnityEngine
 		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Take(text) ? !value : value; }
 		public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) { return GUI.Take(content.text) ? !value : value; }
 		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-		public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return text; }
 		public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
 

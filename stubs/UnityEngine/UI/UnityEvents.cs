@@ -6,8 +6,6 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 	[Serializable]
@@ -15,8 +13,6 @@ namespace UnityEngine.Events
 	{
 		protected readonly List<TAction> calls = new List<TAction>();
 		public void AddListener(TAction call) { this.calls.Add(call); }
-		public void RemoveListener(TAction call) { this.calls.Remove(call); }
-		public void RemoveAllListeners() { this.calls.Clear(); }
 		protected TAction[] Calls() { return this.calls.ToArray(); }
 	}
 
@@ -30,18 +26,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>>
 	{
 		public void Invoke(T0 a) { foreach (var c in this.Calls()) c(a); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase<UnityAction<T0, T1>>
-	{
-		public void Invoke(T0 a, T1 b) { foreach (var c in this.Calls()) c(a, b); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1, T2> : UnityEventBase<UnityAction<T0, T1, T2>>
-	{
-		public void Invoke(T0 a, T1 b, T2 c0) { foreach (var c in this.Calls()) c(a, b, c0); }
 	}
 
 	[Serializable]

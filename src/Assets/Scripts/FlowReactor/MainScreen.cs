@@ -97,7 +97,7 @@ namespace calnelio.FlowReactor
 			lineL.sizeDelta = new Vector2(745, ratio);
 			lineR.sizeDelta = new Vector2(745, ratio);
 
-			Sequence sequence = DOTween.Sequence();
+			DG.Tweening.Sequence sequence = DOTween.Sequence();
 
 			sequence.Append(mainScreen.DOFade(1, blendSpeed));
 			sequence.Insert(0, logo.DOFade(1, 0.2f));

@@ -48,7 +48,7 @@ namespace calnelio.FlowReactor
 			btnStartGame.localScale = new Vector3(0.75f, 0.75f, 0.75f);
 			btnTxtStartGame.color = Color.black;
 
-			Sequence sequence = DOTween.Sequence();
+			DG.Tweening.Sequence sequence = DOTween.Sequence();
 			sequence.Append(lineL.DOSizeDelta(new Vector2(0, 1), 0.2f));
 			sequence.Insert(0, lineR.DOSizeDelta(new Vector2(0, 1), 0.2f));
 			sequence.Append(mainScreen.DOFade(0, blendSpeed));
@@ -67,7 +67,7 @@ namespace calnelio.FlowReactor
 
 		public override void OnEvent(string _value)
 		{
-			Sequence sequence = DOTween.Sequence();
+			DG.Tweening.Sequence sequence = DOTween.Sequence();
 
 			switch (_value)
 			{

@@ -108,7 +108,7 @@ namespace calnelio.FlowReactor
 		{
 			OptionsManager.Instance.LoadOptions();
 
-			Sequence sequence = DOTween.Sequence();
+			DG.Tweening.Sequence sequence = DOTween.Sequence();
 			sequence.Append(lineL.DOSizeDelta(new Vector2(0, 1), 0.2f));
 			sequence.Insert(0, lineR.DOSizeDelta(new Vector2(0, 1), 0.2f));
 			sequence.Insert(0.2f, mainScreen.DOFade(0, blendSpeed)).OnComplete(() => { mainScreen.blocksRaycasts = false; });

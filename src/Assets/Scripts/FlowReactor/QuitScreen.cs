@@ -45,7 +45,7 @@ namespace calnelio.FlowReactor
 
 
 			
-			Sequence sequence = DOTween.Sequence();
+			DG.Tweening.Sequence sequence = DOTween.Sequence();
 			sequence.Append(lineL.DOSizeDelta(new Vector2(0, 1), 0.2f));
 			sequence.Insert(0, lineR.DOSizeDelta(new Vector2(0, 1), 0.2f));
 			sequence.Append(mainScreen.DOFade(0, blendSpeed)).OnComplete(() => { mainScreen.blocksRaycasts = false; });
@@ -62,7 +62,7 @@ namespace calnelio.FlowReactor
 			{
 				case "BACK":
 					mainScreen.blocksRaycasts = true;
-					Sequence sequence = DOTween.Sequence();
+					DG.Tweening.Sequence sequence = DOTween.Sequence();
 					sequence.Append(quitScreen.DOFade(0, blendSpeed))
 						.OnComplete(()
 						=>

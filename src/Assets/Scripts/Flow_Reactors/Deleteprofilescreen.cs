@@ -42,7 +42,7 @@ namespace calnelio.FlowReactor
 
 		public override void DoNode<T>(T param)			
 		{
-			Sequence seq = DOTween.Sequence();
+			DG.Tweening.Sequence seq = DOTween.Sequence();
 			
 			seq.Append(loadScreen.DOFade(0, 0.2f)).OnComplete(delegate()
 			{

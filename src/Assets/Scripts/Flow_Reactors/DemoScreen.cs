@@ -51,7 +51,7 @@ namespace calnelio.FlowReactor
 			demoText2.text = LocalizationManager.GetTranslation("Credits/DEMOENDTEXT2");
 			demoText3.text = LocalizationManager.GetTranslation("Credits/DEMOENDTEXT3");
 			
-			Sequence seq = DOTween.Sequence();
+			DG.Tweening.Sequence seq = DOTween.Sequence();
 
 			seq.Append(lineL.DOSizeDelta(new Vector2(0, 1), 0.2f));
 			seq.Insert(0, lineR.DOSizeDelta(new Vector2(0, 1), 0.2f));

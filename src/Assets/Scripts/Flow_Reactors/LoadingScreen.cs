@@ -84,7 +84,7 @@ namespace calnelio.FlowReactor
 					break;
 			}
 			
-			Sequence seq = DOTween.Sequence();
+			DG.Tweening.Sequence seq = DOTween.Sequence();
 
 			seq.Append(lineL.DOSizeDelta(new Vector2(0, 1), 0.2f));
 			seq.Insert(0, lineR.DOSizeDelta(new Vector2(0, 1), 0.2f));

@@ -66,7 +66,7 @@ namespace calnelio.FlowReactor
             lines.anchoredPosition = new Vector3(-910,-540,0);
             lineL.sizeDelta = new Vector2(745,_divider);
             lineR.sizeDelta = new Vector2(745,_divider);
-            Sequence _finalSequence;
+            DG.Tweening.Sequence _finalSequence;
             _finalSequence = DOTween.Sequence();
             _finalSequence.Append(campaignScreen.DOFade(1, .2f));
             _finalSequence.Insert(0,logo.DOFade(0, .2f));

@@ -47,7 +47,7 @@ namespace calnelio.FlowReactor
             txtCredits.text = I2.Loc.LocalizationManager.GetTranslation("Credits/CREDITSCONTENT");
             txtCredits.rectTransform.anchoredPosition = new Vector2(0, -650f);
 
-            Sequence sequence = DOTween.Sequence();
+            DG.Tweening.Sequence sequence = DOTween.Sequence();
             sequence.Append(lineL.DOSizeDelta(new Vector2(0, 1), 0.2f));
             sequence.Insert(0, lineR.DOSizeDelta(new Vector2(0, 1), 0.2f));
             sequence.Insert(0.2f, mainScreen.DOFade(0, blendSpeed));

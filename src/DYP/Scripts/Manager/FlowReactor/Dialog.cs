@@ -312,7 +312,7 @@ namespace calnelio.FlowReactor
                             canvasDialogScript.imgTobin.color = new Color(1, 1, 1, 0);
                         }
                         
-                        Sequence seqA = DOTween.Sequence();
+                        DG.Tweening.Sequence seqA = DOTween.Sequence();
                         seqA.Append(canvasDialogScript.sashaDialog.DOFade(0, 0.2f));
                         seqA.Insert(0, canvasDialogScript.tobinDialog.DOFade(1, 0.2f));
                         if(canvasDialogScript.imgTobin != null && canvasDialogScript.imgTobinHolo != null)
@@ -334,7 +334,7 @@ namespace calnelio.FlowReactor
                             canvasDialogScript.imgSashaHolo.color = new Color(1, 1, 1, 0.7843137f);
                             canvasDialogScript.imgSasha.color = new Color(1, 1, 1, 0);
                         }                        
-                        Sequence seqB = DOTween.Sequence();
+                        DG.Tweening.Sequence seqB = DOTween.Sequence();
                         seqB.Append(canvasDialogScript.sashaDialog.DOFade(1, 0.2f));
                         seqB.Insert(0, canvasDialogScript.tobinDialog.DOFade(0, 0.2f));
                         if(canvasDialogScript.imgSasha != null && canvasDialogScript.imgSashaHolo != null)

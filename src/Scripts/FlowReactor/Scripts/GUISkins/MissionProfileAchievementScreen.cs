@@ -80,7 +80,7 @@ namespace calnelio.FlowReactor
 
         void OpenProfileScreen()
         {
-            Sequence s = DOTween.Sequence();
+            DG.Tweening.Sequence s = DOTween.Sequence();
 
             s.Append(lineL.DOSizeDelta(new Vector2(0, 1), 0.2f));
             s.Insert(0, lineR.DOSizeDelta(new Vector2(0, 1), 0.2f));
@@ -98,7 +98,7 @@ namespace calnelio.FlowReactor
 
         public override void OnEvent(string _value)
         {
-            Sequence s = DOTween.Sequence();
+            DG.Tweening.Sequence s = DOTween.Sequence();
 
             switch (_value)
             {

@@ -54,7 +54,7 @@ namespace calnelio.FlowReactor
             userSettings.contribution = 0.5f;
             profile.userLut.settings = userSettings;
 
-            Sequence s = DOTween.Sequence();
+            DG.Tweening.Sequence s = DOTween.Sequence();
             s.Append(cam.transform.DORotate(rotationToMars, cameraMovementTime));
             s.Insert(0, cam.transform.DOMove(positionToMars, cameraMovementTime));
             s.Insert(0, blackPlane.DOFade(0f, 1f));

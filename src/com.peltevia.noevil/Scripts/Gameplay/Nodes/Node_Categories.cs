@@ -3,7 +3,7 @@ using System;
 namespace calnelio.FlowReactor
 {
     [AttributeUsage(AttributeTargets.Class)]
-    public class NodeData : Attribute
+    public class NodeDataAttribute : Attribute
     {
         public string category;
         public string description;
@@ -12,7 +12,7 @@ namespace calnelio.FlowReactor
         public bool isGroup;
         public bool isPortal;
 
-        public NodeData()
+        public NodeDataAttribute()
         {
             category = "uncategorized";
             description = string.Empty;
@@ -22,7 +22,7 @@ namespace calnelio.FlowReactor
             isPortal = false;
         }
 
-        public NodeData(string _category)
+        public NodeDataAttribute(string _category)
         {
             category = _category;
             description = string.Empty;
@@ -32,7 +32,7 @@ namespace calnelio.FlowReactor
             isPortal = false;
         }
 
-        public NodeData(string _category, string _description, bool _listenToEvent, int _outputSlotCount)
+        public NodeDataAttribute(string _category, string _description, bool _listenToEvent, int _outputSlotCount)
         {
             category = _category;
             description = _description;
@@ -42,7 +42,11 @@ namespace calnelio.FlowReactor
             isPortal = false;
         }
 
-        public NodeData(string _category, string _description, bool _isGroup, bool _isPortal)
+        public NodeDataAttribute(string _category, string _description, bool _listenToEvent) : this(_category, _description, _listenToEvent, 1)
+        {
+        }
+
+        public NodeDataAttribute(string _category, string _description, bool _isGroup, bool _isPortal)
         {
             category = _category;
             description = _description;

@@ -85,7 +85,7 @@ namespace calnelio.FlowReactor
 
         public override void DoNode<T>(T param) {
 
-            Sequence s = DOTween.Sequence();
+            DG.Tweening.Sequence s = DOTween.Sequence();
 
             terrainFXGrid.SetFloat("_Radius", -0.3f); // to reset radius size when returning to this scene with endscreens
             terrainFXGrid.SetColor("_Color", new Color(0.627451f, 1f, 0.92156863f, 60f/255f));
@@ -146,7 +146,7 @@ namespace calnelio.FlowReactor
 
         public override void OnEvent(string _value) {
 
-            Sequence s = DOTween.Sequence();
+            DG.Tweening.Sequence s = DOTween.Sequence();
 
             switch (_value)
             {
@@ -479,7 +479,7 @@ namespace calnelio.FlowReactor
 
             Debug.Log("Start Mission");
 
-            Sequence s = DOTween.Sequence();
+            DG.Tweening.Sequence s = DOTween.Sequence();
             s.Append(blackOverlay.DOFade(1, 0.5f));
             s.OnComplete(() => {
                 StartCoroutine(LoadSceneIE("XX_loadingScene"));

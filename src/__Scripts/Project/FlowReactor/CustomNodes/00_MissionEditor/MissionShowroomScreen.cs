@@ -53,7 +53,7 @@ namespace calnelio.FlowReactor
 
         void OpenHelpbook() {
             
-            Sequence s = DOTween.Sequence();
+            DG.Tweening.Sequence s = DOTween.Sequence();
 
             s.Append(lineL.DOSizeDelta(new Vector2(0, 1), 0.2f));
             s.Insert(0, lineR.DOSizeDelta(new Vector2(0, 1), 0.2f));
@@ -81,7 +81,7 @@ namespace calnelio.FlowReactor
 
         public override void OnEvent(string _value) {
 
-            Sequence s = DOTween.Sequence();
+            DG.Tweening.Sequence s = DOTween.Sequence();
 
             switch (_value) {
 

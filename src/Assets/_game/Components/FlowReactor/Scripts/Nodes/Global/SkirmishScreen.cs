@@ -40,7 +40,7 @@ namespace calnelio.FlowReactor
 			Debug.Log("Show skirmish screen");
 			DOTween.Kill("tweenCredits");
 
-			Sequence _seq = DOTween.Sequence();
+			DG.Tweening.Sequence _seq = DOTween.Sequence();
 			_seq.Append(lineL.DOSizeDelta(new Vector2(0, 1), 0.2f));
 			_seq.Insert(0, lineR.DOSizeDelta(new Vector2(0, 1), 0.2f));
 			_seq.Insert(0.2f, mainScreen.DOFade(0, blendSpeed));

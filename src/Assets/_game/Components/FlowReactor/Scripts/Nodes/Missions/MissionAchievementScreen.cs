@@ -61,7 +61,7 @@ namespace calnelio.FlowReactor
 				yield return StartCoroutine(BuildAchievementButtons());
 			}
 
-			Sequence _seq = DOTween.Sequence();
+			DG.Tweening.Sequence _seq = DOTween.Sequence();
 			_seq.Append(lineL.DOSizeDelta(new Vector2(0, 1), 0.2f));
 			_seq.Insert(0, lineR.DOSizeDelta(new Vector2(0, 1), 0.2f));
 			_seq.Append(mainScreen.DOFade(0, blendSpeed)).OnComplete(()=>{
@@ -97,7 +97,7 @@ namespace calnelio.FlowReactor
 
 		public override void OnEvent(string _value)
 		{
-			Sequence _seq = DOTween.Sequence();
+			DG.Tweening.Sequence _seq = DOTween.Sequence();
 
 			switch (_value)
 			{

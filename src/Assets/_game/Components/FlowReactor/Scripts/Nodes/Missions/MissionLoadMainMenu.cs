@@ -46,7 +46,7 @@ namespace calnelio.FlowReactor
 			string _sceneToLoad = "01_main";
 			txtProgress.text = LocalizationManager.GetTranslation("Global/LOADING").ToUpper() + " <size=36>0%</size>";
 
-			Sequence _seq = DOTween.Sequence();
+			DG.Tweening.Sequence _seq = DOTween.Sequence();
 			_seq.Append(lineL.DOSizeDelta(new Vector2(0, 1), 0.2f));
 			_seq.Insert(0, lineR.DOSizeDelta(new Vector2(0, 1), 0.2f));
 			_seq.Insert(0.2f, mainScreen.DOFade(0, blendSpeed));
@@ -86,7 +86,7 @@ namespace calnelio.FlowReactor
 			txtProgress.text = LocalizationManager.GetTranslation("Global/LOADING").ToUpper() + " <size=36>100%</size>";
 			progressBar.sizeDelta = new Vector2(1840, 70);
 
-			Sequence _seq = DOTween.Sequence();
+			DG.Tweening.Sequence _seq = DOTween.Sequence();
 			_seq.Append(logo.DOFade(0, 0.2f));
 			_seq.Append(blackOverlay.DOFade(1, 2f));
 			_seq.Play();
