@@ -19,9 +19,9 @@ public static class Program
 	{
 		Scenes.Register();
 		Engine.LoadScene(0);
-		bool piped = Console.IsInputRedirected;
+		bool piped = System.Console.IsInputRedirected;
 		var lines = new BlockingCollection<string>();
-		new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+		new Thread(() => { string l; while ((l = System.Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
 		var clock = Stopwatch.StartNew();
 		while (!Engine.QuitRequested)
 		{
@@ -44,13 +44,13 @@ public static class Program
 		{
 		case "": return;
 		case "key":
-			if (!Enum.TryParse(arg, true, out KeyCode key)) { Console.Error.WriteLine("unknown key: " + arg); return; }
+			if (!Enum.TryParse(arg, true, out KeyCode key)) { System.Console.Error.WriteLine("unknown key: " + arg); return; }
 			Input.SimulateKeyDown(key);
 			Engine.RunFrames(2);
 			return;
 		case "click":
 			GameObject go = GameObject.Find(arg);
-			if (go == null) { Console.Error.WriteLine("no active object named " + arg); return; }
+			if (go == null) { System.Console.Error.WriteLine("no active object named " + arg); return; }
 			PointerInput.Click(go);
 			Engine.RunFrames(1);
 			return;
@@ -65,7 +65,7 @@ public static class Program
 			Application.Quit();
 			return;
 		default:
-			Console.Error.WriteLine("commands: key <KeyCode> | click <object name> | gui <label> | frames <n> | quit");
+			System.Console.Error.WriteLine("commands: key <KeyCode> | click <object name> | gui <label> | frames <n> | quit");
 			return;
 		}
 	}

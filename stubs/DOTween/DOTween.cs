@@ -89,12 +89,6 @@ namespace DG.Tweening
 	public static class TweenExtensions
 	{
 		public static T Play<T>(this T t) where T : Tween { if (t.active && !t.complete) t.playing = true; return t; }
-		public static T Pause<T>(this T t) where T : Tween { t.playing = false; return t; }
-		public static void Kill(this Tween t, bool complete = false) { if (complete) t.Complete(); t.KillCore(); }
-		public static void Rewind(this Tween t) { if (t.active) t.RewindCore(); }
-		public static void Restart(this Tween t) { if (t.active) { t.RewindCore(); t.playing = true; } }
-		public static void Complete(this Tween t) { if (t.active && t.loops >= 0 && !t.complete) t.GotoCore(t.Full); }
 		public static bool IsPlaying(this Tween t) => t.active && t.playing;
-		public static bool IsActive(this Tween t) => t.active;
 	}
 }

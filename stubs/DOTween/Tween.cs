@@ -107,14 +107,8 @@ namespace DG.Tweening
 			if (this is Sequence s) foreach (var c in s.items) c.tween?.KillCore();
 		}
 
-		internal void RewindCore()
-		{
-			if (this.started) this.GotoCore(0f);
-			this.elapsed = 0f;
-			this.completedLoops = 0;
-			this.complete = this.playing = false;
-			this.Restarted();
-		}
+		// Jumps to the end, firing the callbacks (infinite loops never end).
+		internal void Complete() { if (this.active && this.loops >= 0 && !this.complete) this.GotoCore(this.Full); }
 	}
 
 	public class Tweener : Tween

@@ -14,6 +14,8 @@ namespace I2.Loc
 		static readonly List<string> termOrder = new List<string>();
 		static string current;
 
+		static LocalizationManager() { Engine.OnReset += () => terms = null; }
+
 		static void Load()
 		{
 			if (terms != null) return;

@@ -21,7 +21,7 @@ public class UIMissionExitWindow : MonoBehaviour {
 		
 		levelSelectPanel.gameObject.SetActive(false);
 
-		Sequence _seq = DOTween.Sequence();
+		DG.Tweening.Sequence _seq = DOTween.Sequence();
 		_seq.Append(blackBg.DOFade(0.9f, 0.2f));
 		_seq.Append(exitWindow.rectTransform.DOScaleY(1.0f, 0.2f));
 		_seq.AppendCallback(() => { content.gameObject.SetActive(true); });
@@ -32,7 +32,7 @@ public class UIMissionExitWindow : MonoBehaviour {
 	public void CloseExit(){
 		levelSelectPanel.gameObject.SetActive(true);
 
-		Sequence _seq = DOTween.Sequence();
+		DG.Tweening.Sequence _seq = DOTween.Sequence();
 		_seq.AppendCallback(() => { content.gameObject.SetActive(false); });
 		_seq.Append(exitWindow.rectTransform.DOScaleY(0.0f, 0.2f));
 		_seq.Append(blackBg.DOFade(0.0f, 0.2f));

@@ -125,7 +125,7 @@ public class UIPerksWindow : MonoBehaviour {
 		taskManager.gameObject.SetActive(false);
 
 		//Open Animation
-		Sequence _seq = DOTween.Sequence();
+		DG.Tweening.Sequence _seq = DOTween.Sequence();
 		_seq.Append(perksWindow.DOScale(new Vector3(1.0f, 1.0f, 1.0f), 0.2f));
 		_seq.Insert(0.0f,perksContentGroup.DOFade(1.0f, 0.2f));
 		_seq.Insert(0.0f,topBar.DOAnchorPosY(100,0.2f));
@@ -151,7 +151,7 @@ public class UIPerksWindow : MonoBehaviour {
 		UIManager.Instance.ResumeGame ();
 
 		//Close Animation
-		Sequence _seq = DOTween.Sequence();
+		DG.Tweening.Sequence _seq = DOTween.Sequence();
 		_seq.Insert(0.0f,perksContentGroup.DOFade(0.0f, 0.2f));
 		_seq.Insert(0.0f,perksWindow.DOScale(new Vector3(1.5f, 1.5f, 1.5f), 0.2f));
 		_seq.Insert(0.0f,topBar.DOAnchorPosY(0,0.2f));

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using I2.Loc;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
-// The player's options and hotkeys: kept in options.json under the persistent data path, applied to screen, quality, audio, language and camera.
+// The player's options and hotkeys: kept in options.json under the persistent data path, applied to screen, quality, audio and camera (the language is I2's own setting).
 public class OptionsManager : MonoBehaviour
 {
 	[Serializable]
@@ -37,7 +36,6 @@ public class OptionsManager : MonoBehaviour
 		public int cameraPan = 2;
 		public int sendCrew;
 		public int abortSendCrew = 1;
-		public string language = string.Empty;
 		public bool twitchModeActive;
 		public string twitchChannelName = string.Empty;
 		public string twitchOAuth = string.Empty;
@@ -166,7 +164,6 @@ public class OptionsManager : MonoBehaviour
 		}
 		QualitySettings.SetQualityLevel(options.preset, true);
 		QualitySettings.vSyncCount = options.vsync;
-		options.language = LocalizationManager.CurrentLanguage;
 		SetMouseHotkeys();
 		if (AudioManager.Instance != null)
 		{
@@ -194,10 +191,6 @@ public class OptionsManager : MonoBehaviour
 		foreach (KeyValuePair<string, Hotkeys> _hotkey in _data["hotkeys"].ToObject<Dictionary<string, Hotkeys>>())
 		{
 			hotkeysDict[_hotkey.Key] = _hotkey.Value;
-		}
-		if (options.language != string.Empty && LocalizationManager.HasLanguage(options.language, true, true, true))
-		{
-			LocalizationManager.CurrentLanguage = options.language;
 		}
 	}
 

@@ -6,7 +6,6 @@ namespace UnityEngine
 	public struct Resolution
 	{
 		public int width, height, refreshRate;
-		public override string ToString() { return this.width + " x " + this.height + " @ " + this.refreshRate + "Hz"; }
 	}
 
 	public static class Screen

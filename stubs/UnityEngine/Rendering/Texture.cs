@@ -4,7 +4,7 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444, RGB24, RGBA32, ARGB32 }
+	public enum TextureFormat { RGB24 = 3, RGBA32, ARGB32 }
 
 	public class Texture : Object
 	{
@@ -15,10 +15,9 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		byte[] png;
-		public TextureFormat format = TextureFormat.RGBA32;
 
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear = false) : this(width, height) { this.format = textureFormat; }
+		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear = false) : this(width, height) { }
 
 		public bool LoadImage(byte[] data)
 		{

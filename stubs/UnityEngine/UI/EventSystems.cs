@@ -40,6 +40,7 @@ namespace UnityEngine.EventSystems
 	public class EventSystem : UIBehaviour
 	{
 		static readonly List<EventSystem> systems = new List<EventSystem>();
+		static EventSystem() { Engine.OnReset += systems.Clear; }
 		// The enabled EventSystem (null when the scene has none, as in Unity).
 		public static EventSystem current { get { return systems.Count > 0 ? systems[0] : null; } }
 		public GameObject currentSelectedGameObject { get; private set; }
@@ -78,6 +79,7 @@ namespace UnityEngine.EventSystems
 	{
 		// The object the simulated pointer is over (null: none); EventSystem.IsPointerOverGameObject reads it.
 		public static GameObject Over;
+		static PointerInput() { Engine.OnReset += () => Over = null; }
 
 		static PointerEventData Data(PointerEventData.InputButton button, int clickCount)
 		{

@@ -33,7 +33,6 @@ namespace UnityEngine
 
 	public class GUIStyle
 	{
-		public string name { get; set; } = "";
 		public GUIStyleState normal { get; set; } = new GUIStyleState();
 		public int fontSize { get; set; }
 		public FontStyle fontStyle { get; set; }
@@ -48,7 +47,7 @@ namespace UnityEngine
 		// A blank skin: every named style exists, unstyled.
 		public GUIStyle GetStyle(string styleName)
 		{
-			if (!this.styles.TryGetValue(styleName ?? "", out var s)) this.styles[styleName ?? ""] = s = new GUIStyle { name = styleName ?? "" };
+			if (!this.styles.TryGetValue(styleName ?? "", out var s)) this.styles[styleName ?? ""] = s = new GUIStyle();
 			return s;
 		}
 	}
@@ -73,6 +72,7 @@ namespace UnityEngine
 		public delegate void WindowFunction(int id);
 		static readonly List<string> pressed = new List<string>();
 		static GUISkin currentSkin;
+		static GUI() { Engine.OnReset += () => { currentSkin = null; color = contentColor = Color.white; enabled = true; changed = false; }; }
 
 		public static GUISkin skin { get { return currentSkin ??= ScriptableObject.CreateInstance<GUISkin>(); } set { currentSkin = value; } }
 		public static Color color { get; set; } = Color.white;
@@ -83,7 +83,7 @@ namespace UnityEngine
 		// Stand-in extras: the start program presses a button by its label; the press is taken by the next enabled button (or
 		// toggle, or grid cell) showing that label this frame, and the engine loop drops untaken presses after each GUI pass.
 		public static void PressButton(string label) { pressed.Add(label ?? ""); }
-		public static void ClearPendingButtons() { pressed.Clear(); Event.current = new Event(); }
+		public static void ClearPendingButtons() { pressed.Clear(); changed = false; Event.current = new Event(); }
 		internal static bool Take(string label)
 		{
 			if (!enabled || !pressed.Remove(label ?? "")) return false;

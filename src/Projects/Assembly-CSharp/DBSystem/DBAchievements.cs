@@ -1,0 +1,4 @@
+// The achievements: unlock value and sorting.
+public class DBAchievements : DBSystem
+{
+}

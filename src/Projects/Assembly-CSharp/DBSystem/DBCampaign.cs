@@ -1,0 +1,4 @@
+// The campaign's missions: order, lock and thumbnail.
+public class DBCampaign : DBSystem
+{
+}

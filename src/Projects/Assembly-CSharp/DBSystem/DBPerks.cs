@@ -1,0 +1,4 @@
+// The perk effect values (meteorites of DUCKANDCOVER).
+public class DBPerks : DBSystem
+{
+}

@@ -1,0 +1,4 @@
+// Running statistics (dead crew).
+public class DBStatistics : DBSystem
+{
+}

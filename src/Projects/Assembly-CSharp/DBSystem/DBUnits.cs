@@ -1,0 +1,4 @@
+// The units database: enemies and crew.
+public class DBUnits : DBSystem
+{
+}
