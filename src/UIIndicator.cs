@@ -112,7 +112,7 @@ public class UIIndicator : MonoBehaviour {
             return;
         }
 
-        if(spawnerInformation.screenPos == UISpawnerInformation.ScreenPos.TopLeft) {
+        if(spawnerInformation.screenPos == UISpawnIndicatorTextRect.screenPos.left) {
             spawnConfirmationRight.gameObject.SetActive(true);
             spawnConfirmation.gameObject.SetActive(false);
         } else {

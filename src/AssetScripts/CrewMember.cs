@@ -116,7 +116,7 @@ public class CrewMember : MonoBehaviour {
         healthbarTime = Time.time + healthbarTimeout;
     }
 
-    public void GetHealthbar(bool _enabled, bool _showValues)
+    public void GetHealthbar(bool _enabled, bool _showValues = false)
     {
         if (healthbarScript != null && healthbarScript.crewHit.crew.GetFloat("_Health") < healthbarScript.crewHit.crew.GetFloat("_MaxHealth") && healthbarScript.crewHit.crew.GetFloat("_Health") > 0)
         {

@@ -227,7 +227,7 @@ public class BuildingHit : MonoBehaviour
         MasterAudio.PlaySound3DAtTransformAndForget("ExplosionSmall01", building.prop.centerObject.transform);
     }
 
-    public void Hit(float _strength, Transform _sender, RankingSystem _rankingSystem)
+    public void Hit(float _strength, Transform _sender, RankingSystem _rankingSystem = null)
     {
         if (invulnerable)
             return;
@@ -680,7 +680,7 @@ public class BuildingHit : MonoBehaviour
         EventManager.instance.Raise(new CrewAvailableEvent(1));
     }
 
-    public void AssignMaterialInstance(int _level)
+    public void AssignMaterialInstance(int _level = 0)
     {
         MeshRenderer[] _meshRenderers = GetComponentsInChildren<MeshRenderer>(true);
         if (building.levels[_level].meshRenderer == null)

@@ -68,7 +68,7 @@ public class CommandManager : MonoBehaviour {
     /// </summary>
     /// <param name="_command">The command script</param>
     /// <param name="_params">The command parameters</param>
-    public void Execute(Command _command, Command.CommandParams _params) {
+    public void Execute(Command _command, Command.CommandParams _params = null) {
         if (!queueCommands) {
             _command.Execute(_params);
         }

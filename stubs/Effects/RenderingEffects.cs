@@ -16,5 +16,5 @@ namespace MK.Glow.Legacy
 	public class MKGlow : MonoBehaviour { }
 }
 
-namespace DFVolumetricTextFx { }
-namespace TheVegetationEngine { }
+namespace DFVolumetricTextFx { internal static class NamespaceMarker { } }
+namespace TheVegetationEngine { internal static class NamespaceMarker { } }

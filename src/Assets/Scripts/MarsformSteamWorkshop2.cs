@@ -135,7 +135,7 @@ public class MarsformSteamWorkshop2 : MonoBehaviour
 		marsformWorkshopUI.UploadSuccess();
 	}
 
-	void OnError(ErrorEventArgs p_errorArgs)
+	void OnError(TorsaNex.Steam.ErrorEventArgs p_errorArgs)
 	{
 		isUploading = false;
 		marsformWorkshopUI.ClosePublishAndUploadWindow();

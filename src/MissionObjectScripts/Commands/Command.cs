@@ -48,6 +48,12 @@ namespace Commands {
                 lastCommand = _lastCommand;
             }
 
+            public CommandParams(Building _building, string _stringID, int _intID) {
+                building = _building;
+                stringID = _stringID;
+                intID = _intID;
+            }
+
             public CommandParams(Building _building, string _stringID, int _intID, bool _lastCommand) {
                 building = _building;
                 stringID = _stringID;

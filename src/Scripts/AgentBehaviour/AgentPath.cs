@@ -62,7 +62,7 @@ namespace AgentBehaviour
             }
 
             // is it time to check 
-            if (Time.time > nextScan && agentFSM.currentState == AgentFSM.FSMState.Moving)
+            if (Time.time > nextScan && agentFSM.currentState == AgentFSM.AgentStates.MoveToWaypoint)
             {
                 nextScan = Time.time + scanInterval;
                 Vector2 offset = new Vector2(waypoints[currentWaypoint].x, waypoints[currentWaypoint].z) -

@@ -1133,6 +1133,14 @@ public class Building : MonoBehaviour
 		return DBSystemManager.Instance.ReturnFloatValue(dbSystemID, dataID[currentLevel], _key);
 	}
 
+	public float GetFloat(Enums.BasicStat _stat){
+		return GetFloat(Enums.Key(_stat));
+	}
+
+	public float GetOriginalFloat(Enums.BasicStat _stat){
+		return GetOriginalFloat(Enums.Key(_stat));
+	}
+
 	public void SetFloat(string _key, float _float){
 		DBSystemManager.Instance.SetFloatValue(dbTempSystemID, instanceIDSTRING, _key, _float);
 	}

@@ -51,7 +51,7 @@ public class SaveManager : MonoBehaviour
 
         for (int i = 0; i < _tmpLoadLevelSave.buildings.Count; i++)
         {
-            GameObject _bld = DBSystemManager.Instance.ReturnGameObjectFromPool("DBGameObject", _tmpLoadLevelSave.buildings[i].ID);
+            GameObject _bld = DBSystemManager.Instance.ReturnGameObjectFromPool("DBGameObjects", _tmpLoadLevelSave.buildings[i].ID);
             Vector3 _pos = _tmpLoadLevelSave.buildings[i].position;
             GameObject _buildingInst = Instantiate(_bld, _pos, Quaternion.identity) as GameObject;
             Building _buildingScript = _buildingInst.GetComponentInChildren<Building>();

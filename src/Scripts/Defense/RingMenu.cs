@@ -1100,7 +1100,7 @@ public class RingMenu : MonoBehaviour
         }
     }
 
-    public void ShowCrewRequestValueInfo(int _value, bool _locked)
+    public void ShowCrewRequestValueInfo(int _value, bool _locked = false)
     {
         selectedButton = SelectedButton.general;
         HideInfoCompletely();
@@ -1156,7 +1156,7 @@ public class RingMenu : MonoBehaviour
 
         valueIcon.sprite = spCrew;
     }
-    public void ShowUpgradeInfo(bool _locked)
+    public void ShowUpgradeInfo(bool _locked = false)
     {
         selectedButton = SelectedButton.upgrade;
         HideInfoCompletely();
@@ -1193,7 +1193,7 @@ public class RingMenu : MonoBehaviour
 
     }
 
-    public void ShowShieldInfo(bool _locked)
+    public void ShowShieldInfo(bool _locked = false)
     {
 		selectedButton = SelectedButton.shield;
         HideInfoCompletely();

@@ -34,6 +34,6 @@ public class KeyInput
 
 	public bool CheckKeyUp()
 	{
-		return IsCombination ? Input.GetKey(keys[0]) && Input.GetKeyUp(keys[1]) : keys[0] != KeyCode.None && Input.GetKeyUp(keys[0]);
+		return IsCombination ? (Input.GetKey(keys[0]) || Input.GetKeyUp(keys[0])) && Input.GetKeyUp(keys[1]) : keys[0] != KeyCode.None && Input.GetKeyUp(keys[0]);
 	}
 }

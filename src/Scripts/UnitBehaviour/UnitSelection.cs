@@ -11,7 +11,7 @@ public class UnitSelection : MonoBehaviour
     private static UnitSelection instance;
 
     private bool sellUIIconActive;
-    public enum SelectionType { crew,barricades }
+    public enum SelectionType { crew,barricades,PointAndClick = crew }
     public bool enableDragSelection = true;
     SelectionType _selectionType;
     public SelectionType selectionType

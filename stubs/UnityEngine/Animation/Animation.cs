@@ -6,7 +6,11 @@ namespace UnityEngine
 {
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 
-	public class AnimationClip : Object { }
+	// No curves are kept, so a clip has no length.
+	public class AnimationClip : Object
+	{
+		public float length => 0f;
+	}
 
 	public class AnimationState
 	{
@@ -16,6 +20,8 @@ namespace UnityEngine
 		public float speed { get; set; } = 1f;
 		public float time { get; set; }
 		public WrapMode wrapMode { get; set; }
+		public float length => this.clip != null ? this.clip.length : 0f;
+		public static implicit operator bool(AnimationState exists) => exists != null;
 	}
 
 	public class Animation : Behaviour
@@ -32,7 +38,7 @@ namespace UnityEngine
 			this.states.Add(new AnimationState { name = newName, clip = clip, wrapMode = this.wrapMode });
 		}
 
-		// Playing a state stops the others and rewinds it; the default clip plays under its own name.
+		// Playing a state stops (and rewinds) the others and keeps its own time; the default clip plays under its own name.
 		public bool Play()
 		{
 			if (this.clip == null) return false;
@@ -43,7 +49,7 @@ namespace UnityEngine
 		{
 			AnimationState st = this[animation];
 			if (st == null) { Debug.LogError("The animation state " + animation + " could not be played because it couldn't be found!"); return false; }
-			this.Stop();
+			foreach (AnimationState s in this.states) if (s != st) { s.enabled = false; s.time = 0f; }
 			st.enabled = true; st.wrapMode = this.wrapMode;
 			return true;
 		}

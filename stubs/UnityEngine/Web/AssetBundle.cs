@@ -26,5 +26,6 @@ namespace UnityEngine
 			r.Finish();
 			return r;
 		}
+		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 }

@@ -41,12 +41,12 @@ public class UIButtonReinforcement : MonoBehaviour, IPointerClickHandler, IPoint
 		EventManager.instance.Raise(new SubtractResourcesEvent(num, 0, 0, num2));
 		if (button.buttonState == UIButton.ButtonStates.Locked)
 		{
-			ringMenu.ShowCrewRequestValueInfo(num, warning: true);
+			ringMenu.ShowCrewRequestValueInfo(num, true);
 		}
 		else if (button.buttonState == UIButton.ButtonStates.Deactive)
 		{
 			ringMenu.ShowCrewRequestValueInfo(num);
-			ringCardManager.ShowCard("LANDER", "DBGlobal", isReadyOnly: false, isLocked: false, isDeactive: true, button, ringMenuRect, level);
+			ringCardManager.ShowCard("LANDER", "DBGlobal", false, false, true, button, ringMenuRect, level);
 		}
 		else
 		{
@@ -58,7 +58,7 @@ public class UIButtonReinforcement : MonoBehaviour, IPointerClickHandler, IPoint
 			{
 				ringMenu.ShowCrewRequestValueInfo(num);
 			}
-			ringCardManager.ShowCard("LANDER", "DBGlobal", isReadyOnly: true, isLocked: false, ringMenuRect, level);
+			ringCardManager.ShowCard("LANDER", "DBGlobal", true, false, ringMenuRect, level);
 		}
 		switch (level)
 		{

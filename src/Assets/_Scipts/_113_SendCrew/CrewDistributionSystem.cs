@@ -36,6 +36,11 @@ public class CrewDistributionSystem : MonoBehaviour
         public bool isHub;
         public Transform selectionTransform;
         public Building building;
+        public Selection(Transform _transform)
+        {
+            selectionTransform = _transform;
+            isCrew = true;
+        }
         public Selection(Transform _transform, bool _isCrew, bool _isBuilding, bool _isLander, bool _isHub, Building _building)
         {
             selectionTransform = _transform;

@@ -9,17 +9,17 @@ public class MonolithSlotInstall : MonoBehaviour {
 	public UIButton button;
 
 	public void InstallLeft(){
-		if( button.buttonState == UIButton.ButtonState.ACTIVE )
+		if( button.buttonState == UIButton.ButtonStates.Active )
 		monolithSlot.InstallLeft();
 	}
 
 	public void InstallRight(){
-		if( button.buttonState == UIButton.ButtonState.ACTIVE )
+		if( button.buttonState == UIButton.ButtonStates.Active )
 		monolithSlot.InstallRight();
 	}
 
 	public void InstallBoth(){
-		if( button.buttonState == UIButton.ButtonState.ACTIVE )
+		if( button.buttonState == UIButton.ButtonStates.Active )
 		monolithSlot.InstallBoth();
 	}
 

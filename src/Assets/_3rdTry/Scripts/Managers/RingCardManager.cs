@@ -89,7 +89,7 @@ public class RingCardManager : MonoBehaviour {
                     return;
                 }
 
-                if (buttonCheck.buttonState == UIState.ACTIVE) {
+                if (buttonCheck.buttonState == UIButton.ButtonStates.Active) {
                     SetActive();
                 } else {
                     SetDeactive();

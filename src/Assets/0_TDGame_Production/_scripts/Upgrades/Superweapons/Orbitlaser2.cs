@@ -103,8 +103,8 @@ public class Orbitlaser2 : MonoBehaviour
         //Reset Research Button
         if (SuperweaponManager.Instance.orbitlaserCount <= 0)
         {
-            SuperweaponManager.Instance.ResetResearchState((int)building.dataID[0]);
-            EventManager.instance.Raise(new LockSpecialWeaponsEvent((int)building.dataID[0]));
+            SuperweaponManager.Instance.ResetResearchState(building.dataID[0]);
+            EventManager.instance.Raise(new LockSpecialWeaponsEvent(building.dataID[0]));
             EventManager.instance.Raise(new OnSuperweaponUsed("ORBITLASER"));
         }
 

@@ -9,6 +9,7 @@ public class UIButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 	public enum ButtonStates
 	{
 		Active = 0,
+		Normal = 0,
 		Deactive = 1,
 		Locked = 2,
 		Freezed = 3

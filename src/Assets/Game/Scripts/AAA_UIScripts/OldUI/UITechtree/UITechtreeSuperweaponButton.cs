@@ -51,7 +51,7 @@ public class UITechtreeSuperweaponButton : MonoBehaviour, IPointerClickHandler, 
 			int resCost = 0;
 			if (ID == "ATOMBOMB")
 			{
-				particleLimit = PerksManager.Instance.GetValue("NUKE");
+				particleLimit = PerksManager.Instance.GetValue("NUKE", string.Empty);
 			}
 			if (particleLimit > -1f)
 			{
