@@ -65,6 +65,7 @@ namespace UnityEngine
 				Time.deltaTime = Time.fixedDeltaTime;
 				RunStarts();
 				Each("FixedUpdate");
+				if (Physics.autoSimulation) Physics.Simulate(Time.fixedDeltaTime);
 				Resume(2);
 			}
 			Time.deltaTime = dt;

@@ -31,8 +31,6 @@ namespace UnityEngine
 			get => list.ToArray();
 			set { list.Clear(); if (value != null) list.AddRange(value); list.Sort((a, b) => a.time.CompareTo(b.time)); }
 		}
-		public int length => list.Count;
-		public Keyframe this[int index] => list[index];
 
 		public int AddKey(Keyframe key)
 		{

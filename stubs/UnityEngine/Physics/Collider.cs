@@ -10,7 +10,6 @@ namespace UnityEngine
 		public bool isTrigger { get; set; }
 		public Rigidbody attachedRigidbody => this.GetComponentInParent<Rigidbody>();
 		public virtual Bounds bounds => new Bounds(this.transform.position, Vector3.zero);
-		public Vector3 ClosestPoint(Vector3 position) => this.Closest(position);
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
 			bool hit = this.Cast(ray.origin, ray.direction, 0f, out float t, out Vector3 n) && t <= maxDistance;
@@ -166,7 +165,6 @@ namespace UnityEngine
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh { get; set; }
-		public bool convex { get; set; }
 		Vector3 C => this.transform.TransformPoint(this.sharedMesh.bounds.center);
 		Vector3 H => Abs(Vector3.Scale(this.transform.lossyScale, this.sharedMesh.bounds.extents));
 		public override Bounds bounds => this.sharedMesh == null ? base.bounds : BoxBounds(this.C, this.transform.rotation, this.H);

@@ -39,11 +39,6 @@ namespace UnityEngine
 				for (int x = 0; x < heights.GetLength(1); x++) this.heights[yBase + y, xBase + x] = Mathf.Clamp01(heights[y, x]);
 		}
 		public void SetHeightsDelayLOD(int xBase, int yBase, float[,] heights) { this.SetHeights(xBase, yBase, heights); }
-		public float GetHeight(int x, int y)
-		{
-			int m = this.heightmapResolution - 1;
-			return this.heights[Mathf.Clamp(y, 0, m), Mathf.Clamp(x, 0, m)] * this.size.y;
-		}
 		// Bilinear height at normalised coordinates (0..1 across the terrain).
 		public float GetInterpolatedHeight(float x, float y)
 		{
@@ -68,13 +63,6 @@ namespace UnityEngine
 		public TerrainData terrainData { get; set; }
 		public Material materialTemplate { get; set; }
 		public static Terrain activeTerrain => Object.FindObjectOfType<Terrain>();
-		public Vector3 GetPosition() => this.transform.position;
-		public float SampleHeight(Vector3 worldPosition)
-		{
-			if (this.terrainData == null) return 0f;
-			Vector3 p = this.transform.position, s = this.terrainData.size;
-			return this.terrainData.GetInterpolatedHeight(s.x == 0f ? 0f : (worldPosition.x - p.x) / s.x, s.z == 0f ? 0f : (worldPosition.z - p.z) / s.z);
-		}
 		public void ApplyDelayedHeightmapModification() { }
 	}
 

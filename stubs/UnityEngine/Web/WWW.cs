@@ -10,17 +10,15 @@ namespace UnityEngine
 	{
 		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string fieldName, string value) { this.fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-		public void AddField(string fieldName, int i) { this.AddField(fieldName, i.ToString()); }
 	}
 
-	public class WWW : CustomYieldInstruction, IDisposable
+	public class WWW : CustomYieldInstruction
 	{
 		public string url { get; }
 		public string error { get; }
 		public byte[] bytes { get; } = new byte[0];
 		public string text => System.Text.Encoding.UTF8.GetString(this.bytes);
 		public bool isDone => true;
-		public float progress => 1f;
 		public override bool keepWaiting => false;
 
 		public WWW(string url) : this(url, (WWWForm)null) { }
@@ -36,6 +34,5 @@ namespace UnityEngine
 			else this.error = "Cannot connect to destination host";
 		}
 		public void LoadImageIntoTexture(Texture2D texture) { texture.LoadImage(this.bytes); }
-		public void Dispose() { }
 	}
 }
