@@ -13,6 +13,7 @@ public class SteamTests
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "mars-tests-steam");
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", dir);
+		Directory.CreateDirectory(dir);
 		File.Delete(Path.Combine(dir, "PlayerPrefs.txt"));
 		Engine.Reset();
 	}

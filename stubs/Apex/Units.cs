@@ -50,6 +50,12 @@ namespace Apex.Units
 		public void MoveTo(Vector3 position, bool append = false) { foreach (IUnitFacade u in this.Live) u.MoveTo(position, append); }
 	}
 
+	public static class UnitExtensions
+	{
+		// the facade of a behaviour's unit (files that import Apex.Units without Apex reach it here)
+		public static IUnitFacade GetUnitFacade(this MonoBehaviour behaviour, bool createIfMissing = true) { return behaviour.gameObject.GetUnitFacade(createIfMissing); }
+	}
+
 	public class DefaultSteeringTransientUnitGroup : DefaultTransientUnitGroup
 	{
 		public DefaultSteeringTransientUnitGroup(int capacity) : base(capacity) { }

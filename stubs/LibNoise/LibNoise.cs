@@ -80,15 +80,19 @@ namespace LibNoise
 				}
 		}
 
-		// the map mapped from -1..1 to 0..1, less xCrop columns and yCrop rows; transpose gives it as [y, x] (rows, as Unity's heightmaps are)
+		// the map scaled so that its lowest value is 0 and its highest 1, less xCrop columns and yCrop rows; transpose gives it as [y, x]
+		// (rows, as Unity's heightmaps are)
 		public float[,] GetNormalizedData(bool transpose, int xCrop, int yCrop)
 		{
 			int w = this.width - xCrop, h = this.height - yCrop;
+			float min = float.MaxValue, max = float.MinValue;
+			for (int x = 0; x < w; x++)
+				for (int y = 0; y < h; y++) { min = Mathf.Min(min, this.data[x, y]); max = Mathf.Max(max, this.data[x, y]); }
 			var result = transpose ? new float[h, w] : new float[w, h];
 			for (int x = 0; x < w; x++)
 				for (int y = 0; y < h; y++)
 				{
-					float v = Mathf.Clamp01((this.data[x, y] + 1f) * 0.5f);
+					float v = max > min ? (this.data[x, y] - min) / (max - min) : 0f;
 					if (transpose) result[y, x] = v; else result[x, y] = v;
 				}
 			return result;

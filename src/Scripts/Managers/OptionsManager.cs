@@ -66,7 +66,6 @@ public class OptionsManager : MonoBehaviour
 	public Resolution[] resolutions;
 	public Dictionary<string, Hotkeys> hotkeysDict = new Dictionary<string, Hotkeys>();
 	public bool listenToKey;
-	public string filename = "options.json";
 
 	private string listenID;
 	private static readonly KeyCode[] mouseKeys = { KeyCode.Mouse0, KeyCode.Mouse1, KeyCode.Mouse2 };
@@ -90,7 +89,7 @@ public class OptionsManager : MonoBehaviour
 
 	private string FilePath
 	{
-		get { return Path.Combine(Application.persistentDataPath, filename); }
+		get { return Path.Combine(Application.persistentDataPath, "options.json"); }
 	}
 
 	private void Awake()

@@ -21,3 +21,6 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
 }
+
+// Named in using lines only.
+namespace UnityEngine.Serialization { }

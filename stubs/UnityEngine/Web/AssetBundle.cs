@@ -28,4 +28,10 @@ namespace UnityEngine
 		}
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
+
+	// Unity's cache of downloaded asset bundles: nothing is cached here.
+	public static class Caching
+	{
+		public static bool ClearCache() { return true; }
+	}
 }
