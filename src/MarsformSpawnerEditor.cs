@@ -404,7 +404,7 @@ namespace Marsform
             if (gridGroup != null)
             {
                 gridGroup.SetActive(_visible);
-                gridGroup.GetComponentInChildren<SphereColliderGizmo>().enabled = _editable;
+                gridGroup.GetComponentInChildren<SphereColliderGizmo>(true).enabled = _editable;
                 if(gps.grid != null)
                 {
                     gps.grid.SetActive(_visible);

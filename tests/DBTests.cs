@@ -1,4 +1,4 @@
-// The game database: values from StreamingAssets/Main/data, per-instance copies in the temp database, the DB editor's add/remove/save.
+// The game database: values from StreamingAssets/Main/data, per-instance copies in the temp database, the DB editor's add/remove/save, a construction button priced from it (job 9).
 using System;
 using System.IO;
 using System.Reflection;
@@ -107,6 +107,31 @@ public class DBTests
 			CommandLineReader.DevMode = devMode;
 			File.Delete(file);
 		}
+	}
+
+	[Fact]
+	public void TheConstructionButtonPricesItsBuildingFromTheData()
+	{
+		Scenes.Register();
+		Engine.LoadScene("02_missionScene");
+		Engine.Frame();
+		var go = new GameObject("BtnMachinegun");
+		var button = go.AddComponent<UIButton>();
+		button.normalImage = new GameObject("normal").AddComponent<UnityEngine.UI.Image>();
+		button.mouseOverImage = new GameObject("over").AddComponent<UnityEngine.UI.Image>();
+		var build = go.AddComponent<UIConstructionBldBtn>();
+		build.id = "MACHINEGUN_1";
+		build.dbSystemID = "DBDefence";
+		build.button = button;
+		float costs = DBSystemManager.Instance.ReturnFloatValue("DBDefence", "MACHINEGUN_1", "_BuildCosts");
+
+		ResourcesManager.Instance.prop.credits = (int)costs - 1;
+		EventManager.instance.Raise(new CheckAvailableBuildings());
+		Assert.Equal(UIButton.ButtonStates.Deactive, button.buttonState);
+
+		ResourcesManager.Instance.prop.credits = (int)costs;
+		EventManager.instance.Raise(new CheckAvailableBuildings());
+		Assert.Equal(UIButton.ButtonStates.Active, button.buttonState);
 	}
 
 	static void Press(string label)

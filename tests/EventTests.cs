@@ -1,5 +1,9 @@
+// The event hub's rules, and job 14's counters fed by the wave and kill events.
 using System;
+using System.Collections.Generic;
 using Events;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class EventTests
@@ -61,5 +65,34 @@ public class EventTests
 		Assert.Equal(2, thrower.calls);
 		Assert.Equal(1, leaver.calls);
 		Assert.Equal(2, last.calls);
+	}
+
+	[Fact]
+	public void WaveAndKillCountersFollowTheWaveEvents()
+	{
+		Engine.Reset();
+		List<string> errors = new List<string>();
+		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
+		WaveManager waveManager = new GameObject("WaveManager").AddComponent<WaveManager>();
+		UIWaveCounter waveCounter = new GameObject("WaveCounter").AddComponent<UIWaveCounter>();
+		waveCounter.txtWave = new GameObject("txtWave", typeof(RectTransform)).AddComponent<Text>();
+		UIEnemyKillcountBar killBar = new GameObject("KillBar").AddComponent<UIEnemyKillcountBar>();
+		killBar.txtMaxEnemies = new GameObject("txtMaxEnemies", typeof(RectTransform)).AddComponent<Text>();
+		killBar.progressBar = new GameObject("progressBar", typeof(RectTransform)).AddComponent<Image>();
+
+		EventManager.instance.Raise(new SetWaveCountEvent(3, 10));
+		waveManager.maxEnemies = 19;
+		waveManager.AddNewEnemyToMaxCount();
+		for (int i = 0; i < 5; i++)
+			EventManager.instance.Raise(new KilledEvent(0, "RUNNER"));
+		Assert.Equal("<color=#a0ffeb>3</color><color=#3c4646>/10</color>", waveCounter.txtWave.text);
+		Assert.Equal("15", killBar.txtMaxEnemies.text);
+		Assert.Equal(new Vector2(15 * 94 / 20, 14), killBar.progressBar.rectTransform.sizeDelta);
+
+		waveCounter.gameObject.SetActive(false);
+		EventManager.instance.Raise(new SetWaveCountEvent(4, 10));
+		Assert.Equal("<color=#a0ffeb>3</color><color=#3c4646>/10</color>", waveCounter.txtWave.text);
+		Assert.Empty(errors);
+		Engine.Reset();
 	}
 }

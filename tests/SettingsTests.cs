@@ -6,7 +6,6 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class SettingsTests
@@ -90,6 +89,7 @@ public class SettingsTests
 		pressed = 0;
 		Press(KeyCode.F9);
 		Press(KeyCode.K);
+		Press(KeyCode.LeftShift);
 		Assert.Equal(0, pressed);
 		Press(KeyCode.LeftShift, KeyCode.K);
 		Assert.Equal(1, pressed);
@@ -104,6 +104,10 @@ public class SettingsTests
 		Engine.Frame();
 		Assert.True(select.CheckKeyDown());
 		Assert.False(assign.CheckKeyDown());
+		Input.SimulateKeyDown(KeyCode.LeftShift);
+		Engine.Frame();
+		Assert.False(assign.CheckKeyDown());
+		Engine.Frame();
 		Input.SimulateKeyDown(KeyCode.LeftShift);
 		Input.SimulateKeyDown(KeyCode.Alpha5);
 		Engine.Frame();

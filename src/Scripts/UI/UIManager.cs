@@ -24,9 +24,9 @@ public class UIManager : MonoBehaviour
 	}
 
 	[Header("Selection")]
-	public Building selectedScript;
-	public Hub selectedHubScript;
-	public Building selectedHubBuildingScript;
+	[NonSerialized] public Building selectedScript;
+	[NonSerialized] public Hub selectedHubScript;
+	[NonSerialized] public Building selectedHubBuildingScript;
 	public Building mainBld;
 	public MainBld mainBldScript;
 
@@ -39,7 +39,7 @@ public class UIManager : MonoBehaviour
 	public RingMenuUplink ringMenuUplink;
 	public RingMenuSuperweapon ringMenuSuperweapon;
 	public RingMenuWall ringMenuWall;
-	public RingMenu currentOpenRingMenu;
+	[NonSerialized] public RingMenu currentOpenRingMenu;
 	public List<MonolithSlotPointerEvents> monolithSlotPEs = new List<MonolithSlotPointerEvents>();
 	public bool buildingsMenuOpen;
 	public bool ringMenuGlobalLock;

@@ -1,0 +1,64 @@
+// Jobs 2, 3, 5, 6, 7 and 22: main menu, profiles, campaign map, perks, loading and briefing, end of mission; through the
+// start program's scenes, clicking the menu's buttons and pressing its keys.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class MenuJobTests
+{
+	static readonly string persistent = Path.Combine(Path.GetTempPath(), "mars-menu-tests");
+
+	public MenuJobTests()
+	{
+		Environment.SetEnvironmentVariable("MARS_PERSISTENT", persistent);
+		Engine.Reset();
+		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
+		Scenes.Register();
+	}
+
+	static string Active { get { return SceneManager.GetActiveScene().name; } }
+
+	static CanvasGroup Screen(string name) { return GameObject.Find("Canvas/" + name).GetComponent<CanvasGroup>(); }
+
+	static void Click(string path, float seconds = 1f)
+	{
+		GameObject go = GameObject.Find(path);
+		Assert.True(go != null, path);
+		PointerInput.Click(go);
+		Engine.RunSeconds(seconds);
+	}
+
+	static void Press(KeyCode key, float seconds = 1f)
+	{
+		Input.SimulateKeyDown(key);
+		Engine.RunSeconds(seconds);
+	}
+
+	// From the preload scene to the main menu, shown.
+	static void Boot()
+	{
+		Engine.LoadScene(1);
+		Engine.RunSeconds(1f);
+		Assert.Equal("01_main", Active);
+	}
+
+	[Fact]
+	public void MenuButtonsAndEscapeOpenTheScreensAndQuit()
+	{
+		Boot();
+		Assert.Equal(1f, Screen("MainScreen").alpha);
+		Click("Canvas/MainScreen/BtnCREDITS");
+		Assert.Equal(1f, Screen("CreditsScreen").alpha);
+		Assert.Equal(0f, Screen("MainScreen").alpha);
+		Press(KeyCode.Escape);
+		Assert.Equal(0f, Screen("CreditsScreen").alpha);
+		Assert.Equal(1f, Screen("MainScreen").alpha);
+		Press(KeyCode.Escape);
+		Assert.Equal(1f, Screen("QuitScreen").alpha);
+		Click("Canvas/QuitScreen/BtnQuit");
+		Assert.True(Engine.QuitRequested);
+	}
+}
