@@ -17,6 +17,7 @@ public class MenuJobTests
 		Engine.Reset();
 		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
 		Scenes.Register();
+		Application.logMessageReceived += (m, st, ty) => System.Console.WriteLine("LOG " + ty + ": " + m + (ty == LogType.Exception ? st : ""));
 	}
 
 	static string Active { get { return SceneManager.GetActiveScene().name; } }

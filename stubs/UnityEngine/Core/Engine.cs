@@ -95,6 +95,8 @@ namespace UnityEngine
 		/// Application.logMessageReceived and the quit flag. Registered scenes are kept.</summary>
 		public static void Reset()
 		{
+			// As an unloaded scene does: live objects get OnDisable and OnDestroy (listeners they hold are taken off).
+			foreach (GameObject g in objects.Where(g => !g.destroyed && g.transform.parent == null).ToList()) DestroyNow(g);
 			foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
 			objects.Clear(); behaviours.Clear(); routines.Clear(); doomed.Clear(); loads.Clear(); loaded.Clear();
 			activeScene = ++nextHandle;
@@ -345,7 +347,8 @@ namespace UnityEngine
 			try
 			{
 				s.build?.Invoke();
-				foreach (GameObject g in objects.Where(g => g.sceneOf.handle == handle).ToList())
+				// objects not saved with the scene (DontSave on their root: the start program's prefab templates) get no inspector values
+				foreach (GameObject g in objects.Where(g => g.sceneOf.handle == handle && (g.transform.root.gameObject.hideFlags & HideFlags.DontSaveInBuild) == 0).ToList())
 					foreach (Component c in g.Live.Where(c => c.GetType().Assembly != stubs).ToList()) Fill(c, handle, 0);
 			}
 			finally { building = 0; suspended--; }
@@ -386,7 +389,7 @@ namespace UnityEngine
 				{
 					if (t == typeof(string)) v = "";
 					else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
-					else if (t.IsGenericType) v = Activator.CreateInstance(t);
+					else if (t.IsGenericType || t == typeof(Events.UnityEvent)) v = Activator.CreateInstance(t);
 					else if (t == typeof(GameObject)) v = new GameObject(f.Name);
 					else if (typeof(Transform).IsAssignableFrom(t)) v = new GameObject(f.Name, t == typeof(RectTransform)).transform;
 					else if (typeof(Component).IsAssignableFrom(t) && t.Assembly == stubs && !t.IsAbstract && !IsCore(t)) v = new GameObject(f.Name).AddComponent(t);
