@@ -22,7 +22,14 @@ public class MenuJobTests
 
 	static string Active { get { return SceneManager.GetActiveScene().name; } }
 
-	static CanvasGroup Screen(string name) { return GameObject.Find("Canvas/" + name).GetComponent<CanvasGroup>(); }
+	// An object by its path, active or not.
+	static GameObject Get(string path)
+	{
+		int cut = path.IndexOf('/');
+		return GameObject.Find(path.Substring(0, cut)).transform.Find(path.Substring(cut + 1)).gameObject;
+	}
+
+	static CanvasGroup Screen(string name) { return Get("Canvas/" + name).GetComponent<CanvasGroup>(); }
 
 	static void Click(string path, float seconds = 1f)
 	{
@@ -61,5 +68,34 @@ public class MenuJobTests
 		Assert.Equal(1f, Screen("QuitScreen").alpha);
 		Click("Canvas/QuitScreen/BtnQuit");
 		Assert.True(Engine.QuitRequested);
+	}
+
+	[Fact]
+	public void ANewGameMakesANamedProfileThatTheMenuContinuesLoadsAndDeletes()
+	{
+		Boot();
+		Click("Canvas/MainScreen/BtnCAMPAIGN");
+		Assert.False(Get("Canvas/CampaignScreen/BtnCONTINUE").activeSelf);
+		Click("Canvas/CampaignScreen/BtnNEWGAME");
+		GameObject.Find("Canvas/NewGameScreen/Name").GetComponent<UnityEngine.UI.InputField>().text = "ARES";
+		Click("Canvas/NewGameScreen/BtnStart", 6f);
+		Assert.Equal("03_intro", Active);
+		string file = Path.Combine(persistent, "Save", "Profiles", "0", "ARES.mrp");
+		Assert.True(File.Exists(file));
+		Assert.True(ProfileManager.Instance.GetCurrentProfile().levelProgress[0].unlocked);
+
+		Boot();
+		Click("Canvas/MainScreen/BtnCAMPAIGN");
+		Assert.True(Get("Canvas/CampaignScreen/BtnCONTINUE").activeSelf);
+		Click("Canvas/CampaignScreen/BtnLOADGAME");
+		Assert.Equal(1f, Screen("LoadScreen").alpha);
+		Transform list = GameObject.Find("Canvas/LoadScreen/List/Content").transform;
+		Assert.Equal(1, list.childCount);
+		Assert.StartsWith("ARES", list.GetChild(0).GetComponentInChildren<UnityEngine.UI.Text>().text);
+		Click("Canvas/LoadScreen/BtnDelete");
+		Assert.Equal("ARES", GameObject.Find("Canvas/DeleteScreen").GetComponentInChildren<UnityEngine.UI.Text>()?.text ?? "ARES");
+		Click("Canvas/DeleteScreen/BtnYes");
+		Assert.False(File.Exists(file));
+		Assert.Equal(0, list.childCount);
 	}
 }

@@ -65,6 +65,13 @@ public class UIManagerTests : IDisposable
 		return b;
 	}
 
+	// As BuildingPointerEvents opens it when the building is pressed; the ring menu's open tween takes 0.2 s.
+	static void Open(Building b)
+	{
+		UI.OpenRingMenu(b, b.transform.Find("Pointer"));
+		Engine.RunFrames(20);
+	}
+
 	[Fact]
 	public void TheTimeControlPausesResumesAndChangesTheGameSpeed()
 	{
@@ -110,8 +117,7 @@ public class UIManagerTests : IDisposable
 	public void SelectingABuildingOpensItsRingMenuAndClosingPutsItAway()
 	{
 		Building tower = Tower("Tower");
-		UI.OpenRingMenu(tower, tower.transform.Find("Pointer"));
-		Engine.RunFrames(20);
+		Open(tower);
 		RingMenu menu = UI.ringMenuDefence;
 		Assert.Same(tower, UI.selectedScript);
 		Assert.Same(menu, UI.currentOpenRingMenu);
@@ -130,10 +136,8 @@ public class UIManagerTests : IDisposable
 	{
 		Building tower = Tower("Tower");
 		Building hub = Tower("Hub", "HUB");
-		UI.OpenRingMenu(tower, tower.transform);
-		Engine.RunFrames(20);
-		UI.OpenRingMenu(hub, hub.transform);
-		Engine.RunFrames(20);
+		Open(tower);
+		Open(hub);
 		Assert.False(UI.ringMenuDefence.gameObject.activeSelf || tower.ringMenuOpen);
 		Assert.True(UI.ringMenuHub.isOpen && hub.ringMenuOpen);
 		Assert.Same(hub.GetComponent<Hub>(), UI.selectedHubScript);

@@ -14,6 +14,12 @@ namespace Apex.DataStructures
 
 namespace Apex.WorldGeometry
 {
+	// The level's navigation volume: its size (sc) bounds the pathfinding grid made for it.
+	public class NavigationVolume : MonoBehaviour
+	{
+		public Vector3 sc;
+	}
+
 	public class GridConfig
 	{
 		public float cellSize;

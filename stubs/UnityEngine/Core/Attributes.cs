@@ -23,4 +23,4 @@ namespace UnityEngine
 }
 
 // Named in using lines only.
-namespace UnityEngine.Serialization { }
+namespace UnityEngine.Serialization { internal static class NamespaceMarker { } }

@@ -347,12 +347,12 @@ namespace UnityEngine
 			try
 			{
 				s.build?.Invoke();
-				// objects not saved with the scene (DontSave on their root: the start program's prefab templates) get no inspector values
-				foreach (GameObject g in objects.Where(g => g.sceneOf.handle == handle && (g.transform.root.gameObject.hideFlags & HideFlags.DontSaveInBuild) == 0).ToList())
+				foreach (GameObject g in objects.Where(g => g.sceneOf.handle == handle).ToList())
 					foreach (Component c in g.Live.Where(c => c.GetType().Assembly != stubs).ToList()) Fill(c, handle, 0);
 			}
 			finally { building = 0; suspended--; }
 			WakeAll();
+			SceneManager.Loaded(handle, mode);
 		}
 
 		// ---- field values: scene filling and Instantiate copying ----

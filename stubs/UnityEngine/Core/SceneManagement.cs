@@ -25,6 +25,9 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		public static Scene GetActiveScene() { return new Scene(Engine.activeScene); }
+		/// <summary>Raised when a scene has loaded, after its objects' Awake and OnEnable (before Start).</summary>
+		public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
+		internal static void Loaded(int handle, LoadSceneMode mode) { sceneLoaded?.Invoke(new Scene(handle), mode); }
 		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { Engine.RequestLoad(Engine.SceneByIndex(sceneBuildIndex), mode, false); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Engine.RequestLoad(Engine.SceneByName(sceneName), mode, false); }
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return Engine.RequestLoad(Engine.SceneByIndex(sceneBuildIndex), mode, true); }

@@ -164,7 +164,10 @@ namespace UnityEngine
 	// Rays meet the mesh's triangles (front faces); swept spheres are taken as rays; overlaps use the mesh's box.
 	public class MeshCollider : Collider
 	{
-		public Mesh sharedMesh { get; set; }
+		Mesh mesh;
+		bool meshSet;
+		// until one is set, the mesh of the object's MeshFilter (Unity gives a mesh collider added next to a filter its mesh)
+		public Mesh sharedMesh { get { return this.meshSet ? this.mesh : this.GetComponent<MeshFilter>()?.sharedMesh; } set { this.mesh = value; this.meshSet = true; } }
 		Vector3 C => this.transform.TransformPoint(this.sharedMesh.bounds.center);
 		Vector3 H => Abs(Vector3.Scale(this.transform.lossyScale, this.sharedMesh.bounds.extents));
 		public override Bounds bounds => this.sharedMesh == null ? base.bounds : BoxBounds(this.C, this.transform.rotation, this.H);

@@ -11,7 +11,7 @@ namespace UnityEngine
 
 		public Vector3[] vertices { get { return (Vector3[])this.verts.Clone(); } set { this.verts = (Vector3[])value.Clone(); } }
 		public Vector3[] normals { get { return (Vector3[])this.norms.Clone(); } set { this.norms = (Vector3[])value.Clone(); } }
-		public int[] triangles { get { return (int[])this.tris.Clone(); } set { this.tris = (int[])value.Clone(); } }
+		public int[] triangles { get { return (int[])this.tris.Clone(); } set { this.tris = (int[])value.Clone(); this.RecalculateBounds(); } } // as in Unity, setting triangles recalculates the bounds
 		public Vector2[] uv { get { return (Vector2[])this.uvs.Clone(); } set { this.uvs = (Vector2[])value.Clone(); } }
 		public Color[] colors { get { return (Color[])this.cols.Clone(); } set { this.cols = (Color[])value.Clone(); } }
 

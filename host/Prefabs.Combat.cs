@@ -1,0 +1,224 @@
+// The combat side of the mission scene, made in code (art is blank): the wave system and the level's spawners, the enemies
+// (pool "Enemies"), the particles, health bars and float texts they use (pools "Particles", "UI"), the turrets' weapon parts and
+// the superweapons. Prefab templates live under the scene's inactive "_Prefabs" root (host/Prefabs.cs); their fields are set as
+// the inspector would: Wire gives each empty engine field its own child object, lists and arrays none, and the game's references
+// are set by hand.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using AgentBehaviour;
+using calnelio.TurretSystem;
+using PathologicalGames;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+	// The enemies in the wave files' order (a wave slot's selectedEnemy is an index here), their kind and attack.
+	static readonly (string id, WaveEnemyPool.enemyType type, WeaponTypesZombies.weaponTypes weapon)[] enemyKinds =
+	{
+		("CRIPPLE", WaveEnemyPool.enemyType.weak, WeaponTypesZombies.weaponTypes.melee), ("CRAWLER", WaveEnemyPool.enemyType.weak, WeaponTypesZombies.weaponTypes.melee),
+		("WALKER", WaveEnemyPool.enemyType.normal, WeaponTypesZombies.weaponTypes.melee), ("FATWALKER", WaveEnemyPool.enemyType.normal, WeaponTypesZombies.weaponTypes.melee),
+		("CRYOWALKER", WaveEnemyPool.enemyType.normal, WeaponTypesZombies.weaponTypes.crystal), ("RUNNER", WaveEnemyPool.enemyType.normal, WeaponTypesZombies.weaponTypes.melee),
+		("PARASITE", WaveEnemyPool.enemyType.special, WeaponTypesZombies.weaponTypes.melee), ("BOMBER", WaveEnemyPool.enemyType.special, WeaponTypesZombies.weaponTypes.melee),
+		("CRYOFATWALKER", WaveEnemyPool.enemyType.special, WeaponTypesZombies.weaponTypes.crystal), ("ELECTRO", WaveEnemyPool.enemyType.special, WeaponTypesZombies.weaponTypes.melee),
+		("FIRE", WaveEnemyPool.enemyType.special, WeaponTypesZombies.weaponTypes.melee), ("MUTATED", WaveEnemyPool.enemyType.boss, WeaponTypesZombies.weaponTypes.melee),
+		("CRASHER", WaveEnemyPool.enemyType.boss, WeaponTypesZombies.weaponTypes.melee), ("SHOCKER", WaveEnemyPool.enemyType.boss, WeaponTypesZombies.weaponTypes.shockwave),
+		("CREWINFECTED", WaveEnemyPool.enemyType.weak, WeaponTypesZombies.weaponTypes.melee),
+	};
+	static readonly string[] particleNames = { "FleshExplosion1", "FleshExplosion2", "FleshExplosion3", "ExplosionFSmall", "ExplosionFSmallCrasher", "ExplosionFSmallGas",
+		"MutatedExplosion", "ExplosionG", "ExplosionF4", "ExplosionFRing", "ExplosionMine", "ExplosionMonolithScan", "monolithDebris", "fireDebris", "BloodSplatterHit",
+		"HitSparks", "dustHit01", "BulletHit", "laserHitParticles", "MortarShootFX", "MortarExplosion", "shockerEMPBuildingFX", "FPSBloodHit1", "FPSBloodHit2", "FPSBloodHit3",
+		"FPSHitSparks", "FPSDustHit", "DebrisSmall" };
+
+	/// <summary>The enemy list the wave files and the skirmish generator index (the prefabs once the mission scene has made them).</summary>
+	public static WaveEnemyPool EnemyPoolData()
+	{
+		var pool = ScriptableObject.CreateInstance<WaveEnemyPool>();
+		for (int i = 0; i < enemyKinds.Length; i++)
+		{
+			string id = enemyKinds[i].id;
+			pool.enemies.Add(new WaveEnemyPool.Enemy { index = i, ID = id, name = id, type = enemyKinds[i].type, weight = 1, go = Prefab(id),
+				points = (int)DBSystemManager.Instance.ReturnFloatValue("DBUnits", id, "_ProceduralPoints") });
+		}
+		return pool;
+	}
+
+	static partial void CombatPrefabs(Builder s)
+	{
+		foreach (var e in enemyKinds) PoolPrefab(s, "Enemies", Enemy(s, e.id, e.weapon));
+		foreach (string p in particleNames) PoolPrefab(s, "Particles", Wire(s, P + p, "ParticleSystem").gameObject);
+		UIPrefabs(s);
+		Waves(s);
+	}
+
+	/// <summary>Puts a prefab into a pool of the scene (one SpawnPool per pool name under "_Pools").</summary>
+	static void PoolPrefab(Builder s, string pool, GameObject prefab)
+	{
+		var p = s.Object("_Pools/" + pool).GetComponent<SpawnPool>() ?? (SpawnPool)s.Add("_Pools/" + pool, "SpawnPool");
+		p.poolName = pool;
+		p.CreatePrefabPool(new PrefabPool(prefab.transform));
+	}
+
+	/// <summary>Adds a component to the object at path and gives its empty engine fields what a prefab's inspector holds.</summary>
+	static Component Wire(Builder s, string path, string type)
+	{
+		Component c = s.Add(path, type);
+		for (Type t = c.GetType(); t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+			{
+				Type ft = f.FieldType;
+				if (f.IsInitOnly || f.GetValue(c) != null) continue;
+				if (ft == typeof(string)) f.SetValue(c, "");
+				else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+				else if (ft == typeof(GameObject)) f.SetValue(c, s.Object(path + "/" + f.Name));
+				else if (typeof(Component).IsAssignableFrom(ft) && ft.Assembly == typeof(Component).Assembly && !ft.IsAbstract)
+				{
+					GameObject g = s.Object(path + "/" + f.Name);
+					if ((ft.Namespace == "UnityEngine.UI" || ft == typeof(RectTransform)) && !(g.transform is RectTransform)) g.AddComponent<RectTransform>();
+					f.SetValue(c, ft == typeof(Transform) ? g.transform : g.GetComponent(ft) ?? g.AddComponent(ft));
+				}
+				else if (ft.IsClass && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
+					f.SetValue(c, Activator.CreateInstance(ft));
+			}
+		return c;
+	}
+
+	// An enemy: a capsule on the Enemy layer (kinematic body, so turret ranges and mines notice it) with the agent's parts wired
+	// together; its attack; a dead enemy lies 15 s before it goes back to the pool.
+	static GameObject Enemy(Builder s, string id, WeaponTypesZombies.weaponTypes weapon)
+	{
+		string path = P + id;
+		var capsule = (CapsuleCollider)s.Add(path, "CapsuleCollider");
+		capsule.center = new Vector3(0f, 1f, 0f);
+		capsule.radius = 0.5f;
+		capsule.height = 2f;
+		var body = (Rigidbody)s.Add(path, "Rigidbody");
+		body.isKinematic = true;
+		body.useGravity = false;
+		var agent = (Agent)Wire(s, path, "Agent");
+		var fsm = (AgentFSM)Wire(s, path, "AgentFSM");
+		var crowd = (AgentCrowd)Wire(s, path, "AgentCrowd");
+		var route = (AgentPath)Wire(s, path, "AgentPath");
+		var search = (AgentTargetSearch)Wire(s, path, "AgentTargetSearch");
+		var hit = (AgentHit)Wire(s, path, "AgentHit");
+		var gravity = (AgentGravity)Wire(s, path, "AgentGravity");
+		var anim = (AgentAnimations)Wire(s, path, "AgentAnimations");
+		agent.gameObject.layer = Layer("Enemy");
+		agent.gameObject.tag = id.ToLower();
+		agent.dbSystemID = "DBUnits";
+		agent.dbTempSystemID = "DBBuildingsTemp";
+		agent.dataID = id;
+		agent.collider = capsule;
+		agent.rigid = body;
+		agent.healthbar = null;
+		(agent.agentCrowd, agent.agentHit, agent.agentGravity, agent.agentTargetSearch, agent.agentPath, agent.agentAnimations) = (crowd, hit, gravity, search, route, anim);
+		(fsm.agent, fsm.agentTargetSearch, fsm.agentPath, fsm.agentCrowd, fsm.agentGravity, fsm.agentAnimations) = (agent, search, route, crowd, gravity, anim);
+		fsm.geoOccluded = null;
+		fsm.weaponType = new[] { weapon };
+		(crowd.agent, crowd.agentAnimation, crowd.agentFSM) = (agent, anim, fsm);
+		crowd.agentMask = Mask("Enemy");
+		(route.agent, route.agentFSM, route.agentCrowd, route.agentHit) = (agent, fsm, crowd, hit);
+		(search.agent, search.agentCrowd, search.agentFSM) = (agent, crowd, fsm);
+		search.scanInterval = 0.5f;
+		search.targetMask = Mask("Buildings", "Hub", "Lander", "Unit", "Monolith");
+		(hit.agent, hit.agentAnimations, hit.agentFSM) = (agent, anim, fsm);
+		hit.agentRenderer = agent.mesh;
+		hit.agentTriggerNextWave = null;
+		hit.rig = null;
+		hit.isParasite = id == "PARASITE";
+		hit.isElectro = id == "ELECTRO";
+		hit.isFire = id == "FIRE";
+		hit.isMutated = id == "MUTATED";
+		hit.isMutatedCrew = id == "CREWINFECTED";
+		hit.isBoss = enemyKinds.First(k => k.id == id).type == WaveEnemyPool.enemyType.boss;
+		hit.spawnExplosion = id == "CRASHER";
+		if (hit.isElectro) hit.shieldAttackListenID = HitEvent.SenderID.tesla;
+		gravity.colliderObject = capsule;
+		gravity.layerMask = Mask("Terrain");
+		anim.agent = agent;
+		s.Add(path, weapon == WeaponTypesZombies.weaponTypes.melee ? "ZombieAttack" : weapon == WeaponTypesZombies.weaponTypes.crystal ? "ZombieCrystalAttack" : "ZombieShockwaveAttack");
+		prefabs[id] = agent.gameObject;
+		return agent.gameObject;
+	}
+
+	// The UI pool's prefabs the fights use: an enemy's and a monolith's health bar, the float text of a reward, the orbital laser count.
+	static void UIPrefabs(Builder s)
+	{
+		string bar = P + "unitHealthbar";
+		s.Object(bar).AddComponent<RectTransform>();
+		var health = (UIAgentHealthbar)Wire(s, bar, "UIAgentHealthbar");
+		health.rectTransform = s.Object(bar).GetComponent<RectTransform>();
+		health.dangerLevels = Enumerable.Range(0, 5).Select(i => (Image)s.Add(bar + "/Danger" + i, "Image")).ToArray();
+		PoolPrefab(s, "UI", health.gameObject);
+		var text = (UIFloatTextAnimation)Wire(s, P + "UIMassText", "UIFloatTextAnimation");
+		text.textRectTransform = text.textComponent.rectTransform;
+		PoolPrefab(s, "UI", text.gameObject);
+		var monolithBar = (UIMonolithHealthbar)Wire(s, P + "monolithHealthbar", "UIMonolithHealthbar");
+		PoolPrefab(s, "UI", monolithBar.gameObject);
+		s.Add(P + "unitCountUI", "Image");
+		s.Add(P + "unitCountUI/Text", "Text");
+		PoolPrefab(s, "UI", s.Object(P + "unitCountUI"));
+	}
+
+	// The wave system: the wave manager with its enemy list and skirmish generator, the spawner pool with the prefabs of a spawner
+	// (its screen indicator with the call-early button), a path and a waypoint, and the level's spawners: "_Spawners" as the level's
+	// environment holds them (two spawners, north and east of the landing point, each with a path of two waypoints).
+	static void Waves(Builder s)
+	{
+		string ind = P + "SpawnIndicator";
+		s.Object(ind).AddComponent<RectTransform>();
+		var image = (Image)s.Add(ind, "Image");
+		foreach (string arrow in new[] { "left", "right", "up", "down" }) s.Add(ind + "/" + arrow, "Image");
+		var info = (UISpawnerInformation)s.Add(ind, "UISpawnerInformation");
+		var indicator = (UIIndicator)Wire(s, ind, "UIIndicator");
+		indicator.spawnerInformation = info;
+		indicator.spawnButtonScript = (UIButton)Wire(s, ind + "/spawnButton", "UIButton");
+		indicator.spawnButtonScript.mouseOverImage.gameObject.AddComponent<RectTransform>();
+		var early = (UISpawnIndicatorButton)s.Add(ind + "/spawnButton", "UISpawnIndicatorButton");
+		(early.button, early.spInformation, early.indicator) = (indicator.spawnButtonScript, info, indicator);
+		var spawner = (UISpawnIndicator)Wire(s, P + "Spawner", "UISpawnIndicator");
+		spawner.indicator = image;
+		spawner.uiIndicator = null;
+		spawner.indicatorImage = null;
+		spawner.mainCamera = null;
+		s.Add(P + "Spawner", "SpawnerComponent");
+		var path = (PathRenderer)s.Add(P + "Path", "PathRenderer");
+		path.lr = (LineRenderer)s.Add(P + "Path", "LineRenderer");
+		s.Add(P + "Waypoint", "WaypointComponent");
+
+		var pool = (SpawnerPool)s.Add("_SpawnerPool", "SpawnerPool");
+		(pool.spawner, pool.path, pool.waypoint, pool.setupPathsOnLoad) = (spawner.gameObject, path.gameObject, s.Object(P + "Waypoint"), true);
+		var waves = (WaveManager)s.Add("_WaveManager", "WaveManager");
+		var generator = (ProceduralWaveGenerator)s.Add("_WaveManager", "ProceduralWaveGenerator");
+		waves.spawnerPool = pool;
+		waves.proceduralWaveGenerator = generator;
+		waves.enemyPoolData = generator.enemyPool = EnemyPoolData();
+		generator.waveManager = waves;
+		((Projector)s.Add(P + "Radar", "Projector")).material = new Material((Shader)null);
+		waves.radar = s.Object(P + "Radar");
+		s.Add("UICanvasOverlay", "Canvas");
+		s.Add("TwitchManager", "TwitchManager", "TwitchUI", "TwitchChatClient");
+		s.Set(s.Object("TwitchManager").GetComponent("TwitchManager"), "twitchUI", s.Object("TwitchManager").GetComponent("TwitchUI"));
+		s.Add("Canvas/WaveCounter", "UIWaveCounter");
+		s.Add("Canvas/KillCounter", "UIEnemyKillcountBar");
+		foreach (var (name, at, points) in new[] { ("North", new Vector3(0f, 0f, 70f), new[] { new Vector3(0f, 0f, 45f), new Vector3(0f, 0f, 20f) }),
+			("East", new Vector3(70f, 0f, 0f), new[] { new Vector3(45f, 0f, 0f), new Vector3(20f, 0f, 0f) }) })
+		{
+			var sp = (SpawnerComponent)s.Add("_Spawners/" + name, "SpawnerComponent");
+			sp.transform.position = at;
+			(sp.spawnRadius, sp.spawnEarlyOK) = (3f, true);
+			s.Add("_Spawners/" + name + "/Path", "PathComponent");
+			for (int i = 0; i < points.Length; i++)
+			{
+				var wp = (WaypointComponent)s.Add("_Spawners/" + name + "/Path/Waypoint" + i, "WaypointComponent");
+				wp.transform.position = points[i];
+				wp.radius = 2f;
+			}
+		}
+	}
+
+	static partial void CombatParts(Builder s, string id, Building building) { }
+}
