@@ -65,18 +65,17 @@ public static partial class Scenes
 		return g;
 	}
 
-	/// <summary>The managers that live through every scene (one Singleton root, kept on load): profiles and the chosen level.</summary>
+	/// <summary>The managers that live through every scene, kept on load with the options: profiles and the chosen level.</summary>
 	static void Managers(Builder s)
 	{
-		s.Set(s.Add("_Managers", "Singleton"), "id", "Managers");
-		s.Add("_Managers/_ProfileManager", "ProfileManager", "Profile");
-		s.Add("_Managers/LevelName", "LevelName");
+		s.Add("OptionsManager/_ProfileManager", "ProfileManager", "Profile");
+		s.Add("OptionsManager/LevelName", "LevelName");
 	}
 
 	/// <summary>01_main: the main menu and its screens.</summary>
 	static void MainMenu(Builder s)
 	{
-		s.Add("Main Camera", "PostProcessingBehaviour", "GaussianBlur");
+		s.Add("Main Camera", "GaussianBlur");
 		s.Add("Canvas", "Canvas", "CanvasScaler");
 		CanvasGroup main = Group(s, "Canvas/MainScreen"), logo = Group(s, "Canvas/Logo");
 		var screens = new Dictionary<string, CanvasGroup>();
@@ -153,6 +152,8 @@ public static partial class Scenes
 		foreach (string n in new[] { "Campaign", "NewGame", "Load", "Credits", "Quit", "Demo", "Skirmish", "Options" })
 			Button("Canvas/" + n + "Screen/BtnBack", "UIBtnMainMenuBack", null, screens[n]);
 		Button("Canvas/QuitScreen/BtnQuit", "UIBtnMainMenuContinueQuit", "QUITAPPLICATION", null);
+		s.Set(delete, "txtProfileTitle", UI(s, "Canvas/DeleteScreen/Title", "Text"));
+		s.Set(delete, "txtProfileDate", UI(s, "Canvas/DeleteScreen/Date", "Text"));
 		Button("Canvas/DeleteScreen/BtnYes", "UIBtnMainMenuDeleteYes", null, null);
 		Button("Canvas/DeleteScreen/BtnNo", "UIBtnMainMenuDeleteNo", null, null);
 		Button("Canvas/LoadScreen/BtnDelete", "UIBtnMainMenuDeleteProfile", null, null);
@@ -170,5 +171,142 @@ public static partial class Scenes
 		s.Set(load, "profileBtn", s.Inactive("Canvas/LoadScreen/Profile"));
 		foreach (var b in new[] { ("List/BtnLoad", "LoadGame"), ("Confirm/BtnYes", "ConfirmDeletion"), ("Confirm/BtnNo", "HideDeleteProfile") })
 			((Button)UI(s, "Canvas/LoadScreen/" + b.Item1, "Button")).onClick.AddListener(() => load.SendMessage(b.Item2));
+	}
+
+	static readonly string[] missions = { "BORDERZONE", "DUSTATTWINCRATERS", "BROKENPLAINS", "DEPTHSOFHOLLOWLAKE", "SCARCANYON", "IMPACTSITE", "WASTELAND",
+		"THEABYSS", "COLDHAZE", "BLACKGORGE", "DEADEND", "VALLEYOFTHESHADOW", "HALLTHATWHISPERS", "PHANTOM", "SANGUINEMESA", "NOMANSLAND", "SILENTRIDGE",
+		"THEASCENT", "TERMINALVELOCITY", "THERISING" };
+
+	/// <summary>02_missionScene loaded by itself: the campaign map (a point per mission), the mission panel and the perks.</summary>
+	static void CampaignMap(Builder s)
+	{
+		const string M = "MissionMap/", C = "MissionCanvas/";
+		GameObject cam = s.Add(M + "Camera", "Camera", "PostProcessingBehaviour").gameObject;
+		s.Set(s.Add(M + "DLCManager", "DLCManager"), "dlcFolder", "DLC");
+		var manager = (MissionMenuManager)s.Add(M + "MissionMenuManager", "MissionMenuManager");
+		manager.mappointFX = (Image)UI(s, C + "MapPointFX", "Image");
+		manager.outroButton = s.Object(C + "LevelSelectPanel/Outro");
+		var flow = new Flow(s, "MissionFlow");
+		Component enter = flow.Node("MissionScreenEnter"), select = flow.Node("MissionSelectScreen"), perks = flow.Node("MissionPerkScreen"), leave = flow.Node("MissionLoadMainMenu");
+		flow.Next(enter, select);
+		flow.Next(select, leave, perks, leave, leave);
+		flow.Next(perks, select);
+		flow.Listen(select, "MISSION", "PREVMISSION", "NEXTMISSION", "STARTMISSION", "BACK", "MAIN", "PERKS", "QUIT");
+		flow.Listen(perks, "BACK");
+		for (int i = 0; i < missions.Length; i++)
+		{
+			string b = C + "LevelSelectPanel/" + missions[i];
+			Component button = UI(s, b, "UILevelSelectButton");
+			s.Set(button, "levelID", missions[i]);
+			s.Set(button, "levelWorldPosition", s.Object(M + "Points/" + missions[i]));
+			manager.levels.Add(new MissionMenuManager.LevelInformations { ID = missions[i], mapPosition = s.Object(M + "Points/" + missions[i]), uiButton = button.gameObject,
+				gfxMonolith = s.Object(b + "/Monolith"), levelScene = (i + 1).ToString("00"), uiDifficultyFlags = new List<GameObject> { s.Object(b + "/Flag0"), s.Object(b + "/Flag1"), s.Object(b + "/Flag2") } });
+		}
+
+		var black = (Image)UI(s, C + "BlackOverlay", "Image");
+		s.Set(enter, "blackPlane", black);
+		s.Set(enter, "cam", cam);
+		s.Set(enter, "cameraMovementTime", 1f);
+		var fields = new Dictionary<string, object>
+		{
+			{ "cam", cam }, { "terrainFXGrid", new Material((Shader)null) { name = "TerrainFXGrid" } }, { "blackOverlay", black }, { "missionScene", s.Object("MissionMap") },
+			{ "uiBar", UI(s, C + "UIBar", "RectTransform") }, { "levelSelectPanel", s.Object(C + "LevelSelectPanel") }, { "levelSelectPanelCanvasGroup", s.Add(C + "LevelSelectPanel", "CanvasGroup") },
+			{ "projector", s.Object(M + "Projector") }, { "missionPanelGroup", Group(s, C + "MissionPanel") }, { "missionPanelChildGroup", Group(s, C + "MissionPanel/Content", 1f) },
+			{ "missionTitleTxt", UI(s, C + "MissionPanel/Content/Title", "Text") }, { "missionThumbnail", UI(s, C + "MissionPanel/Content/Thumbnail", "RawImage") },
+			{ "difficultyDropdown", UI(s, C + "MissionPanel/Content/Difficulty", "UIDifficultyDropdownExtension") }, { "difficultyPanel", UI(s, C + "MissionPanel/Content/DifficultyPanel", "RectTransform") },
+			{ "uiScrollSnap", UI(s, C + "MissionPanel/Content/DifficultyPanel", "UIScrollSnap") }, { "difficultyBadge", UI(s, C + "MissionPanel/Content/Badge/Badge", "Image") },
+			{ "badgeSprites", new[] { new Sprite(), new Sprite(), new Sprite() } }, { "badgeEmptySprites", new[] { new Sprite(), new Sprite(), new Sprite() } },
+			{ "btnCutscenePlay", UI(s, C + "MissionPanel/Content/BtnCutscene", "UIBtnPlayIntroOutro") }, { "perksScreen", perks },
+			{ "missionQuestUIObjects", new List<GameObject> { s.Object(C + "MissionPanel/Content/QuestLander"), s.Object(C + "MissionPanel/Content/QuestCrew"), s.Object(C + "MissionPanel/Content/QuestBuildings") } },
+		};
+		foreach (var f in fields) s.Set(select, f.Key, f.Value);
+		s.Set(UI(s, C + "MissionPanel/Content/Badge/Shine", "UIGradientFX"), "gradient", UI(s, C + "MissionPanel/Content/Badge/Shine/Gradient", "Image"));
+		((Dropdown)fields["difficultyDropdown"]).AddOptions(new List<string> { "02", "03", "04" });
+		foreach (var b in new[] { ("PREVMISSION", "btnPrevMission"), ("NEXTMISSION", "btnNextMission"), ("STARTMISSION", null), ("BACK", null) })
+		{
+			Component button = UI(s, C + "MissionPanel/Content/Btn" + b.Item1, "UIBtnMissionMainScreen");
+			s.Set(button, "clickEventID", b.Item1);
+			s.Set(button, "rect", button.GetComponent<RectTransform>());
+			s.Set(button, "enableEscapKey", b.Item1 == "BACK");
+			if (b.Item2 != null) s.Set(select, b.Item2, button.gameObject);
+		}
+		UI(s, C + "MissionPanel/Content/BtnPerks", "UIOpenPerksButton");
+		Component main = UI(s, C + "UIBar/BtnMainMenu", "UIBtnMissionMainScreen");
+		s.Set(main, "clickEventID", "MAIN");
+		s.Set(main, "rect", main.GetComponent<RectTransform>());
+		foreach (string f in new[] { "mainScreen", "loadingScreen" }) s.Set(leave, f, Group(s, C + "Leave" + f, 1f));
+		s.Set(leave, "blackOverlay", black);
+
+		// the perks: a button per perk of the database, made from the template; the mission panel shows the chosen one
+		s.Set(perks, "perksScreen", Group(s, C + "PerksScreen"));
+		s.Set(perks, "perksScreenRect", s.Object(C + "PerksScreen").GetComponent<RectTransform>());
+		s.Set(perks, "missionPanelChildGroup", fields["missionPanelChildGroup"]);
+		s.Set(perks, "perksLayoutPanel", UI(s, C + "PerksScreen/Layout", "RectTransform"));
+		s.Set(perks, "txtPerkCount", UI(s, C + "PerksScreen/Count", "Text"));
+		s.Set(perks, "btnApplyText", UI(s, C + "PerksScreen/BtnApply/Text", "Text"));
+		s.Inactive(C + "Templates");
+		s.Add(C + "Templates/Perk", "RectTransform", "UIButton");
+		UI(s, C + "Templates/Perk", "UIPerkButton");
+		UI(s, C + "Templates/Perk/txtTitle", "Text");
+		UI(s, C + "Templates/Perk/txtDesc", "Text");
+		s.Set(perks, "perkButton", s.Object(C + "Templates/Perk"));
+		for (int i = 1; i <= 3; i++) s.Set(perks, "btnSelectedPerkDifficulty0" + i, UI(s, C + "MissionPanel/Content/SelectedPerk" + i, "UIButton"));
+		foreach (string b in new[] { "BtnApply", "BtnBack" })
+		{
+			Component button = UI(s, C + "PerksScreen/" + b, "UIBtnMissionMainScreen");
+			s.Set(button, "clickEventID", "BACK");
+			s.Set(button, "rect", button.GetComponent<RectTransform>());
+		}
+	}
+
+	/// <summary>XX_loadingScene: the mission's loading screen and briefing. Its root is kept on load (Singleton) until the mission starts.</summary>
+	static void MissionLoading(Builder s)
+	{
+		const string R = "XX_loadingScreen/";
+		s.Set(s.Add("XX_loadingScreen", "Singleton"), "id", "XX_loadingScreen");
+		var manager = (MonoBehaviour)s.Add(R + "LoadingMissionSceneManager", "LoadingMissionSceneManager", "LoadingUIAnimationEvents");
+		s.Set(manager, "loadingSceneContainer", s.Object("XX_loadingScreen"));
+		s.Set(manager, "camera", s.Add(R + "Camera", "Camera", "AudioListener").gameObject);
+		s.Set(manager, "btnBack", s.Inactive(R + "Canvas/BtnBack"));
+		foreach (string t in new[] { "txtContinue", "txtBriefing", "txtProgress", "txtResourceFields", "txtMass", "txtPowerStations", "txtCrewMembers", "txtWaves" })
+			s.Set(manager, t, UI(s, R + "Canvas/" + t, "Text"));
+		s.Set(manager, "imageBlack", UI(s, R + "Canvas/Black", "Image"));
+		manager.Invoke("StartLoading", 2f); // the screen's opening animation (not rebuilt) ends with its StartLoading event
+	}
+
+	/// <summary>XX_loadingGeneric: the black screen between a mission and the map or menu. Kept on load (Singleton) until faded.</summary>
+	static void GenericLoading(Builder s)
+	{
+		s.Set(s.Add("XX_loadingGeneric", "Singleton"), "id", "XX_loadingGeneric");
+		Component manager = s.Add("XX_loadingGeneric/LoadingGenericManager", "LoadingGenericManager");
+		s.Set(manager, "sceneContainer", s.Object("XX_loadingGeneric"));
+		s.Set(manager, "imageBlack", UI(s, "XX_loadingGeneric/Canvas/Black", "Image"));
+	}
+
+	/// <summary>Init: a mission. Its loader brings in the mission scene's objects, the level's environment and the path-finding grid.</summary>
+	static void Level(Builder s)
+	{
+		s.Set(s.Add("_SceneLoader", "SceneLoaderInit"), "scenes", new List<string> { "02_missionScene" });
+		s.Add("_PerksManager", "PerksManager", "PerkMeteorite", "SupplycratesManager");
+	}
+
+	/// <summary>The environment bundles of the levels (art not shipped): the navigation volume the grid covers and the lights.</summary>
+	static Func<string, UnityEngine.Object> Environment(string path)
+	{
+		if (System.IO.Path.GetFileName(path) != "environment.mrlb" || !System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(path))) return null;
+		return name =>
+		{
+			var holder = new GameObject("_Bundle");
+			holder.SetActive(false);
+			var env = new GameObject(name);
+			env.transform.SetParent(holder.transform, false);
+			var volume = new GameObject("_NavigationVolume").AddComponent<Apex.WorldGeometry.NavigationVolume>();
+			volume.transform.SetParent(env.transform, false);
+			volume.transform.position = new Vector3(-100f, 0f, -100f);
+			volume.sc = new Vector3(200f, 20f, 200f);
+			new GameObject("_World").transform.SetParent(env.transform, false);
+			new GameObject("_Lights").transform.SetParent(env.transform.Find("_World"), false);
+			return env;
+		};
 	}
 }

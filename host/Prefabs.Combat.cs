@@ -45,20 +45,18 @@ public static partial class Scenes
 		return pool;
 	}
 
+	// Made once the mission scene has loaded (host/Prefabs.cs): the templates, then the scene's combat managers, made inactive under
+	// "_Combat", wired, then woken as scene roots.
 	static partial void CombatPrefabs(Builder s)
 	{
-		foreach (var e in enemyKinds) PoolPrefab(s, "Enemies", Enemy(s, e.id, e.weapon));
-		foreach (string p in particleNames) PoolPrefab(s, "Particles", Wire(s, P + p, "ParticleSystem").gameObject);
+		foreach (var e in enemyKinds) Pool(s, "Enemies", Enemy(s, e.id, e.weapon));
+		foreach (string p in particleNames) Pool(s, "Particles", Wire(s, P + p, "ParticleSystem").gameObject);
 		UIPrefabs(s);
+		s.Inactive("_Combat");
 		Waves(s);
-	}
-
-	/// <summary>Puts a prefab into a pool of the scene (one SpawnPool per pool name under "_Pools").</summary>
-	static void PoolPrefab(Builder s, string pool, GameObject prefab)
-	{
-		var p = s.Object("_Pools/" + pool).GetComponent<SpawnPool>() ?? (SpawnPool)s.Add("_Pools/" + pool, "SpawnPool");
-		p.poolName = pool;
-		p.CreatePrefabPool(new PrefabPool(prefab.transform));
+		Transform combat = s.Object("_Combat").transform;
+		combat.gameObject.SetActive(true);
+		while (combat.childCount > 0) combat.GetChild(0).SetParent(null, true);
 	}
 
 	/// <summary>Adds a component to the object at path and gives its empty engine fields what a prefab's inspector holds.</summary>
@@ -152,68 +150,65 @@ public static partial class Scenes
 		var health = (UIAgentHealthbar)Wire(s, bar, "UIAgentHealthbar");
 		health.rectTransform = s.Object(bar).GetComponent<RectTransform>();
 		health.dangerLevels = Enumerable.Range(0, 5).Select(i => (Image)s.Add(bar + "/Danger" + i, "Image")).ToArray();
-		PoolPrefab(s, "UI", health.gameObject);
+		Pool(s, "UI", health.gameObject);
 		var text = (UIFloatTextAnimation)Wire(s, P + "UIMassText", "UIFloatTextAnimation");
 		text.textRectTransform = text.textComponent.rectTransform;
-		PoolPrefab(s, "UI", text.gameObject);
+		Pool(s, "UI", text.gameObject);
 		var monolithBar = (UIMonolithHealthbar)Wire(s, P + "monolithHealthbar", "UIMonolithHealthbar");
-		PoolPrefab(s, "UI", monolithBar.gameObject);
+		Pool(s, "UI", monolithBar.gameObject);
 		s.Add(P + "unitCountUI", "Image");
 		s.Add(P + "unitCountUI/Text", "Text");
-		PoolPrefab(s, "UI", s.Object(P + "unitCountUI"));
+		Pool(s, "UI", s.Object(P + "unitCountUI"));
 	}
 
 	// The wave system: the wave manager with its enemy list and skirmish generator, the spawner pool with the prefabs of a spawner
-	// (its screen indicator with the call-early button), a path and a waypoint, and the level's spawners: "_Spawners" as the level's
-	// environment holds them (two spawners, north and east of the landing point, each with a path of two waypoints).
+	// (its screen indicator with the call-early button), a path and a waypoint, and the level's spawners as its environment holds
+	// them ("_Spawners": north and east of the landing point, each with a path of two waypoints); the wave and kill counters.
 	static void Waves(Builder s)
 	{
+		const string C = "_Combat/";
 		string ind = P + "SpawnIndicator";
 		s.Object(ind).AddComponent<RectTransform>();
 		var image = (Image)s.Add(ind, "Image");
-		foreach (string arrow in new[] { "left", "right", "up", "down" }) s.Add(ind + "/" + arrow, "Image");
+		foreach (string arrow in new[] { "left", "right", "up", "down" }) s.Add(ind + "/" + arrow, "RectTransform", "Image");
 		var info = (UISpawnerInformation)s.Add(ind, "UISpawnerInformation");
 		var indicator = (UIIndicator)Wire(s, ind, "UIIndicator");
 		indicator.spawnerInformation = info;
 		indicator.spawnButtonScript = (UIButton)Wire(s, ind + "/spawnButton", "UIButton");
-		indicator.spawnButtonScript.mouseOverImage.gameObject.AddComponent<RectTransform>();
 		var early = (UISpawnIndicatorButton)s.Add(ind + "/spawnButton", "UISpawnIndicatorButton");
 		(early.button, early.spInformation, early.indicator) = (indicator.spawnButtonScript, info, indicator);
-		var spawner = (UISpawnIndicator)Wire(s, P + "Spawner", "UISpawnIndicator");
+		var spawner = (UISpawnIndicator)s.Add(P + "Spawner", "UISpawnIndicator");
 		spawner.indicator = image;
-		spawner.uiIndicator = null;
-		spawner.indicatorImage = null;
-		spawner.mainCamera = null;
 		s.Add(P + "Spawner", "SpawnerComponent");
 		var path = (PathRenderer)s.Add(P + "Path", "PathRenderer");
 		path.lr = (LineRenderer)s.Add(P + "Path", "LineRenderer");
 		s.Add(P + "Waypoint", "WaypointComponent");
+		((Projector)s.Add(P + "Radar", "Projector")).material = new Material((Shader)null);
 
-		var pool = (SpawnerPool)s.Add("_SpawnerPool", "SpawnerPool");
+		var pool = (SpawnerPool)s.Add(C + "_SpawnerPool", "SpawnerPool");
 		(pool.spawner, pool.path, pool.waypoint, pool.setupPathsOnLoad) = (spawner.gameObject, path.gameObject, s.Object(P + "Waypoint"), true);
-		var waves = (WaveManager)s.Add("_WaveManager", "WaveManager");
-		var generator = (ProceduralWaveGenerator)s.Add("_WaveManager", "ProceduralWaveGenerator");
-		waves.spawnerPool = pool;
-		waves.proceduralWaveGenerator = generator;
+		var waves = (WaveManager)s.Add(C + "_WaveManager", "WaveManager");
+		var generator = (ProceduralWaveGenerator)s.Add(C + "_WaveManager", "ProceduralWaveGenerator");
+		(waves.spawnerPool, waves.proceduralWaveGenerator, waves.radar, waves.enemyPool) = (pool, generator, s.Object(P + "Radar"), PoolManager.Pools["Enemies"]);
 		waves.enemyPoolData = generator.enemyPool = EnemyPoolData();
 		generator.waveManager = waves;
-		((Projector)s.Add(P + "Radar", "Projector")).material = new Material((Shader)null);
-		waves.radar = s.Object(P + "Radar");
-		s.Add("UICanvasOverlay", "Canvas");
-		s.Add("TwitchManager", "TwitchManager", "TwitchUI", "TwitchChatClient");
-		s.Set(s.Object("TwitchManager").GetComponent("TwitchManager"), "twitchUI", s.Object("TwitchManager").GetComponent("TwitchUI"));
-		s.Add("Canvas/WaveCounter", "UIWaveCounter");
-		s.Add("Canvas/KillCounter", "UIEnemyKillcountBar");
+		s.Add(C + "UICanvasOverlay", "Canvas");
+		var twitch = (TwitchManager)s.Add(C + "TwitchManager", "TwitchManager");
+		twitch.twitchUI = (TwitchUI)Wire(s, C + "TwitchManager", "TwitchUI");
+		s.Add(C + "TwitchManager", "TwitchChatClient");
+		Transform canvas = UIManager.Instance.mainCanvasGo.transform;
+		((UIWaveCounter)Wire(s, C + "WaveCounter", "UIWaveCounter")).transform.SetParent(canvas, false);
+		((UIEnemyKillcountBar)Wire(s, C + "KillCounter", "UIEnemyKillcountBar")).transform.SetParent(canvas, false);
 		foreach (var (name, at, points) in new[] { ("North", new Vector3(0f, 0f, 70f), new[] { new Vector3(0f, 0f, 45f), new Vector3(0f, 0f, 20f) }),
 			("East", new Vector3(70f, 0f, 0f), new[] { new Vector3(45f, 0f, 0f), new Vector3(20f, 0f, 0f) }) })
 		{
-			var sp = (SpawnerComponent)s.Add("_Spawners/" + name, "SpawnerComponent");
+			var sp = (SpawnerComponent)s.Add(C + "_Spawners/" + name, "SpawnerComponent");
 			sp.transform.position = at;
 			(sp.spawnRadius, sp.spawnEarlyOK) = (3f, true);
-			s.Add("_Spawners/" + name + "/Path", "PathComponent");
+			s.Add(C + "_Spawners/" + name + "/Path", "PathComponent");
 			for (int i = 0; i < points.Length; i++)
 			{
-				var wp = (WaypointComponent)s.Add("_Spawners/" + name + "/Path/Waypoint" + i, "WaypointComponent");
+				var wp = (WaypointComponent)s.Add(C + "_Spawners/" + name + "/Path/Waypoint" + i, "WaypointComponent");
 				wp.transform.position = points[i];
 				wp.radius = 2f;
 			}

@@ -11,6 +11,7 @@ public static partial class Scenes
 {
 	const string P = "_Prefabs/";
 	static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+	static GameObject buildingHUD;
 	static readonly string[] turrets = { "MACHINEGUN", "ROCKET", "LASER", "TESLA" };
 
 	/// <summary>Combat prefabs (enemies, projectiles...) of the mission scene: host/Prefabs.Combat.cs.</summary>
@@ -24,6 +25,9 @@ public static partial class Scenes
 	/// <summary>Call from the mission scene's build: its prefabs are made once it has loaded.</summary>
 	static void MissionPrefabs(Builder s)
 	{
+		// the UI prefabs are scene objects (their many UI references are filled in as the inspector would)
+		s.Inactive("_UIPrefabs");
+		buildingHUD = s.Add("_UIPrefabs/buildingHUD", "RectTransform", "BuildingHUD").gameObject;
 		SceneManager.sceneLoaded -= MakePrefabs;
 		SceneManager.sceneLoaded += MakePrefabs;
 	}
@@ -38,6 +42,8 @@ public static partial class Scenes
 		prefabs.Clear();
 		var s = new Builder();
 		s.Inactive("_Prefabs");
+		Pool(s, "UI", buildingHUD);
+		Pool(s, "Particles", s.Add(P + "psBuildingPlace", "ParticleSystem").gameObject);
 		GameObject cable = CablePrefab(s);
 		foreach (string t in turrets) Turret(s, t + "_1", "DBDefence", 3, cable);
 		Turret(s, "DRONES_1", "DBDefence", 4, cable);
@@ -52,6 +58,7 @@ public static partial class Scenes
 		BuildingPrefab(s, "UPLINK", "DBGlobal", 1, cable).isUplink = true;
 		BuildingPrefab(s, "BARRICADE", "DBGlobal", 1, null).isWall = true;
 		CombatPrefabs(s);
+		MissionWorld(s);
 		var db = DBSystemManager.Instance.ReturnRootDictionaryFromDB("DBGameObjects");
 		foreach (var p in prefabs) db[p.Key] = new DBData.DBValues { dataGameObject = p.Value };
 	}
@@ -89,7 +96,7 @@ public static partial class Scenes
 		b.layerMask = Mask("Terrain");
 		b.layerMaskHub = Mask("Hub");
 		b.gameObject.layer = Layer("Buildings");
-		for (int i = 0; i < levels; i++) b.levels.Add(new Building.localLevel { go = new List<GameObject> { Model(s, i == 0 ? path + "/Level1" : P + ids[i] + "_Model", ids[i], db) }, matGo = new List<Material> { new Material((Shader)null) } });
+		for (int i = 0; i < levels; i++) b.levels.Add(new Building.localLevel { go = new List<GameObject> { Model(s, i == 0 ? path + "/Level1" : P + ids[i] + "_Model", ids[i], b) }, matGo = new List<Material> { new Material((Shader)null) } });
 		b.levels[0].meshRenderer = b.levels[0].go[0].GetComponent<MeshRenderer>();
 		float size = DBSystemManager.Instance.ReturnFloatValue(db, ids[0], "_Size");
 		b.prop.centerObject = s.Object(path + "/Center");
@@ -100,13 +107,14 @@ public static partial class Scenes
 	}
 
 	// A level's model: a box of the building's size standing on the ground (its corner at the building's origin), hit by the enemies.
-	static GameObject Model(Builder s, string path, string id, string db)
+	static GameObject Model(Builder s, string path, string id, Building b)
 	{
-		float size = Mathf.Max(1f, DBSystemManager.Instance.ReturnFloatValue(db, id, "_Size"));
+		float size = Mathf.Max(1f, DBSystemManager.Instance.ReturnFloatValue(b.dbSystemID, id, "_Size"));
 		var box = (BoxCollider)s.Add(path, "BoxCollider");
 		box.size = new Vector3(size, 3f, size);
 		box.center = new Vector3(size / 2f, 1.5f, size / 2f);
-		s.Add(path, "MeshRenderer", "BuildingHit");
+		s.Add(path, "MeshRenderer");
+		((BuildingHit)s.Add(path, "BuildingHit")).building = b;
 		box.gameObject.layer = Layer("Buildings");
 		box.gameObject.tag = "building";
 		return box.gameObject;
@@ -190,5 +198,125 @@ public static partial class Scenes
 		cable.tg.computer = cable.sc;
 		cable.layerMask = Mask("Terrain");
 		return cable.gameObject;
+	}
+
+	// The level's world and the managers that play it: a flat 200 m terrain, the landing point at its centre, the global build grid
+	// around it (where hubs go), the lander, the camera rig, and the build, resource and command managers. Made inactive, wired,
+	// then woken.
+	static void MissionWorld(Builder s)
+	{
+		const string W = "_World/";
+		s.Inactive("_World");
+		var data = new TerrainData { heightmapResolution = 129, size = new Vector3(200f, 50f, 200f) };
+		var terrain = (Terrain)s.Add(W + "_Environment/_Terrain", "Terrain");
+		terrain.terrainData = data;
+		((TerrainCollider)s.Add(W + "_Environment/_Terrain", "TerrainCollider")).terrainData = data;
+		terrain.transform.position = new Vector3(-100f, 0f, -100f);
+		terrain.gameObject.layer = Layer("Terrain");
+		terrain.gameObject.tag = "terrain";
+		Transform landing = s.Object(W + "_Environment/LandingPoint").transform;
+		var level = (LevelManager)s.Add(W + "LevelManager", "LevelManager");
+		level.landingPoint = landing;
+		GameObject db = s.Object(W + "_DB");
+
+		// the lander: lands by its animation (its last event readies the building), holds the crew, produces mass
+		var lander = (Building)s.Add(W + "Lander", "Building");
+		lander.isLander = true;
+		lander.dataID = new[] { "LANDER" };
+		lander.layerMask = Mask("Terrain");
+		lander.layerMaskHub = Mask("Hub");
+		lander.gameObject.layer = Layer("Lander");
+		var box = (BoxCollider)s.Add(W + "Lander/Level1", "BoxCollider");
+		box.size = new Vector3(8f, 6f, 8f);
+		box.center = new Vector3(0f, 3f, 0f);
+		box.gameObject.layer = Layer("Lander");
+		box.gameObject.tag = "building";
+		s.Add(W + "Lander/Level1", "MeshRenderer");
+		var hit = (BuildingHit)s.Add(W + "Lander/Level1", "BuildingHit");
+		hit.building = lander;
+		lander.levels.Add(new Building.localLevel { go = new List<GameObject> { box.gameObject }, matGo = new List<Material> { new Material((Shader)null) }, meshRenderer = box.GetComponent<MeshRenderer>() });
+		lander.prop.centerObject = s.Object(W + "Lander/Center");
+		var landing2 = new AnimationClip { name = "LanderLanding_02" };
+		foreach (var e in new[] { (0f, "PlayLandingAudio"), (1f, "StartGroundParticles"), (4.5f, "StopGroundParticles"), (5.5f, "Finish") })
+			landing2.AddEvent(new AnimationEvent { time = e.Item1, functionName = e.Item2 });
+		var anim = (Animation)s.Add(W + "Lander/Level1", "Animation");
+		anim.clip = landing2;
+		anim.AddClip(landing2, landing2.name);
+		var events = (MainBldAnimationEvents)s.Add(W + "Lander/Level1", "MainBldAnimationEvents");
+		events.building = lander;
+		events.dynamicObstacle = (Apex.WorldGeometry.DynamicObstacle)s.Add(W + "Lander/Level1", "DynamicObstacle");
+		events.dynamicObstacle.enabled = false;
+		events.groundDust = (ParticleSystem)s.Add(W + "Lander/Level1/GroundDust", "ParticleSystem");
+		events.groundDust2 = (ParticleSystem)s.Add(W + "Lander/Level1/GroundDust2", "ParticleSystem");
+		events.landingDecal = s.Object(P + "LandingDecal");
+		events.decalLayer = Mask("Terrain");
+		var main = (MainBld)s.Add(W + "Lander", "MainBld");
+		main.building = lander;
+		main.buildingHit = hit;
+		main.crewMemberSpawnPoint = s.Object(W + "Lander/CrewSpawn");
+		main.reinforcementShip = s.Object(W + "Lander/Level1/ReinforcementShip");
+		main.clampsAnimation = (Animation)s.Add(W + "Lander/Level1/Clamps", "Animation");
+		main.clampsOpen = new AnimationClip { name = "ClampsOpen" };
+		main.clampsClose = new AnimationClip { name = "ClampsClose" };
+		main.psIgnition = (ParticleSystem)s.Add(W + "Lander/Level1/Ignition", "ParticleSystem");
+		main.psStartDust = (ParticleSystem)s.Add(W + "Lander/Level1/StartDust", "ParticleSystem");
+		main.psCapsuleThrusters = new[] { (ParticleSystem)s.Add(W + "Lander/Level1/Thruster", "ParticleSystem") };
+		main.animationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+		s.Set(s.Add(W + "Lander", "MassResourceHandler"), "building", lander);
+		var grid = (GridProjectionSystem)s.Add(W + "Lander/Grid", "GridProjectionSystem");
+		grid.gridMaterialOK = grid.gridMaterialNotOK = new Material((Shader)null) { name = "GridNotOK" };
+		grid.addMeshCollider = true;
+		var gridInit = (GridProjectionInitialization)s.Add(W + "Lander/Grid", "GridProjectionInitialization");
+		gridInit.gps = grid;
+		gridInit.building = lander;
+		gridInit.isLander = true;
+		grid.transform.position = landing.position;
+
+		// the global build grid around the landing point: the ground the hubs stand on
+		var global = (GridProjectionSystem)s.Add(W + "_BuildGrid", "GridProjectionSystem");
+		global.gridSize = new Vector3(60f, 20f, 60f);
+		global.gridLayer = "GridGlobal";
+		global.projectionLayer = Mask("Terrain");
+		global.addMeshCollider = true;
+		global.gridMaterialOK = new Material((Shader)null) { name = "GlobalGrid" };
+		var globalEvents = (GridProjectionEventHandler)s.Add(W + "_BuildGrid", "GridProjectionEventHandler");
+		globalEvents.gps = global;
+		globalEvents.isGlobalGrid = true;
+
+		// building: the construction site's parts, the container of the buildings, the lander as the first building
+		var build = (BuildManager)s.Add(W + "BuildManager", "BuildManager");
+		build.layerMask = Mask("Terrain");
+		build.layerMaskPlaceBuilding = Mask("Terrain");
+		build.buildingsContainer = s.Object(W + "_DB/_Buildings");
+		foreach (string part in new[] { "csMainPillar", "csPlatform", "csSmallPillar", "csBase", "csCrane", "csMachine", "csCube", "csTop", "csGirder", "csMachineA", "flareLight", "volumeLight" })
+			typeof(BuildManager).GetField(part).SetValue(build, s.Object(P + "ConstructionSite/" + part));
+		build.landerBuildingInfo = new BuildManager.BuildedBuildingsInfo(lander, null, box.gameObject, "LANDER", false);
+		build.buildedBuildings.Add(new BuildManager.BuildedBuildingsInfo(lander, null, box.gameObject, "LANDER", false));
+		var resources = (ResourcesManager)s.Add(W + "ResourcesManager", "ResourcesManager");
+		resources.layerMask = Mask("Terrain");
+		resources.resourceFields = new ResourcesManager.ResourceFields();
+		var commands = (CommandManager)s.Add(W + "CommandManager", "CommandManager");
+		foreach (string c in new[] { "SelectBuilding", "Build", "AbortSelectBuilding", "Sell", "Upgrade", "Repair", "CrewActivateFromBuilding", "SendCrew", "AbortSendCrew", "InstallSpecialUpgrades", "ActivateRepairDrone" })
+			typeof(CommandManager).GetField("cmd" + c).SetValue(commands, s.Add(W + "CommandManager/Cmd" + c, "Cmd" + c));
+
+		// the camera rig: the fly-in moves the rig, pan moves the target, rotation turns the navigation, zoom moves the camera
+		GameObject cam = GameObject.Find("Main Camera");
+		var nav = (CameraNavigation)s.Add(W + "_UI/CameraRig/UIGameCamera", "CameraNavigation");
+		nav.animationOverride = s.Object(W + "_UI/CameraRig");
+		nav.target = s.Object(W + "_UI/CameraRig/UIGameCamera/Target");
+		GameObject shake = s.Object(W + "_UI/CameraRig/UIGameCamera/Target/Shake");
+		cam.transform.SetParent(shake.transform, false);
+		nav.mainCam = cam.GetComponent<Camera>();
+		nav.cameraRaycaster = cam.GetComponent<UnityEngine.EventSystems.PhysicsRaycaster>();
+		nav.analogFX = cam.AddComponent<Colorful.AnalogTV>();
+		nav.analogFX.enabled = false;
+		((UICameraShake)s.Add(W + "_UI/CameraRig/UIGameCamera/Target/Shake", "UICameraShake")).root = shake;
+
+		UIManager ui = UIManager.Instance;
+		if (ui != null) { ui.mainBld = lander; ui.mainBldScript = main; }
+		Transform world = s.Object("_World").transform;
+		world.gameObject.SetActive(true);
+		while (world.childCount > 0) world.GetChild(0).SetParent(null, true);
+		global.Generate(false, false, false, string.Empty);
 	}
 }

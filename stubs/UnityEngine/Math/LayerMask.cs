@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.LayerMask (engine not rebuilt): the layer table and bit masks.
 // The project's own layer settings are not in the repository: the built-in layers keep Unity's
-// numbers and the user layers the game names are given 8 upwards in this order.
+// numbers and the user layers the game names are given 8 upwards in this order (three placed where the game's numbers put them).
 using System;
 
 namespace UnityEngine
@@ -13,8 +13,9 @@ namespace UnityEngine
 		{
 			string[] n = new string[32];
 			n[0] = "Default"; n[1] = "TransparentFX"; n[2] = "Ignore Raycast"; n[4] = "Water"; n[5] = "UI";
-			string[] user = { "Terrain", "Buildings", "Hub", "Enemy", "EnemyNoCollider", "EnemyBomber", "Lander", "Unit", "Monolith",
-				"BuildingsInvisible", "BuildingsDeactive", "Building", "Obstacles", "GridObstacles", "GridHub", "GridOverride", "GridGlobal", "BarricadeStart" };
+			// the game itself numbers three: 1 << 11 (the hubs' build grids), 1 << 18 (the global grid) and 1 << 24 (an override grid)
+			string[] user = { "Terrain", "Buildings", "Hub", "GridHub", "EnemyNoCollider", "EnemyBomber", "Lander", "Unit", "Monolith",
+				"BuildingsInvisible", "GridGlobal", "Building", "Obstacles", "GridObstacles", "Enemy", "BuildingsDeactive", "GridOverride", "BarricadeStart" };
 			for (int i = 0; i < user.Length; i++) n[8 + i] = user[i];
 			return n;
 		}

@@ -1,11 +1,15 @@
 // Stand-in for Unity's UnityEngine.Collider, BoxCollider, SphereCollider, CapsuleCollider and MeshCollider
 // (engine not rebuilt): shapes in world space from the transform, for bounds, ClosestPoint and the Physics queries.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public class Collider : Component
 	{
+		// every collider made, for the physics queries (destroyed ones are dropped as they are met)
+		internal static readonly List<Collider> all = new List<Collider>();
+		public Collider() { all.Add(this); }
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
 		public Rigidbody attachedRigidbody => this.GetComponentInParent<Rigidbody>();

@@ -28,9 +28,14 @@ namespace UnityEngine
 		static IEnumerable<Collider> Query(int layerMask, QueryTriggerInteraction q)
 		{
 			bool triggers = q == QueryTriggerInteraction.Collide || q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers;
-			foreach (Collider c in Object.FindObjectsOfType<Collider>())
-				if (c.enabled && c.gameObject.activeInHierarchy && (layerMask & (1 << c.gameObject.layer)) != 0 && (triggers || !c.isTrigger))
+			List<Collider> all = Collider.all;
+			if (all.Exists(c => c.destroyed)) all.RemoveAll(c => c.destroyed);
+			for (int i = 0; i < all.Count; i++)
+			{
+				Collider c = all[i];
+				if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.enabled && (triggers || !c.isTrigger) && c.gameObject.activeInHierarchy)
 					yield return c;
+			}
 		}
 		static List<RaycastHit> Cast(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction q)
 		{
