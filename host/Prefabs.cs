@@ -207,7 +207,7 @@ public static partial class Scenes
 	{
 		const string W = "_World/";
 		s.Inactive("_World");
-		var data = new TerrainData { heightmapResolution = 129, size = new Vector3(200f, 50f, 200f) };
+		var data = new TerrainData { heightmapResolution = 129, size = new Vector3(200f, 1f, 200f) }; // flat (art is blank)
 		var terrain = (Terrain)s.Add(W + "_Environment/_Terrain", "Terrain");
 		terrain.terrainData = data;
 		((TerrainCollider)s.Add(W + "_Environment/_Terrain", "TerrainCollider")).terrainData = data;

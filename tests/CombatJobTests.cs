@@ -20,11 +20,17 @@ public class CombatJobTests
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", Path.Combine(Path.GetTempPath(), "mars-combat-tests"));
 		Engine.Reset();
 		Scenes.Register();
-		Engine.LoadScene("02_missionScene");
-		LevelName.Instance.dlcName = "Campaign";
 		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) this.errors.Add(text + "\n" + stack); };
-		Engine.Frame();
-		EventManager.instance.Raise(new OnGameInitSetupReady());
+		var level = new GameObject("LevelName").AddComponent<LevelName>();
+		UnityEngine.Object.DontDestroyOnLoad(level.gameObject);
+		level.dlcName = "Campaign";
+		bool ready = false;
+		EventManager.EventDelegate<OnGameInitSetupReady> onReady = e => ready = true;
+		EventManager.instance.AddListener(onReady);
+		Engine.LoadScene("Init");
+		for (int i = 0; i < 600 && !ready; i++) Engine.Frame();
+		EventManager.instance.RemoveListener(onReady);
+		System.Console.WriteLine("DBG ready " + ready + " " + Time.time + "\n" + string.Join("\n---\n", this.errors));
 	}
 
 	static List<Agent> Enemies() { return UnityEngine.Object.FindObjectsOfType<Agent>().Where(a => a.gameObject.activeInHierarchy).ToList(); }

@@ -24,10 +24,8 @@ public class MiscJobTests
 		var level = new GameObject("LevelName").AddComponent<LevelName>(); // the chosen level, kept from the menu
 		UnityEngine.Object.DontDestroyOnLoad(level.gameObject);
 		level.dlcName = "Campaign";
-		Engine.LoadScene("02_missionScene");
-		Engine.Frame();
-		EventManager.instance.Raise(new OnGameInitSetupReady());
-		Engine.Frame();
+		Engine.LoadScene("Init");
+		Engine.RunSeconds(1f);
 	}
 
 	// A built building of the prefab with its crew, on a hub.
