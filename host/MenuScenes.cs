@@ -55,7 +55,12 @@ public static partial class Scenes
 	}
 
 	/// <summary>A UI object (RectTransform) with the component.</summary>
-	static Component UI(Builder s, string path, string type) { s.Add(path, "RectTransform"); return s.Add(path, type); }
+	static Component UI(Builder s, string path, string type)
+	{
+		GameObject g = s.Object(path);
+		if (!(g.transform is RectTransform)) g.AddComponent<RectTransform>();
+		return type == "RectTransform" ? g.transform : s.Add(path, type);
+	}
 
 	static CanvasGroup Group(Builder s, string path, float alpha = 0f)
 	{
@@ -82,12 +87,13 @@ public static partial class Scenes
 		foreach (string n in new[] { "Campaign", "NewGame", "Load", "Delete", "Loading", "Credits", "Quit", "Demo", "Skirmish", "Options" })
 			screens[n] = Group(s, "Canvas/" + n + "Screen");
 		var flow = new Flow(s, "MenuFlow");
-		Component mainNode = flow.Node("MainScreen"), campaign = flow.Node("CampaignScreen"), newGame = flow.Node("NewGameScreen"),
+		Component enter = flow.Node("SkirmishEnterTest"), mainNode = flow.Node("MainScreen"), campaign = flow.Node("CampaignScreen"), newGame = flow.Node("NewGameScreen"),
 			load = flow.Node("LoadScreen"), delete = flow.Node("DeleteProfileScreen"), loading = flow.Node("LoadingScreen"),
 			credits = flow.Node("CreditsScreen"), quit = flow.Node("QuitScreen"), demo = flow.Node("DemoScreen"),
 			skirmish = flow.Node("SkirmishScreen"), options = flow.Node("OptionsScreen");
 		string[] items = { "CAMPAIGN", "SKIRMISH", "OPTIONS", "CREDITS", "QUIT", "MARSFORM" };
 		s.Set(mainNode, "menuItems", new List<string>(items));
+		flow.Next(enter, mainNode, skirmish); // back from a skirmish the menu opens its setup again
 		flow.Next(mainNode, campaign, skirmish, options, credits, quit, loading);
 		flow.Next(campaign, loading, newGame, load, mainNode);
 		flow.Next(newGame, campaign, loading);
@@ -127,7 +133,9 @@ public static partial class Scenes
 		s.Set(quit, "quitScreen", screens["Quit"]);
 		s.Set(demo, "demoScreen", screens["Demo"]);
 		s.Set(options, "optionsScreen", screens["Options"]);
-		s.Set(demo, "ump", s.Add("Canvas/DemoScreen/Video", "UniversalMediaPlayer"));
+		var video = (UniversalMediaPlayer)s.Add("Canvas/DemoScreen/Video", "UniversalMediaPlayer");
+		video.Length = 30000; // the demo's closing video is not shipped: it stands for 30 s
+		s.Set(demo, "ump", video);
 
 		// the buttons: each raises its event; Escape raises QUIT on the main screen and BACK on the others
 		Component Button(string path, string type, string evt, CanvasGroup group)
@@ -171,6 +179,44 @@ public static partial class Scenes
 		s.Set(load, "profileBtn", s.Inactive("Canvas/LoadScreen/Profile"));
 		foreach (var b in new[] { ("List/BtnLoad", "LoadGame"), ("Confirm/BtnYes", "ConfirmDeletion"), ("Confirm/BtnNo", "HideDeleteProfile") })
 			((Button)UI(s, "Canvas/LoadScreen/" + b.Item1, "Button")).onClick.AddListener(() => load.SendMessage(b.Item2));
+		s.Set(skirmish, "skirmishUI", Skirmish(s, screens["Skirmish"]));
+	}
+
+	/// <summary>The skirmish setup of the main menu: maps of the DLC folders, enemy mix (a slider per enemy), seed, mass, crew, hubs, presets.</summary>
+	static SkirmishUI Skirmish(Builder s, CanvasGroup screen)
+	{
+		const string K = "Canvas/SkirmishScreen/";
+		var ui = (SkirmishUI)s.Add("Canvas/SkirmishScreen", "SkirmishUI");
+		(ui.skirmishScreen, ui.enemyPool, ui.enemySetcards) = (screen, EnemyPoolData(), ScriptableObject.CreateInstance<DataSetcards>());
+		(ui.dlcDropdown, ui.difficultyDropdown, ui.gameModeDropdown) = ((UIDifficultyDropdownExtension)UI(s, K + "DLC", "UIDifficultyDropdownExtension"),
+			(UIDifficultyDropdownExtension)UI(s, K + "Difficulty", "UIDifficultyDropdownExtension"), (UIDifficultyDropdownExtension)UI(s, K + "GameMode", "UIDifficultyDropdownExtension"));
+		ui.difficultyDropdown.AddOptions(new List<string> { "02", "03", "04" });
+		ui.gameModeDropdown.AddOptions(new List<string> { "WAVES", "OUTBREAK" });
+		foreach (string f in new[] { "txtSeed", "txtMass", "txtCrew", "txtHubs", "txtPresetName" }) typeof(SkirmishUI).GetField(f).SetValue(ui, UI(s, K + f, "InputField"));
+		foreach (string f in new[] { "mapListContent", "contentStandard", "contentSpecial", "contentBoss", "presetListContent" }) typeof(SkirmishUI).GetField(f).SetValue(ui, UI(s, K + f, "RectTransform"));
+		s.Inactive(K + "Templates");
+		ui.mapElement = UI(s, K + "Templates/Map", "Toggle").gameObject;
+		UI(s, K + "Templates/Map/Text", "Text");
+		ui.weightElementPortrait = UI(s, K + "Templates/Weight", "RawImage").gameObject;
+		s.Add(K + "Templates/Weight", "CanvasGroup");
+		foreach (string f in new[] { "txtEnemy", "txtPercent", "txtMultiplier" }) UI(s, K + "Templates/Weight/" + f, "Text");
+		UI(s, K + "Templates/Weight/Slider", "Slider");
+		ui.presetElement = UI(s, K + "Templates/Preset", "Toggle").gameObject;
+		UI(s, K + "Templates/Preset/Text", "Text");
+		UI(s, K + "Templates/Preset/Delete", "EventTrigger");
+		ui.btnPlay = (CanvasGroup)UI(s, K + "BtnPlay", "CanvasGroup");
+		// how the seed spreads a mix over the standard, special and boss enemies (ordered by strength)
+		EnemyWeights(ui.normalEnemyWeightsModel, new[] { 30, 25, 20, 10, 10, 5 }, new[] { 10, 15, 20, 25, 15, 15 });
+		EnemyWeights(ui.specialEnemyWeightsModel, new[] { 30, 25, 20, 15, 10 }, new[] { 10, 15, 25, 25, 25 });
+		EnemyWeights(ui.bossEnemyWeightsModel, new[] { 50, 30, 20 }, new[] { 20, 30, 50 });
+		foreach (var b in new[] { ("BtnPlay", "StartSkirmishGame"), ("BtnGenerate", "GenerateBasedOnSeed"), ("BtnPresets", "ShowPresetsList"), ("BtnLoadPreset", "LoadPreset") })
+			((Button)UI(s, K + b.Item1, "Button")).onClick.AddListener(() => ui.SendMessage(b.Item2));
+		return ui;
+	}
+
+	static void EnemyWeights(List<SkirmishUI.EnemyWeightsDistributionModel> models, params int[][] weights)
+	{
+		foreach (int[] w in weights) models.Add(new SkirmishUI.EnemyWeightsDistributionModel { enemyWeights = new List<int>(w) });
 	}
 
 	static readonly string[] missions = { "BORDERZONE", "DUSTATTWINCRATERS", "BROKENPLAINS", "DEPTHSOFHOLLOWLAKE", "SCARCANYON", "IMPACTSITE", "WASTELAND",
@@ -283,11 +329,60 @@ public static partial class Scenes
 		s.Set(manager, "imageBlack", UI(s, "XX_loadingGeneric/Canvas/Black", "Image"));
 	}
 
-	/// <summary>Init: a mission. Its loader brings in the mission scene's objects, the level's environment and the path-finding grid.</summary>
+	/// <summary>Init: a mission. Its loader brings in the mission scene's objects (02_missionScene loaded additively, which then leaves
+	/// out the campaign map), the level's environment and the path-finding grid.</summary>
 	static void Level(Builder s)
 	{
 		s.Set(s.Add("_SceneLoader", "SceneLoaderInit"), "scenes", new List<string> { "02_missionScene" });
-		s.Add("_PerksManager", "PerksManager", "PerkMeteorite", "SupplycratesManager");
+	}
+
+	/// <summary>In-game parts of the mission scene: the perks and their effects, the window that changes the perk, the end screen.</summary>
+	static void MissionEnd(Builder s)
+	{
+		// the meteorite shower of "duck and cover"
+		var meteor = (PerkMeteorite)s.Add("_PerksManager", "PerksManager", "PerkMeteorite", "SupplycratesManager").GetComponent("PerkMeteorite");
+		(meteor.spawnHeight, meteor.radius) = (60f, 10f);
+		s.Inactive("_PerkPrefabs");
+		var rock = (Meteorite)s.Add("_PerkPrefabs/Meteorite", "Meteorite");
+		(rock.speed, rock.rigid, rock.destructionDecal) = (40f, (Rigidbody)s.Add("_PerkPrefabs/Meteorite", "Rigidbody"), s.Object("_PerkPrefabs/Crater"));
+		s.Add("_PerkPrefabs/Meteorite", "SphereCollider");
+		meteor.meteorites = new[] { rock.gameObject };
+
+		// the in-game perks window: its button opens it once the perk countdown after landing has run
+		const string W = "PerksCanvas/";
+		var window = (UIPerksWindow)s.Add(W + "PerksWindow", "UIPerksWindow");
+		window.perksWindow = (RectTransform)UI(s, W + "PerksWindow/Window", "RectTransform");
+		window.perksWindow.gameObject.SetActive(false);
+		window.perksLayoutPanel = (RectTransform)UI(s, W + "PerksWindow/Window/Layout", "RectTransform");
+		window.btnPerk = (UIButton)UI(s, W + "BtnPerk", "UIButton");
+		window.btnSelectedPerk = (UIButton)UI(s, W + "BtnPerk/Selected", "UIButton");
+		s.Inactive(W + "Templates");
+		s.Add(W + "Templates/Perk", "RectTransform", "UIButton");
+		UI(s, W + "Templates/Perk", "UIPerkButton");
+		UI(s, W + "Templates/Perk/txtTitle", "Text");
+		UI(s, W + "Templates/Perk/txtDesc", "Text");
+		window.perkButton = s.Object(W + "Templates/Perk");
+		foreach (var b in new[] { ("BtnPerk", "ShowPerksWindow"), ("PerksWindow/Window/BtnApply", "ClosePerksWindow") })
+		{
+			var click = new UnityEngine.EventSystems.EventTrigger.Entry();
+			click.callback.AddListener(_ => window.SendMessage(b.Item2));
+			((UnityEngine.EventSystems.EventTrigger)UI(s, W + b.Item1, "EventTrigger")).triggers.Add(click);
+		}
+
+		// the end screen (UIManager shows it on game over): quests, badge, unlocks; continue goes back to the map
+		const string E = "EndCanvas/EndScreen/";
+		var end = (UIEndscreen2)UI(s, "EndCanvas/EndScreen", "UIEndscreen2");
+		end.badgeSprites = new[] { new Sprite(), new Sprite(), new Sprite() };
+		end.badgeEmptySprites = new[] { new Sprite(), new Sprite(), new Sprite() };
+		end.enemies = new Texture[] { new Texture2D(2, 2) };
+		end.uiScrollSnap = (UIScrollSnap)UI(s, E + "Difficulties", "UIScrollSnap");
+		end.difficultyBadge = (Image)UI(s, E + "Badge", "Image");
+		end.difficultyBadge.gameObject.SetActive(false);
+		foreach (string m in new[] { "Easy", "Normal", "Hard" }) typeof(UIEndscreen2).GetField("iconMonolith" + m).SetValue(end, UI(s, E + "Monolith" + m, "Image").gameObject);
+		foreach (string b in new[] { "btnContinue", "btnReplay", "btnSkip" }) typeof(UIEndscreen2).GetField(b).SetValue(end, UI(s, E + b, "RectTransform"));
+		var back = (UIButtonBackToMissionMenu)s.Add(E + "btnContinue", "UIButtonBackToMissionMenu");
+		(back.rect, back.endscreen) = (end.btnContinue, end);
+		end.btnContinue.gameObject.SetActive(false);
 	}
 
 	/// <summary>The environment bundles of the levels (art not shipped): the navigation volume the grid covers and the lights.</summary>

@@ -30,7 +30,7 @@ public static partial class Scenes
 	static readonly string[] particleNames = { "FleshExplosion1", "FleshExplosion2", "FleshExplosion3", "ExplosionFSmall", "ExplosionFSmallCrasher", "ExplosionFSmallGas",
 		"MutatedExplosion", "ExplosionG", "ExplosionF4", "ExplosionFRing", "ExplosionMine", "ExplosionMonolithScan", "monolithDebris", "fireDebris", "BloodSplatterHit",
 		"HitSparks", "dustHit01", "BulletHit", "laserHitParticles", "MortarShootFX", "MortarExplosion", "shockerEMPBuildingFX", "FPSBloodHit1", "FPSBloodHit2", "FPSBloodHit3",
-		"FPSHitSparks", "FPSDustHit", "DebrisSmall" };
+		"FPSHitSparks", "FPSDustHit", "DebrisSmall", "TeleportStartFX", "TeleportEndFX", "TowerSpecializationFX" };
 
 	/// <summary>The enemy list the wave files and the skirmish generator index (the prefabs once the mission scene has made them).</summary>
 	public static WaveEnemyPool EnemyPoolData()
@@ -49,14 +49,30 @@ public static partial class Scenes
 	// "_Combat", wired, then woken as scene roots.
 	static partial void CombatPrefabs(Builder s)
 	{
+		warningPrefab = s.Object(P + "warningIndicator");
+		warningPrefab.AddComponent<RectTransform>();
+		s.Add(P + "warningIndicator", "Image");
+		foreach (string part in new[] { "left", "right", "up", "down", "glow" }) s.Add(P + "warningIndicator/" + part, "RectTransform", "Image");
+		Pool(s, "UI", warningPrefab);
+		foreach (Building b in prefabs.Values.Select(p => p.GetComponent<Building>()).Where(b => b != null).ToList()) WarningIndicator(s, b);
 		foreach (var e in enemyKinds) Pool(s, "Enemies", Enemy(s, e.id, e.weapon));
 		foreach (string p in particleNames) Pool(s, "Particles", Wire(s, P + p, "ParticleSystem").gameObject);
 		UIPrefabs(s);
 		s.Inactive("_Combat");
 		Waves(s);
+		Superweapons(s);
 		Transform combat = s.Object("_Combat").transform;
 		combat.gameObject.SetActive(true);
 		while (combat.childCount > 0) combat.GetChild(0).SetParent(null, true);
+	}
+
+	static GameObject warningPrefab;
+
+	/// <summary>The off-screen warning of a building under attack (BuildingHit shows it on every hit).</summary>
+	public static void WarningIndicator(Builder s, Building b)
+	{
+		b.warningIndicator = b.gameObject.AddComponent<UIWarningIndicator>();
+		b.warningIndicator.indicatorPrefab = warningPrefab;
 	}
 
 	/// <summary>Adds a component to the object at path and gives its empty engine fields what a prefab's inspector holds.</summary>
@@ -185,6 +201,7 @@ public static partial class Scenes
 		s.Add(P + "Waypoint", "WaypointComponent");
 		((Projector)s.Add(P + "Radar", "Projector")).material = new Material((Shader)null);
 
+		s.Object(C + "_WaveManager"); // before the spawner pool: a skirmish's waves read "_Spawners" before the pool hides it (both on OnGameInitSetupReady)
 		var pool = (SpawnerPool)s.Add(C + "_SpawnerPool", "SpawnerPool");
 		(pool.spawner, pool.path, pool.waypoint, pool.setupPathsOnLoad) = (spawner.gameObject, path.gameObject, s.Object(P + "Waypoint"), true);
 		var waves = (WaveManager)s.Add(C + "_WaveManager", "WaveManager");
@@ -215,5 +232,155 @@ public static partial class Scenes
 		}
 	}
 
-	static partial void CombatParts(Builder s, string id, Building building) { }
+	// The superweapons: the manager that produces them in the armory, the HUD buttons that take one as the cursor, and the cursors
+	// (DBGameObjects by id) that follow the pointer over the ground and fire where the player clicks: the atom bomb, the freeze ray,
+	// the shield (raises the buildings' shields in its range) and the orbital laser (each click sends a beam along two points).
+	static readonly string[] superweapons = { "ORBITLASER", "ATOMBOMB", "FREEZERAY", "SHIELD" };
+
+	static void Superweapons(Builder s)
+	{
+		LayerMask enemies = Mask("Enemy", "EnemyNoCollider", "EnemyBomber");
+		var nuke = (Atombomb)Wire(s, P + "ATOMBOMB", "Atombomb");
+		nuke.building = SuperweaponCursor(s, "ATOMBOMB", 1);
+		nuke.layerMask = enemies | Mask("Buildings", "Hub", "Unit", "Lander", "Monolith");
+		nuke.bomb.SetActive(false);
+		var freeze = (Freezeray)Wire(s, P + "FREEZERAY", "Freezeray");
+		freeze.building = SuperweaponCursor(s, "FREEZERAY", 1);
+		freeze.layerMask = enemies;
+		var shield = (Shield)Wire(s, P + "SHIELD", "Shield");
+		shield.building = SuperweaponCursor(s, "SHIELD", 1);
+		shield.layerMask = Mask("Buildings", "Hub", "Lander");
+		var beam = (Orbitlaser)Wire(s, P + "OrbitlaserBeam", "Orbitlaser");
+		beam.building = SuperweaponCursor(s, "OrbitlaserBeam", 2);
+		beam.building.dataID = new[] { "ORBITLASER" };
+		beam.activator = beam.GetComponent<ActivateSuperweaponOnClick>();
+		(beam.layerMask, beam.hitLayerMask) = (Mask("Terrain"), enemies | Mask("Buildings", "Unit"));
+		var orbit = (Orbitlaser2)Wire(s, P + "ORBITLASER", "Orbitlaser2");
+		orbit.building = SuperweaponCursor(s, "ORBITLASER", 0);
+		(orbit.orbitlaserPrefab, orbit.layerMask, orbit.pointerLayerMask, orbit.unitCountGO) = (beam.gameObject, enemies, Mask("Terrain"), null);
+
+		var manager = (SuperweaponManager)s.Add("_Combat/_SuperweaponManager", "SuperweaponManager");
+		foreach (string id in superweapons) manager.techtree.Add(new SuperweaponManager.TechtreeSuperweapons { id = id, dbSystemID = "DBTechAvailability" });
+		var panel = (UISpecialWeaponsPanel)Wire(s, "_Combat/SuperweaponPanel", "UISpecialWeaponsPanel");
+		panel.superweaponPanel.SetActive(false);
+		foreach (string id in superweapons)
+		{
+			string path = "_Combat/SuperweaponPanel/superweaponPanel/Btn" + id;
+			var button = (UIButton)Wire(s, path, "UIButton");
+			panel.specialWeapons.Add(new UISpecialWeaponsPanel.weapons { id = id, button = button });
+			var weapon = (UISpecialWeapon)s.Add(path, "UISpecialWeapon");
+			(weapon.id, weapon.button) = (id, button);
+		}
+		panel.transform.SetParent(UIManager.Instance.mainCanvasGo.transform, false);
+	}
+
+	// A superweapon's cursor: the weapon's building data (its range, strength...), the marker that follows the pointer over the
+	// ground and the click that fires it (clicks = the points it takes; 0: the weapon takes the clicks itself).
+	static Building SuperweaponCursor(Builder s, string id, int clicks)
+	{
+		string path = P + id;
+		var b = (Building)s.Add(path, "Building");
+		(b.isSuperweapon, b.dbSystemID, b.dataID) = (true, "DBDefence", new[] { id });
+		var model = (MeshRenderer)s.Add(path + "/Model", "MeshRenderer");
+		b.levels.Add(new Building.localLevel { go = new List<GameObject> { model.gameObject }, matGo = new List<Material>(), meshRenderer = model });
+		b.prop.centerObject = s.Object(path + "/Model");
+		var follow = (FollowMouse)s.Add(path, "FollowMouse");
+		follow.layerMask = Mask("Terrain");
+		prefabs[id] = b.gameObject;
+		if (clicks == 0) return b;
+		var click = (ActivateSuperweaponOnClick)Wire(s, path, "ActivateSuperweaponOnClick");
+		(click.superweaponID, click.building, click.pointerLayerMask, click.followMouse, click.clickCount) = (id, b, Mask("Terrain"), follow, clicks);
+		return b;
+	}
+
+	// A turret's weapon, a child of the building: its range (a trigger sphere that lists the enemies entering it), the head that
+	// turns to the target (Y axis, then X axis, from where the aim ray is cast) and the gun; the AI picks the target and fires.
+	// Machine gun (minigun upgrade), rocket launcher (mortar upgrade; rockets and mortar shells from the Projectiles pool), laser
+	// (prisma upgrade), tesla (slows all targets in range; teleport upgrade) and the flamethrower of the drone tower (burns all in range).
+	static partial void CombatParts(Builder s, string id, Building building)
+	{
+		string kind = id.Substring(0, id.Length - 2), path = P + id + "/Turret";
+		if (projectiles == null || projectiles["Rocket"] == null) Projectiles(s);
+		Vector3 center = building.prop.centerObject.transform.localPosition;
+		s.Object(path).transform.localPosition = center;
+		var range = (SphereCollider)s.Add(path, "SphereCollider");
+		range.isTrigger = true;
+		var checker = (TurretTargetChecker)s.Add(path, "TurretTargetChecker");
+		checker.targetLayers = new List<LayerMask> { Mask("Enemy", "EnemyNoCollider", "EnemyBomber") };
+		checker.sc = range;
+		checker.attackFlyingBomber = kind == "ROCKET" || kind == "LASER";
+		string weapon = kind == "MACHINEGUN" ? "Machinegun" : kind == "ROCKET" ? "Rocket" : kind == "LASER" ? "Laser" : kind == "TESLA" ? "Tesla" : "Flamethrower";
+		var gun = (TurretWeapon)Wire(s, path, weapon);
+		gun.targets = new List<Collider>();
+		var aim = (TurretAim)s.Add(path, "TurretAim"); // brings the TurretAI it requires
+		aim.YAxis = s.Object(path + "/YAxis").transform;
+		aim.YAxis.localPosition = new Vector3(0f, 2.5f, 0f);
+		aim.XAxis = s.Object(path + "/YAxis/XAxis").transform;
+		aim.fastRotation = kind == "LASER";
+		var ai = aim.GetComponent<TurretAI>();
+		(ai.targetChecker, ai.turretAim, ai.turretWeapon, ai.building, ai.lockTarget, ai.targetTags) = (checker, aim, gun, building, true, new List<string>());
+		ai.targetCount = kind == "TESLA" || kind == "DRONES" ? -1 : 1;
+		gun.turretAI = ai;
+		building.senderID = kind == "MACHINEGUN" ? HitEvent.SenderID.machinegun : kind == "ROCKET" ? HitEvent.SenderID.rocket : kind == "LASER" ? HitEvent.SenderID.laser
+			: kind == "TESLA" ? HitEvent.SenderID.tesla : HitEvent.SenderID.drones;
+		building.levels[0].go[0].GetComponent<BuildingHit>().turretTargetChecker = checker;
+		switch (gun)
+		{
+			case Machinegun mg:
+				for (int i = 0; i < 2; i++)
+				{
+					mg.shootPositions.Add(s.Object(path + "/YAxis/XAxis/Barrel" + i).transform);
+					mg.guns.Add(mg.shootPositions[i].gameObject);
+					mg.gunfires.Add((ParticleSystem)s.Add(path + "/YAxis/XAxis/Barrel" + i + "/Fire", "ParticleSystem"));
+					mg.gunfireStart.Add((ParticleSystem)s.Add(path + "/YAxis/XAxis/Barrel" + i + "/FireStart", "ParticleSystem"));
+					mg.bulletParticles.Add((ParticleSystem)s.Add(path + "/YAxis/XAxis/Barrel" + i + "/Bullets", "ParticleSystem"));
+				}
+				(mg.machinegunSound, mg.minigunSoundLoopStart, mg.minigunSoundLoop, mg.minigunSoundLoopEnd) = ("MachinegunShot", "MinigunStart", "MinigunLoop", "MinigunEnd");
+				mg.minigun.SetActive(false);
+				break;
+			case Rocket rocket:
+				rocket.bullet = projectiles["Rocket"];
+				for (int i = 0; i < 2; i++) rocket.shootPositions.Add(s.Object(path + "/YAxis/XAxis/Launcher" + i));
+				rocket.shootPositionsMortar.Add(rocket.mortarShootPosition);
+				(rocket.shootSoundFX, rocket.aimSoundFX) = ("RocketShot", "RocketAim");
+				foreach (GameObject g in new[] { rocket.mortarX, rocket.mortarY, rocket.mortarGun, rocket.mortarGunBarrel }) g.SetActive(false);
+				break;
+			case Laser laser:
+				laser.targetChecker = checker;
+				(laser.laserBulletPrefab, laser.prismaBulletPrefab) = (projectiles["LaserBeam"], projectiles["PrismaBeam"]);
+				(laser.laserStartSound, laser.laserLoopSound, laser.laserEndSound) = ("LaserStart", "LaserLoop", "LaserEnd");
+				(laser.prismaStartSound, laser.prismaloopSound, laser.prismaEndSound) = ("PrismaStart", "PrismaLoop", "PrismaEnd");
+				laser.xPrisma.SetActive(false);
+				break;
+			case Tesla tesla:
+				tesla.boltPrefab = projectiles["TeslaBolt"];
+				tesla.bolts = new List<DigitalRuby.ThunderAndLightning.LightningBoltPrefabScript>();
+				(tesla.teslaStartSound, tesla.teslaSingleSound, tesla.teslaEndSound) = ("TeslaStart", "TeslaShot", "TeslaEnd");
+				tesla.teleportHead.SetActive(false);
+				tesla.idleBolt.SetActive(false);
+				break;
+		}
+	}
+
+	static Dictionary<string, GameObject> projectiles;
+
+	// The projectiles (pool "Projectiles"): the homing rocket, the mortar shell, the tesla's lightning bolt and the laser beams.
+	static void Projectiles(Builder s)
+	{
+		projectiles = new Dictionary<string, GameObject>();
+		var rocket = (RocketBullet)Wire(s, P + "Rocket", "RocketBullet");
+		((SphereCollider)s.Add(P + "Rocket", "SphereCollider")).isTrigger = true;
+		rocket.enemyLayer = Mask("Enemy", "EnemyNoCollider");
+		rocket.audioTestManager = null;
+		var mortar = (MortarTrajectory)Wire(s, P + "mortarBullet", "MortarTrajectory");
+		mortar.enemyLayer = Mask("Enemy", "EnemyNoCollider");
+		s.Add(P + "TeslaBolt", "LightningBoltPrefabScript");
+		foreach (var p in new GameObject[] { rocket.gameObject, mortar.gameObject, s.Object(P + "TeslaBolt") })
+		{
+			projectiles[p.name] = p;
+			Pool(s, "Projectiles", p);
+		}
+		projectiles["LaserBeam"] = s.Object(P + "LaserBeam");
+		projectiles["PrismaBeam"] = s.Object(P + "PrismaBeam");
+	}
 }

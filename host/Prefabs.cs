@@ -11,7 +11,7 @@ public static partial class Scenes
 {
 	const string P = "_Prefabs/";
 	static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
-	static GameObject buildingHUD;
+	static GameObject uiPrefabs;
 	static readonly string[] turrets = { "MACHINEGUN", "ROCKET", "LASER", "TESLA" };
 
 	/// <summary>Combat prefabs (enemies, projectiles...) of the mission scene: host/Prefabs.Combat.cs.</summary>
@@ -25,11 +25,60 @@ public static partial class Scenes
 	/// <summary>Call from the mission scene's build: its prefabs are made once it has loaded.</summary>
 	static void MissionPrefabs(Builder s)
 	{
-		// the UI prefabs are scene objects (their many UI references are filled in as the inspector would)
-		s.Inactive("_UIPrefabs");
-		buildingHUD = s.Add("_UIPrefabs/buildingHUD", "RectTransform", "BuildingHUD").gameObject;
 		SceneManager.sceneLoaded -= MakePrefabs;
 		SceneManager.sceneLoaded += MakePrefabs;
+	}
+
+	/// <summary>Call at the end of the mission scene's build: the mission's UI (after the ring menus and the HUD are made).</summary>
+	static void MissionUI(Builder s)
+	{
+		// the UI prefabs are scene objects (their many UI references are filled in as the inspector would)
+		uiPrefabs = s.Inactive("_UIPrefabs");
+		s.Add("_UIPrefabs/buildingHUD", "RectTransform", "BuildingHUD");
+		// the unit cards (crew and enemies; no card images are shipped) and the hubs left to build, shown over the lander
+		s.Add("Canvas/Setcards", "RectTransform");
+		var cards = (DataSetcardsManager)s.Add("Canvas/Setcards", "DataSetcardsManager");
+		cards.dataUnits = ScriptableObject.CreateInstance<DataSetcards>();
+		s.Set(s.Add("Canvas/EnergyHUD", "UIEnergyHUD"), "rectTransform", s.Add("Canvas/EnergyHUD", "RectTransform"));
+		// the crew's UI: its health bar, the click marks, the selected count, the selection ring, the drag box
+		Component bar = s.Add("_UIPrefabs/crewHealthbar", "UICrewHealthbar");
+		s.Set(bar, "rectTransform", s.Add("_UIPrefabs/crewHealthbar", "RectTransform"));
+		s.Set(bar, "healthbarGroup", s.Add("_UIPrefabs/crewHealthbar/Healthbar", "RectTransform"));
+		s.Set(bar, "rtHealthBar", s.Add("_UIPrefabs/crewHealthbar/Healthbar/Bar", "RectTransform"));
+		s.Set(bar, "values", s.Object("_UIPrefabs/crewHealthbar/Healthbar/Values"));
+		s.Add("_UIPrefabs/unitCountUI", "RectTransform", "Image");
+		s.Add("_UIPrefabs/unitCountUI/Text", "RectTransform", "Text");
+		foreach (string p in new[] { "cursorClickFX", "cursorEnemyClickFX", "sellIconUI" }) s.Object("_UIPrefabs/" + p);
+		foreach (string p in new[] { "unitSelectionRing", "unitSelectionRingSecondary" }) ((Projector)s.Add("_UIPrefabs/" + p, "Projector")).material = new Material((Shader)null);
+		// the resource bar (mass with its cost preview, crew, hubs left) and its show-all buttons
+		foreach (string link in new[] { "UIMassResourceLink", "UICrewResourceLink", "UIEnergyResourceLink" }) s.Add("Canvas/HUD/" + link, "RectTransform", link);
+		s.Add("Canvas/HUD/BtnShowAllMass", "RectTransform", "UIShowAllMass");
+		s.Add("Canvas/HUD/BtnShowAllCrew", "RectTransform", "UIShowAllAvailableCrew");
+		s.Add("Canvas/HUD/BtnShowAllPaths", "RectTransform", "UIShowAllPathsButton");
+		// construction: the hub's ring menu builds the production and defence buildings, the lander's the hubs and barricades
+		foreach (string id in new[] { "MACHINEGUN_1", "ROCKET_1", "LASER_1", "TESLA_1", "DRONES_1", "EXTRACTOR_1", "TECHCENTER", "ARMORY", "UPLINK", "HUB_1", "BARRICADE" })
+		{
+			string path = (id == "HUB_1" || id == "BARRICADE" ? "Canvas/RingMenuLander/Btn" : "Canvas/RingMenuHub/Btn") + id;
+			Component b = s.Add(path, id == "BARRICADE" ? "UIConstructBarricadeBtn" : "UIConstructionBldBtn");
+			s.Set(b, "id", id);
+			s.Set(b, "dbSystemID", id.Contains("_") && !id.StartsWith("HUB") && !id.StartsWith("EXTRACTOR") ? "DBDefence" : "DBGlobal");
+			s.Set(b, "button", s.Add(path, "UIButton"));
+			s.Set(b, "buttonRect", s.Add(path, "RectTransform"));
+			s.Set(b, "buildOnce", id == "TECHCENTER" || id == "ARMORY" || id == "UPLINK");
+			s.Set(b, "isExtractor", id == "EXTRACTOR_1");
+		}
+		for (int i = 0; i < 3; i++)
+		{
+			string path = "Canvas/RingMenuLander/BtnCrew" + (i + 1);
+			Component b = s.Add(path, "UIButtonReinforcement");
+			s.Set(b, "level", i);
+			s.Set(b, "button", s.Add(path, "UIButton"));
+		}
+		Component select = s.Add("Canvas/SelectionBox", "UnitSelection");
+		s.Set(select, "selectionBox", s.Add("Canvas/SelectionBox", "RectTransform"));
+		s.Set(select, "selectionBoxImage", s.Add("Canvas/SelectionBox", "Image"));
+		s.Set(select, "massText", s.Add("Canvas/SelectionBox/Mass", "RectTransform", "Text").GetComponent("Text"));
+		s.Set(select, "layerMask", Mask("Unit", "Enemy", "EnemyNoCollider", "Buildings", "Terrain"));
 	}
 
 	/// <summary>A prefab of the mission by its database id or pool name (null if there is none).</summary>
@@ -42,8 +91,8 @@ public static partial class Scenes
 		prefabs.Clear();
 		var s = new Builder();
 		s.Inactive("_Prefabs");
-		Pool(s, "UI", buildingHUD);
-		Pool(s, "Particles", s.Add(P + "psBuildingPlace", "ParticleSystem").gameObject);
+		foreach (Transform ui in uiPrefabs.transform) Pool(s, "UI", ui.gameObject);
+		foreach (string p in new[] { "psBuildingPlace", "psRankingUp1", "crewSpawnFX" }) Pool(s, "Particles", s.Add(P + p, "ParticleSystem").gameObject);
 		GameObject cable = CablePrefab(s);
 		foreach (string t in turrets) Turret(s, t + "_1", "DBDefence", 3, cable);
 		Turret(s, "DRONES_1", "DBDefence", 4, cable);
@@ -52,12 +101,16 @@ public static partial class Scenes
 		HubParts(s, hub);
 		Building extractor = BuildingPrefab(s, "EXTRACTOR_1", "DBGlobal", 3, cable);
 		extractor.isExtractor = true;
+		var snap = extractor.GetComponentsInChildren<GridProjectionSnapping>(true)[0];
+		(snap.snapLayerMask, snap.snapOffset) = (Mask("GridHub"), extractor.prop.centerObject.transform.localPosition); // onto a resource field's grid
+		ResourceField(s);
 		s.Set(s.Add(P + "EXTRACTOR_1", "ResourceHandler"), "building", extractor);
 		BuildingPrefab(s, "TECHCENTER", "DBGlobal", 1, cable).isTechcenter = true;
 		BuildingPrefab(s, "ARMORY", "DBGlobal", 1, cable).isArmory = true;
 		BuildingPrefab(s, "UPLINK", "DBGlobal", 1, cable).isUplink = true;
 		BuildingPrefab(s, "BARRICADE", "DBGlobal", 1, null).isWall = true;
 		CombatPrefabs(s);
+		Crew(s);
 		MissionWorld(s);
 		var db = DBSystemManager.Instance.ReturnRootDictionaryFromDB("DBGameObjects");
 		foreach (var p in prefabs) db[p.Key] = new DBData.DBValues { dataGameObject = p.Value };
@@ -101,7 +154,7 @@ public static partial class Scenes
 		float size = DBSystemManager.Instance.ReturnFloatValue(db, ids[0], "_Size");
 		b.prop.centerObject = s.Object(path + "/Center");
 		b.prop.centerObject.transform.localPosition = new Vector3(size / 2f, 0f, size / 2f);
-		Footprint(s, path + "/Grid", b);
+		Footprint(s, path + "/Grid", b).transform.localPosition = b.prop.centerObject.transform.localPosition;
 		prefabs[id] = b.gameObject;
 		return b;
 	}
@@ -122,7 +175,7 @@ public static partial class Scenes
 
 	// The footprint grid of a building: projected on the hubs' build grids (on the global grid for a hub), red over obstacles;
 	// it follows the pointer over the terrain and a click where it fits builds the building.
-	static void Footprint(Builder s, string path, Building b)
+	static GridProjectionSnapping Footprint(Builder s, string path, Building b)
 	{
 		var gps = (GridProjectionSystem)s.Add(path, "GridProjectionSystem");
 		gps.gridMaterialOK = new Material((Shader)null) { name = "GridOK" };
@@ -143,6 +196,7 @@ public static partial class Scenes
 		events.gps = gps;
 		events.gpsMI = input;
 		events.building = b;
+		return snap;
 	}
 
 	// A hub: energy for the buildings in its radius, cable connectors (one per 40 energy) and its build grid, a disc of cells
@@ -270,6 +324,8 @@ public static partial class Scenes
 		gridInit.gps = grid;
 		gridInit.building = lander;
 		gridInit.isLander = true;
+		var landerEvents = (GridProjectionEventHandler)s.Add(W + "Lander/Grid", "GridProjectionEventHandler");
+		(landerEvents.gps, landerEvents.building, landerEvents.isLanderGrid) = (grid, lander, true); // an obstacle while buildings are placed
 		grid.transform.position = landing.position;
 
 		// the global build grid around the landing point: the ground the hubs stand on
@@ -295,6 +351,12 @@ public static partial class Scenes
 		var resources = (ResourcesManager)s.Add(W + "ResourcesManager", "ResourcesManager");
 		resources.layerMask = Mask("Terrain");
 		resources.resourceFields = new ResourcesManager.ResourceFields();
+		resources.resourcefieldObject = resources.resourcefieldObjectSkirmish = s.Object(P + "ResourceField");
+		var crew = (CrewDistributionSystem)s.Add(W + "CrewDistributionSystem", "CrewDistributionSystem");
+		crew.spherecastLayerMask = Mask("Buildings", "BuildingsInvisible", "Lander", "Hub", "Monolith", "Enemy", "EnemyNoCollider");
+		crew.raycastLayerMask = Mask("Terrain", "GridGlobal");
+		crew.matPath = new Material((Shader)null);
+		crew.selectionProjector = (Projector)s.Add(W + "CrewDistributionSystem/Selection", "Projector");
 		var commands = (CommandManager)s.Add(W + "CommandManager", "CommandManager");
 		foreach (string c in new[] { "SelectBuilding", "Build", "AbortSelectBuilding", "Sell", "Upgrade", "Repair", "CrewActivateFromBuilding", "SendCrew", "AbortSendCrew", "InstallSpecialUpgrades", "ActivateRepairDrone" })
 			typeof(CommandManager).GetField("cmd" + c).SetValue(commands, s.Add(W + "CommandManager/Cmd" + c, "Cmd" + c));
@@ -312,11 +374,78 @@ public static partial class Scenes
 		nav.analogFX.enabled = false;
 		((UICameraShake)s.Add(W + "_UI/CameraRig/UIGameCamera/Target/Shake", "UICameraShake")).root = shake;
 
+		var energy = Object.FindObjectOfType<UIEnergyHUD>();
+		if (energy != null) energy.collider = box;
 		UIManager ui = UIManager.Instance;
-		if (ui != null) { ui.mainBld = lander; ui.mainBldScript = main; }
+		if (ui != null)
+		{
+			(ui.mainBld, ui.mainBldScript) = (lander, main);
+			RingMenuLander landerMenu = ui.ringMenuLander;
+			UIButtonReinforcement[] crewButtons = landerMenu.GetComponentsInChildren<UIButtonReinforcement>(true);
+			(landerMenu.btnCrew1, landerMenu.btnCrew2, landerMenu.btnCrew3) = (crewButtons[0].button, crewButtons[1].button, crewButtons[2].button);
+			foreach (UIButtonReinforcement b in crewButtons) (b.ringMenu, b.ringMenuLander) = (landerMenu, landerMenu);
+			foreach (RingMenu menu in new RingMenu[] { ui.ringMenuHub, ui.ringMenuLander })
+			{
+				foreach (UIConstructionBldBtn b in menu.GetComponentsInChildren<UIConstructionBldBtn>(true)) b.ringMenu = menu;
+				foreach (UIConstructBarricadeBtn b in menu.GetComponentsInChildren<UIConstructBarricadeBtn>(true)) b.ringMenu = menu;
+			}
+		}
 		Transform world = s.Object("_World").transform;
 		world.gameObject.SetActive(true);
+		lander.currentCrewCount = level.levelProperties.startCrewPool + level.additionalCrew; // the crew the level starts with waits in the lander
 		while (world.childCount > 0) world.GetChild(0).SetParent(null, true);
 		global.Generate(false, false, false, string.Empty);
+	}
+
+	// A crew member (pool CrewMembers): walks by the path-finding unit, fights, is hit and may turn into an infected enemy,
+	// keeps its rank; the specialist is the same soldier.
+	static void Crew(Builder s)
+	{
+		foreach (string name in new[] { "crewMember", "crewMemberSpecialist" })
+		{
+			string path = P + name;
+			var body = (CapsuleCollider)s.Add(path, "CapsuleCollider");
+			body.center = new Vector3(0f, 1f, 0f);
+			body.height = 2f;
+			body.radius = 0.4f;
+			((Rigidbody)s.Add(path, "Rigidbody")).isKinematic = true;
+			body.gameObject.layer = Layer("Unit");
+			body.gameObject.tag = "crew";
+			var crew = (CrewMember)s.Add(path, "CrewMember");
+			var fsm = (CrewMemberFSM)s.Add(path, "CrewMemberFSM");
+			var hit = (CrewHit)s.Add(path, "CrewHit");
+			var rank = (RankingSystem)s.Add(path, "RankingSystem");
+			float health = DBSystemManager.Instance.ReturnFloatValue("DBUnits", "CREW", "_Health");
+			(crew.crewFSM, crew.crewRanking, crew.dbSystemID, crew.dbTempSystemID, crew.dataID) = (fsm, rank, "DBUnits", "DBBuildingsTemp", "CREW");
+			(rank.crew, rank.rankingData) = (crew, new List<RankingData> { new RankingData(0, 0, health, health) });
+			var animator = (Animator)s.Add(path, "Animator");
+			(hit.crew, hit.animator, hit.crewInfected) = (crew, animator, Prefab("CREWINFECTED"));
+			(fsm.crewMember, fsm.crewHit, fsm.animator) = (crew, hit, animator);
+			fsm.crewIKHandling = (CrewIKHandling)s.Add(path, "CrewIKHandling");
+			fsm.crewTargetSearch = (CrewMemberTargetSearch)s.Add(path, "CrewMemberTargetSearch");
+			fsm.followEnemy = (Apex.Steering.Components.SteerForPursuitComponent)s.Add(path, "SteerForPursuitComponent");
+			fsm.gunfireFX = new[] { (ParticleSystem)s.Add(path + "/Gunfire1", "ParticleSystem"), (ParticleSystem)s.Add(path + "/Gunfire2", "ParticleSystem") };
+			s.Add(path, "SteerableUnitComponent");
+			var ui = (UIUnit)s.Add(path, "UIUnit");
+			(ui.isEnemy, ui.crew, ui.crewFSM, ui.matCrew) = (false, crew, fsm, new Material((Shader)null));
+			Pool(s, "CrewMembers", body.gameObject);
+		}
+	}
+
+	// A resource field: its extractor grid (an extractor's footprint fits it) shows while an extractor is placed in a hub's reach.
+	static void ResourceField(Builder s)
+	{
+		const string F = P + "ResourceField";
+		((SphereCollider)s.Add(F, "SphereCollider")).isTrigger = true;
+		s.Object(F).layer = Layer("Obstacles");
+		s.Object(F).tag = "resource";
+		var gps = (GridProjectionSystem)s.Add(F + "/Grid", "GridProjectionSystem");
+		float size = DBSystemManager.Instance.ReturnFloatValue("DBGlobal", "EXTRACTOR_1", "_Size");
+		gps.gridSize = new Vector3(size, 10f, size);
+		(gps.gridLayer, gps.projectionLayer, gps.addMeshCollider) = ("GridHub", Mask("Terrain"), true);
+		gps.gridMaterialOK = gps.gridMaterialNotOK = new Material((Shader)null) { name = "ResourceField" };
+		var events = (GridProjectionEventHandler)s.Add(F + "/Grid", "GridProjectionEventHandler");
+		(events.gps, events.isExtractorGrid, events.extractorGhost) = (gps, true, s.Object(F + "/Grid/ExtractorGhost"));
+		events.matResourcefieldFilled = gps.gridMaterialOK;
 	}
 }

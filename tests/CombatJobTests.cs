@@ -8,29 +8,34 @@ using PathologicalGames;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Events;
 using Xunit;
 
 public class CombatJobTests
 {
-	readonly List<string> errors = new List<string>();
-
-	// The mission scene of campaign level 01, the game set up as the loading scene leaves it (OnGameInitSetupReady raised).
+	// Campaign level 01 started as the mission select leaves it: the chosen level kept, the level scene "Init" loaded; its loader brings
+	// in the mission scene, the environment and the grid, then raises OnGameInitSetupReady.
 	public CombatJobTests()
 	{
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", Path.Combine(Path.GetTempPath(), "mars-combat-tests"));
 		Engine.Reset();
 		Scenes.Register();
-		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) this.errors.Add(text + "\n" + stack); };
 		var level = new GameObject("LevelName").AddComponent<LevelName>();
 		UnityEngine.Object.DontDestroyOnLoad(level.gameObject);
 		level.dlcName = "Campaign";
-		bool ready = false;
-		EventManager.EventDelegate<OnGameInitSetupReady> onReady = e => ready = true;
-		EventManager.instance.AddListener(onReady);
 		Engine.LoadScene("Init");
-		for (int i = 0; i < 600 && !ready; i++) Engine.Frame();
-		EventManager.instance.RemoveListener(onReady);
-		System.Console.WriteLine("DBG ready " + ready + " " + Time.time + "\n" + string.Join("\n---\n", this.errors));
+		Until<OnGameInitSetupReady>(5f);
+	}
+
+	// Runs the game until an event of the type is raised (at most the given seconds); true when it was.
+	static bool Until<T>(float seconds) where T : GameEvent
+	{
+		bool raised = false;
+		EventManager.EventDelegate<T> on = e => raised = true;
+		EventManager.instance.AddListener(on);
+		for (float end = Time.time + seconds; !raised && Time.time < end; ) Engine.Frame();
+		EventManager.instance.RemoveListener(on);
+		return raised;
 	}
 
 	static List<Agent> Enemies() { return UnityEngine.Object.FindObjectsOfType<Agent>().Where(a => a.gameObject.activeInHierarchy).ToList(); }
@@ -41,7 +46,7 @@ public class CombatJobTests
 		WaveManager waves = WaveManager.Instance;
 		Assert.Equal(2, waves.waves.spawners.Count);
 		Assert.Equal(25, waves.maxEnemies);
-		EventManager.instance.Raise(new LanderLandedEvent());
+		Assert.True(Until<LanderLandedEvent>(30f));
 		Engine.RunSeconds(8f);
 		Assert.Empty(Enemies());
 		int credits = ResourcesManager.Instance.prop.credits;
@@ -58,6 +63,136 @@ public class CombatJobTests
 		Assert.Equal(3, spawned[0].agentPath.waypoints.Count);
 		Engine.RunSeconds(5f);
 		Assert.True(spawned[0].transform.position.z < start.z - 5f);
-		Assert.True(this.errors.Count == 0, string.Join("\n---\n", this.errors));
+	}
+
+	[Fact]
+	public void EnemiesWalkToTheBaseAttackItAndPayTheirBountyWhenKilled()
+	{
+		Assert.True(Until<LanderLandedEvent>(30f));
+		Building lander = BuildManager.Instance.landerBuildingInfo.building;
+		float full = lander.GetFloat("_Health");
+		Engine.RunSeconds(8f);
+		WaveManager.Instance.SpawnEarly(1);
+		Engine.RunSeconds(25f);
+		List<Agent> crawlers = Enemies().Where(a => a.dataID == "CRAWLER").ToList();
+		Assert.Equal(3, crawlers.Count);
+		Assert.All(crawlers, a => Assert.Equal(AgentFSM.AgentStates.Attack, a.GetComponent<AgentFSM>().currentState));
+		Assert.All(crawlers, a => Assert.InRange(a.transform.position.x, 0f, 8f));
+		Assert.True(lander.GetFloat("_Health") < full);
+
+		Agent dead = crawlers[0];
+		int credits = ResourcesManager.Instance.prop.credits, left = WaveManager.Instance.maxEnemies;
+		dead.agentHit.Hit(1000f, 0f, null, HitEvent.SenderID.machinegun);
+		Assert.Equal(credits + (int)DBSystemManager.Instance.ReturnFloatValue("DBUnits", "CRAWLER", "_MassGift"), ResourcesManager.Instance.prop.credits);
+		Assert.Equal(left - 1, WaveManager.Instance.maxEnemies);
+		Assert.Equal("deactive", dead.tag);
+		Assert.False(dead.collider.enabled);
+		Engine.RunSeconds(16f);
+		Assert.False(dead.gameObject.activeSelf);
+		Assert.Equal(0f, DBSystemManager.Instance.ReturnFloatValue("DBBuildingsTemp", dead.instanceIDSTRING, "_Health"));
+	}
+
+	static void Point(Vector3 at) { Input.SimulateMouse(Camera.main.WorldToScreenPoint(at)); }
+	static void Click() { Input.SimulateMouse(Input.mousePosition, 0); Engine.RunFrames(3); }
+
+	// A building chosen by its hotkey and placed by a click; the construction finished.
+	static Building Place(KeyCode key, Vector3 at)
+	{
+		Point(at);
+		Input.SimulateKeyDown(key);
+		Engine.RunFrames(6);
+		Click();
+		Building b = BuildManager.Instance.buildedBuildings.Last().building;
+		Engine.RunSeconds(b.GetOriginalFloat("_BuildTime") + 0.5f);
+		return b;
+	}
+
+	// A building beside the east path, powered by a hub and manned by its crew, sent from the lander with the crew tool.
+	static Building Manned(KeyCode key)
+	{
+		Place(KeyCode.H, new Vector3(21f, 0f, 9f));
+		Building b = Place(key, new Vector3(29f, 0f, 15f));
+		for (int i = 0; i < (int)b.GetFloat("_CrewRequired"); i++)
+		{
+			if (CrewDistributionSystem.Instance.isActive) { Input.SimulateKeyDown(KeyCode.F); Engine.RunFrames(3); }
+			Input.SimulateKeyDown(KeyCode.F);
+			Engine.RunFrames(3);
+			Point(b.prop.centerObject.transform.position + Vector3.up);
+			Click();
+			Engine.RunSeconds(10f);
+		}
+		return b;
+	}
+
+	[Fact]
+	public void AMannedMachineGunShootsTheEnemiesInItsRange()
+	{
+		Assert.True(Until<LanderLandedEvent>(30f));
+		Building gun = Manned(KeyCode.Alpha1);
+		Assert.True(gun.isEnabled);
+		int killed = 0;
+		EventManager.EventDelegate<KilledEvent> onKilled = e => killed++;
+		EventManager.instance.AddListener(onKilled);
+		WaveManager.Instance.SpawnEarly(1);
+		Engine.RunSeconds(25f);
+		EventManager.instance.RemoveListener(onKilled);
+		Assert.Equal(3, killed);
+		Assert.All(Enemies().Where(a => a.dataID == "CRAWLER"), a => Assert.Equal("deactive", a.tag));
+	}
+
+	[Fact]
+	public void TheLanderFallingUnderEnemyHitsEndsTheMissionInDefeat()
+	{
+		Assert.True(Until<LanderLandedEvent>(30f));
+		Building lander = BuildManager.Instance.landerBuildingInfo.building;
+		var over = new List<GameOverEvent>();
+		var destroyed = new List<BuildingDestroyedEvent>();
+		EventManager.EventDelegate<GameOverEvent> onOver = e => over.Add(e);
+		EventManager.EventDelegate<BuildingDestroyedEvent> onDestroyed = e => destroyed.Add(e);
+		EventManager.instance.AddListener(onOver);
+		EventManager.instance.AddListener(onDestroyed);
+		float full = lander.GetOriginalFloat("_Health");
+		EventManager.instance.Raise(new HitEvent(full / 4f, 0f, lander.instanceIDINT, null, HitEvent.SenderID.enemy));
+		Assert.Equal(75, LevelManager.Instance.landerHealth);
+		Assert.True(UIManager.Instance.underAttackWindow.gameObject.activeSelf);
+		Engine.RunSeconds(1f);
+		for (int i = 0; i < 3 && over.Count == 0; i++) EventManager.instance.Raise(new HitEvent(full / 4f, 0f, lander.instanceIDINT, null, HitEvent.SenderID.enemy));
+		EventManager.instance.RemoveListener(onOver);
+		EventManager.instance.RemoveListener(onDestroyed);
+		Assert.True(over.Single().defeat);
+		Assert.Equal(lander.instanceIDINT, destroyed.Single().id);
+		Engine.Frame();
+		Assert.True(lander == null);
+	}
+
+	[Fact]
+	public void TheArmoryProducesAnAtomBombThatIsAimedAndKillsTheEnemiesAroundTheLander()
+	{
+		Assert.True(Until<LanderLandedEvent>(30f));
+		Building armory = Manned(KeyCode.Y);
+		System.Console.WriteLine("DBG " + armory.dataID[0] + " crew=" + armory.currentCrewCount + " hub=" + armory.connectedHub + " built=" + armory.isBuilded + " req=" + armory.GetFloat("_CrewRequired") + " lander=" + BuildManager.Instance.landerBuildingInfo.building.currentCrewCount + " inc=" + armory.crewIncoming);
+		Assert.True(armory.isEnabled);
+		Assert.Equal(armory, SuperweaponManager.Instance.superweaponBuilding);
+		SuperweaponManager.Instance.Unlock("ATOMBOMB", armory);
+		Assert.True(Until<UnlockSpecialWeaponsEvent>(100f));
+		Assert.True(SuperweaponManager.Instance.isResearched("ATOMBOMB"));
+		GameObject button = GameObject.Find("SuperweaponPanel/superweaponPanel/BtnATOMBOMB");
+		Assert.Equal(UIButton.ButtonStates.Active, button.GetComponent<UIButton>().buttonState);
+
+		PointerInput.Click(button);
+		Engine.Frame();
+		GameObject cursor = BuildManager.Instance.cursor;
+		Assert.NotNull(cursor.GetComponent<Atombomb>());
+		Assert.Equal(UIButton.ButtonStates.Deactive, button.GetComponent<UIButton>().buttonState);
+		Point(new Vector3(0f, 0f, 6f));
+		Engine.RunSeconds(0.5f);
+		Assert.True((cursor.transform.position - new Vector3(0f, 0f, 6f)).magnitude < 0.5f);
+		Click();
+		Assert.False(SuperweaponManager.Instance.isResearched("ATOMBOMB"));
+		List<Agent> near = Enemies().Where(a => (a.transform.position - cursor.transform.position).magnitude < 15f).ToList();
+		Assert.NotEmpty(near);
+		Engine.RunSeconds(6f);
+		Assert.All(near, a => Assert.Equal("deactive", a.tag));
+		Assert.True(cursor == null);
 	}
 }

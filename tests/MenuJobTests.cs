@@ -53,16 +53,34 @@ public class MenuJobTests
 		Assert.Equal("01_main", Active);
 	}
 
-	// A new profile with the first missions unlocked, then the campaign map.
-	static Profile.Data Map(int unlocked)
+	// A new profile with the first missions unlocked (and perks won), then the campaign map.
+	static Profile.Data Map(int unlocked, bool demo = false, params int[] perks)
 	{
 		Boot();
 		ProfileManager.Instance.CreateNewProfile("ARES");
 		Profile.Data data = ProfileManager.Instance.GetCurrentProfile();
 		for (int i = 0; i < unlocked; i++) data.levelProgress[i].unlocked = true;
+		foreach (int i in perks) data.levelProgress[i].perkOK = true;
 		Engine.LoadScene("02_missionScene");
+		DebugManager.Instance.demoVersion = demo;
 		Engine.RunSeconds(2f);
 		return data;
+	}
+
+	static GameObject Perk(string layout, string id)
+	{
+		foreach (Transform b in GameObject.Find(layout).transform)
+			if (b.GetComponent<UIPerkButton>().ID == id) return b.gameObject;
+		return null;
+	}
+
+	// From the map: the chosen mission's loading screen, the level built, the mission started (Space).
+	static void StartMission(string levelButton)
+	{
+		Click("MissionCanvas/LevelSelectPanel/" + levelButton);
+		Click("MissionCanvas/MissionPanel/Content/BtnSTARTMISSION", 5f);
+		Assert.Equal("Init", Active);
+		Press(KeyCode.Space, 2f);
 	}
 
 	[Fact]
@@ -171,5 +189,125 @@ public class MenuJobTests
 		EventManager.instance.RemoveListener(start);
 		Assert.True(started);
 		Assert.Null(GameObject.Find("XX_loadingScreen"));
+	}
+
+	[Fact]
+	public void APerkChosenOnTheMapIsActiveInTheMissionAndItsMeteoritesFall()
+	{
+		Map(1, false, 12); // mission 13 won in full: "duck and cover"
+		Click("MissionCanvas/LevelSelectPanel/BORDERZONE");
+		Click("MissionCanvas/MissionPanel/Content/BtnPerks");
+		const string layout = "MissionCanvas/PerksScreen/Layout";
+		Assert.Equal(21, GameObject.Find(layout).transform.childCount);
+		Assert.Equal(UIButton.ButtonStates.Deactive, Perk(layout, "TURBO").GetComponent<UIButton>().buttonState);
+		PointerInput.Click(Perk(layout, "DUCKANDCOVER"));
+		Assert.Equal("DUCKANDCOVER", ProfileManager.Instance.GetSelectedPerkFromLevelID("BORDERZONE"));
+		Click("MissionCanvas/PerksScreen/BtnBack");
+
+		int shakes = 0;
+		EventManager.EventDelegate<CameraShakeEvent> shake = e => shakes++;
+		EventManager.instance.AddListener(shake);
+		DBSystemManager.Instance.SetFloatValue("DBPerks", "DUCKANDCOVER", "_Probability", 1f); // a shower every interval
+		StartMission("BORDERZONE");
+		Assert.Equal("DUCKANDCOVER", PerksManager.Instance.activatedPerk);
+		Engine.RunSeconds(30f);
+		EventManager.instance.RemoveListener(shake);
+		Assert.NotNull(GameObject.Find("Meteorite(Clone)"));
+		Assert.True(shakes > 0);
+	}
+
+	[Fact]
+	public void WinningAMissionShowsItsBadgeUnlocksTheNextAndGoesBackToTheMap()
+	{
+		Profile.Data data = Map(1);
+		StartMission("BORDERZONE");
+		bool outro = false;
+		EventManager.EventDelegate<EnableOutroEvent> listen = e => outro = true;
+		EventManager.instance.AddListener(listen);
+		EventManager.instance.Raise(new GameOverEvent(false)); // the last wave is cleared
+		Engine.RunSeconds(3f);
+		EventManager.instance.RemoveListener(listen);
+		Assert.True(outro);
+		EventManager.instance.Raise(new SkipOutroEvent()); // the mission's outro dialog ends
+		Engine.RunSeconds(15f);
+		Assert.True(data.levelProgress[1].unlocked);
+		Profile.DifficultyProgress played = data.levelProgress[0].difficulties.Find(d => d.id == LevelName.Instance.levelDifficultyID);
+		Assert.True(played.landerOK && played.crewOK && played.buildingsOK);
+		Assert.True(Get("EndCanvas/EndScreen/Badge").activeSelf);
+		Click("EndCanvas/EndScreen/btnContinue", 6f);
+		Assert.Equal("02_missionScene", Active);
+		Engine.RunSeconds(2f);
+		Assert.NotNull(GameObject.Find("MissionCanvas/LevelSelectPanel/DUSTATTWINCRATERS"));
+	}
+
+	[Fact]
+	public void TheDemoLocksSkirmishAndMarsformAndQuittingShowsTheDemoScreen()
+	{
+		Boot();
+		DebugManager.Instance.demoVersion = true;
+		Click("Canvas/MainScreen/BtnSKIRMISH");
+		Assert.Equal(1f, Screen("MainScreen").alpha);
+		Click("Canvas/MainScreen/BtnQUIT");
+		Assert.Equal(1f, Screen("DemoScreen").alpha);
+		Assert.Equal(0f, Screen("QuitScreen").alpha);
+		Assert.True(GameObject.Find("Canvas/DemoScreen/Video").GetComponent<UniversalMediaPlayer>().IsPlaying);
+		Press(KeyCode.Escape);
+		Assert.Equal(1f, Screen("MainScreen").alpha);
+		Assert.False(Engine.QuitRequested);
+	}
+
+	[Fact]
+	public void TheDemoOffersOnlyItsFirstThreeMissions()
+	{
+		Map(5, true);
+		Assert.NotNull(GameObject.Find("MissionCanvas/LevelSelectPanel/BROKENPLAINS"));
+		Assert.Null(GameObject.Find("MissionCanvas/LevelSelectPanel/DEPTHSOFHOLLOWLAKE"));
+		Click("MissionCanvas/LevelSelectPanel/BROKENPLAINS");
+		Click("MissionCanvas/MissionPanel/Content/BtnNEXTMISSION");
+		Assert.Equal("BORDERZONE", LevelName.Instance.levelID);
+		Click("MissionCanvas/MissionPanel/Content/BtnPREVMISSION");
+		Assert.Equal("BROKENPLAINS", LevelName.Instance.levelID);
+	}
+
+	[Fact]
+	public void ThePerkChangesInGameOnlyOnceItsCountdownHasRun()
+	{
+		Profile.Data data = Map(1, false, 0, 12);
+		data.selectedPerks[0].perkID[0] = "DUCKANDCOVER";
+		DBSystemManager.Instance.SetFloatValue("DBGlobal", "GAME", "_PerkCountdown", 10f);
+		bool landed = false;
+		EventManager.EventDelegate<LanderLandedEvent> land = e => landed = true;
+		EventManager.instance.AddListener(land);
+		StartMission("BORDERZONE");
+		for (int i = 0; i < 60 && !landed; i++) Engine.RunSeconds(0.5f);
+		EventManager.instance.RemoveListener(land);
+		Assert.True(landed);
+		Click("PerksCanvas/BtnPerk");
+		Assert.False(Get("PerksCanvas/PerksWindow/Window").activeSelf);
+		Engine.RunSeconds(10f);
+		Click("PerksCanvas/BtnPerk");
+		Assert.True(GameObject.Find("PerksCanvas/PerksWindow/Window").activeSelf);
+		Assert.Equal(0f, Time.timeScale);
+		PointerInput.Click(Perk("PerksCanvas/PerksWindow/Window/Layout", "REINFORCEMENT"));
+		Click("PerksCanvas/PerksWindow/Window/BtnApply");
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal("REINFORCEMENT", PerksManager.Instance.activatedPerk);
+		Assert.Equal(2f, PerksManager.Instance.GetValue("REINFORCEMENT", "_StartCrew"));
+		Assert.Equal(-1f, PerksManager.Instance.GetValue("DUCKANDCOVER", string.Empty));
+		Assert.False(UnityEngine.Object.FindObjectOfType<PerkMeteorite>().isActive);
+		Assert.Equal(UIButton.ButtonStates.Deactive, GameObject.Find("PerksCanvas/BtnPerk").GetComponent<UIButton>().buttonState);
+	}
+
+	[Fact]
+	public void ADefeatUnlocksNothingAndOffersAReplay()
+	{
+		Profile.Data data = Map(1);
+		StartMission("BORDERZONE");
+		EventManager.instance.Raise(new GameOverEvent(true)); // the lander falls
+		Engine.RunSeconds(8f);
+		Assert.False(data.levelProgress[1].unlocked);
+		Assert.NotNull(GameObject.Find("EndCanvas/EndScreen/btnReplay"));
+		Assert.NotNull(GameObject.Find("EndCanvas/EndScreen/btnContinue"));
+		Assert.False(Get("EndCanvas/EndScreen/Badge").activeSelf);
 	}
 }

@@ -1,13 +1,15 @@
 // Jobs 18 (research), 23 (achievements), 27 (audio), 29 (developer tools), 32 (analytics) and 33 (savegame reload).
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-public class MiscJobTests
+public class MiscJobTests : IDisposable
 {
 	static readonly string persistent = Path.Combine(Path.GetTempPath(), "mars-misc-tests");
+	readonly string streaming = Environment.GetEnvironmentVariable("MARS_STREAMING");
 
 	public MiscJobTests()
 	{
@@ -18,17 +20,44 @@ public class MiscJobTests
 		Application.logMessageReceived += (m, st, ty) => { if (ty == LogType.Exception || ty == LogType.Error) System.Console.WriteLine("LOG " + ty + ": " + m + st); };
 	}
 
-	// The mission scene, ready as the level loader leaves it.
-	static void Mission()
+	public void Dispose()
 	{
-		var level = new GameObject("LevelName").AddComponent<LevelName>(); // the chosen level, kept from the menu
-		UnityEngine.Object.DontDestroyOnLoad(level.gameObject);
-		level.dlcName = "Campaign";
+		Environment.SetEnvironmentVariable("MARS_STREAMING", this.streaming);
+		CommandLineReader.DevMode = DebugManager.isDebugModeEnabled = false;
+		Time.timeScale = 1f;
+	}
+
+	// A copy of the game's data the developer tools may write to, in use from now on.
+	static string StreamingCopy()
+	{
+		string from = Application.streamingAssetsPath, to = Path.Combine(persistent, "StreamingAssets");
+		foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+		{
+			string copy = Path.Combine(to, Path.GetRelativePath(from, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(f, copy);
+		}
+		Environment.SetEnvironmentVariable("MARS_STREAMING", to);
+		return to;
+	}
+
+	static void Press(KeyCode key) { Input.SimulateKeyDown(key); Engine.RunFrames(2); }
+	static void Gui(params string[] labels) { foreach (string l in labels) { GUI.PressButton(l); Engine.Frame(); } }
+
+	// From the preload scene to the main menu with a new profile (and what else is done there), then into the first campaign
+	// mission (Init), ready to play; the loader starts the game 3 s later.
+	static void Mission(Action inMenu = null)
+	{
+		Engine.LoadScene(1);
+		Engine.RunSeconds(1f);
+		ProfileManager.Instance.CreateNewProfile("Misc");
+		inMenu?.Invoke();
+		LevelName.Instance.dlcName = "Campaign";
 		Engine.LoadScene("Init");
 		Engine.RunSeconds(1f);
 	}
 
-	// A built building of the prefab with its crew, on a hub.
+	// A built building of the prefab with two crew, on a built hub.
 	static Building Built(string id)
 	{
 		Building hub = UnityEngine.Object.Instantiate(Scenes.Prefab("HUB_1")).GetComponent<Building>();
@@ -40,8 +69,13 @@ public class MiscJobTests
 		Engine.Frame();
 		b.ActivateBuilding(true);
 		Engine.Frame();
-		System.Console.WriteLine("built " + b.isBuilded + " enabled " + b.isEnabled + " tc " + (TechManager2.Instance.techcenterBuilding == b));
 		return b;
+	}
+
+	static void Open(Building b)
+	{
+		UIManager.Instance.OpenRingMenu(b, b.levels[0].go[0].transform);
+		Engine.RunFrames(20);
 	}
 
 	static void Click(string path) { PointerInput.Click(GameObject.Find(path)); Engine.Frame(); }
@@ -50,18 +84,298 @@ public class MiscJobTests
 	public void TheTechcenterResearchesTheNextTowerOfTheTree()
 	{
 		Mission();
+		TechManager2 tech = TechManager2.Instance;
 		Building center = Built("TECHCENTER");
-		TechManager2.Instance.techcenterBuilding = center;
+		Assert.Same(center, tech.techcenterBuilding);
 		ResourcesManager.Instance.prop.credits = 1000;
-		UIManager.Instance.OpenRingMenu(center, center.levels[0].go[0].transform);
-		Engine.RunFrames(20);
-		System.Console.WriteLine("slots " + TechManager2.Instance.techslots.Count + " start " + LevelManager.Instance.levelProperties.techtreeStartID + " " + LevelName.Instance.level + " u0 " + TechManager2.Instance.techslots[0].isUnlocked);
-		Assert.True(TechManager2.Instance.isResearched("MACHINEGUN_1"));
-		Assert.False(TechManager2.Instance.isUnlocked("LASER_1"));
+		Open(center);
+		Assert.True(tech.isResearched("MACHINEGUN_1") && tech.isUnlocked("ROCKET_1") && !tech.isUnlocked("LASER_1"));
 		Click("Canvas/RingMenuTechcenter/Techtree/BtnROCKET_1");
-		Assert.True(TechManager2.Instance.isResearching);
-		for (int i = 0; i < 40; i++) { Engine.RunSeconds(1f); System.Console.WriteLine(i + " " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + " " + TechManager2.Instance.researchTime); }
-		Assert.True(TechManager2.Instance.isResearched("ROCKET_1"));
-		Assert.True(TechManager2.Instance.isUnlocked("LASER_1"));
+		Assert.Equal(800, ResourcesManager.Instance.prop.credits);
+		Assert.True(tech.isResearching);
+		Assert.Equal("ROCKET_1", tech.currentResearchID);
+		Engine.RunSeconds(19f);
+		Assert.False(tech.isResearched("ROCKET_1"));
+		Engine.RunSeconds(1.5f);
+		Assert.True(tech.isResearched("ROCKET_1") && tech.isUnlocked("LASER_1"));
+		UIResearchWindow window = UIManager.Instance.researchWindow;
+		Assert.True(window.window.gameObject.activeSelf);
+		Assert.Equal("Research complete", window.txt.text);
+	}
+
+	[Fact]
+	public void ResearchWaitsWithoutCrewAndALockedTechIsNotResearched()
+	{
+		Mission();
+		TechManager2 tech = TechManager2.Instance;
+		Building center = Built("TECHCENTER");
+		ResourcesManager.Instance.prop.credits = 1000;
+		Open(center);
+		Click("Canvas/RingMenuTechcenter/Techtree/BtnLASER_1");
+		Assert.False(tech.isResearching);
+		Assert.Equal(1000, ResourcesManager.Instance.prop.credits);
+		Open(center);
+		Click("Canvas/RingMenuTechcenter/Techtree/BtnROCKET_1");
+		center.currentCrewCount = 0;
+		Engine.RunSeconds(30f);
+		Assert.True(tech.isResearching);
+		Assert.Equal(20f, tech.researchTime, 1);
+		center.currentCrewCount = 1;
+		Engine.RunSeconds(21f);
+		Assert.True(tech.isResearched("ROCKET_1"));
+	}
+
+	[Fact]
+	public void TheUplinkResearchReadiesTheTowerSpecialisations()
+	{
+		Mission();
+		Building uplink = Built("UPLINK");
+		UplinkManager manager = UplinkManager.Instance;
+		Assert.True(manager.readyForResearch);
+		Assert.Same(uplink, manager.building);
+		ResourcesManager.Instance.prop.credits = 1500;
+		Open(uplink);
+		Click("Canvas/RingMenuUplink/BtnResearch");
+		Assert.Equal(500, ResourcesManager.Instance.prop.credits);
+		Assert.True(manager.isResearching);
+		Engine.RunSeconds(61f);
+		Assert.True(manager.uplinkReady && !manager.isResearching);
+		Assert.Equal("Unlocked", UIManager.Instance.researchWindow.txt.text);
+	}
+
+	[Fact]
+	public void AnAchievementIsUnlockedShownAndSavedToTheProfile()
+	{
+		Mission();
+		EventManager.instance.Raise(new AchievementEvent("ACH_FIRSTKILL"));
+		Engine.RunSeconds(1f);
+		Profile.Data profile = ProfileManager.Instance.GetCurrentProfile();
+		Assert.Contains(profile.achievementsUnlocked, a => a.ID == "ACH_FIRSTKILL");
+		Assert.DoesNotContain(profile.achievementsLocked, a => a.ID == "ACH_FIRSTKILL");
+		Assert.Equal("FIRST KILL", UIManager.Instance.achievementWindow.txtTitle.text);
+		string file = Directory.GetFiles(Path.Combine(persistent, "Save", "Profiles"), "*", SearchOption.AllDirectories).Single();
+		Assert.Contains("ACH_FIRSTKILL", File.ReadAllText(file));
+	}
+
+	[Fact]
+	public void CountedAchievementsKeepTheirScoreAfterTheMissionButMissionCountsStartAgain()
+	{
+		Mission();
+		EventManager.instance.Raise(new AchievementEvent("ACH_2500KILLS"));
+		EventManager.instance.Raise(new AchievementEvent("ACH_CONSTRUCTOR", true));
+		Engine.RunSeconds(1.5f);
+		EventManager.instance.Raise(new GameOverEvent(false));
+		Engine.Frame();
+		Profile.Data profile = ProfileManager.Instance.GetCurrentProfile();
+		Assert.Empty(profile.achievementsUnlocked);
+		Assert.Equal(1, profile.achievementsLocked.Single(a => a.ID == "ACH_2500KILLS").score);
+		Profile.AchievementProfile constructor = profile.achievementsLocked.Single(a => a.ID == "ACH_CONSTRUCTOR");
+		Assert.Equal(0, constructor.score + constructor.tempScore);
+		string file = Directory.GetFiles(Path.Combine(persistent, "Save", "Profiles"), "*", SearchOption.AllDirectories).Single();
+		Assert.Matches("\"ACH_2500KILLS\",\\s*\"score\": 1", File.ReadAllText(file));
+	}
+
+	static float Mixer(string name) { AudioManager.Instance.masterMixer.GetFloat(name, out float v); return v; }
+
+	[Fact]
+	public void TheMixerTakesTheOptionVolumesAndDucksTheSoundWhilePaused()
+	{
+		Mission(() =>
+		{
+			OptionsManager.Options options = OptionsManager.Instance.options;
+			(options.masterVolume, options.musicVolume, options.soundFXVolume, options.voiceVolume, options.uiVolume) = (-3f, -9f, -12f, -4f, -5f);
+		});
+		Assert.Equal(new[] { -3f, -9f, -12f, -5f, -4f, -4f }, new[] { "MasterVolume", "MusicVolume", "SFXVolume", "UIVolume", "VoiceVolume", "SystemVoiceVolume" }.Select(Mixer));
+		Click("Canvas/TimeControl/btnPause");
+		Engine.RunFrames(70);
+		Assert.Equal(-60f, Mixer("SFXVolume"));
+		Click("Canvas/TimeControl/btnPlay");
+		Assert.Equal(-12f, Mixer("SFXVolume"));
+	}
+
+	[Fact]
+	public void TheMusicStartsWithTheMissionAndFadesOutAfterGameOver()
+	{
+		Mission();
+		var music = UnityEngine.Object.FindObjectOfType<AudioMusicStreamer>();
+		Assert.Equal(-1, music.currentTrack);
+		Engine.RunSeconds(3f); // the loader starts the game
+		Assert.Equal(0, music.currentTrack);
+		Assert.Equal(1f, music.musicSource.volume);
+		Input.SimulateKeyDown(KeyCode.Period);
+		Engine.RunFrames(3);
+		Assert.Equal(1, music.currentTrack);
+		EventManager.instance.Raise(new GameOverEvent(true));
+		Engine.RunSeconds(2.9f);
+		Assert.Equal(1f, music.musicSource.volume);
+		Engine.RunSeconds(1.2f);
+		Assert.Equal(0f, music.musicSource.volume);
+	}
+
+	[Fact]
+	public void TheWindGetsLouderAsTheCameraZoomsOutOnceLanded()
+	{
+		Mission();
+		var wind = UnityEngine.Object.FindObjectOfType<AudioAmbientVolume>();
+		EventManager.instance.Raise(new LanderLandedEvent());
+		Transform cam = wind.cameraPos;
+		cam.localPosition = new Vector3(0f, 60f, 0f);
+		Engine.Frame();
+		Assert.Equal(0.3f, wind.ambientSource.volume, 3);
+		cam.localPosition = new Vector3(0f, 40f, 0f);
+		Engine.Frame();
+		Assert.Equal(1f / 6f - 0.2f, wind.ambientSource.volume, 3);
+		EventManager.instance.Raise(new ChangeAmbientClipEvent(ChangeAmbientClipEvent.Type.room));
+		Assert.Equal("StorageRoom", wind.ambientSource.clip.name);
+		Assert.True(wind.ambientSource.isPlaying);
+	}
+
+	[Fact]
+	public void AnalyticsReportTheMissionStartItsEndAndTheQuitAndSendNothing()
+	{
+		Mission();
+		var sent = UnityEngine.Analytics.Analytics.sent;
+		var hits = Strobotnik.GUA.Analytics.gua.sentHits;
+		Assert.DoesNotContain(sent, e => e.Key == "StartApplication"); // the location lookup gets no answer here
+		Engine.RunSeconds(3f);
+		var start = sent.Single(e => e.Key == "StartGame").Value;
+		Assert.Equal(("Campaign", "01", 0, "English"), (start["dlc"], start["level"], start["playCount"], start["language"]));
+		Assert.Contains(hits, h => (string)h["eventCategory"] == "StartGame" && (string)h["eventLabel"] == "01");
+		EventManager.instance.Raise(new GameOverEvent(false));
+		var over = sent.Single(e => e.Key == "GameOver").Value;
+		Assert.Equal((true, "100%"), (over["victory"], over["landerHealth"]));
+		Assert.Contains(hits, h => (string)h["eventCategory"] == "Victory" && (string)h["eventAction"] == "Level");
+		Application.Quit();
+		Assert.Equal(1, sent.Single(e => e.Key == "ExitApplication").Value["progress"]);
+		Assert.Equal("Quit", hits.Last()["screenName"]);
+	}
+
+	[Fact]
+	public void F6ReloadsTheLevel()
+	{
+		Mission();
+		int restarts = 0;
+		EventManager.EventDelegate<OnGameRestartEvent> restart = e => restarts++;
+		EventManager.instance.AddListener(restart);
+		Input.SimulateKeyDown(KeyCode.F6);
+		Engine.RunFrames(4);
+		EventManager.instance.RemoveListener(restart);
+		Assert.Equal(1, restarts);
+		Assert.Equal("XX_loadingScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void ASavegamePlacesItsBuildingsAndSetsResourcesAndWaves()
+	{
+		Mission();
+		string file = Path.Combine(persistent, "test.mrsave");
+		File.WriteAllText(file, @"{""level"":""01"",""savepointTime"":10,
+			""buildings"":[{""ID"":""HUB_1"",""position"":{""x"":10,""y"":0,""z"":10},""crewCount"":0},{""ID"":""TECHCENTER"",""position"":{""x"":16,""y"":0,""z"":10},""crewCount"":2}],
+			""resources"":{""usedEnergyNodes"":1,""mass"":1234,""massProduction"":5,""crewPool"":8,""crewAvailable"":6,""crewInAction"":2},
+			""wave"":{""spawnersCurrentGroup"":[1,0]}}");
+		var save = UnityEngine.Object.FindObjectOfType<SaveManager>();
+		int ready = 0;
+		EventManager.EventDelegate<OnGameIsReady> onReady = e => ready++;
+		EventManager.instance.AddListener(onReady);
+		save.LoadLevel(file);
+		Engine.RunFrames(5);
+		EventManager.instance.RemoveListener(onReady);
+		Assert.True(save.savepointLoaded);
+		Assert.Equal(1, ready);
+		Building[] placed = BuildManager.Instance.buildingsContainer.GetComponentsInChildren<Building>();
+		Assert.Equal(new[] { "HUB_1", "TECHCENTER" }, placed.Select(b => b.dataID[0]));
+		Assert.Equal(new Vector3(16f, 0f, 10f), placed[1].transform.position);
+		Assert.True(placed[0].isHub && placed[1].isBuilded && placed[1].currentCrewCount == 2);
+		Assert.Same(placed[1], TechManager2.Instance.techcenterBuilding);
+		ResourcesManager.Properties r = ResourcesManager.Instance.prop;
+		Assert.Equal((1234, 5, 8, 6, 2), (r.credits, r.creditsProduction, r.crewPool, r.crewAvailable, r.crewInAction));
+		Assert.Equal(1, WaveManager.Instance.waves.spawners[0].currentGroup);
+		Assert.Equal(50, WaveManager.Instance.waves.spawners[0].groups[1].enemySlots[0].timeDelay);
+	}
+
+	[Fact]
+	public void TheDevModeSwitchTurnsOnTheDeveloperToolsAndTheDlcWindowStartsALevel()
+	{
+		Engine.LoadScene(1);
+		Engine.RunSeconds(1f);
+		Press(KeyCode.F11);
+		Press(KeyCode.F12);
+		Gui("Campaign", "1", "Play");
+		Assert.False(DebugManager.isDebugModeEnabled);
+		Assert.Equal("01_main", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		CommandLineReader.DevMode = true; // started with -devmode
+		Engine.LoadScene(1);
+		Engine.RunSeconds(1f);
+		Press(KeyCode.F11);
+		Assert.True(DebugManager.isDebugModeEnabled);
+		Press(KeyCode.F12);
+		int level = UnityEngine.Object.FindObjectOfType<DLCManager>().dlcs.Single(d => d.id == "Campaign").levels.FindIndex(l => l.id == "02");
+		Gui("Campaign", level.ToString(), "Play");
+		Engine.RunFrames(3);
+		Assert.Equal("02", LevelName.Instance.level);
+		Assert.Equal("XX_loadingScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void TheModWindowListsTheModsAndRestartsTheGameToLoadOne()
+	{
+		string data = StreamingCopy();
+		Directory.CreateDirectory(Path.Combine(data, "Mods", "Hardcore"));
+		File.WriteAllText(Path.Combine(data, "Mods", "Hardcore", "info.txt"), "double health");
+		CommandLineReader.DevMode = true;
+		Engine.LoadScene(1);
+		Engine.RunSeconds(1f);
+		int restarts = 0;
+		EventManager.EventDelegate<OnGameRestartEvent> restart = e => restarts++;
+		EventManager.instance.AddListener(restart);
+		Press(KeyCode.F11);
+		Gui("Mods", "Hardcore", "Load Mod", "Do it");
+		Engine.RunFrames(3);
+		EventManager.instance.RemoveListener(restart);
+		Assert.Equal(1, restarts);
+		Assert.Equal("XX_loadingScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void TheMainDataDownloadReplacesTheGameDataFromTheConfiguredAddress()
+	{
+		string data = StreamingCopy(), server = Path.Combine(persistent, "server");
+		foreach (string d in Directory.GetDirectories(Path.Combine(data, "Main", "data")))
+		{
+			string to = Path.Combine(server, Path.GetFileName(d));
+			Directory.CreateDirectory(to);
+			foreach (string f in Directory.GetFiles(d)) File.WriteAllText(Path.Combine(to, Path.GetFileName(f)), File.ReadAllText(f).Replace("\"HUB_1\": {\"_BuildCosts\":150", "\"HUB_1\": {\"_BuildCosts\":999"));
+		}
+		using (var zip = new Ionic.Zip.ZipFile()) // the answer as UPLOAD sends it: the data folders zipped, in base64
+		{
+			foreach (string d in Directory.GetDirectories(server)) zip.AddDirectory(d, Path.GetFileName(d));
+			var bytes = new MemoryStream();
+			zip.Save(bytes);
+			File.WriteAllText(Path.Combine(server, "answer"), Convert.ToBase64String(bytes.ToArray()));
+		}
+		CommandLineReader.DevMode = true;
+		Engine.LoadScene(1);
+		Engine.RunSeconds(1f);
+		Assert.Equal(150f, DBSystemManager.Instance.ReturnFloatValue("DBGlobal", "HUB_1", "_BuildCosts"));
+		DebugManager.Instance.enableDataUploading = true; // a build with data uploading
+		UnityEngine.Object.FindObjectOfType<MainDataUploaderDownloader>().serverDownloadUrl = "file://" + Path.Combine(server, "answer");
+		Press(KeyCode.F11);
+		Gui("Data U/D", "DOWNLOAD");
+		Engine.RunFrames(2);
+		Assert.Equal(999f, DBSystemManager.Instance.ReturnFloatValue("DBGlobal", "HUB_1", "_BuildCosts"));
+		Assert.Contains("\"_BuildCosts\":999", File.ReadAllText(Path.Combine(data, "Main", "data", "03_Challenging", "DBGlobal.json")));
+	}
+
+	[Fact]
+	public void TheWaveEditorAddsAGroupAndSavesTheLevelsWaves()
+	{
+		string data = StreamingCopy();
+		CommandLineReader.DevMode = true;
+		Mission();
+		Press(KeyCode.F11);
+		Gui("Wave Editor", "Add group", "SAVE");
+		string waves = File.ReadAllText(Path.Combine(data, "DLC", "Campaign", "Levels", "01", "waves", "main.json"));
+		var saved = Newtonsoft.Json.Linq.JObject.Parse(waves);
+		Assert.Equal(new[] { 4, 2 }, saved["spawners"].Select(s => s["groups"].Count()));
 	}
 }

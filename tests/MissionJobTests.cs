@@ -1,14 +1,18 @@
-// Jobs 8 (camera), 9 (placing a building), 10 (construction and power), 12 (economy) and 13 (crew) on the mission scene,
-// started as the loading scene starts a mission (OnStartGameEvent) and driven by keys, clicks and events.
+// Jobs 8 (camera), 9 (placing a building), 10 (construction and power), 12 (economy) and 13 (crew) in a mission: the level
+// scene Init loads the mission scene, the environment and the grid, then starts the game; the player's keys and clicks drive it.
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class MissionJobTests : IDisposable
 {
 	int landed;
+	readonly System.Collections.Generic.List<EnableBuildingEvent> enabled = new System.Collections.Generic.List<EnableBuildingEvent>();
 	readonly EventManager.EventDelegate<LanderLandedEvent> onLanded;
+	readonly EventManager.EventDelegate<EnableBuildingEvent> onEnabled;
 
 	public MissionJobTests()
 	{
@@ -16,33 +20,211 @@ public class MissionJobTests : IDisposable
 		Engine.Reset();
 		Scenes.Register();
 		_ = DBSystemManager.Instance;
-		Engine.LoadScene("02_missionScene");
-		Engine.Frame();
+		Engine.LoadScene("Init");
+		LevelName.Instance.dlcName = "Campaign"; // the first campaign level, as the campaign map chose it
 		this.onLanded = e => this.landed++;
+		this.onEnabled = e => this.enabled.Add(e);
 		EventManager.instance.AddListener(this.onLanded);
+		EventManager.instance.AddListener(this.onEnabled);
 	}
 
 	public void Dispose()
 	{
 		EventManager.instance.RemoveListener(this.onLanded);
+		EventManager.instance.RemoveListener(this.onEnabled);
 		Time.timeScale = 1f;
 	}
 
-	static void StartMission()
+	// The level gets ready, the game starts 3 s later and the camera flies in for 7 s.
+	static void Started() { Engine.RunSeconds(11f); }
+
+	static BuildManager Build { get { return BuildManager.Instance; } }
+	static int Credits { get { return ResourcesManager.Instance.prop.credits; } }
+	static Building Lander { get { return Build.landerBuildingInfo.building; } }
+
+	static void Point(Vector3 at) { Input.SimulateMouse(Camera.main.WorldToScreenPoint(at)); }
+	static void Click() { Input.SimulateMouse(Input.mousePosition, 0); Engine.RunFrames(3); }
+
+	// Selects a building by its hotkey with the pointer over a place, lets the ghost follow, then clicks there.
+	static Building Place(KeyCode key, Vector3 at)
 	{
-		EventManager.instance.Raise(new OnStartGameEvent());
-		Engine.RunSeconds(6f);
+		Point(at);
+		Input.SimulateKeyDown(key);
+		Engine.RunFrames(6);
+		Click();
+		return Build.buildedBuildings.Last().building;
+	}
+
+	// A built hub at (20, 0, 8) near the resource field at (30, 10); build mode ends by the next selection.
+	static Hub BuiltHub()
+	{
+		Hub hub = Place(KeyCode.H, new Vector3(21f, 0f, 9f)).GetComponent<Hub>();
+		Engine.RunSeconds(5.5f);
+		return hub;
+	}
+
+	// The crew tool (F) with the pointer over the building: a crew member leaves the lander for it.
+	static void SendCrewTo(Building building)
+	{
+		Input.SimulateKeyDown(KeyCode.F);
+		Engine.RunFrames(3);
+		Point(building.prop.centerObject.transform.position + Vector3.up);
+		Click();
 	}
 
 	[Fact]
-	public void TheCameraFliesInOverTheLandedLanderThenPansRotatesZoomsAndResets()
+	public void TheCameraFliesInOverTheLandedLanderThenRotatesPansZoomsResetsAndShakes()
 	{
+		Input.SimulateMouse(new Vector3(960f, 540f)); // the pointer in the middle: no edge panning
+		Started();
 		CameraNavigation nav = CameraNavigation.Instance;
-		StartMission();
 		Assert.Equal(1, this.landed);
 		Assert.True(nav.ready);
 		Assert.Equal(LevelManager.Instance.landingPoint.position, nav.animationOverride.transform.position);
-		Assert.True(BuildManager.Instance.prop.mainBldReady);
-		Assert.True(BuildManager.Instance.landerBuildingInfo.building.isBuilded);
+		Assert.True(Lander.isBuilded && Build.prop.mainBldReady);
+
+		Input.SimulateKeyDown(KeyCode.E);
+		Engine.RunSeconds(1f);
+		Assert.Equal(315f, nav.target.transform.localEulerAngles.y, 1);
+		Input.SimulateKeyDown(KeyCode.W);
+		Engine.RunFrames(2);
+		Assert.True(nav.target.transform.localPosition.magnitude > 0.5f);
+		Input.SimulateAxis("Mouse ScrollWheel", -0.2f);
+		Engine.RunSeconds(2f);
+		Assert.Equal(40f, nav.mainCam.fieldOfView, 0);
+
+		Input.SimulateKeyDown(KeyCode.C);
+		Engine.RunSeconds(1f);
+		Assert.Equal(Vector3.zero, nav.target.transform.localPosition);
+		Assert.Equal(0f, nav.target.transform.localEulerAngles.y, 1);
+		Assert.Equal(30f, nav.mainCam.fieldOfView, 0);
+
+		Transform shake = nav.mainCam.transform.parent;
+		Vector3 rest = shake.position;
+		EventManager.instance.Raise(new CameraShakeEvent(1f, 1f));
+		Engine.RunSeconds(0.5f);
+		Assert.NotEqual(rest, shake.position);
+		Engine.RunSeconds(1f);
+		Assert.Equal(rest, shake.position);
+	}
+
+	[Fact]
+	public void AHotkeyGivesAGhostThatFollowsThePointerOverTheGridAndAClickBuildsItForItsCost()
+	{
+		Started();
+		Point(new Vector3(21f, 0f, 9f));
+		Input.SimulateKeyDown(KeyCode.H);
+		Engine.RunFrames(6);
+		GameObject ghost = Build.cursor;
+		Assert.True(Build.buildMode);
+		Assert.True(Vector3.Distance(ghost.transform.position, new Vector3(20f, 0f, 8f)) < 1.5f);
+		Assert.True(ghost.GetComponentInChildren<GridProjectionSystem>().projectionOK);
+		Point(new Vector3(-10f, 0f, -10f));
+		Engine.RunFrames(6);
+		Assert.True(Vector3.Distance(ghost.transform.position, new Vector3(-11f, 0f, -11f)) < 1.5f);
+
+		Click();
+		Building hub = Build.buildedBuildings.Last().building;
+		Assert.True(hub.isHub && hub.isBuilding);
+		Assert.Equal(1500 - 150, Credits);
+		Assert.Equal(1, Build.buildedHubCount);
+	}
+
+	[Fact]
+	public void AGhostOverTheLanderOrOutsideAHubsGridBuildsNothing()
+	{
+		Started();
+		Point(Vector3.zero);
+		Input.SimulateKeyDown(KeyCode.H);
+		Engine.RunFrames(6);
+		Assert.False(Build.cursor.GetComponentInChildren<GridProjectionSystem>().projectionOK);
+		Click();
+		Assert.Equal(0, Build.buildedHubCount);
+
+		Point(new Vector3(-20f, 0f, -20f));
+		Input.SimulateKeyDown(KeyCode.Alpha1);
+		Engine.RunFrames(6);
+		Assert.Equal("MACHINEGUN_1", Build.currentLinkID);
+		Assert.False(Build.cursor.GetComponentInChildren<GridProjectionSystem>().projectionOK);
+		Click();
+		Assert.Single(Build.buildedBuildings);
+		Assert.Equal(1500, Credits);
+	}
+
+	[Fact]
+	public void AHubRisesOverItsBuildTimeThenPowersATurretBuiltFromItsRingMenuOverACable()
+	{
+		Started();
+		Building hub = Place(KeyCode.H, new Vector3(21f, 0f, 9f));
+		Engine.RunFrames(30);
+		Assert.True(hub.isBuilding && !hub.isBuilded);
+		Assert.True(hub.levels[0].go[0].transform.position.y < -0.5f);
+		Assert.NotNull(GameObject.Find("construction site_HUB_1"));
+		Engine.RunSeconds(5f);
+		Assert.True(hub.isBuilded);
+		Assert.Contains(this.enabled, e => e.id == hub.instanceIDINT);
+		Assert.Equal(120, hub.GetComponent<Hub>().localEnergy);
+		Assert.Contains("2</color>", UnityEngine.Object.FindObjectOfType<UIEnergyHUD>().textEnergy.text);
+
+		Input.SimulateKeyDown(KeyCode.F); // the crew tool ends the build mode; pressed again it closes
+		Engine.RunFrames(3);
+		Input.SimulateKeyDown(KeyCode.F);
+		Engine.RunFrames(3);
+		Assert.False(Build.buildMode);
+		UIManager.Instance.OpenRingMenu(hub, hub.transform); // the player clicked the hub
+		Engine.RunSeconds(1.1f); // the credits tick refreshes the construction buttons
+		Point(new Vector3(29f, 0f, 15f));
+		PointerInput.Click(GameObject.Find("Canvas/RingMenuHub/BtnMACHINEGUN_1"));
+		Engine.RunFrames(6);
+		Assert.Equal("MACHINEGUN_1", Build.currentLinkID);
+		Click();
+		Building gun = Build.buildedBuildings.Last().building;
+		Assert.Equal(1500 - 150 - 200, Credits);
+		Engine.RunSeconds(7.5f);
+		Assert.True(gun.isBuilded);
+		Assert.Same(hub.GetComponent<Hub>(), gun.connectedHub);
+		Assert.Equal(80, hub.GetComponent<Hub>().localEnergy);
+		Assert.Equal(1.0, gun.cableGeneratorInstance.GetComponent<Dreamteck.Splines.TubeGenerator>().clipTo, 1);
+		Assert.False(gun.isEnabled); // it waits for its crew
+	}
+
+	[Fact]
+	public void CrewSentFromTheLanderWalksToTheTurretAndEnablesIt()
+	{
+		Started();
+		BuiltHub();
+		Building gun = Place(KeyCode.Alpha1, new Vector3(29f, 0f, 15f));
+		Engine.RunSeconds(6.5f);
+		int crew = Lander.currentCrewCount;
+
+		SendCrewTo(gun);
+		Assert.Equal(crew - 1, Lander.currentCrewCount);
+		Assert.True(gun.crewIncoming);
+		CrewMemberFSM walker = GameObject.FindGameObjectsWithTag("crew").Single().GetComponent<CrewMemberFSM>();
+		Assert.Equal(CrewMemberFSM.CrewStates.MoveToBuilding, walker.currentState);
+		Engine.RunSeconds(10f);
+		Assert.Equal(1, gun.currentCrewCount);
+		Assert.True(gun.isEnabled);
+		Assert.Contains(this.enabled, e => e.id == gun.instanceIDINT);
+		Assert.False(walker.gameObject.activeSelf); // back in its pool
+	}
+
+	[Fact]
+	public void AnExtractorOnAResourceFieldAddsItsMassToTheCreditTick()
+	{
+		Started();
+		Assert.Equal(1500, Credits);
+		BuiltHub();
+		Building extractor = Place(KeyCode.M, new Vector3(30f, 0f, 10f));
+		Assert.True(extractor.isExtractor);
+		Assert.Equal(new Vector3(28f, 0f, 8f), extractor.transform.position);
+		Engine.RunSeconds(8.5f);
+		SendCrewTo(extractor);
+		Engine.RunSeconds(12f);
+		Assert.True(extractor.isEnabled);
+		Assert.Equal(5, ResourcesManager.Instance.prop.creditsProduction);
+		int before = Credits;
+		Engine.RunSeconds(2f);
+		Assert.Equal(before + 10, Credits);
 	}
 }

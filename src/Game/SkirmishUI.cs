@@ -175,11 +175,13 @@ public class SkirmishUI : MonoBehaviour {
         for (int d = 0; d < dlcs.Count; d++) {
             if (Directory.Exists(Path.Combine(dlcs[d].path, "Levels"))) {
                 string[] mapDirectories = Directory.GetDirectories(Path.Combine(dlcs[d].path, "Levels"));
+                Array.Sort(mapDirectories);
                 for (int m = 0; m < mapDirectories.Length; m++) {
                     dlcs[d].levels.Add(new DLC.DLCLevelInfo(Path.GetFileName(mapDirectories[m]), mapDirectories[m]));
                 }
             } else if (Directory.Exists(Path.Combine(dlcs[d].path, "Maps"))) {
                 string[] mapDirectories = Directory.GetDirectories(Path.Combine(dlcs[d].path, "Maps"));
+                Array.Sort(mapDirectories);
                 for (int m = 0; m < mapDirectories.Length; m++) {
                     dlcs[d].levels.Add(new DLC.DLCLevelInfo(Path.GetFileName(mapDirectories[m]), mapDirectories[m]));
                 }

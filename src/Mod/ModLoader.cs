@@ -58,6 +58,7 @@ public class ModLoader : MonoBehaviour
         {
             if (GUI.Button(new Rect(0, Screen.height - 50, 100, 50), "Mods"))
             {
+                EnableModLoader();
                 isOpen = true;
             }
         }

@@ -2,13 +2,13 @@
 // Volumetric Light, MK Glow, FOW volume, DFVolumetricTextFx, The Vegetation Engine. Components that hold their settings.
 using UnityEngine;
 
-public class AmplifyColorBase : MonoBehaviour { public float BlendAmount; public Texture LutTexture; public float Exposure = 1f; }
+public class AmplifyColorBase : MonoBehaviour { }
 public class VolumetricLightRenderer : MonoBehaviour { }
 public class FOWVolume : MonoBehaviour { }
 
 namespace AmplifyBloom
 {
-	public class AmplifyBloomBase : MonoBehaviour { public float OverallIntensity = 1f; public float OverallThreshold; }
+	public class AmplifyBloomBase : MonoBehaviour { }
 }
 
 namespace MK.Glow.Legacy

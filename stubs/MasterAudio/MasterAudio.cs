@@ -43,8 +43,6 @@ namespace DarkTonic.MasterAudio
 		}
 
 		public static float GetGroupVolume(string sType) { float v; return groupVolumes.TryGetValue(sType, out v) ? v : 1f; }
-		public static bool IsBusPaused(string busName) { return pausedBuses.Contains(busName); }
-		public static AudioMixerGroup GetBusMixerGroup(string busName) { AudioMixerGroup g; busMixerGroups.TryGetValue(busName, out g); return g; }
 
 		// Plays the group on an idle variation (a new one when all are busy); no group name plays nothing.
 		static PlaySoundResult Play(string sType, float volume, Transform source, Vector3? position, bool follow)

@@ -52,7 +52,6 @@ namespace PathologicalGames
 
 		public void Despawn(Transform instance) { this.Despawn(instance, 0f, null); }
 		public void Despawn(Transform instance, float seconds) { this.Despawn(instance, seconds, null); }
-		public void Despawn(Transform instance, Transform parent) { this.Despawn(instance, 0f, parent); }
 
 		// Sends OnDespawned(pool) and deactivates the instance (after the delay if one is given).
 		public void Despawn(Transform instance, float seconds, Transform parent)

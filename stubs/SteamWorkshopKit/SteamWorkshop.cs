@@ -19,10 +19,7 @@ namespace TorsaNex.Steam
 		public WorkshopItem Item;
 	}
 
-	public class WorkshopItemUpdateEventArgs
-	{
-		public WorkshopItemUpdate Item;
-	}
+	public class WorkshopItemUpdateEventArgs { }
 
 	public class SteamWorkshopMain
 	{

@@ -86,6 +86,7 @@ public class UIManager : MonoBehaviour
 	public bool isHelpbookOpen;
 	public bool FPSMode;
 	public bool endScreenVisible;
+	public UIEndscreen2 endscreen;
 
 	[Header("Colours")]
 	public Color globalActiveColor = new Color(0.627451f, 1f, 0.92156863f, 1f);
@@ -374,5 +375,7 @@ public class UIManager : MonoBehaviour
 	void GameOver(GameOverEvent _event)
 	{
 		this.endScreenVisible = true;
+		this.endscreen.victory = !_event.defeat;
+		this.endscreen.Reset();
 	}
 }

@@ -65,11 +65,18 @@ public class AchievementManager : MonoBehaviour
     {
         EventManager.instance.AddListener<AchievementEvent>(OnAchievement);
         EventManager.instance.AddListener<OnGameIsReady>(Setup);
+        EventManager.instance.AddListener<GameOverEvent>(GameOver);
     }
     public void OnDisable()
     {
         EventManager.instance.RemoveListener<AchievementEvent>(OnAchievement);
         EventManager.instance.RemoveListener<OnGameIsReady>(Setup);
+        EventManager.instance.RemoveListener<GameOverEvent>(GameOver);
+    }
+
+    void GameOver(GameOverEvent _event)
+    {
+        EndAchievementManager();
     }
 
     IEnumerator UnlockAll()

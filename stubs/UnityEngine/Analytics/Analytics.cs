@@ -7,7 +7,7 @@ namespace UnityEngine.Analytics
 
 	public static class Analytics
 	{
-		internal static readonly List<KeyValuePair<string, IDictionary<string, object>>> sent = new List<KeyValuePair<string, IDictionary<string, object>>>();
+		public static readonly List<KeyValuePair<string, IDictionary<string, object>>> sent = new List<KeyValuePair<string, IDictionary<string, object>>>();
 
 		static Analytics() { Engine.OnReset += sent.Clear; }
 		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)

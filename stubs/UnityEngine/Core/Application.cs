@@ -37,7 +37,6 @@ namespace UnityEngine
 			}
 		}
 		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 		public static void Quit()
@@ -50,12 +49,8 @@ namespace UnityEngine
 
 		public static bool CanStreamedLevelBeLoaded(string levelName) { return Engine.HasScene(levelName); }
 		public static void LoadLevel(int index) { SceneManagement.SceneManager.LoadScene(index); }
-		public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
 		public static AsyncOperation LoadLevelAsync(int index) { return SceneManagement.SceneManager.LoadSceneAsync(index); }
 		public static AsyncOperation LoadLevelAsync(string name) { return SceneManagement.SceneManager.LoadSceneAsync(name); }
-		public static AsyncOperation LoadLevelAdditiveAsync(int index) { return SceneManagement.SceneManager.LoadSceneAsync(index, SceneManagement.LoadSceneMode.Additive); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return SceneManagement.SceneManager.LoadSceneAsync(name, SceneManagement.LoadSceneMode.Additive); }
-		public static int loadedLevel { get { return SceneManagement.SceneManager.GetActiveScene().buildIndex; } }
-		public static string loadedLevelName { get { return SceneManagement.SceneManager.GetActiveScene().name; } }
 	}
 }

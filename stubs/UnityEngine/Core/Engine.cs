@@ -13,7 +13,7 @@ namespace UnityEngine
 	public static class Engine
 	{
 		class SceneInfo { public string name; public int index = -1; public Action build; }
-		internal class Delayed { public string method; public float at, repeat; }
+		internal class Delayed { public string method; public float at; }
 
 		static readonly List<SceneInfo> registered = new List<SceneInfo>();
 		static readonly Dictionary<int, SceneInfo> loaded = new Dictionary<int, SceneInfo>();
@@ -252,7 +252,7 @@ namespace UnityEngine
 				foreach (Delayed d in mb.invokes.ToArray())
 				{
 					if (mb.destroyed || d.at > Time.time || !mb.invokes.Contains(d)) continue;
-					if (d.repeat > 0f) d.at += d.repeat; else mb.invokes.Remove(d);
+					mb.invokes.Remove(d);
 					Call(mb, d.method);
 				}
 		}
@@ -322,7 +322,6 @@ namespace UnityEngine
 		internal static bool HasScene(string name) { return registered.Any(x => x.name == name); }
 		internal static string SceneName(int h) { return loaded.TryGetValue(h, out SceneInfo s) ? s.name : null; }
 		internal static int SceneIndex(int h) { return loaded.TryGetValue(h, out SceneInfo s) ? s.index : -1; }
-		internal static bool SceneLoaded(int h) { return loaded.ContainsKey(h); }
 		internal static AsyncOperation RequestLoad(object scene, LoadSceneMode mode, bool async)
 		{
 			if (scene == null) return null;

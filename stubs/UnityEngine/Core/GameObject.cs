@@ -31,11 +31,8 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
-		public Scene scene { get { return this.sceneOf; } }
 		public bool activeSelf { get { return this.selfActive; } }
 		public bool activeInHierarchy { get { return this.selfActive && (this.tf.parent == null || this.tf.parent.gameObject.activeInHierarchy); } }
-		public bool CompareTag(string tag) { return this.tag == tag; }
 		public void SetActive(bool value)
 		{
 			if (this.selfActive == value) return;
@@ -51,8 +48,7 @@ namespace UnityEngine
 			var c = (Component)Activator.CreateInstance(componentType, true);
 			this.Attach(c);
 			foreach (var r in componentType.GetCustomAttributes(typeof(RequireComponent), true).Cast<RequireComponent>())
-				foreach (Type t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (t != null && this.GetComponent(t) == null) this.AddComponent(t);
+				if (r.m_Type0 != null && this.GetComponent(r.m_Type0) == null) this.AddComponent(r.m_Type0);
 			Engine.Added(c);
 			return c;
 		}
@@ -62,9 +58,7 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return this.Live.FirstOrDefault(type.IsInstanceOfType); }
 		public T GetComponent<T>() { return this.Live.OfType<T>().FirstOrDefault(); }
 		public Component GetComponent(string type) { return this.Live.FirstOrDefault(c => c.GetType().Name == type); }
-		public Component[] GetComponents(Type type) { return this.Live.Where(type.IsInstanceOfType).ToArray(); }
 		public T[] GetComponents<T>() { return this.Live.OfType<T>().ToArray(); }
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(this.Live.OfType<T>()); }
 
 		internal IEnumerable<GameObject> Descendants(bool includeInactive)
 		{
@@ -77,31 +71,18 @@ namespace UnityEngine
 		{
 			for (Transform t = this.tf; t != null; t = t.parent) yield return t.gameObject;
 		}
-		public Component GetComponentInChildren(Type type, bool includeInactive = false) { return this.GetComponentsInChildren(type, includeInactive).FirstOrDefault(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return this.GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
 		public T GetComponentInChildren<T>() { return this.GetComponentInChildren<T>(false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return this.Descendants(includeInactive).SelectMany(g => g.Live).Where(type.IsInstanceOfType).ToArray(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return this.Descendants(includeInactive).SelectMany(g => g.Live).OfType<T>().ToArray(); }
 		public T[] GetComponentsInChildren<T>() { return this.GetComponentsInChildren<T>(false); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(this.GetComponentsInChildren<T>(includeInactive)); }
-		public void GetComponentsInChildren<T>(List<T> results) { this.GetComponentsInChildren(false, results); }
-		public Component GetComponentInParent(Type type) { return this.GetComponentsInParent(type).FirstOrDefault(); }
 		public T GetComponentInParent<T>() { return this.GetComponentsInParent<T>().FirstOrDefault(); }
-		public Component[] GetComponentsInParent(Type type, bool includeInactive = false) { return this.Ancestors().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.Live).Where(type.IsInstanceOfType).ToArray(); }
 		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return this.Ancestors().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.Live).OfType<T>().ToArray(); }
 
 		public void SendMessage(string methodName) { this.SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { this.SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { this.SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { Engine.Send(new[] { this }, methodName, value, options); }
-		public void BroadcastMessage(string methodName) { this.BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { this.BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { this.BroadcastMessage(methodName, null, options); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { Engine.Send(this.Descendants(false), methodName, parameter, options); }
-		public void SendMessageUpwards(string methodName) { this.SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value) { this.SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { this.SendMessageUpwards(methodName, null, options); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { Engine.Send(this.Ancestors(), methodName, value, options); }
 
 		public static GameObject Find(string name) { return Engine.Find(name); }
 		public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }

@@ -11,8 +11,6 @@ namespace UnityEngine
 		internal readonly List<Coroutine> routines = new List<Coroutine>();
 		internal readonly List<Engine.Delayed> invokes = new List<Engine.Delayed>();
 
-		public bool useGUILayout { get; set; } = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartRoutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return this.StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value)
@@ -23,17 +21,9 @@ namespace UnityEngine
 		}
 		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in this.routines) if (c.stack.Count > 0 && c.stack[0] == routine) c.done = true; }
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopCoroutine(string methodName) { foreach (Coroutine c in this.routines) if (c.method == methodName) c.done = true; }
 		public void StopAllCoroutines() { foreach (Coroutine c in this.routines) c.done = true; }
 
-		public void Invoke(string methodName, float time) { this.invokes.Add(new Engine.Delayed { method = methodName, at = Time.time + time, repeat = -1f }); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { this.invokes.Add(new Engine.Delayed { method = methodName, at = Time.time + time, repeat = repeatRate }); }
-		public void CancelInvoke() { this.invokes.Clear(); }
-		public void CancelInvoke(string methodName) { this.invokes.RemoveAll(d => d.method == methodName); }
-		public bool IsInvoking() { return this.invokes.Count > 0; }
-		public bool IsInvoking(string methodName) { return this.invokes.Exists(d => d.method == methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
+		public void Invoke(string methodName, float time) { this.invokes.Add(new Engine.Delayed { method = methodName, at = Time.time + time }); }
 	}
 
 	public class ScriptableObject : Object

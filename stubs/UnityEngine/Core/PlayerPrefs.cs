@@ -22,7 +22,7 @@ namespace UnityEngine
 					foreach (string[] p in File.ReadAllLines(FilePath).Select(l => l.Split('\t')).Where(p => p.Length == 3))
 					{
 						string v = Uri.UnescapeDataString(p[2]);
-						prefs[Uri.UnescapeDataString(p[1])] = p[0] == "i" ? int.Parse(v, CultureInfo.InvariantCulture) : p[0] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+						prefs[Uri.UnescapeDataString(p[1])] = p[0] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
 					}
 				return prefs;
 			}
@@ -30,18 +30,13 @@ namespace UnityEngine
 		static void Set(string key, object value) { Prefs[key] = value; Save(); }
 		static T Get<T>(string key, T defaultValue) { return Prefs.TryGetValue(key, out object v) && v is T t ? t : defaultValue; }
 
-		public static void SetInt(string key, int value) { Set(key, value); }
 		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
-		public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
 		public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
 		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
-		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { Prefs.Remove(key); Save(); }
-		public static void DeleteAll() { Prefs.Clear(); Save(); }
 		public static void Save()
 		{
-			File.WriteAllLines(FilePath, Prefs.Select(p => (p.Value is int ? "i" : p.Value is float ? "f" : "s") + "\t" + Uri.EscapeDataString(p.Key) + "\t"
+			File.WriteAllLines(FilePath, Prefs.Select(p => (p.Value is float ? "f" : "s") + "\t" + Uri.EscapeDataString(p.Key) + "\t"
 				+ Uri.EscapeDataString(Convert.ToString(p.Value, CultureInfo.InvariantCulture))));
 		}
 		internal static void Reset() { prefs = null; }

@@ -6,8 +6,6 @@ namespace UnityEngine
 	{
 		Vector2 min = new Vector2(0.5f, 0.5f), max = new Vector2(0.5f, 0.5f), piv = new Vector2(0.5f, 0.5f), size = new Vector2(100f, 100f);
 
-		public enum Axis { Horizontal, Vertical }
-
 		Vector2 ParentSize { get { return this.parent is RectTransform p ? p.rect.size : new Vector2(Screen.width, Screen.height); } }
 		Vector2 AnchorRef
 		{
@@ -61,27 +59,6 @@ namespace UnityEngine
 				this.size += o;
 				this.anchoredPosition += new Vector2(o.x * this.piv.x, o.y * this.piv.y);
 			}
-		}
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			Vector2 ps = this.ParentSize;
-			int i = (int)axis;
-			Vector2 s = this.size;
-			s[i] = size - (this.max[i] - this.min[i]) * ps[i];
-			this.size = s;
-		}
-		public void GetLocalCorners(Vector3[] fourCornersArray)
-		{
-			Rect r = this.rect;
-			fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
-			fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
-			fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-			fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
-		}
-		public void GetWorldCorners(Vector3[] fourCornersArray)
-		{
-			this.GetLocalCorners(fourCornersArray);
-			for (int i = 0; i < 4; i++) fourCornersArray[i] = this.TransformPoint(fourCornersArray[i]);
 		}
 	}
 }

@@ -10,12 +10,6 @@ namespace UnityEngine.SceneManagement
 
 		public string name { get { return Engine.SceneName(this.handle); } }
 		public int buildIndex { get { return Engine.SceneIndex(this.handle); } }
-		public bool isLoaded { get { return Engine.SceneLoaded(this.handle); } }
-		public bool IsValid() { return this.handle != 0; }
-		public int rootCount { get { return this.GetRootGameObjects().Length; } }
-		public GameObject[] GetRootGameObjects() { return Engine.Roots(this.handle).ToArray(); }
-		public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
-		public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
 		public override bool Equals(object o) { return o is Scene s && s.handle == this.handle; }
 		public override int GetHashCode() { return this.handle; }
 	}
@@ -29,7 +23,6 @@ namespace UnityEngine.SceneManagement
 		public static event Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
 		internal static void Loaded(int handle, LoadSceneMode mode) { sceneLoaded?.Invoke(new Scene(handle), mode); }
 		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { Engine.RequestLoad(Engine.SceneByIndex(sceneBuildIndex), mode, false); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Engine.RequestLoad(Engine.SceneByName(sceneName), mode, false); }
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return Engine.RequestLoad(Engine.SceneByIndex(sceneBuildIndex), mode, true); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { return Engine.RequestLoad(Engine.SceneByName(sceneName), mode, true); }
 	}

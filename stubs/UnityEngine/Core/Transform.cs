@@ -32,8 +32,6 @@ namespace UnityEngine
 		public Vector3 forward { get { return this.rotation * Vector3.forward; } set { this.rotation = Quaternion.LookRotation(value); } }
 		public Vector3 right { get { return this.rotation * Vector3.right; } set { this.rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 		public Vector3 up { get { return this.rotation * Vector3.up; } set { this.rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-		public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(this.position, this.rotation, this.lossyScale); } }
-		public Matrix4x4 worldToLocalMatrix { get { return this.localToWorldMatrix.inverse; } }
 		public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
 
 		public Vector3 TransformPoint(Vector3 p)
@@ -41,7 +39,6 @@ namespace UnityEngine
 			Vector3 v = this.localPos + this.localRot * Vector3.Scale(this.localScl, p);
 			return this.parentT == null ? v : this.parentT.TransformPoint(v);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) { return this.TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 v = Quaternion.Inverse(this.localRot) * ((this.parentT == null ? p : this.parentT.InverseTransformPoint(p)) - this.localPos);
@@ -49,13 +46,9 @@ namespace UnityEngine
 		}
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 		public Vector3 TransformDirection(Vector3 d) { return this.rotation * d; }
-		public Vector3 TransformDirection(float x, float y, float z) { return this.TransformDirection(new Vector3(x, y, z)); }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(this.rotation) * d; }
-		public Vector3 TransformVector(Vector3 v) { return this.rotation * Vector3.Scale(this.lossyScale, v); }
 
 		public void Translate(Vector3 translation, Space relativeTo = Space.Self) { this.position += relativeTo == Space.Self ? this.TransformDirection(translation) : translation; }
 		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { this.Translate(new Vector3(x, y, z), relativeTo); }
-		public void Translate(Vector3 translation, Transform relativeTo) { this.position += relativeTo == null ? translation : relativeTo.TransformDirection(translation); }
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
 		{
 			Quaternion q = Quaternion.Euler(eulers);
@@ -63,19 +56,6 @@ namespace UnityEngine
 			else this.rotation = q * this.rotation;
 		}
 		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self) { this.Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo); }
-		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-		{
-			if (relativeTo == Space.Self) this.localRotation = this.localRot * Quaternion.AngleAxis(angle, axis);
-			else this.rotation = Quaternion.AngleAxis(angle, axis) * this.rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			this.position = point + q * (this.position - point);
-			this.rotation = q * this.rotation;
-		}
-		public void LookAt(Transform target) { this.LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { this.LookAt(target.position, worldUp); }
 		public void LookAt(Vector3 worldPosition) { this.LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
@@ -88,7 +68,6 @@ namespace UnityEngine
 		public int childCount { get { return this.children.Count; } }
 		public Transform GetChild(int index) { return this.children[index]; }
 		public IEnumerator GetEnumerator() { return this.children.ToList().GetEnumerator(); }
-		public void SetParent(Transform p) { this.SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if ((object)p == this.parentT) return;
@@ -115,9 +94,6 @@ namespace UnityEngine
 				if ((t = t.children.FirstOrDefault(c => c.name == part)) == null) return null;
 			return t;
 		}
-		public Transform FindChild(string n) { return this.Find(n); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
-		public void DetachChildren() { foreach (Transform c in this.children.ToList()) c.SetParent(null, true); }
 		public int GetSiblingIndex() { return this.parentT == null ? Engine.RootIndex(this) : this.parentT.children.IndexOf(this); }
 		public void SetSiblingIndex(int index)
 		{

@@ -43,20 +43,6 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return Time.realtimeSinceStartup < this.until; } }
 	}
 
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !this.predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return this.predicate(); } }
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		internal Action load;
@@ -64,7 +50,6 @@ namespace UnityEngine
 
 		public bool isDone { get; internal set; }
 		public float progress { get; internal set; }
-		public int priority { get; set; }
 		public bool allowSceneActivation { get { return this.activate; } set { this.activate = value; } }
 		public event Action<AsyncOperation> completed;
 		internal void Finish() { this.progress = 1f; this.isDone = true; this.completed?.Invoke(this); }

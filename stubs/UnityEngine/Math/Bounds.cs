@@ -30,7 +30,6 @@ namespace UnityEngine
 			Vector3 a = min, b = max, oa = o.min, ob = o.max;
 			return a.x <= ob.x && b.x >= oa.x && a.y <= ob.y && b.y >= oa.y && a.z <= ob.z && b.z >= oa.z;
 		}
-		public Vector3 ClosestPoint(Vector3 p) => Vector3.Min(Vector3.Max(p, min), max);
 		// Slab test; distance is 0 when the origin lies inside.
 		public bool IntersectRay(Ray ray, out float distance)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Mathf (engine not rebuilt): float math helpers, computed for real.
+// Stand-in for Unity's UnityEngine.Mathf (engine not rebuilt): float math functions, computed for real.
 using System;
 
 namespace UnityEngine
@@ -17,7 +17,6 @@ namespace UnityEngine
 		public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
 		public static float Sqrt(float f) => (float)Math.Sqrt(f);
 		public static float Abs(float f) => Math.Abs(f);
-		public static int Abs(int v) => Math.Abs(v);
 		public static float Min(float a, float b) => a < b ? a : b;
 		public static float Min(params float[] values) { float m = values.Length > 0 ? values[0] : 0f; foreach (float v in values) m = v < m ? v : m; return m; }
 		public static int Min(int a, int b) => a < b ? a : b;

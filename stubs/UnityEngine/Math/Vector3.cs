@@ -1,6 +1,5 @@
 // Stand-in for Unity's UnityEngine.Vector3 (engine not rebuilt): 3D vector math, computed for real.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -86,6 +85,5 @@ namespace UnityEngine
 		public override bool Equals(object other) => other is Vector3 v && Equals(v);
 		public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
 		public override string ToString() => FormattableString.Invariant($"({x:F1}, {y:F1}, {z:F1})");
-		public string ToString(string format) => $"({x.ToString(format, CultureInfo.InvariantCulture)}, {y.ToString(format, CultureInfo.InvariantCulture)}, {z.ToString(format, CultureInfo.InvariantCulture)})";
 	}
 }

@@ -13,20 +13,16 @@ namespace UnityEngine
 
 		T Get<T>(string name, T fallback) { return this.props.TryGetValue(name, out object v) && v is T t ? t : fallback; }
 		public void CopyPropertiesFromMaterial(Material mat) { foreach (var p in mat.props) this.props[p.Key] = p.Value; }
-		public bool HasProperty(string name) { return this.props.ContainsKey(name); }
 		public void SetFloat(string name, float value) { this.props[name] = value; }
 		public float GetFloat(string name) { return this.Get(name, 0f); }
 		public void SetColor(string name, Color value) { this.props[name] = value; }
 		public Color GetColor(string name) { return this.Get(name, Color.white); }
 		public void SetTexture(string name, Texture value) { this.props[name] = value; }
-		public Texture GetTexture(string name) { return this.Get<Texture>(name, null); }
 		public void SetTextureOffset(string name, Vector2 value) { this.props[name + "_ST.offset"] = value; }
-		public Vector2 GetTextureOffset(string name) { return this.Get(name + "_ST.offset", Vector2.zero); }
 		public void SetTextureScale(string name, Vector2 value) { this.props[name + "_ST.scale"] = value; }
 		public Vector2 GetTextureScale(string name) { return this.Get(name + "_ST.scale", Vector2.one); }
 
 		public Color color { get { return this.GetColor("_Color"); } set { this.SetColor("_Color", value); } }
-		public Texture mainTexture { get { return this.GetTexture("_MainTex"); } set { this.SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureScale { get { return this.GetTextureScale("_MainTex"); } set { this.SetTextureScale("_MainTex", value); } }
 	}
 

@@ -8,7 +8,6 @@ namespace UnityEngine
 		MinMaxCurve emissionRate = 10f;
 		public float startSize = 1f;
 
-		public bool isPlaying { get { return this.playing; } }
 		public bool enableEmission { get { return this.emitting; } set { this.emitting = value; } }
 		public EmissionModule emission { get { return new EmissionModule(this); } }
 		public MainModule main { get { return new MainModule(this); } }
@@ -16,7 +15,6 @@ namespace UnityEngine
 
 		public void Play(bool withChildren = true) { foreach (ParticleSystem p in this.Systems(withChildren)) p.playing = true; }
 		public void Stop(bool withChildren = true) { foreach (ParticleSystem p in this.Systems(withChildren)) p.playing = false; }
-		public void Pause(bool withChildren = true) { this.Stop(withChildren); }
 		ParticleSystem[] Systems(bool withChildren) { return withChildren ? this.GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }
 
 		public struct MinMaxCurve

@@ -71,9 +71,10 @@ namespace UnityEngine
 	public class TerrainCollider : Collider
 	{
 		public TerrainData terrainData { get; set; }
-		float Height(Vector3 p)
+		float Height(Vector3 p) { return this.Height(p, this.transform.position); }
+		float Height(Vector3 p, Vector3 o)
 		{
-			Vector3 o = this.transform.position, s = this.terrainData.size;
+			Vector3 s = this.terrainData.size;
 			return o.y + this.terrainData.GetInterpolatedHeight((p.x - o.x) / s.x, (p.z - o.z) / s.z);
 		}
 		public override Bounds bounds
@@ -93,12 +94,14 @@ namespace UnityEngine
 			q.y = this.Height(q);
 			return q.x == p.x && q.z == p.z && p.y <= q.y ? p : q;
 		}
-		float Above(Vector3 o, Vector3 d, float t) { Vector3 p = o + d * t; return p.y - this.Height(p); }
+		Vector3 at; // the terrain's position during a cast
+		float Above(Vector3 o, Vector3 d, float t) { Vector3 p = o + d * t; return p.y - this.Height(p, this.at); }
 		internal override bool Cast(Vector3 o, Vector3 d, float radius, out float t, out Vector3 n)
 		{
 			t = 0f; n = Vector3.zero;
 			TerrainData td = this.terrainData;
 			if (td == null || td.size.x <= 0f || td.size.z <= 0f) return false;
+			this.at = this.transform.position;
 			Bounds b = this.bounds;
 			b.Expand(0.01f);
 			if (!b.IntersectRay(new Ray(o, d), out float t0)) return false;
@@ -112,7 +115,7 @@ namespace UnityEngine
 				if (this.Above(o, d, t1) <= 0f)
 				{
 					for (int i = 0; i < 20; i++) { float m = (prev + t1) * 0.5f; if (this.Above(o, d, m) > 0f) prev = m; else t1 = m; }
-					Vector3 p = o + d * t1, to = this.transform.position;
+					Vector3 p = o + d * t1, to = this.at;
 					t = t1;
 					n = td.GetInterpolatedNormal((p.x - to.x) / td.size.x, (p.z - to.z) / td.size.z);
 					return true;

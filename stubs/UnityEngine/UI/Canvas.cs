@@ -1,4 +1,4 @@
-// Stand-in for Unity's canvas and layout components (engine not rebuilt): Canvas, CanvasGroup, CanvasScaler, layout helpers hold their values; no layout is computed.
+// Stand-in for Unity's canvas and layout components (engine not rebuilt): Canvas, CanvasGroup, CanvasScaler, ContentSizeFitter hold their values; no layout is computed.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine

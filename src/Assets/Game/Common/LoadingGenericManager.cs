@@ -28,6 +28,8 @@ public class LoadingGenericManager : MonoBehaviour
 
         if (_sceneToLoad == "01_main")
         {
+            LevelName.Instance.returnFromSkirmishMode = LevelName.Instance.skirmishMode;
+            LevelName.Instance.skirmishMode = false;
             MasterAudio.StartPlaylist("Music");
             MasterAudio.FadeAllPlaylistsToVolume(1, 0.2f);
         }

@@ -358,9 +358,9 @@ public class MainDataUploaderDownloader:MonoBehaviour
 	
 	void SetPaths(int _level)
 	{
-		wavePath = Path.Combine(Path.Combine(Path.Combine(Path.Combine(Path.Combine(Application.streamingAssetsPath ,"DLC"), "Campaign"), "levels"), dlcManager.dlcs[dlcManager.mainDLCIndex].levels[_level].id), "waves");
-		settingsPath = Path.Combine(Path.Combine(Path.Combine(Path.Combine(Path.Combine(Application.streamingAssetsPath ,"DLC"), "Campaign"), "levels"), dlcManager.dlcs[dlcManager.mainDLCIndex].levels[_level].id), "settings");
-		cameraPath = Path.Combine(Path.Combine(Path.Combine(Path.Combine(Path.Combine(Application.streamingAssetsPath ,"DLC"), "Campaign"), "levels"), dlcManager.dlcs[dlcManager.mainDLCIndex].levels[_level].id), "settings");
+		wavePath = Path.Combine(Path.Combine(Path.Combine(Path.Combine(Path.Combine(Application.streamingAssetsPath ,"DLC"), "Campaign"), "Levels"), dlcManager.dlcs[dlcManager.mainDLCIndex].levels[_level].id), "waves");
+		settingsPath = Path.Combine(Path.Combine(Path.Combine(Path.Combine(Path.Combine(Application.streamingAssetsPath ,"DLC"), "Campaign"), "Levels"), dlcManager.dlcs[dlcManager.mainDLCIndex].levels[_level].id), "settings");
+		cameraPath = Path.Combine(Path.Combine(Path.Combine(Path.Combine(Path.Combine(Application.streamingAssetsPath ,"DLC"), "Campaign"), "Levels"), dlcManager.dlcs[dlcManager.mainDLCIndex].levels[_level].id), "settings");
 		Debug.Log("pathes: "+wavePath + "\n " + settingsPath + "\n " + cameraPath);
 	}
 

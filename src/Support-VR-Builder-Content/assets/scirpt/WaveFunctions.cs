@@ -64,7 +64,7 @@ public class WaveFunctions : MonoBehaviour
 
 	public static string BuildWaveFolderPath(string _levelNumber)
 	{
-		string folderPath = Path.Combine(Path.Combine(Path.Combine(Path.Combine(Path.Combine(Application.streamingAssetsPath, "DLC"), LevelName.Instance.dlcName), "levels"), _levelNumber), "waves");
+		string folderPath = Path.Combine(Path.Combine(Path.Combine(Path.Combine(Path.Combine(Application.streamingAssetsPath, "DLC"), LevelName.Instance.dlcName), "Levels"), _levelNumber), "waves");
 		return folderPath;
 	}
 }

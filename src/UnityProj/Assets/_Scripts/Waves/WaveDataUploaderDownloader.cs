@@ -315,7 +315,7 @@ public class WaveDataUploaderDownloader : MonoBehaviour {
             Path.Combine(
             Path.Combine(Application.streamingAssetsPath, "DLC")
                 , LevelName.Instance.dlcName)
-                , "levels")
+                , "Levels")
                 , LevelName.Instance.level)
                 , "waves");
 
@@ -325,7 +325,7 @@ public class WaveDataUploaderDownloader : MonoBehaviour {
             Path.Combine(
             Path.Combine(Application.streamingAssetsPath, "DLC")
                 , LevelName.Instance.dlcName)
-                , "levels")
+                , "Levels")
                 , LevelName.Instance.level)
                 , "settings");
 
@@ -335,7 +335,7 @@ public class WaveDataUploaderDownloader : MonoBehaviour {
             Path.Combine(
             Path.Combine(Application.streamingAssetsPath, "DLC")
                 , LevelName.Instance.dlcName)
-                , "levels")
+                , "Levels")
                 , LevelName.Instance.level)
                 , "settings");
     }
