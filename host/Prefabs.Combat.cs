@@ -11,6 +11,7 @@ using AgentBehaviour;
 using calnelio.TurretSystem;
 using PathologicalGames;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -55,12 +56,14 @@ public static partial class Scenes
 		foreach (string part in new[] { "left", "right", "up", "down", "glow" }) s.Add(P + "warningIndicator/" + part, "RectTransform", "Image");
 		Pool(s, "UI", warningPrefab);
 		foreach (Building b in prefabs.Values.Select(p => p.GetComponent<Building>()).Where(b => b != null).ToList()) WarningIndicator(s, b);
+		Ranking(Prefab("ARMORY").GetComponent<Building>()); // its crew's rank shortens the production
 		foreach (var e in enemyKinds) Pool(s, "Enemies", Enemy(s, e.id, e.weapon));
 		foreach (string p in particleNames) Pool(s, "Particles", Wire(s, P + p, "ParticleSystem").gameObject);
 		UIPrefabs(s);
 		s.Inactive("_Combat");
 		Waves(s);
 		Superweapons(s);
+		Monolith(s);
 		Transform combat = s.Object("_Combat").transform;
 		combat.gameObject.SetActive(true);
 		while (combat.childCount > 0) combat.GetChild(0).SetParent(null, true);
@@ -68,11 +71,33 @@ public static partial class Scenes
 
 	static GameObject warningPrefab;
 
+	/// <summary>Call from the mission scene's build, after MissionPrefabs: the lander's part in the fights once the world is made.</summary>
+	static void MissionCombat(Builder s)
+	{
+		SceneManager.sceneLoaded -= CombatWorld;
+		SceneManager.sceneLoaded += CombatWorld;
+	}
+
+	static void CombatWorld(Scene scene, LoadSceneMode mode)
+	{
+		if (scene.name != "02_missionScene" || SceneManager.GetActiveScene().name == scene.name) return;
+		Building lander = BuildManager.Instance.landerBuildingInfo.building;
+		if (lander.warningIndicator == null) WarningIndicator(null, lander);
+	}
+
 	/// <summary>The off-screen warning of a building under attack (BuildingHit shows it on every hit).</summary>
 	public static void WarningIndicator(Builder s, Building b)
 	{
 		b.warningIndicator = b.gameObject.AddComponent<UIWarningIndicator>();
 		b.warningIndicator.indicatorPrefab = warningPrefab;
+	}
+
+	/// <summary>The ranks of a building's crew (filled as crew members arrive): turret kills raise them, production reads them.</summary>
+	static void Ranking(Building b)
+	{
+		if (b.rankingSystem != null) return;
+		b.rankingSystem = b.gameObject.AddComponent<RankingSystem>();
+		b.rankingSystem.building = b;
 	}
 
 	/// <summary>Adds a component to the object at path and gives its empty engine fields what a prefab's inspector holds.</summary>
@@ -272,6 +297,20 @@ public static partial class Scenes
 			(weapon.id, weapon.button) = (id, button);
 		}
 		panel.transform.SetParent(UIManager.Instance.mainCanvasGo.transform, false);
+		// a building's info icons: one production slot (icon with its progress bar) per superweapon in the queue
+		var icons = UIManager.Instance.buildingInfoIcons.GetComponent<UIBuildingInfoIcons>();
+		icons.iconsSuperweaponResearch = new Image[superweapons.Length];
+		icons.iconsSuperweaponResearchBar = new Image[superweapons.Length];
+		for (int i = 0; i < superweapons.Length; i++)
+		{
+			var slot = new GameObject("SuperweaponResearch" + i, typeof(RectTransform));
+			slot.transform.SetParent(icons.transform, false);
+			slot.SetActive(false);
+			icons.iconsSuperweaponResearch[i] = new GameObject("Icon", typeof(RectTransform)).AddComponent<Image>();
+			icons.iconsSuperweaponResearchBar[i] = new GameObject("Bar", typeof(RectTransform)).AddComponent<Image>();
+			icons.iconsSuperweaponResearch[i].transform.SetParent(slot.transform, false);
+			icons.iconsSuperweaponResearchBar[i].transform.SetParent(slot.transform, false);
+		}
 	}
 
 	// A superweapon's cursor: the weapon's building data (its range, strength...), the marker that follows the pointer over the
@@ -291,6 +330,27 @@ public static partial class Scenes
 		var click = (ActivateSuperweaponOnClick)Wire(s, path, "ActivateSuperweaponOnClick");
 		(click.superweaponID, click.building, click.pointerLayerMask, click.followMouse, click.clickCount) = (id, b, Mask("Terrain"), follow, clicks);
 		return b;
+	}
+
+	// The level's monolith (as its environment holds it, west of the landing point): a crew member sent to it scans it for its
+	// research time (a timer over it), then it is collected; enemies that bring its health to nothing destroy it (lost).
+	static void Monolith(Builder s)
+	{
+		var hud = (MonolithHUD)Wire(s, P + "MonolithTimer", "MonolithHUD");
+		hud.rect = hud.gameObject.AddComponent<RectTransform>();
+		const string M = "_Combat/Monolith";
+		var box = (BoxCollider)s.Add(M, "BoxCollider");
+		(box.size, box.center) = (new Vector3(2f, 6f, 2f), new Vector3(0f, 3f, 0f));
+		box.gameObject.layer = Layer("Monolith");
+		box.gameObject.tag = "monolith";
+		box.transform.position = new Vector3(-25f, 0f, 15f);
+		var monolith = (Monolith)Wire(s, M, "Monolith");
+		var hit = (MonolithHit)Wire(s, M, "MonolithHit");
+		(hit.monolith, hit.mCollider, hit.monolithRenderer, hit.healthbarScript) = (monolith, box, (MeshRenderer)s.Add(M + "/monolithGo", "MeshRenderer"), null);
+		(monolith.monolithHit, monolith.uiTimer, monolith.crew) = (hit, hud.gameObject, null);
+		monolith.monolithScanner.SetActive(false);
+		foreach (string clip in new[] { "MonolithScanAnimationOpen", "MonolithScanAnimationClose" }) monolith.scannerAnimator.AddClip(new AnimationClip { name = clip }, clip);
+		monolith.crewTarget.transform.localPosition = new Vector3(2.5f, 0f, 0f);
 	}
 
 	// A turret's weapon, a child of the building: its range (a trigger sphere that lists the enemies entering it), the head that
@@ -324,6 +384,7 @@ public static partial class Scenes
 		building.senderID = kind == "MACHINEGUN" ? HitEvent.SenderID.machinegun : kind == "ROCKET" ? HitEvent.SenderID.rocket : kind == "LASER" ? HitEvent.SenderID.laser
 			: kind == "TESLA" ? HitEvent.SenderID.tesla : HitEvent.SenderID.drones;
 		building.levels[0].go[0].GetComponent<BuildingHit>().turretTargetChecker = checker;
+		Ranking(building);
 		switch (gun)
 		{
 			case Machinegun mg:

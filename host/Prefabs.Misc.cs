@@ -1,6 +1,7 @@
 // Scene parts of research, achievements, audio, developer tools, analytics and savegame, made in code (art is blank): the
-// persistent achievement and analytics managers; on the mission scene the tech tree (the slots the techcenter researches in
-// order, their buttons on the techcenter's ring menu), the uplink's research button and its link to the uplink building.
+// persistent achievement and analytics managers; the menu's developer tools; in a mission the tech tree (the slots the
+// techcenter researches in order, their buttons on its ring menu), the uplink's research button and its link to the uplink
+// building, the music streamer, the wind ambience, the colour correction, the savegame manager and the mission's developer tools.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -59,8 +60,8 @@ public static partial class Scenes
 		music.musicSource = (AudioSource)s.Add("Audio/MusicStreamer", "AudioSource");
 		for (int i = 0; i < 4; i++) music.musicTracks.Add(new AudioMusicStreamer.MusicTracks("Music" + i, i < 2 ? AudioMusicStreamer.MusicType.normal : AudioMusicStreamer.MusicType.intense));
 		s.Add("_SaveManager", "SaveManager"); // F6 reloads the level; LoadLevel reads a .mrsave
-		foreach (string w in new[] { "Canvas/ResearchWindow", "Canvas/ProductionWindow", "Canvas/AchievementWindow" }) // shown 3 s before they fade
-			foreach (Component c in s.Object(w).GetComponents<MonoBehaviour>()) s.Set(c, "timeToWait", 3f);
+		foreach (var (window, type) in new[] { ("ResearchWindow", "UIResearchWindow"), ("ProductionWindow", "UIResearchWindow"), ("AchievementWindow", "UIAchievementWindow") })
+			s.Set(s.Object("Canvas/" + window).GetComponent(type), "timeToWait", 3f); // shown 3 s before they fade
 		SceneManager.sceneLoaded -= MiscPrefabs;
 		SceneManager.sceneLoaded += MiscPrefabs;
 	}

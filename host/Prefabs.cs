@@ -46,6 +46,7 @@ public static partial class Scenes
 		s.Set(bar, "healthbarGroup", s.Add("_UIPrefabs/crewHealthbar/Healthbar", "RectTransform"));
 		s.Set(bar, "rtHealthBar", s.Add("_UIPrefabs/crewHealthbar/Healthbar/Bar", "RectTransform"));
 		s.Set(bar, "values", s.Object("_UIPrefabs/crewHealthbar/Healthbar/Values"));
+		foreach (string part in new[] { "", "/left", "/right", "/up", "/down", "/glow" }) s.Add("_UIPrefabs/warningIndicator" + part, "RectTransform", "Image");
 		s.Add("_UIPrefabs/unitCountUI", "RectTransform", "Image");
 		s.Add("_UIPrefabs/unitCountUI/Text", "RectTransform", "Text");
 		foreach (string p in new[] { "cursorClickFX", "cursorEnemyClickFX", "sellIconUI" }) s.Object("_UIPrefabs/" + p);
@@ -74,11 +75,6 @@ public static partial class Scenes
 			s.Set(b, "level", i);
 			s.Set(b, "button", s.Add(path, "UIButton"));
 		}
-		Component select = s.Add("Canvas/SelectionBox", "UnitSelection");
-		s.Set(select, "selectionBox", s.Add("Canvas/SelectionBox", "RectTransform"));
-		s.Set(select, "selectionBoxImage", s.Add("Canvas/SelectionBox", "Image"));
-		s.Set(select, "massText", s.Add("Canvas/SelectionBox/Mass", "RectTransform", "Text").GetComponent("Text"));
-		s.Set(select, "layerMask", Mask("Unit", "Enemy", "EnemyNoCollider", "Buildings", "Terrain"));
 	}
 
 	/// <summary>A prefab of the mission by its database id or pool name (null if there is none).</summary>
@@ -112,6 +108,7 @@ public static partial class Scenes
 		CombatPrefabs(s);
 		Crew(s);
 		MissionWorld(s);
+		CameraTutorial(s, mode == LoadSceneMode.Additive);
 		var db = DBSystemManager.Instance.ReturnRootDictionaryFromDB("DBGameObjects");
 		foreach (var p in prefabs) db[p.Key] = new DBData.DBValues { dataGameObject = p.Value };
 	}
@@ -155,8 +152,17 @@ public static partial class Scenes
 		b.prop.centerObject = s.Object(path + "/Center");
 		b.prop.centerObject.transform.localPosition = new Vector3(size / 2f, 0f, size / 2f);
 		Footprint(s, path + "/Grid", b).transform.localPosition = b.prop.centerObject.transform.localPosition;
+		b.warningIndicator = Warning(s, path);
 		prefabs[id] = b.gameObject;
 		return b;
+	}
+
+	// The arrow at the screen's edge pointing at a building under attack (its image from the UI pool).
+	static UIWarningIndicator Warning(Builder s, string path)
+	{
+		var w = (UIWarningIndicator)s.Add(path, "UIWarningIndicator");
+		w.indicatorPrefab = uiPrefabs.transform.Find("warningIndicator").gameObject;
+		return w;
 	}
 
 	// A level's model: a box of the building's size standing on the ground (its corner at the building's origin), hit by the enemies.
@@ -290,6 +296,7 @@ public static partial class Scenes
 		hit.building = lander;
 		lander.levels.Add(new Building.localLevel { go = new List<GameObject> { box.gameObject }, matGo = new List<Material> { new Material((Shader)null) }, meshRenderer = box.GetComponent<MeshRenderer>() });
 		lander.prop.centerObject = s.Object(W + "Lander/Center");
+		lander.warningIndicator = Warning(s, W + "Lander");
 		var landing2 = new AnimationClip { name = "LanderLanding_02" };
 		foreach (var e in new[] { (0f, "PlayLandingAudio"), (1f, "StartGroundParticles"), (4.5f, "StopGroundParticles"), (5.5f, "Finish") })
 			landing2.AddEvent(new AnimationEvent { time = e.Item1, functionName = e.Item2 });
@@ -357,6 +364,12 @@ public static partial class Scenes
 		crew.raycastLayerMask = Mask("Terrain", "GridGlobal");
 		crew.matPath = new Material((Shader)null);
 		crew.selectionProjector = (Projector)s.Add(W + "CrewDistributionSystem/Selection", "Projector");
+		// the drag box selecting crew (its late update follows the crew tool's, so the click that selects does not also send)
+		var select = (UnitSelection)s.Add(W + "SelectionBox", "UnitSelection");
+		select.selectionBox = (RectTransform)s.Add(W + "SelectionBox", "RectTransform");
+		select.selectionBoxImage = (UnityEngine.UI.Image)s.Add(W + "SelectionBox", "Image");
+		select.massText = (UnityEngine.UI.Text)s.Add(W + "SelectionBox/Mass", "Text");
+		select.layerMask = Mask("Unit", "Enemy", "EnemyNoCollider", "Buildings", "Terrain");
 		var commands = (CommandManager)s.Add(W + "CommandManager", "CommandManager");
 		foreach (string c in new[] { "SelectBuilding", "Build", "AbortSelectBuilding", "Sell", "Upgrade", "Repair", "CrewActivateFromBuilding", "SendCrew", "AbortSendCrew", "InstallSpecialUpgrades", "ActivateRepairDrone" })
 			typeof(CommandManager).GetField("cmd" + c).SetValue(commands, s.Add(W + "CommandManager/Cmd" + c, "Cmd" + c));
@@ -394,6 +407,8 @@ public static partial class Scenes
 		world.gameObject.SetActive(true);
 		lander.currentCrewCount = level.levelProperties.startCrewPool + level.additionalCrew; // the crew the level starts with waits in the lander
 		while (world.childCount > 0) world.GetChild(0).SetParent(null, true);
+		GameObject canvas = GameObject.Find("Canvas");
+		if (canvas != null) select.transform.SetParent(canvas.transform, false);
 		global.Generate(false, false, false, string.Empty);
 	}
 
@@ -447,5 +462,41 @@ public static partial class Scenes
 		var events = (GridProjectionEventHandler)s.Add(F + "/Grid", "GridProjectionEventHandler");
 		(events.gps, events.isExtractorGrid, events.extractorGhost) = (gps, true, s.Object(F + "/Grid/ExtractorGhost"));
 		events.matResourcefieldFilled = gps.gridMaterialOK;
+	}
+
+	// The camera tutorial (shown in a profile's first mission or where the level asks for it): a flow of its steps, each waiting for
+	// its control (pan, screen edge, rotate, zoom, reset); space skips to the end. It runs in a mission (the scene the level loads),
+	// not on the campaign map.
+	static void CameraTutorial(Builder s, bool run)
+	{
+		GameObject canvas = GameObject.Find("Canvas");
+		var group = (CanvasGroup)s.Add("CameraTutorial", "RectTransform", "CanvasGroup").GetComponent<CanvasGroup>();
+		group.alpha = 0f;
+		((CameraTutorialManager)s.Add("CameraTutorial", "CameraTutorialManager")).group = group;
+		group.gameObject.SetActive(false);
+		if (canvas != null) group.transform.SetParent(canvas.transform, false);
+		GameObject root = s.Inactive("CameraTutorialFlow");
+		var flow = new Flow(s, "CameraTutorialFlow");
+		Component start = flow.Node("StartCameraTutorial");
+		s.Set(start, "cameraTutorialPrefab", group.gameObject);
+		s.Set(start, "cameraTutorialCanvasGroup", group);
+		var steps = new List<Component>();
+		foreach (object step in System.Enum.GetValues(typeof(calnelio.FlowReactor.CameraNavigationTutorial.TutorialSteps)))
+		{
+			Component node = flow.Node("Tutorial_" + step, "CameraNavigationTutorial");
+			s.Set(node, "tutorialStep", step);
+			s.Set(node, "canvasGroup", group);
+			foreach (var f in node.GetType().GetFields())
+			{
+				if (f.FieldType == typeof(GameObject)) f.SetValue(node, s.Object("CameraTutorial/" + step + "/" + f.Name));
+				else if (f.FieldType == typeof(UnityEngine.UI.Image) || f.FieldType == typeof(UnityEngine.UI.Text))
+					f.SetValue(node, s.Add("CameraTutorial/" + step + "/" + f.Name, "RectTransform", f.FieldType.Name).GetComponent(f.FieldType));
+			}
+			steps.Add(node);
+		}
+		Component exit = steps[steps.Count - 1];
+		flow.Next(start, steps[0], exit);
+		for (int i = 0; i < steps.Count - 1; i++) flow.Next(steps[i], steps[i + 1], exit);
+		root.SetActive(run);
 	}
 }

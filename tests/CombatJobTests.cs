@@ -52,7 +52,9 @@ public class CombatJobTests
 		int credits = ResourcesManager.Instance.prop.credits;
 		GameObject call = waves.spawnerPool.spawners[0].spawnIndicator.uiIndicator.spawnButton;
 		Assert.True(call.activeInHierarchy);
+		int left = (int)waves.waves.spawners[0].countdown, next = waves.waves.spawners[0].groups[1].enemySlots[0].timeDelay;
 		PointerInput.Click(call);
+		Assert.Equal(next + left, waves.waves.spawners[0].groups[1].enemySlots[0].timeDelay); // the time saved moves to the next group
 		Engine.RunFrames(5);
 		List<Agent> spawned = Enemies();
 		Assert.Equal(3, spawned.Count);
@@ -107,20 +109,16 @@ public class CombatJobTests
 		return b;
 	}
 
-	// A building beside the east path, powered by a hub and manned by its crew, sent from the lander with the crew tool.
+	// A building beside the east path, powered by a hub and manned by a crew member sent from the lander with the crew tool.
 	static Building Manned(KeyCode key)
 	{
 		Place(KeyCode.H, new Vector3(21f, 0f, 9f));
 		Building b = Place(key, new Vector3(29f, 0f, 15f));
-		for (int i = 0; i < (int)b.GetFloat("_CrewRequired"); i++)
-		{
-			if (CrewDistributionSystem.Instance.isActive) { Input.SimulateKeyDown(KeyCode.F); Engine.RunFrames(3); }
-			Input.SimulateKeyDown(KeyCode.F);
-			Engine.RunFrames(3);
-			Point(b.prop.centerObject.transform.position + Vector3.up);
-			Click();
-			Engine.RunSeconds(10f);
-		}
+		Input.SimulateKeyDown(KeyCode.F);
+		Engine.RunFrames(3);
+		Point(b.prop.centerObject.transform.position + Vector3.up);
+		Click();
+		Engine.RunSeconds(10f);
 		return b;
 	}
 
@@ -170,7 +168,6 @@ public class CombatJobTests
 	{
 		Assert.True(Until<LanderLandedEvent>(30f));
 		Building armory = Manned(KeyCode.Y);
-		System.Console.WriteLine("DBG " + armory.dataID[0] + " crew=" + armory.currentCrewCount + " hub=" + armory.connectedHub + " built=" + armory.isBuilded + " req=" + armory.GetFloat("_CrewRequired") + " lander=" + BuildManager.Instance.landerBuildingInfo.building.currentCrewCount + " inc=" + armory.crewIncoming);
 		Assert.True(armory.isEnabled);
 		Assert.Equal(armory, SuperweaponManager.Instance.superweaponBuilding);
 		SuperweaponManager.Instance.Unlock("ATOMBOMB", armory);
@@ -189,10 +186,66 @@ public class CombatJobTests
 		Assert.True((cursor.transform.position - new Vector3(0f, 0f, 6f)).magnitude < 0.5f);
 		Click();
 		Assert.False(SuperweaponManager.Instance.isResearched("ATOMBOMB"));
-		List<Agent> near = Enemies().Where(a => (a.transform.position - cursor.transform.position).magnitude < 15f).ToList();
+		Engine.RunSeconds(DBSystemManager.Instance.ReturnFloatValue("DBDefence", "ATOMBOMB", "_BuildTime") - 1f); // the bomb is on its way
+		List<Agent> near = Enemies().Where(a => a.tag != "deactive" && (a.transform.position - cursor.transform.position).magnitude < 15f).ToList();
 		Assert.NotEmpty(near);
-		Engine.RunSeconds(6f);
+		Engine.RunSeconds(3f);
 		Assert.All(near, a => Assert.Equal("deactive", a.tag));
 		Assert.True(cursor == null);
+	}
+
+	[Fact]
+	public void ACrewMemberSentToTheMonolithScansAndCollectsIt()
+	{
+		Assert.True(Until<LanderLandedEvent>(30f));
+		Monolith monolith = UnityEngine.Object.FindObjectOfType<Monolith>();
+		Assert.Equal(DBSystemManager.Instance.ReturnFloatValue("DBGlobal", "MONOLITH", "_Health"), monolith.monolithHit.health);
+		Input.SimulateKeyDown(KeyCode.F);
+		Engine.RunFrames(3);
+		Point(monolith.transform.position + Vector3.up * 3f);
+		Click();
+		Assert.True(Until<AnalyzeMonolithEvent>(20f));
+		Assert.True(monolith.isAnalyzing || monolith.analyzeTime > 0f);
+		Assert.True(Until<MonolithCollectedEvent>(monolith.GetOriginalFloat("_ResearchTime") + 1f));
+		Assert.True(LevelManager.Instance.monolithOK);
+		Assert.False(monolith.monolithGo.activeSelf);
+		Assert.False(monolith.monolithHit.mCollider.enabled);
+	}
+
+	[Fact]
+	public void AShieldTakesTheHitsFirstAnElectroShieldFallsToTheTeslaAloneAndOnlyTheExcessReachesHealth()
+	{
+		Assert.True(Until<LanderLandedEvent>(30f));
+		Agent electro = PoolManager.Pools["Enemies"].Spawn(PoolManager.Pools["Enemies"].prefabs["ELECTRO"], new Vector3(-40f, 1f, -40f), Quaternion.identity).GetComponent<Agent>();
+		float health = electro.agentHit.health, shield = electro.agentHit.shield;
+		Assert.True(shield > 0f);
+		electro.agentHit.Hit(shield / 2f, 0f, null, HitEvent.SenderID.machinegun);
+		Assert.Equal((shield / 2f, health), (electro.agentHit.shield, electro.agentHit.health));
+		electro.agentHit.Hit(1000f, shield, null, HitEvent.SenderID.tesla); // the tesla's shield attack breaks it, its strength is spent on it
+		Assert.Equal((0f, health), (electro.agentHit.shield, electro.agentHit.health));
+		electro.agentHit.Hit(10f, 0f, null, HitEvent.SenderID.machinegun);
+		Assert.Equal(health - 10f, electro.agentHit.health);
+
+		Agent walker = PoolManager.Pools["Enemies"].Spawn(PoolManager.Pools["Enemies"].prefabs["WALKER"], new Vector3(-45f, 1f, -40f), Quaternion.identity).GetComponent<Agent>();
+		walker.agentHit.shield = walker.agentHit.maxShield = 20f;
+		walker.SetFloat("_Shield", 20f);
+		walker.agentHit.Hit(50f, 0f, null, HitEvent.SenderID.rocket); // breaks the shield; what exceeds its size hits the body
+		Assert.Equal(walker.GetOriginalFloat("_Health") - 30f, walker.agentHit.health);
+	}
+
+	[Fact]
+	public void KillingTheLastEnemyWinsTheMission()
+	{
+		Assert.True(Until<LanderLandedEvent>(30f));
+		GameOverEvent over = null;
+		EventManager.EventDelegate<GameOverEvent> onOver = e => over = e;
+		EventManager.instance.AddListener(onOver);
+		for (int left = WaveManager.Instance.maxEnemies; left > 1; left--) WaveManager.Instance.RemoveFromEnemyList(null);
+		Engine.RunSeconds(5f);
+		Assert.Null(over);
+		WaveManager.Instance.RemoveFromEnemyList(null);
+		Engine.RunSeconds(5f);
+		EventManager.instance.RemoveListener(onOver);
+		Assert.False(over.defeat);
 	}
 }

@@ -8,7 +8,7 @@ using Xunit;
 
 public class MiscJobTests : IDisposable
 {
-	static readonly string persistent = Path.Combine(Path.GetTempPath(), "mars-misc-tests");
+	static readonly string persistent = Path.Combine(Path.GetTempPath(), "mars-misc-tests-" + Environment.ProcessId);
 	readonly string streaming = Environment.GetEnvironmentVariable("MARS_STREAMING");
 
 	public MiscJobTests()
@@ -17,7 +17,6 @@ public class MiscJobTests : IDisposable
 		Engine.Reset();
 		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
 		Scenes.Register();
-		Application.logMessageReceived += (m, st, ty) => { if (ty == LogType.Exception || ty == LogType.Error) System.Console.WriteLine("LOG " + ty + ": " + m + st); };
 	}
 
 	public void Dispose()
@@ -25,6 +24,8 @@ public class MiscJobTests : IDisposable
 		Environment.SetEnvironmentVariable("MARS_STREAMING", this.streaming);
 		CommandLineReader.DevMode = DebugManager.isDebugModeEnabled = false;
 		Time.timeScale = 1f;
+		Engine.Reset();
+		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
 	}
 
 	// A copy of the game's data the developer tools may write to, in use from now on.

@@ -20,8 +20,6 @@ public class MissionJobTests : IDisposable
 		Engine.Reset();
 		Scenes.Register();
 		_ = DBSystemManager.Instance;
-		Engine.LoadScene("Init");
-		LevelName.Instance.dlcName = "Campaign"; // the first campaign level, as the campaign map chose it
 		this.onLanded = e => this.landed++;
 		this.onEnabled = e => this.enabled.Add(e);
 		EventManager.instance.AddListener(this.onLanded);
@@ -35,8 +33,20 @@ public class MissionJobTests : IDisposable
 		Time.timeScale = 1f;
 	}
 
-	// The level gets ready, the game starts 3 s later and the camera flies in for 7 s.
-	static void Started() { Engine.RunSeconds(11f); }
+	// The first campaign level (as the campaign map chose it) gets ready, the game starts 3 s later and the camera flies in for 7 s;
+	// a new player first goes through the preload scene and makes a profile.
+	static void Started(bool newPlayer = false)
+	{
+		if (newPlayer)
+		{
+			Engine.LoadScene(1);
+			Engine.RunSeconds(1f);
+			ProfileManager.Instance.CreateNewProfile("Tester");
+		}
+		Engine.LoadScene("Init");
+		LevelName.Instance.dlcName = "Campaign";
+		Engine.RunSeconds(11f);
+	}
 
 	static BuildManager Build { get { return BuildManager.Instance; } }
 	static int Credits { get { return ResourcesManager.Instance.prop.credits; } }
@@ -55,10 +65,21 @@ public class MissionJobTests : IDisposable
 		return Build.buildedBuildings.Last().building;
 	}
 
-	// A built hub at (20, 0, 8) near the resource field at (30, 10); build mode ends by the next selection.
+	// The crew tool (F) ends a build mode; pressed again it closes.
+	static void EndBuildMode()
+	{
+		for (int i = 0; i < 2; i++)
+		{
+			Input.SimulateKeyDown(KeyCode.F);
+			Engine.RunFrames(3);
+		}
+	}
+
+	// A built hub at (20, 0, 8) near the resource field at (30, 10).
 	static Hub BuiltHub()
 	{
 		Hub hub = Place(KeyCode.H, new Vector3(21f, 0f, 9f)).GetComponent<Hub>();
+		EndBuildMode();
 		Engine.RunSeconds(5.5f);
 		return hub;
 	}
@@ -106,6 +127,26 @@ public class MissionJobTests : IDisposable
 		Assert.NotEqual(rest, shake.position);
 		Engine.RunSeconds(1f);
 		Assert.Equal(rest, shake.position);
+	}
+
+	[Fact]
+	public void ANewPlayersFirstMissionShowsTheCameraTutorialWhichWaitsForTheControlsAndSpaceSkipsIt()
+	{
+		Started(true);
+		var manager = UnityEngine.Object.FindObjectOfType<CameraTutorialManager>();
+		var flow = GameObject.Find("CameraTutorialFlow").GetComponent<calnelio.FlowReactor.FlowReactor>();
+		Assert.Equal(1f, manager.group.alpha);
+		var pan = (calnelio.FlowReactor.CameraNavigationTutorial)flow.currentNode;
+		Assert.Equal(calnelio.FlowReactor.CameraNavigationTutorial.TutorialSteps.cameraPan, pan.tutorialStep);
+		Input.SimulateMouse(new Vector3(960f, 540f), 1);
+		Engine.RunSeconds(1f);
+		Assert.True(pan.imgRing.fillAmount > 0f);
+		Assert.Same(pan, flow.currentNode); // one short press is not enough
+
+		Input.SimulateKeyDown(KeyCode.Space);
+		Engine.RunSeconds(1f);
+		Assert.False(manager.isActive);
+		Assert.Equal(0f, manager.group.alpha);
 	}
 
 	[Fact]
@@ -166,10 +207,7 @@ public class MissionJobTests : IDisposable
 		Assert.Equal(120, hub.GetComponent<Hub>().localEnergy);
 		Assert.Contains("2</color>", UnityEngine.Object.FindObjectOfType<UIEnergyHUD>().textEnergy.text);
 
-		Input.SimulateKeyDown(KeyCode.F); // the crew tool ends the build mode; pressed again it closes
-		Engine.RunFrames(3);
-		Input.SimulateKeyDown(KeyCode.F);
-		Engine.RunFrames(3);
+		EndBuildMode();
 		Assert.False(Build.buildMode);
 		UIManager.Instance.OpenRingMenu(hub, hub.transform); // the player clicked the hub
 		Engine.RunSeconds(1.1f); // the credits tick refreshes the construction buttons
@@ -189,7 +227,7 @@ public class MissionJobTests : IDisposable
 	}
 
 	[Fact]
-	public void CrewSentFromTheLanderWalksToTheTurretAndEnablesIt()
+	public void CrewLeavesTheLanderForAPlaceIsSelectedByAClickAndSentToTheTurretItEnables()
 	{
 		Started();
 		BuiltHub();
@@ -197,16 +235,77 @@ public class MissionJobTests : IDisposable
 		Engine.RunSeconds(6.5f);
 		int crew = Lander.currentCrewCount;
 
-		SendCrewTo(gun);
+		Input.SimulateKeyDown(KeyCode.F);
+		Engine.RunFrames(3);
+		Point(new Vector3(12f, 0f, -6f));
+		Click();
 		Assert.Equal(crew - 1, Lander.currentCrewCount);
-		Assert.True(gun.crewIncoming);
 		CrewMemberFSM walker = GameObject.FindGameObjectsWithTag("crew").Single().GetComponent<CrewMemberFSM>();
+		Engine.RunSeconds(5f);
+		Assert.Equal(CrewMemberFSM.CrewStates.Idle, walker.currentState);
+		Assert.True(Vector3.Distance(walker.transform.position, new Vector3(12f, 0f, -6f)) < 2f);
+
+		Point(walker.transform.position + Vector3.up);
+		Click();
+		Assert.True(walker.GetComponent<UIUnit>().isSelected);
+		Point(gun.prop.centerObject.transform.position + Vector3.up);
+		Click();
+		Assert.True(gun.crewIncoming);
 		Assert.Equal(CrewMemberFSM.CrewStates.MoveToBuilding, walker.currentState);
-		Engine.RunSeconds(10f);
+		Engine.RunSeconds(8f);
 		Assert.Equal(1, gun.currentCrewCount);
 		Assert.True(gun.isEnabled);
 		Assert.Contains(this.enabled, e => e.id == gun.instanceIDINT);
 		Assert.False(walker.gameObject.activeSelf); // back in its pool
+	}
+
+	[Fact]
+	public void CrewKilledByAnEnemyTurnsIntoAnInfectedEnemyWalkingToTheLander()
+	{
+		Started();
+		Input.SimulateKeyDown(KeyCode.F);
+		Engine.RunFrames(3);
+		Point(new Vector3(12f, 0f, -6f));
+		Click();
+		GameObject member = GameObject.FindGameObjectsWithTag("crew").Single();
+		CrewMember crew = member.GetComponent<CrewMember>();
+		Engine.RunSeconds(5f);
+		var dead = new System.Collections.Generic.List<CrewDeadEvent>();
+		EventManager.EventDelegate<CrewDeadEvent> onDead = dead.Add;
+		EventManager.instance.AddListener(onDead);
+		Transform walker = new GameObject("walker").transform;
+
+		EventManager.instance.Raise(new HitEvent(40f, 0f, member.GetInstanceID(), walker, HitEvent.SenderID.enemy));
+		Assert.Equal(crew.GetOriginalFloat("_Health") - 40f, crew.GetFloat("_Health"));
+		Assert.Empty(dead);
+		EventManager.instance.Raise(new HitEvent(100f, 0f, member.GetInstanceID(), walker, HitEvent.SenderID.enemy));
+		EventManager.instance.RemoveListener(onDead);
+		Assert.Equal(member.GetInstanceID(), dead.Single().ID);
+		Assert.Equal("crewNotSelectable", member.tag);
+		Engine.RunSeconds(3.5f);
+		Assert.False(member.activeSelf);
+		AgentBehaviour.AgentPath infected = UnityEngine.Object.FindObjectsOfType<AgentBehaviour.AgentPath>().Single(a => a.GetComponent<AgentBehaviour.Agent>().dataID == "CREWINFECTED");
+		Assert.Equal(2, infected.waypoints.Count);
+		Assert.True(infected.waypoints[1].magnitude < 4f); // next to the lander
+	}
+
+	[Fact]
+	public void ReinforcementsCalledFromTheLandersRingMenuArriveAfterTheirCountdown()
+	{
+		Started();
+		int crew = Lander.currentCrewCount;
+		UIManager.Instance.OpenRingMenu(Lander, Lander.transform); // the player clicked the lander
+		Engine.RunSeconds(1.1f);
+		GameObject button = GameObject.Find("Canvas/RingMenuLander/BtnCrew1");
+		Assert.Equal(UIButton.ButtonStates.Active, button.GetComponent<UIButton>().buttonState);
+		PointerInput.Click(button);
+		Assert.Equal(1500 - 200, Credits);
+		Assert.True(UIManager.Instance.reinforcementActive);
+		Engine.RunSeconds(29f);
+		Assert.Equal(crew, Lander.currentCrewCount);
+		Engine.RunSeconds(2f);
+		Assert.Equal(crew + 1, Lander.currentCrewCount);
+		Assert.False(UIManager.Instance.reinforcementActive);
 	}
 
 	[Fact]
@@ -226,5 +325,47 @@ public class MissionJobTests : IDisposable
 		int before = Credits;
 		Engine.RunSeconds(2f);
 		Assert.Equal(before + 10, Credits);
+
+		GameObject showMass = GameObject.Find("Canvas/HUD/BtnShowAllMass");
+		PointerInput.Enter(showMass);
+		Assert.True(extractor.buildingHUD.showMassInfo);
+		PointerInput.Exit(showMass);
+		Assert.False(extractor.buildingHUD.showMassInfo);
+	}
+
+	[Fact]
+	public void PointingAtAConstructionButtonPreviewsItsCostOnTheMassBar()
+	{
+		Started();
+		Hub hub = BuiltHub();
+		UIManager.Instance.OpenRingMenu(hub.building, hub.transform);
+		Engine.RunSeconds(1.1f);
+		var mass = UnityEngine.Object.FindObjectOfType<UIMassResourceLink>();
+		GameObject button = GameObject.Find("Canvas/RingMenuHub/BtnROCKET_1");
+		PointerInput.Enter(button);
+		Assert.True(mass.subtractPanel.activeSelf);
+		Assert.Equal("-" + DBSystemManager.Instance.ReturnFloatValue("DBDefence", "ROCKET_1", "_BuildCosts"), mass.txtSubtractValue.text);
+		PointerInput.Exit(button);
+		Assert.False(mass.subtractPanel.activeSelf);
+	}
+
+	[Fact]
+	public void WithoutTheCreditsAHotkeySelectsNothingAndTheTickStopsAtTheMassLimit()
+	{
+		Started();
+		ResourcesManager.Instance.prop.credits = 149;
+		Point(new Vector3(21f, 0f, 9f));
+		Input.SimulateKeyDown(KeyCode.H);
+		Engine.RunFrames(3);
+		Assert.False(Build.buildMode);
+
+		ResourcesManager.Instance.prop.credits = ResourcesManager.Instance.maxCreditLevel - 10;
+		ResourcesManager.Instance.prop.creditsProduction = 50;
+		Engine.RunSeconds(1.1f);
+		Assert.Equal(ResourcesManager.Instance.maxCreditLevel, Credits);
+		ResourcesManager.Instance.prop.creditsProduction = 0;
+		ResourcesManager.Instance.prop.creditsConsumption = 20000;
+		Engine.RunSeconds(1.1f);
+		Assert.Equal(0, Credits);
 	}
 }

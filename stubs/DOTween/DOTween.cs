@@ -26,11 +26,14 @@ namespace DG.Tweening
 		}
 		internal static void Remove(Tween t) => tweens.Remove(t);
 
-		// Advances every playing root tween; called once per frame by the engine's frame loop.
+		// Advances every playing root tween; called once per frame by the engine's frame loop. As DOTween's safe mode, a tween
+		// whose target or callback fails is logged and killed; the others go on.
 		internal static void Update(float deltaTime, float unscaledDeltaTime)
 		{
 			foreach (var t in tweens.ToArray())
-				if (t.active && t.playing) t.Advance(t.independent ? unscaledDeltaTime : deltaTime);
+				if (t.active && t.playing)
+					try { t.Advance(t.independent ? unscaledDeltaTime : deltaTime); }
+					catch (Exception e) { UnityEngine.Debug.LogWarning("DOTween safe mode: a tween was killed after an error: " + e); t.KillCore(); }
 		}
 
 		static int Each(object targetOrId, Func<Tween, bool> op)
