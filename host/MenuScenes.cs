@@ -113,8 +113,7 @@ public static partial class Scenes
 		GameObject cam = s.Object("Main Camera");
 		s.Set(mainNode, "mainCam", cam);
 		s.Set(mainNode, "cameraBlur", cam.GetComponent("GaussianBlur"));
-		RectTransform lines = s.Add("Canvas/Lines", "RectTransform").GetComponent<RectTransform>();
-		RectTransform lineL = s.Add("Canvas/Lines/L", "RectTransform").GetComponent<RectTransform>(), lineR = s.Add("Canvas/Lines/R", "RectTransform").GetComponent<RectTransform>();
+		Component lines = UI(s, "Canvas/Lines", "RectTransform"), lineL = UI(s, "Canvas/Lines/L", "RectTransform"), lineR = UI(s, "Canvas/Lines/R", "RectTransform");
 		foreach (Component n in new[] { mainNode, campaign, newGame, load, loading, credits, quit, demo, skirmish, options })
 		{
 			foreach (var f in new (string, object)[] { ("mainScreen", main), ("logo", logo), ("lines", lines), ("lineL", lineL), ("lineR", lineR), ("scaler", s.Object("Canvas").GetComponent("CanvasScaler")) })
@@ -122,7 +121,6 @@ public static partial class Scenes
 		}
 		// campaign, new game and load screens follow the campaign screen, not the main one
 		foreach (Component n in new[] { newGame, load }) s.Set(n, "mainScreen", screens["Campaign"]);
-		s.Set(mainNode, "mainScreen", main);
 		s.Set(campaign, "campaignScreen", screens["Campaign"]);
 		s.Set(newGame, "newGameScreen", screens["NewGame"]);
 		s.Set(load, "loadScreen", screens["Load"]);
@@ -148,7 +146,7 @@ public static partial class Scenes
 		foreach (string item in items)
 		{
 			Component b = Button("Canvas/MainScreen/Btn" + item, "UIBtnMainMenu", item, main);
-			s.Set(b, "textRect", s.Add("Canvas/MainScreen/Btn" + item + "/Text", "RectTransform", "Text").GetComponent<RectTransform>());
+			s.Set(b, "textRect", UI(s, "Canvas/MainScreen/Btn" + item + "/Text", "Text").transform);
 			s.Set(b, "onDemoLocked", item == "SKIRMISH" || item == "MARSFORM");
 			s.Set(b, "enableEscapKey", item == "QUIT");
 		}
@@ -165,21 +163,48 @@ public static partial class Scenes
 		Button("Canvas/DeleteScreen/BtnYes", "UIBtnMainMenuDeleteYes", null, null);
 		Button("Canvas/DeleteScreen/BtnNo", "UIBtnMainMenuDeleteNo", null, null);
 		Button("Canvas/LoadScreen/BtnDelete", "UIBtnMainMenuDeleteProfile", null, null);
-		var input = (InputField)s.Add("Canvas/NewGameScreen/Name", "InputField");
+		var input = (InputField)s.Add("Canvas/NewGameScreen/ProfileName", "InputField");
 		s.Set(newGame, "inputField", input);
 		s.Set(Button("Canvas/NewGameScreen/BtnStart", "UIBtnMainMenuStartGame", "STARTGAME", null), "inputField", input);
 
 		// the load screen's list: an entry per profile (name, a toggle that selects it, a delete mark), load and delete buttons
-		s.Set(load, "menuParent", s.Add("Canvas/LoadScreen/List/Content", "RectTransform").GetComponent<RectTransform>());
+		s.Set(load, "menuParent", UI(s, "Canvas/LoadScreen/List/Content", "RectTransform"));
 		s.Set(load, "listGroup", Group(s, "Canvas/LoadScreen/List", 1f));
 		s.Set(load, "deleteGroup", Group(s, "Canvas/LoadScreen/Confirm"));
-		s.Add("Canvas/LoadScreen/Profile", "RectTransform", "Toggle");
-		s.Add("Canvas/LoadScreen/Profile/Name", "RectTransform", "Text");
-		s.Add("Canvas/LoadScreen/Profile/Delete", "RectTransform", "EventTrigger");
+		UI(s, "Canvas/LoadScreen/Profile", "Toggle");
+		UI(s, "Canvas/LoadScreen/Profile/Name", "Text");
+		UI(s, "Canvas/LoadScreen/Profile/Delete", "EventTrigger");
 		s.Set(load, "profileBtn", s.Inactive("Canvas/LoadScreen/Profile"));
 		foreach (var b in new[] { ("List/BtnLoad", "LoadGame"), ("Confirm/BtnYes", "ConfirmDeletion"), ("Confirm/BtnNo", "HideDeleteProfile") })
 			((Button)UI(s, "Canvas/LoadScreen/" + b.Item1, "Button")).onClick.AddListener(() => load.SendMessage(b.Item2));
 		s.Set(skirmish, "skirmishUI", Skirmish(s, screens["Skirmish"]));
+		Options(s, options);
+	}
+
+	/// <summary>The options screen's parts its node fills in: a toggle per on/off option, the mouse controls, the resolution and
+	/// language lists (from templates), and the audio manager whose range the volumes are shown in.</summary>
+	static void Options(Builder s, Component node)
+	{
+		const string O = "Canvas/OptionsScreen/";
+		s.Set(s.Add("AudioManager", "AudioManager"), "masterMixer", new UnityEngine.Audio.AudioMixer());
+		string[] toggles = { "fullscreen", "antialiasing", "ambientOcclusion", "bloom", "shadows", "volumetricLights", "screendEdgePan", "invertRotation", "invertPanning", "infoboxes", "dof", "twitch" };
+		string[] kinds = { "fullscreen", "antialiasing", "ambientocclusion", "bloom", "shadows", "volumetricLights", "edgepan", "invertrotation", "invertpanning", "infoboxes", "dof", "twitchMode" };
+		for (int i = 0; i < toggles.Length; i++)
+		{
+			var toggle = (UIBtnMainMenuOptionsToggle)UI(s, O + toggles[i], "UIBtnMainMenuOptionsToggle");
+			toggle.toggle = Enum.Parse<UIBtnMainMenuOptionsToggle.OptionsToggle>(kinds[i]);
+			s.Set(node, toggles[i] + "Toggle", toggle);
+		}
+		var rotate = (UIBtnMainMenuOptionsSetControl)UI(s, O + "MouseRotate", "UIBtnMainMenuOptionsSetControl");
+		var pan = (UIBtnMainMenuOptionsSetControl)UI(s, O + "MousePan", "UIBtnMainMenuOptionsSetControl");
+		(rotate.toggleType, pan.toggleType, rotate.control2, pan.control2) = (UIBtnMainMenuOptionsSetControl.ToggleOptions.rotation, UIBtnMainMenuOptionsSetControl.ToggleOptions.pan, pan, rotate);
+		s.Set(node, "cameraMouseRotateControlToggle", rotate);
+		s.Set(node, "cameraMousePanControlToggle", pan);
+		s.Inactive(O + "Templates");
+		s.Set(node, "resolutionBtn", UI(s, O + "Templates/Resolution", "UIBtnMainMenuOptionsSetResolution").gameObject);
+		s.Set(UI(s, O + "Templates/Language", "UIBtnMainMenuOptionsSetLanguage"), "txtCurrentLanguage", UI(s, O + "Templates/Language/Text", "Text"));
+		s.Add(O + "Templates/Language/Text", "Localize");
+		s.Set(node, "languageBtn", s.Object(O + "Templates/Language"));
 	}
 
 	/// <summary>The skirmish setup of the main menu: maps of the DLC folders, enemy mix (a slider per enemy), seed, mass, crew, hubs, presets.</summary>

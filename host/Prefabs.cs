@@ -1,7 +1,9 @@
-// The mission's prefabs, made in code (engine prefabs are not written as Unity files; art is blank): the buildings by their database
-// id, the hub cable, the crew member and the construction-site parts. They are made once the mission scene has loaded (so the
-// engine fills in no inspector values: every field is set here), as templates under "_Prefabs", an inactive root; the game
-// instantiates them through the prefab database DBGameObjects (DBSystemManager) and the PoolManager pools.
+// The mission's prefabs and level world, made in code (engine prefabs and the level's environment are not written as Unity files; art
+// is blank): the buildings by their database id, the hub cable, the resource field, the crew member, the lander, terrain, build grid,
+// camera rig and the managers that play the mission, and the mission's UI (construction and lander buttons, resource bar, crew UI,
+// camera tutorial). The UI parts are scene objects of the build; the rest is made once the scene has loaded (so the engine fills in
+// no inspector values: every field is set here), prefabs as templates under the inactive root "_Prefabs", found by the game through
+// the prefab database DBGameObjects and the PoolManager pools.
 using System.Collections.Generic;
 using PathologicalGames;
 using UnityEngine;
@@ -68,6 +70,7 @@ public static partial class Scenes
 			s.Set(b, "buildOnce", id == "TECHCENTER" || id == "ARMORY" || id == "UPLINK");
 			s.Set(b, "isExtractor", id == "EXTRACTOR_1");
 		}
+		s.Set(s.Add("Canvas/RingMenuLander/BtnInfirmary", "UIRingInfirmaryBtn"), "button", s.Add("Canvas/RingMenuLander/BtnInfirmary", "UIButton"));
 		for (int i = 0; i < 3; i++)
 		{
 			string path = "Canvas/RingMenuLander/BtnCrew" + (i + 1);
@@ -77,7 +80,7 @@ public static partial class Scenes
 		}
 	}
 
-	/// <summary>A prefab of the mission by its database id or pool name (null if there is none).</summary>
+	/// <summary>A prefab of the mission by its database id (null if there is none).</summary>
 	public static GameObject Prefab(string id) { return prefabs.TryGetValue(id, out GameObject p) ? p : null; }
 
 	// Once the mission scene has loaded (the databases are awake), its prefabs are made and go into the prefab database by id.
@@ -297,6 +300,7 @@ public static partial class Scenes
 		lander.levels.Add(new Building.localLevel { go = new List<GameObject> { box.gameObject }, matGo = new List<Material> { new Material((Shader)null) }, meshRenderer = box.GetComponent<MeshRenderer>() });
 		lander.prop.centerObject = s.Object(W + "Lander/Center");
 		lander.warningIndicator = Warning(s, W + "Lander");
+		lander.infirmary = s.Inactive(W + "Lander/Infirmary"); // shown once built (it heals the crew leaving the lander)
 		var landing2 = new AnimationClip { name = "LanderLanding_02" };
 		foreach (var e in new[] { (0f, "PlayLandingAudio"), (1f, "StartGroundParticles"), (4.5f, "StopGroundParticles"), (5.5f, "Finish") })
 			landing2.AddEvent(new AnimationEvent { time = e.Item1, functionName = e.Item2 });
@@ -397,6 +401,8 @@ public static partial class Scenes
 			UIButtonReinforcement[] crewButtons = landerMenu.GetComponentsInChildren<UIButtonReinforcement>(true);
 			(landerMenu.btnCrew1, landerMenu.btnCrew2, landerMenu.btnCrew3) = (crewButtons[0].button, crewButtons[1].button, crewButtons[2].button);
 			foreach (UIButtonReinforcement b in crewButtons) (b.ringMenu, b.ringMenuLander) = (landerMenu, landerMenu);
+			UIRingInfirmaryBtn infirmary = landerMenu.GetComponentsInChildren<UIRingInfirmaryBtn>(true)[0];
+			(infirmary.ringMenu, landerMenu.btnInfirmary) = (landerMenu, infirmary.button);
 			foreach (RingMenu menu in new RingMenu[] { ui.ringMenuHub, ui.ringMenuLander })
 			{
 				foreach (UIConstructionBldBtn b in menu.GetComponentsInChildren<UIConstructionBldBtn>(true)) b.ringMenu = menu;

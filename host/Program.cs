@@ -2,6 +2,7 @@
 // taking typed lines from standard input as the player's keyboard and mouse:
 //   key <KeyCode>      press and release a key (e.g. key Escape)
 //   click <name>       click the active object with that name (pointer enter/down/up/click)
+//   type <name> <text> type the text into the active input field with that name
 //   gui <label>        press the IMGUI button with that label
 //   frames <n>         let n frames pass
 //   quit               Application.Quit()
@@ -54,6 +55,13 @@ public static class Program
 			PointerInput.Click(go);
 			Engine.RunFrames(1);
 			return;
+		case "type":
+			string[] typed = arg.Split(new[] { ' ' }, 2);
+			UnityEngine.UI.InputField field = GameObject.Find(typed[0])?.GetComponent<UnityEngine.UI.InputField>();
+			if (field == null) { System.Console.Error.WriteLine("no active input field named " + typed[0]); return; }
+			field.text = typed.Length > 1 ? typed[1] : "";
+			Engine.RunFrames(1);
+			return;
 		case "gui":
 			GUI.PressButton(arg);
 			Engine.RunFrames(1);
@@ -65,7 +73,7 @@ public static class Program
 			Application.Quit();
 			return;
 		default:
-			System.Console.Error.WriteLine("commands: key <KeyCode> | click <object name> | gui <label> | frames <n> | quit");
+			System.Console.Error.WriteLine("commands: key <KeyCode> | click <object name> | type <name> <text> | gui <label> | frames <n> | quit");
 			return;
 		}
 	}

@@ -17,7 +17,6 @@ public class MenuJobTests
 		Engine.Reset();
 		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
 		Scenes.Register();
-		Application.logMessageReceived += (m, st, ty) => System.Console.WriteLine("LOG " + ty + ": " + m + (ty == LogType.Exception ? st : ""));
 	}
 
 	static string Active { get { return SceneManager.GetActiveScene().name; } }
@@ -107,7 +106,7 @@ public class MenuJobTests
 		Click("Canvas/MainScreen/BtnCAMPAIGN");
 		Assert.False(Get("Canvas/CampaignScreen/BtnCONTINUE").activeSelf);
 		Click("Canvas/CampaignScreen/BtnNEWGAME");
-		GameObject.Find("Canvas/NewGameScreen/Name").GetComponent<UnityEngine.UI.InputField>().text = "ARES";
+		GameObject.Find("Canvas/NewGameScreen/ProfileName").GetComponent<UnityEngine.UI.InputField>().text = "ARES";
 		Click("Canvas/NewGameScreen/BtnStart", 6f);
 		Assert.Equal("03_intro", Active);
 		Assert.True(File.Exists(Path.Combine(persistent, "Save", "Profiles", "0", "ARES.mrp")));

@@ -1,6 +1,7 @@
 // Jobs 8 (camera), 9 (placing a building), 10 (construction and power), 12 (economy) and 13 (crew) in a mission: the level
 // scene Init loads the mission scene, the environment and the grid, then starts the game; the player's keys and clicks drive it.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -10,7 +11,7 @@ using Xunit;
 public class MissionJobTests : IDisposable
 {
 	int landed;
-	readonly System.Collections.Generic.List<EnableBuildingEvent> enabled = new System.Collections.Generic.List<EnableBuildingEvent>();
+	readonly List<EnableBuildingEvent> enabled = new List<EnableBuildingEvent>();
 	readonly EventManager.EventDelegate<LanderLandedEvent> onLanded;
 	readonly EventManager.EventDelegate<EnableBuildingEvent> onEnabled;
 
@@ -270,7 +271,7 @@ public class MissionJobTests : IDisposable
 		GameObject member = GameObject.FindGameObjectsWithTag("crew").Single();
 		CrewMember crew = member.GetComponent<CrewMember>();
 		Engine.RunSeconds(5f);
-		var dead = new System.Collections.Generic.List<CrewDeadEvent>();
+		var dead = new List<CrewDeadEvent>();
 		EventManager.EventDelegate<CrewDeadEvent> onDead = dead.Add;
 		EventManager.instance.AddListener(onDead);
 		Transform walker = new GameObject("walker").transform;
@@ -287,6 +288,24 @@ public class MissionJobTests : IDisposable
 		AgentBehaviour.AgentPath infected = UnityEngine.Object.FindObjectsOfType<AgentBehaviour.AgentPath>().Single(a => a.GetComponent<AgentBehaviour.Agent>().dataID == "CREWINFECTED");
 		Assert.Equal(2, infected.waypoints.Count);
 		Assert.True(infected.waypoints[1].magnitude < 4f); // next to the lander
+	}
+
+	[Fact]
+	public void TheLandersInfirmaryIsBuiltFromItsRingMenuOverItsBuildTime()
+	{
+		Started();
+		UIManager.Instance.OpenRingMenu(Lander, Lander.transform);
+		Engine.RunSeconds(1.1f);
+		GameObject button = GameObject.Find("Canvas/RingMenuLander/BtnInfirmary");
+		Assert.Equal(UIButton.ButtonStates.Active, button.GetComponent<UIButton>().buttonState);
+		PointerInput.Click(button);
+		float time = DBSystemManager.Instance.ReturnFloatValue("DBGlobal", "INFIRMARY", "_BuildTime");
+		Assert.Equal(1500 - (int)DBSystemManager.Instance.ReturnFloatValue("DBGlobal", "INFIRMARY", "_BuildCosts"), Credits);
+		Assert.True(Lander.infirmaryBuilding);
+		Engine.RunSeconds(time - 1f);
+		Assert.False(Lander.isInfirmary);
+		Engine.RunSeconds(1.5f);
+		Assert.True(Lander.isInfirmary && Lander.infirmary.activeSelf);
 	}
 
 	[Fact]

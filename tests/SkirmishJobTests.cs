@@ -20,7 +20,6 @@ public class SkirmishJobTests
 		Engine.Reset();
 		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
 		Scenes.Register();
-		Application.logMessageReceived += (m, st, ty) => System.Console.WriteLine("LOG " + ty + ": " + m + (ty == LogType.Exception ? st : ""));
 	}
 
 	static void Click(string path, float seconds = 0.5f)
