@@ -1,8 +1,8 @@
 // The combat side of the mission scene, made in code (art is blank): the wave system and the level's spawners, the enemies
-// (pool "Enemies"), the particles, health bars and float texts they use (pools "Particles", "UI"), the turrets' weapon parts and
-// the superweapons. Prefab templates live under the scene's inactive "_Prefabs" root (host/Prefabs.cs); their fields are set as
-// the inspector would: Wire gives each empty engine field its own child object, lists and arrays none, and the game's references
-// are set by hand.
+// (pool "Enemies"), the particles, health bars and float texts they use (pools "Particles", "UI"), the turrets' weapon parts,
+// the superweapons, the monolith, the buildings' shields. Prefab templates live under the scene's inactive "_Prefabs"
+// root (host/Prefabs.cs); their fields are set as the inspector would: Wire gives each empty engine field its own child object,
+// lists and arrays none, and the game's references are set by hand.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,12 +50,7 @@ public static partial class Scenes
 	// "_Combat", wired, then woken as scene roots.
 	static partial void CombatPrefabs(Builder s)
 	{
-		warningPrefab = s.Object(P + "warningIndicator");
-		warningPrefab.AddComponent<RectTransform>();
-		s.Add(P + "warningIndicator", "Image");
-		foreach (string part in new[] { "left", "right", "up", "down", "glow" }) s.Add(P + "warningIndicator/" + part, "RectTransform", "Image");
-		Pool(s, "UI", warningPrefab);
-		foreach (Building b in prefabs.Values.Select(p => p.GetComponent<Building>()).Where(b => b != null).ToList()) WarningIndicator(s, b);
+		foreach (Building b in prefabs.Values.Select(p => p.GetComponent<Building>()).Where(b => b != null).ToList()) BuildingShield(b);
 		Ranking(Prefab("ARMORY").GetComponent<Building>()); // its crew's rank shortens the production
 		foreach (var e in enemyKinds) Pool(s, "Enemies", Enemy(s, e.id, e.weapon));
 		foreach (string p in particleNames) Pool(s, "Particles", Wire(s, P + p, "ParticleSystem").gameObject);
@@ -69,9 +64,7 @@ public static partial class Scenes
 		while (combat.childCount > 0) combat.GetChild(0).SetParent(null, true);
 	}
 
-	static GameObject warningPrefab;
-
-	/// <summary>Call from the mission scene's build, after MissionPrefabs: the lander's part in the fights once the world is made.</summary>
+	/// <summary>Call from the mission scene's build, after MissionPrefabs: the lander's shield once the world is made.</summary>
 	static void MissionCombat(Builder s)
 	{
 		SceneManager.sceneLoaded -= CombatWorld;
@@ -82,14 +75,17 @@ public static partial class Scenes
 	{
 		if (scene.name != "02_missionScene" || SceneManager.GetActiveScene().name == scene.name) return;
 		Building lander = BuildManager.Instance.landerBuildingInfo.building;
-		if (lander.warningIndicator == null) WarningIndicator(null, lander);
+		if (lander.levels[0].go[0].GetComponent<BuildingShield>() == null) BuildingShield(lander);
 	}
 
-	/// <summary>The off-screen warning of a building under attack (BuildingHit shows it on every hit).</summary>
-	public static void WarningIndicator(Builder s, Building b)
+	/// <summary>The shield over a building's model (the extractors' barrier perk and the shield superweapon raise it).</summary>
+	static void BuildingShield(Building b)
 	{
-		b.warningIndicator = b.gameObject.AddComponent<UIWarningIndicator>();
-		b.warningIndicator.indicatorPrefab = warningPrefab;
+		GameObject model = b.levels[0].go[0];
+		var shield = model.AddComponent<BuildingShield>();
+		shield.buildingHit = model.GetComponent<BuildingHit>();
+		shield.psShield = new GameObject("Shield").AddComponent<ParticleSystem>();
+		shield.psShield.transform.SetParent(model.transform, false);
 	}
 
 	/// <summary>The ranks of a building's crew (filled as crew members arrive): turret kills raise them, production reads them.</summary>
@@ -165,7 +161,6 @@ public static partial class Scenes
 		search.targetMask = Mask("Buildings", "Hub", "Lander", "Unit", "Monolith");
 		(hit.agent, hit.agentAnimations, hit.agentFSM) = (agent, anim, fsm);
 		hit.agentRenderer = agent.mesh;
-		hit.agentTriggerNextWave = null;
 		hit.rig = null;
 		hit.isParasite = id == "PARASITE";
 		hit.isElectro = id == "ELECTRO";

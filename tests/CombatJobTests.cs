@@ -7,7 +7,6 @@ using AgentBehaviour;
 using PathologicalGames;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using Events;
 using Xunit;
 
@@ -46,6 +45,7 @@ public class CombatJobTests
 		WaveManager waves = WaveManager.Instance;
 		Assert.Equal(2, waves.waves.spawners.Count);
 		Assert.Equal(25, waves.maxEnemies);
+		Assert.EndsWith("/5</color>", UnityEngine.Object.FindObjectOfType<UIWaveCounter>().txtWave.text); // five groups
 		Assert.True(Until<LanderLandedEvent>(30f));
 		Engine.RunSeconds(8f);
 		Assert.Empty(Enemies());
@@ -247,5 +247,23 @@ public class CombatJobTests
 		Engine.RunSeconds(5f);
 		EventManager.instance.RemoveListener(onOver);
 		Assert.False(over.defeat);
+	}
+
+	[Fact]
+	public void TheShieldSuperweaponGuardsTheBuildingsInItsRangeForItsTime()
+	{
+		Assert.True(Until<LanderLandedEvent>(30f));
+		Building lander = BuildManager.Instance.landerBuildingInfo.building;
+		float full = lander.GetFloat("_Health");
+		UnityEngine.Object.Instantiate(DBSystemManager.Instance.ReturnGameObjectFromPool("DBGameObjects", "SHIELD")); // as its HUD button takes it
+		Point(lander.prop.centerObject.transform.position + new Vector3(5f, 0f, 0f));
+		Engine.RunSeconds(0.5f);
+		Click();
+		Engine.RunSeconds(1f);
+		EventManager.instance.Raise(new HitEvent(100f, 0f, lander.instanceIDINT, null, HitEvent.SenderID.enemy));
+		Assert.Equal(full, lander.GetFloat("_Health"));
+		Engine.RunSeconds(DBSystemManager.Instance.ReturnFloatValue("DBDefence", "SHIELD", "_ActiveTime"));
+		EventManager.instance.Raise(new HitEvent(100f, 0f, lander.instanceIDINT, null, HitEvent.SenderID.enemy));
+		Assert.Equal(full - 100f, lander.GetFloat("_Health"));
 	}
 }

@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class MenuJobTests
+public class MenuJobTests : IDisposable
 {
 	static readonly string persistent = Path.Combine(Path.GetTempPath(), "mars-menu-tests-" + Environment.ProcessId);
 
@@ -15,9 +15,12 @@ public class MenuJobTests
 	{
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", persistent);
 		Engine.Reset();
+		SingletonRegister.singletons.Clear(); // the game's register of kept scene roots outlives a reset
 		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
 		Scenes.Register();
 	}
+
+	public void Dispose() { Engine.Reset(); if (Directory.Exists(persistent)) Directory.Delete(persistent, true); }
 
 	static string Active { get { return SceneManager.GetActiveScene().name; } }
 

@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class SkirmishJobTests
+public class SkirmishJobTests : IDisposable
 {
 	static readonly string persistent = Path.Combine(Path.GetTempPath(), "mars-skirmish-tests-" + Environment.ProcessId);
 	const string K = "Canvas/SkirmishScreen/";
@@ -18,9 +18,12 @@ public class SkirmishJobTests
 	{
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", persistent);
 		Engine.Reset();
+		SingletonRegister.singletons.Clear(); // the game's register of kept scene roots outlives a reset
 		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
 		Scenes.Register();
 	}
+
+	public void Dispose() { Engine.Reset(); if (Directory.Exists(persistent)) Directory.Delete(persistent, true); }
 
 	static void Click(string path, float seconds = 0.5f)
 	{
@@ -61,6 +64,8 @@ public class SkirmishJobTests
 		Assert.NotEmpty(spawned);
 		Assert.All(spawned, id => Assert.Contains(id, mixed));
 
+		Input.SimulateKeyDown(KeyCode.Space); // the briefing's "continue"
+		Engine.RunSeconds(2f);
 		EventManager.instance.Raise(new GameOverEvent(true)); // the lander falls
 		Engine.RunSeconds(3f);
 		Click("EndCanvas/EndScreen/btnContinue", 6f);
