@@ -59,6 +59,7 @@ public static partial class Scenes
 		Waves(s);
 		Superweapons(s);
 		Monolith(s);
+		MonolithSlot(s);
 		Transform combat = s.Object("_Combat").transform;
 		combat.gameObject.SetActive(true);
 		while (combat.childCount > 0) combat.GetChild(0).SetParent(null, true);
@@ -380,6 +381,7 @@ public static partial class Scenes
 			: kind == "TESLA" ? HitEvent.SenderID.tesla : HitEvent.SenderID.drones;
 		building.levels[0].go[0].GetComponent<BuildingHit>().turretTargetChecker = checker;
 		Ranking(building);
+		DefenceParts(s, kind, building);
 		switch (gun)
 		{
 			case Machinegun mg:

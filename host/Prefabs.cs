@@ -107,7 +107,7 @@ public static partial class Scenes
 		BuildingPrefab(s, "TECHCENTER", "DBGlobal", 1, cable).isTechcenter = true;
 		BuildingPrefab(s, "ARMORY", "DBGlobal", 1, cable).isArmory = true;
 		BuildingPrefab(s, "UPLINK", "DBGlobal", 1, cable).isUplink = true;
-		BuildingPrefab(s, "BARRICADE", "DBGlobal", 1, null).isWall = true;
+		BarricadePrefabs(s); // host/Prefabs.Barricade.cs
 		CombatPrefabs(s);
 		Crew(s);
 		MissionWorld(s);

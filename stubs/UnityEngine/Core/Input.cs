@@ -32,7 +32,7 @@ namespace UnityEngine
 		/// <summary>Extra of the stand-in: moves the mouse (screen pixels); a button >= 0 is clicked (down next frame, up the one after).</summary>
 		public static void SimulateMouse(Vector3 position, int button = -1)
 		{
-			mousePosition = position;
+			mousePosition = new Vector3(position.x, position.y, 0f); // as in Unity, z is 0
 			if (button >= 0) pending.Add(KeyCode.Mouse0 + button);
 		}
 		/// <summary>Extra of the stand-in: an axis (e.g. "Mouse ScrollWheel") holds the value for the next frame.</summary>

@@ -15,7 +15,7 @@ namespace UnityEngine
 			n[0] = "Default"; n[1] = "TransparentFX"; n[2] = "Ignore Raycast"; n[4] = "Water"; n[5] = "UI";
 			// the game itself numbers three: 1 << 11 (the hubs' build grids), 1 << 18 (the global grid) and 1 << 24 (an override grid)
 			string[] user = { "Terrain", "Buildings", "Hub", "GridHub", "EnemyNoCollider", "EnemyBomber", "Lander", "Unit", "Monolith",
-				"BuildingsInvisible", "GridGlobal", "Building", "Obstacles", "GridObstacles", "Enemy", "BuildingsDeactive", "GridOverride", "BarricadeStart" };
+				"BuildingsInvisible", "GridGlobal", "Building", "Obstacles", "GridObstacles", "Enemy", "BuildingsDeactive", "GridOverride", "BarricadeStart", "MonolithSlot" };
 			for (int i = 0; i < user.Length; i++) n[8 + i] = user[i];
 			return n;
 		}

@@ -1,0 +1,94 @@
+// Job 16 (defence) beyond the machine gun's own fire: the drone tower's mines special upgrade, a turret taken over in FPS mode.
+using System;
+using System.IO;
+using System.Linq;
+using Commands;
+using UnityEngine;
+using Events;
+using Xunit;
+
+public class DefenceJobTests
+{
+	public DefenceJobTests()
+	{
+		Environment.SetEnvironmentVariable("MARS_PERSISTENT", Path.Combine(Path.GetTempPath(), "mars-defence-tests"));
+		Engine.Reset();
+		Scenes.Register();
+		var level = new GameObject("LevelName").AddComponent<LevelName>();
+		UnityEngine.Object.DontDestroyOnLoad(level.gameObject);
+		level.dlcName = "Campaign";
+		Engine.LoadScene("Init");
+		bool landed = false;
+		EventManager.EventDelegate<LanderLandedEvent> on = e => landed = true;
+		EventManager.instance.AddListener(on);
+		for (float end = Time.time + 40f; !landed && Time.time < end; ) Engine.Frame();
+		EventManager.instance.RemoveListener(on);
+		Assert.True(landed);
+	}
+
+	static void Point(Vector3 at) { Input.SimulateMouse(Camera.main.WorldToScreenPoint(at)); }
+	static void Click() { Input.SimulateMouse(Input.mousePosition, 0); Engine.RunFrames(3); }
+
+	static Building Place(KeyCode key, Vector3 at)
+	{
+		Point(at);
+		Input.SimulateKeyDown(key);
+		Engine.RunFrames(6);
+		Click();
+		Building b = BuildManager.Instance.buildedBuildings.Last().building;
+		Engine.RunSeconds(b.GetOriginalFloat("_BuildTime") + 0.5f);
+		return b;
+	}
+
+	[Fact]
+	public void MinesLaidByTheDroneTowersUpgradeBlowUpAnEnemyWalkingOverThem()
+	{
+		// the drone tower researched, as the techcenter's research leaves it
+		TechManager2.Instance.techslots.SelectMany(t => t.technologies).First(t => t.id == "DRONES_1").isResearched = true;
+		Place(KeyCode.H, new Vector3(21f, 0f, 9f));
+		Building tower = Place(KeyCode.G, new Vector3(27f, 0f, 5f)); // unmanned: its flamethrower stays cold, the mines work alone
+		CommandManager.Instance.Execute(CommandManager.Instance.cmdInstallSpecialUpgrades, new Command.CommandParams(tower, "drones", 0, false));
+		Engine.RunSeconds(DBSystemManager.Instance.ReturnFloatValue("DBDefence", "MINES", "_BuildTime") + 1f);
+		Assert.True(tower.isMinesInstalled);
+		Assert.True(tower.GetComponent<MinesSpawning>().totalCount > 5);
+		var hits = new System.Collections.Generic.List<HitEvent>();
+		EventManager.EventDelegate<HitEvent> onHit = e => { if (e.senderID == HitEvent.SenderID.mines) hits.Add(e); };
+		EventManager.instance.AddListener(onHit);
+		WaveManager.Instance.SpawnEarly(1);
+		Engine.RunSeconds(25f);
+		EventManager.instance.RemoveListener(onHit);
+		Assert.NotEmpty(hits);
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<AgentBehaviour.Agent>(), a => a.dataID == "CRAWLER" && a.tag == "deactive"); // a mine kills a crawler
+	}
+	// The defence ring's "hell yeah" button puts the player into a machine gun (unmanned here, so only the player shoots): the mouse turns the view, holding the
+	// button shoots what is under the crosshair (twice the turret's strength); Escape leaves.
+	[Fact]
+	public void ATurretTakenOverInFPSModeShootsTheEnemyUnderTheCrosshair()
+	{
+		Place(KeyCode.H, new Vector3(21f, 0f, 9f));
+		Building gun = Place(KeyCode.Alpha1, new Vector3(29f, 0f, 15f));
+		WaveManager.Instance.SpawnEarly(1);
+		gun.fpsControllerSetup.EnableFPSController();
+		Engine.RunSeconds(1f);
+		FPSController fps = UnityEngine.Object.FindObjectOfType<FPSController>();
+		Assert.True(UIManager.Instance.FPSMode);
+		Assert.False(UIManager.Instance.mainCanvas.enabled);
+		AgentBehaviour.Agent target = null;
+		for (float end = Time.time + 30f; Time.time < end && (target == null || target.tag != "deactive"); Engine.RunFrames(2))
+		{
+			target ??= UnityEngine.Object.FindObjectsOfType<AgentBehaviour.Agent>().FirstOrDefault(a => a.dataID == "CRAWLER" && a.gameObject.activeInHierarchy);
+			if (target == null) { Engine.Frame(); continue; }
+			Transform view = fps.fpsCamera.transform;
+			Vector3 to = (target.GetComponent<Collider>().bounds.center - view.position).normalized;
+			float yaw = ((float)(Math.Atan2(to.x, to.z) * 180 / Math.PI) - view.eulerAngles.y + 540f) % 360f - 180f, pitch = (float)((Math.Asin(to.y) - Math.Asin(view.forward.y)) * 180 / Math.PI);
+			Input.SimulateAxis("Mouse X", yaw / fps.sensitivityX);
+			Input.SimulateAxis("Mouse Y", pitch / fps.sensitivityY);
+			Engine.Frame();
+			Input.SimulateMouse(Input.mousePosition, 0);
+		}
+		Assert.Equal("deactive", target.tag);
+		Input.SimulateKeyDown(KeyCode.Escape);
+		Engine.RunSeconds(1f);
+		Assert.False(UIManager.Instance.FPSMode);
+	}
+}

@@ -1,0 +1,75 @@
+// Job 21 in the mission scene: losing the level's monolith; installing collected monoliths in the final mission's slot.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Events;
+using Xunit;
+
+public class MonolithJobTests
+{
+	public MonolithJobTests()
+	{
+		Environment.SetEnvironmentVariable("MARS_PERSISTENT", Path.Combine(Path.GetTempPath(), "mars-monolith-tests"));
+		Engine.Reset();
+		Scenes.Register();
+		Engine.LoadScene(1); // the menu, with a profile that has collected level 02's monolith
+		Engine.RunSeconds(1f);
+		ProfileManager.Instance.CreateNewProfile("ARES");
+		ProfileManager.Instance.GetCurrentProfile().levelProgress[1].monolithOK = true;
+		var level = new GameObject("LevelName").AddComponent<LevelName>();
+		UnityEngine.Object.DontDestroyOnLoad(level.gameObject);
+		level.dlcName = "Campaign";
+		Engine.LoadScene("Init");
+		Until<OnGameInitSetupReady>(5f);
+	}
+
+	static bool Until<T>(float seconds) where T : GameEvent
+	{
+		bool raised = false;
+		EventManager.EventDelegate<T> on = e => raised = true;
+		EventManager.instance.AddListener(on);
+		for (float end = Time.time + seconds; !raised && Time.time < end; ) Engine.Frame();
+		EventManager.instance.RemoveListener(on);
+		return raised;
+	}
+
+	[Fact]
+	public void EnemyHitsThatEmptyTheMonolithsHealthLoseIt()
+	{
+		Assert.True(Until<LanderLandedEvent>(30f));
+		Monolith monolith = UnityEngine.Object.FindObjectOfType<Monolith>();
+		bool lost = false;
+		EventManager.instance.AddListener<MonolithLostEvent>(e => lost = true);
+		float health = monolith.monolithHit.health;
+		monolith.monolithHit.Hit(health / 2f, null, null);
+		Assert.Equal(health / 2f, monolith.monolithHit.health);
+		Assert.False(lost);
+		Engine.RunFrames(3);
+		monolith.monolithHit.Hit(health / 2f, null, null);
+		Engine.RunFrames(3);
+		Assert.True(lost);
+		Assert.False(monolith.monolithGo.activeSelf);
+		Assert.False(monolith.monolithHit.mCollider.enabled);
+		Assert.False(LevelManager.Instance.monolithOK);
+	}
+
+	[Fact]
+	public void AnInstallButtonOfTheSlotSendsACrewMemberWhoInstallsACollectedMonolith()
+	{
+		Assert.True(Until<LanderLandedEvent>(30f));
+		MonolithSlotPointerEvents slot = UnityEngine.Object.FindObjectOfType<MonolithSlotPointerEvents>();
+		Mission20Debug mission = slot.missionManager;
+		Assert.Equal((1, 1), (mission.collectedMonoliths, mission.monolithLeft));
+		slot.OpenRing(0); // as the crew tool's click on the slot opens it
+		Engine.RunFrames(20);
+		var buttons = UnityEngine.Object.FindObjectsOfType<MonolithSlotInstall>();
+		Assert.Equal(UIButton.ButtonStates.Deactive, buttons.First(b => b.type == MonolithSlotPointerEvents.InstalledMonolith.both).button.buttonState);
+		buttons.First(b => b.type == MonolithSlotPointerEvents.InstalledMonolith.left).InstallLeft();
+		Assert.Equal((2, 0), (mission.installedMonoliths, mission.monolithLeft));
+		Assert.True(Until<InstallMonolithEvent>(30f));
+		Assert.True(Until<Mission20MonolithInstalledEvent>(slot.installCountdown + 2f));
+		Assert.True(slot.leftMonolith.activeSelf);
+		Assert.Equal((MonolithSlotPointerEvents.InstalledMonolith.left, 2), (slot.installedMonolith, mission.finalInstalledMonoliths));
+	}
+}
