@@ -19,6 +19,12 @@ public class CombatJobTests
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", Path.Combine(Path.GetTempPath(), "mars-combat-tests"));
 		Engine.Reset();
 		Scenes.Register();
+		StartLevel();
+	}
+
+	// Loads the level scene for the kept campaign level and runs until its set-up is ready.
+	internal static void StartLevel()
+	{
 		var level = new GameObject("LevelName").AddComponent<LevelName>();
 		UnityEngine.Object.DontDestroyOnLoad(level.gameObject);
 		level.dlcName = "Campaign";
@@ -27,7 +33,7 @@ public class CombatJobTests
 	}
 
 	// Runs the game until an event of the type is raised (at most the given seconds); true when it was.
-	static bool Until<T>(float seconds) where T : GameEvent
+	internal static bool Until<T>(float seconds) where T : GameEvent
 	{
 		bool raised = false;
 		EventManager.EventDelegate<T> on = e => raised = true;

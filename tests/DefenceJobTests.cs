@@ -14,16 +14,9 @@ public class DefenceJobTests
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", Path.Combine(Path.GetTempPath(), "mars-defence-tests"));
 		Engine.Reset();
 		Scenes.Register();
-		var level = new GameObject("LevelName").AddComponent<LevelName>();
-		UnityEngine.Object.DontDestroyOnLoad(level.gameObject);
-		level.dlcName = "Campaign";
-		Engine.LoadScene("Init");
-		bool landed = false;
-		EventManager.EventDelegate<LanderLandedEvent> on = e => landed = true;
-		EventManager.instance.AddListener(on);
-		for (float end = Time.time + 40f; !landed && Time.time < end; ) Engine.Frame();
-		EventManager.instance.RemoveListener(on);
-		Assert.True(landed);
+		float start = Time.time;
+		CombatJobTests.StartLevel();
+		Assert.True(CombatJobTests.Until<LanderLandedEvent>(40f - (Time.time - start)));
 	}
 
 	static void Point(Vector3 at) { Input.SimulateMouse(Camera.main.WorldToScreenPoint(at)); }

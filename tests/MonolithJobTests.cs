@@ -17,22 +17,10 @@ public class MonolithJobTests
 		Engine.RunSeconds(1f);
 		ProfileManager.Instance.CreateNewProfile("ARES");
 		ProfileManager.Instance.GetCurrentProfile().levelProgress[1].monolithOK = true;
-		var level = new GameObject("LevelName").AddComponent<LevelName>();
-		UnityEngine.Object.DontDestroyOnLoad(level.gameObject);
-		level.dlcName = "Campaign";
-		Engine.LoadScene("Init");
-		Until<OnGameInitSetupReady>(5f);
+		CombatJobTests.StartLevel();
 	}
 
-	static bool Until<T>(float seconds) where T : GameEvent
-	{
-		bool raised = false;
-		EventManager.EventDelegate<T> on = e => raised = true;
-		EventManager.instance.AddListener(on);
-		for (float end = Time.time + seconds; !raised && Time.time < end; ) Engine.Frame();
-		EventManager.instance.RemoveListener(on);
-		return raised;
-	}
+	static bool Until<T>(float seconds) where T : GameEvent { return CombatJobTests.Until<T>(seconds); }
 
 	[Fact]
 	public void EnemyHitsThatEmptyTheMonolithsHealthLoseIt()
