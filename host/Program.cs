@@ -1,8 +1,11 @@
 // The start: plays the Unity player's part. Registers the scenes, loads scene 0 and runs the frame loop (60 frames a second),
 // taking typed lines from standard input as the player's keyboard and mouse:
 //   key <KeyCode>      press and release a key (e.g. key Escape)
-//   click <name>       click the active object with that name (pointer enter/down/up/click)
-//   type <name> <text> type the text into the active input field with that name
+//   click <name>       click the active object with that name: a UI object gets pointer enter/down/up/click; an object of the
+//                      world (with a collider) is clicked with the mouse over it, through the camera's raycaster
+//   type <name> <text> type the text into the active input field with that name and press Return; choose the option with that
+//                      text (or index) of a dropdown; move a slider to the value; with no such control, type into the IMGUI
+//                      text field of that control name (e.g. the developer console's "command")
 //   gui <label>        press the IMGUI button with that label
 //   frames <n>         let n frames pass
 //   quit               Application.Quit()
@@ -52,15 +55,25 @@ public static class Program
 		case "click":
 			GameObject go = GameObject.Find(arg);
 			if (go == null) { System.Console.Error.WriteLine("no active object named " + arg); return; }
+			Collider collider = go.GetComponent<Collider>();
+			if (collider != null && go.GetComponentInParent<Canvas>() == null && Camera.main != null)
+			{
+				Input.SimulateMouse(Camera.main.WorldToScreenPoint(collider.bounds.center), 0);
+				Engine.RunFrames(2);
+				return;
+			}
 			PointerInput.Click(go);
 			Engine.RunFrames(1);
 			return;
 		case "type":
 			string[] typed = arg.Split(new[] { ' ' }, 2);
-			UnityEngine.UI.InputField field = GameObject.Find(typed[0])?.GetComponent<UnityEngine.UI.InputField>();
-			if (field == null) { System.Console.Error.WriteLine("no active input field named " + typed[0]); return; }
-			field.text = typed.Length > 1 ? typed[1] : "";
-			Engine.RunFrames(1);
+			GameObject control = GameObject.Find(typed[0]);
+			string text = typed.Length > 1 ? typed[1] : "";
+			if (control?.GetComponent<UnityEngine.UI.InputField>() is UnityEngine.UI.InputField field) field.Enter(text);
+			else if (control?.GetComponent<UnityEngine.UI.Dropdown>() is UnityEngine.UI.Dropdown dropdown) dropdown.Enter(text);
+			else if (control?.GetComponent<UnityEngine.UI.Slider>() is UnityEngine.UI.Slider slider) slider.Enter(text);
+			else GUI.Type(typed[0], text);
+			Engine.RunFrames(2);
 			return;
 		case "gui":
 			GUI.PressButton(arg);

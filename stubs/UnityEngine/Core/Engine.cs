@@ -71,6 +71,7 @@ namespace UnityEngine
 			Time.deltaTime = dt;
 			Time.time += dt;
 			RunStarts();
+			EventSystems.EventSystem.Process();
 			Each("Update");
 			RunInvokes();
 			Resume(0);

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Input (engine not rebuilt): keys, mouse and axes fed by the start program or tests (Simulate* members).
+// Stand-in for Unity's UnityEngine.Input (engine not rebuilt): keys, mouse and axes fed by the start program or tests (Simulate* members):
+// a tap is down for one frame and up the next; a hold stays down until its release.
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +7,8 @@ namespace UnityEngine
 {
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), tapped = new HashSet<KeyCode>(), pending = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>(), tapped = new HashSet<KeyCode>(), pending = new HashSet<KeyCode>(),
+			pendingHold = new HashSet<KeyCode>(), pendingRelease = new HashSet<KeyCode>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>(), pendingAxes = new Dictionary<string, float>();
 
 		public static Vector3 mousePosition { get; set; }
@@ -35,6 +37,14 @@ namespace UnityEngine
 			mousePosition = new Vector3(position.x, position.y, 0f); // as in Unity, z is 0
 			if (button >= 0) pending.Add(KeyCode.Mouse0 + button);
 		}
+		/// <summary>Extra of the stand-in: the key goes down in the next frame and stays held until released.</summary>
+		public static void SimulateKeyHold(KeyCode key) { pendingHold.Add(key); }
+		/// <summary>Extra of the stand-in: a held key goes up in the next frame.</summary>
+		public static void SimulateKeyRelease(KeyCode key) { pendingRelease.Add(key); }
+		/// <summary>Extra of the stand-in: the mouse button goes down in the next frame and stays held until released.</summary>
+		public static void SimulateMouseHold(int button) { SimulateKeyHold(KeyCode.Mouse0 + button); }
+		/// <summary>Extra of the stand-in: a held mouse button goes up in the next frame.</summary>
+		public static void SimulateMouseRelease(int button) { SimulateKeyRelease(KeyCode.Mouse0 + button); }
 		/// <summary>Extra of the stand-in: an axis (e.g. "Mouse ScrollWheel") holds the value for the next frame.</summary>
 		public static void SimulateAxis(string axisName, float value) { pendingAxes[axisName] = value; }
 
@@ -46,13 +56,17 @@ namespace UnityEngine
 			down.Clear();
 			foreach (KeyCode k in pending) { held.Add(k); down.Add(k); tapped.Add(k); }
 			pending.Clear();
+			foreach (KeyCode k in pendingRelease) if (held.Remove(k)) up.Add(k);
+			pendingRelease.Clear();
+			foreach (KeyCode k in pendingHold) if (held.Add(k)) down.Add(k);
+			pendingHold.Clear();
 			axes.Clear();
 			foreach (var a in pendingAxes) axes[a.Key] = a.Value;
 			pendingAxes.Clear();
 		}
 		internal static void Reset()
 		{
-			held.Clear(); down.Clear(); up.Clear(); tapped.Clear(); pending.Clear(); axes.Clear(); pendingAxes.Clear();
+			held.Clear(); down.Clear(); up.Clear(); tapped.Clear(); pending.Clear(); pendingHold.Clear(); pendingRelease.Clear(); axes.Clear(); pendingAxes.Clear();
 			mousePosition = Vector3.zero;
 		}
 	}

@@ -1,6 +1,11 @@
 // Stand-in for Unity's UnityEngine.EventSystems (engine not rebuilt): handler interfaces, event data, EventSystem, EventTrigger; PointerInput plays the input module's part for the start program.
+// UI is not laid out, so UI objects are reached by PointerInput (the start program's click on a named object); the 3D world is reached as
+// Unity's input module does it: each frame the enabled EventSystem casts the mouse through every enabled camera's PhysicsRaycaster and sends
+// enter/exit, down/up/click (clickCount counts quick clicks) to the first object up from the collider hit that handles them. The raycaster
+// does not hit triggers (the game's range volumes would cover the buildings). A handler's exception is logged and the frame goes on.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
@@ -22,7 +27,7 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left, Right }
+		public enum InputButton { Left, Right, Middle }
 		public InputButton button;
 		public int clickCount;
 		public Vector2 position, pressPosition;
@@ -48,9 +53,76 @@ namespace UnityEngine.EventSystems
 		public bool IsPointerOverGameObject() { return PointerInput.Over != null && PointerInput.Over.activeInHierarchy; }
 		protected override void OnEnable() { systems.Add(this); }
 		protected override void OnDisable() { systems.Remove(this); }
+
+		// The input module's pass over the 3D world, once a frame before Update.
+		static GameObject hovered;
+		static readonly GameObject[] pressed = new GameObject[3], lastClicked = new GameObject[3];
+		static readonly int[] clicks = new int[3];
+		static readonly float[] lastClickTime = new float[3];
+		static readonly Vector2[] pressPositions = new Vector2[3];
+		internal static void Process()
+		{
+			if (current == null) { hovered = null; return; }
+			GameObject hit = null;
+			float nearest = float.MaxValue;
+			if (PointerInput.Over == null)
+				foreach (PhysicsRaycaster r in PhysicsRaycaster.all.ToArray())
+				{
+					Camera cam = r.isActiveAndEnabled ? r.GetComponent<Camera>() : null;
+					if (cam == null || !cam.isActiveAndEnabled) continue;
+					if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit h, cam.farClipPlane, r.eventMask, QueryTriggerInteraction.Ignore) && h.distance < nearest)
+					{ nearest = h.distance; hit = h.collider.gameObject; }
+				}
+			if (hovered != null && !hovered.activeInHierarchy) hovered = null;
+			if (hit != hovered)
+			{
+				PointerInput.Bubble<IPointerExitHandler>(hovered, PointerInput.Data(PointerEventData.InputButton.Left, 0), (x, d) => x.OnPointerExit(d));
+				hovered = hit;
+				PointerInput.Bubble<IPointerEnterHandler>(hovered, PointerInput.Data(PointerEventData.InputButton.Left, 0), (x, d) => x.OnPointerEnter(d));
+			}
+			for (int b = 0; b < 3; b++)
+			{
+				var button = (PointerEventData.InputButton)b;
+				if (Input.GetMouseButtonDown(b))
+				{
+					pressPositions[b] = Input.mousePosition;
+					bool again = lastClicked[b] != null && lastClicked[b] == PointerInput.Handler<IPointerClickHandler>(hit) && Time.unscaledTime - lastClickTime[b] < 0.3f;
+					clicks[b] = again ? clicks[b] + 1 : 1;
+					var data = PointerInput.Data(button, clicks[b]);
+					pressed[b] = PointerInput.Bubble<IPointerDownHandler>(hit, data, (x, d) => x.OnPointerDown(d)) ?? PointerInput.Handler<IPointerClickHandler>(hit);
+				}
+				if (Input.GetMouseButtonUp(b))
+				{
+					var data = PointerInput.Data(button, clicks[b]);
+					data.pressPosition = pressPositions[b];
+					GameObject down = pressed[b];
+					pressed[b] = null;
+					PointerInput.Bubble<IPointerUpHandler>(down, data, (x, d) => x.OnPointerUp(d));
+					if (down != null && PointerInput.Handler<IPointerClickHandler>(hit) == down)
+					{
+						lastClicked[b] = down;
+						lastClickTime[b] = Time.unscaledTime;
+						PointerInput.Bubble<IPointerClickHandler>(down, data, (x, d) => x.OnPointerClick(d));
+					}
+				}
+			}
+		}
+		internal static void ResetPointer()
+		{
+			hovered = null;
+			for (int b = 0; b < 3; b++) { pressed[b] = lastClicked[b] = null; clicks[b] = 0; }
+		}
 	}
 
-	public class PhysicsRaycaster : UIBehaviour { }
+	// The camera's raycaster: the 3D objects under the mouse get the pointer events (see EventSystem.Process).
+	public class PhysicsRaycaster : UIBehaviour
+	{
+		internal static readonly List<PhysicsRaycaster> all = new List<PhysicsRaycaster>();
+		static PhysicsRaycaster() { Engine.OnReset += all.Clear; }
+		public LayerMask eventMask = -1;
+		protected override void OnEnable() { all.Add(this); }
+		protected override void OnDisable() { all.Remove(this); }
+	}
 
 	public enum EventTriggerType { PointerEnter, PointerExit, PointerClick }
 
@@ -79,20 +151,47 @@ namespace UnityEngine.EventSystems
 	{
 		// The object the simulated pointer is over (null: none); EventSystem.IsPointerOverGameObject reads it.
 		public static GameObject Over;
-		static PointerInput() { Engine.OnReset += () => Over = null; }
+		static PointerInput() { Engine.OnReset += () => { Over = null; EventSystem.ResetPointer(); }; }
 
-		static PointerEventData Data(PointerEventData.InputButton button, int clickCount)
+		internal static PointerEventData Data(PointerEventData.InputButton button, int clickCount)
 		{
 			Vector2 p = Input.mousePosition;
 			return new PointerEventData(EventSystem.current) { button = button, clickCount = clickCount, position = p, pressPosition = p };
 		}
 
-		// Sends to the active and enabled behaviours of go that implement the handler.
-		static void Send<T>(GameObject go, PointerEventData data, Action<T, PointerEventData> call) where T : class
+		// Sends to the active and enabled behaviours of go that implement the handler; an exception is logged, as Unity's ExecuteEvents does.
+		static bool Send<T>(GameObject go, PointerEventData data, Action<T, PointerEventData> call) where T : class
 		{
-			if (go == null || !go.activeInHierarchy) return;
+			if (go == null || !go.activeInHierarchy) return false;
+			bool handled = false;
 			foreach (var mb in go.GetComponents<MonoBehaviour>())
-				if (mb is T h && mb.isActiveAndEnabled) call(h, data);
+				if (mb is T h && mb.isActiveAndEnabled)
+				{
+					handled = true;
+					Run(() => call(h, data));
+				}
+			return handled;
+		}
+		// The first object from go up its parents that handles T (null: none).
+		internal static GameObject Handler<T>(GameObject go) where T : class
+		{
+			for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
+				foreach (var mb in t.gameObject.GetComponents<MonoBehaviour>())
+					if (mb is T && mb.isActiveAndEnabled) return t.gameObject;
+			return null;
+		}
+		// Sends to the first object from go up that handles T; returns it.
+		internal static GameObject Bubble<T>(GameObject go, PointerEventData data, Action<T, PointerEventData> call) where T : class
+		{
+			GameObject target = Handler<T>(go);
+			Send(target, data, call);
+			return target;
+		}
+		// Runs a UI or pointer handler as the input module does: an exception is logged and the frame goes on.
+		public static void Run(Action handler)
+		{
+			try { handler(); }
+			catch (Exception e) { Debug.LogException(e); }
 		}
 
 		public static void Enter(GameObject go)

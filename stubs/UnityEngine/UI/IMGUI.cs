@@ -1,5 +1,6 @@
 // Stand-in for Unity's immediate-mode GUI (engine not rebuilt): GUI, GUILayout, styles, skins, Event. Nothing is drawn;
-// controls return the value passed in, except a button whose label the start program pressed (GUI.PressButton).
+// controls return the value passed in, except a button whose label the start program pressed (GUI.PressButton) and a text field
+// the start program typed into (GUI.Type): it returns the text, and the next GUI pass sees Return released (Event.current KeyUp Return).
 using System;
 using System.Collections.Generic;
 
@@ -72,7 +73,9 @@ namespace UnityEngine
 		public delegate void WindowFunction(int id);
 		static readonly List<string> pressed = new List<string>();
 		static GUISkin currentSkin;
-		static GUI() { Engine.OnReset += () => { currentSkin = null; color = contentColor = Color.white; enabled = true; changed = false; }; }
+		static string typedControl, typedText, nextControlName;
+		static Event nextEvent;
+		static GUI() { Engine.OnReset += () => { currentSkin = null; color = contentColor = Color.white; enabled = true; changed = false; typedControl = typedText = null; nextEvent = null; }; }
 
 		public static GUISkin skin { get { return currentSkin ??= ScriptableObject.CreateInstance<GUISkin>(); } set { currentSkin = value; } }
 		public static Color color { get; set; } = Color.white;
@@ -83,7 +86,21 @@ namespace UnityEngine
 		// Stand-in extras: the start program presses a button by its label; the press is taken by the next enabled button (or
 		// toggle, or grid cell) showing that label this frame, and the engine loop drops untaken presses after each GUI pass.
 		public static void PressButton(string label) { pressed.Add(label ?? ""); }
-		public static void ClearPendingButtons() { pressed.Clear(); changed = false; Event.current = new Event(); }
+		public static void ClearPendingButtons() { pressed.Clear(); changed = false; nextControlName = null; Event.current = nextEvent ?? new Event(); nextEvent = null; }
+		// Stand-in extra: the player types the text into the text field of that control name (SetNextControlName; "" for the first
+		// text field drawn) and presses Return.
+		public static void Type(string controlName, string text) { typedControl = controlName ?? ""; typedText = text ?? ""; }
+		internal static string TakeText(string text)
+		{
+			string name = nextControlName;
+			nextControlName = null;
+			if (typedText == null || !enabled || typedControl.Length > 0 && typedControl != name) return text;
+			text = typedText;
+			typedText = typedControl = null;
+			changed = true;
+			nextEvent = new Event { type = EventType.KeyUp, keyCode = KeyCode.Return };
+			return text;
+		}
 		internal static bool Take(string label)
 		{
 			if (!enabled || !pressed.Remove(label ?? "")) return false;
@@ -95,7 +112,7 @@ namespace UnityEngine
 		public static bool Button(Rect position, string text, GUIStyle style) { return Take(text); }
 		public static bool RepeatButton(Rect position, string text, GUIStyle style) { return Take(text); }
 		public static void Label(Rect position, string text) { }
-		public static void SetNextControlName(string name) { }
+		public static void SetNextControlName(string name) { nextControlName = name; }
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { func(id); return clientRect; }
 		public static void DragWindow() { }
 		public static void DragWindow(Rect position) { }
@@ -124,7 +141,7 @@ namespace UnityEngine
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Take(text) ? !value : value; }
 		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Take(text) ? !value : value; }
 		public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) { return GUI.Take(content.text) ? !value : value; }
-		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
+		public static string TextField(string text, params GUILayoutOption[] options) { return GUI.TakeText(text); }
 		public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
 

@@ -1,4 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI controls (engine not rebuilt): Selectable, Button, Toggle, Slider, Dropdown, InputField, ScrollRect keep their values and fire their events as Unity does.
+// The player's input that is not a click comes through Enter (the start program's `type` and the tests): text typed and ended with Return,
+// a dropdown option chosen, a slider moved.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -41,16 +43,25 @@ namespace UnityEngine.UI
 	{
 		[Serializable] public class SliderEvent : UnityEvent<float> { }
 		public SliderEvent onValueChanged = new SliderEvent();
-		float max = 1f, current;
+		float min, max = 1f, current;
+		public bool wholeNumbers;
 
+		public float minValue { get { return this.min; } set { this.min = value; this.value = this.current; } }
 		public float maxValue { get { return this.max; } set { this.max = value; this.value = this.current; } }
-		// Kept within 0..maxValue; a change is told to the listeners.
+		float Clamp(float v)
+		{
+			v = Mathf.Clamp(v, Mathf.Min(this.min, this.max), Mathf.Max(this.min, this.max));
+			return this.wholeNumbers ? Mathf.Round(v) : v;
+		}
+		// Kept within minValue..maxValue; a change is told to the listeners.
 		public float value
 		{
 			get { return this.current; }
-			set { float v = Mathf.Clamp(value, Mathf.Min(0f, this.max), Mathf.Max(0f, this.max)); if (v != this.current) { this.current = v; this.onValueChanged.Invoke(v); } }
+			set { float v = this.Clamp(value); if (v != this.current) { this.current = v; this.onValueChanged.Invoke(v); } }
 		}
-		public void SetValueWithoutNotify(float input) { this.current = Mathf.Clamp(input, Mathf.Min(0f, this.max), Mathf.Max(0f, this.max)); }
+		public void SetValueWithoutNotify(float input) { this.current = this.Clamp(input); }
+		// Stand-in extra: the player drags the handle to the value.
+		public void Enter(string value) { if (this.IsActive() && this.interactable) PointerInput.Run(() => this.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture)); }
 	}
 
 	public class Dropdown : Selectable, IPointerClickHandler
@@ -60,9 +71,24 @@ namespace UnityEngine.UI
 			public string text;
 			public OptionData(string text) { this.text = text; }
 		}
+		[Serializable] public class DropdownEvent : UnityEvent<int> { }
 		public List<OptionData> options { get; set; } = new List<OptionData>();
+		public DropdownEvent onValueChanged = new DropdownEvent();
 		int current;
-		public int value { get { return this.current; } set { this.current = Mathf.Clamp(value, 0, this.options.Count - 1); } }
+		// A change is told to the listeners.
+		public int value
+		{
+			get { return this.current; }
+			set { int v = Mathf.Clamp(value, 0, this.options.Count - 1); if (v != this.current) { this.current = v; this.onValueChanged.Invoke(v); } }
+		}
+		// Stand-in extra: the player opens the list and picks the option with that text (or at that index).
+		public void Enter(string option)
+		{
+			if (!this.IsActive() || !this.interactable) return;
+			int i = this.options.FindIndex(o => o.text == option);
+			if (i < 0 && !int.TryParse(option, out i)) return;
+			PointerInput.Run(() => this.value = i);
+		}
 		// The caption is not drawn.
 		public void RefreshShownValue() { }
 		public void AddOptions(List<OptionData> options) { this.options.AddRange(options); }
@@ -75,9 +101,26 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable
 	{
-		public string text { get; set; } = "";
-		// Typing comes from the start program setting text.
-		public void ActivateInputField() { }
+		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
+		[Serializable] public class SubmitEvent : UnityEvent<string> { }
+		public OnChangeEvent onValueChanged = new OnChangeEvent();
+		public SubmitEvent onEndEdit = new SubmitEvent();
+		string current = "";
+		// A change is told to the listeners.
+		public string text
+		{
+			get { return this.current; }
+			set { string v = value ?? ""; if (v != this.current) { this.current = v; this.onValueChanged.Invoke(v); } }
+		}
+		public void ActivateInputField() { this.Select(); }
+		// Stand-in extra: the player selects the field, types the text over what it held and ends the edit with Return.
+		public void Enter(string typed)
+		{
+			if (!this.IsActive() || !this.interactable) return;
+			this.Select();
+			PointerInput.Run(() => this.text = typed);
+			PointerInput.Run(() => this.onEndEdit.Invoke(this.current));
+		}
 	}
 
 	public class ScrollRect : UIBehaviour
