@@ -9,7 +9,8 @@
 //   gui <label>        press the IMGUI button with that label
 //   frames <n>         let n frames pass
 //   quit               Application.Quit()
-// With input from a file or pipe the frames run only as the commands ask, and the end of the input ends the program.
+// With input from a file or pipe the frames run only as the commands ask, and the end of the input ends the program. A click or typing
+// that a panel drawn over the object takes is told (e.g. the Steam notice over the menu); so is the game's quitting.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -38,6 +39,14 @@ public static class Program
 				if (wait > 0) Thread.Sleep(wait);
 			}
 		}
+		if (Engine.QuitRequested) System.Console.Error.WriteLine("the game quit");
+	}
+
+	// Tells when a panel drawn over the object takes the pointer (Unity's raycast blocking): the click or typing does not reach it.
+	static void Covered(string line, GameObject go)
+	{
+		GameObject cover = PointerInput.Blocker(go);
+		if (cover != null) System.Console.Error.WriteLine(line + ": " + cover.name + " is drawn over it");
 	}
 
 	static void Command(string line)
@@ -56,6 +65,7 @@ public static class Program
 			GameObject go = GameObject.Find(arg);
 			if (go == null) { System.Console.Error.WriteLine("no active object named " + arg); return; }
 			Collider collider = go.GetComponent<Collider>();
+			Covered(line, go);
 			if (collider != null && go.GetComponentInParent<Canvas>() == null && Camera.main != null)
 			{
 				Input.SimulateMouse(Camera.main.WorldToScreenPoint(collider.bounds.center), 0);
@@ -69,6 +79,7 @@ public static class Program
 			string[] typed = arg.Split(new[] { ' ' }, 2);
 			GameObject control = GameObject.Find(typed[0]);
 			string text = typed.Length > 1 ? typed[1] : "";
+			Covered(line, control);
 			if (control?.GetComponent<UnityEngine.UI.InputField>() is UnityEngine.UI.InputField field) field.Enter(text);
 			else if (control?.GetComponent<UnityEngine.UI.Dropdown>() is UnityEngine.UI.Dropdown dropdown) dropdown.Enter(text);
 			else if (control?.GetComponent<UnityEngine.UI.Slider>() is UnityEngine.UI.Slider slider) slider.Enter(text);

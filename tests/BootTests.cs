@@ -11,6 +11,7 @@ public class BootTests
 	{
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", Path.Combine(Path.GetTempPath(), "mars-tests"));
 		Engine.Reset();
+		SteamManager.Instance.gameIsValid = true;
 		Scenes.Register();
 	}
 

@@ -15,6 +15,7 @@ public class MenuJobTests : IDisposable
 	{
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", persistent);
 		Engine.Reset();
+		SteamManager.Instance.gameIsValid = true;
 		SingletonRegister.singletons.Clear(); // the game's register of kept scene roots outlives a reset
 		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
 		Scenes.Register();

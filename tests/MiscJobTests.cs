@@ -15,6 +15,7 @@ public class MiscJobTests : IDisposable
 	{
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", persistent);
 		Engine.Reset();
+		SteamManager.Instance.gameIsValid = true;
 		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
 		Scenes.Register();
 	}

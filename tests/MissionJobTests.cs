@@ -19,6 +19,7 @@ public class MissionJobTests : IDisposable
 	{
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", Path.Combine(Path.GetTempPath(), "mars-mission-tests"));
 		Engine.Reset();
+		SteamManager.Instance.gameIsValid = true;
 		Scenes.Register();
 		_ = DBSystemManager.Instance;
 		this.onLanded = e => this.landed++;

@@ -12,6 +12,7 @@ public class MonolithJobTests
 	{
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", Path.Combine(Path.GetTempPath(), "mars-monolith-tests"));
 		Engine.Reset();
+		SteamManager.Instance.gameIsValid = true;
 		Scenes.Register();
 		Engine.LoadScene(1); // the menu, with a profile that has collected level 02's monolith
 		Engine.RunSeconds(1f);

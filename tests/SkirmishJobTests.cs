@@ -34,6 +34,7 @@ public class SkirmishJobTests : IDisposable
 	// The main menu's skirmish screen, set up.
 	static SkirmishUI Setup()
 	{
+		SteamManager.Instance.gameIsValid = true;
 		Engine.LoadScene(1);
 		Engine.RunSeconds(1f);
 		Click("Canvas/MainScreen/BtnSKIRMISH", 1f);

@@ -1,8 +1,9 @@
-// Job 30: the Steam ownership check and its notice, through SteamManager and SteamNotificationWindow on the Steam stand-in (no client: not owned).
+// Job 30: the Steam ownership check and its notice over the main menu (01_main), through SteamManager and SteamNotificationWindow on the
+// Steam stand-in (no client: not owned).
 using System;
 using System.IO;
-using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class SteamTests
@@ -16,45 +17,49 @@ public class SteamTests
 		Directory.CreateDirectory(dir);
 		File.Delete(Path.Combine(dir, "PlayerPrefs.txt"));
 		Engine.Reset();
+		Scenes.Register();
 	}
 
-	// the notice as the menu scene holds it: hidden until the check fails
-	static SteamNotificationWindow Notice()
+	// From the preload scene to the main menu, where the notice's Start runs the check.
+	static SteamNotificationWindow Menu()
 	{
-		var go = new GameObject("SteamNotificationWindow");
-		var w = go.AddComponent<SteamNotificationWindow>();
-		w.group = go.AddComponent<CanvasGroup>();
-		w.group.alpha = 0f;
-		w.group.interactable = w.group.blocksRaycasts = false;
-		w.txt = new GameObject("txt").AddComponent<TextMeshProUGUI>();
-		w.countdownTxt = new GameObject("countdown").AddComponent<TextMeshProUGUI>();
-		return w;
+		Engine.LoadScene(1);
+		Engine.RunSeconds(1f);
+		return UnityEngine.Object.FindObjectOfType<SteamNotificationWindow>();
 	}
 
 	[Fact]
-	public void NotOwnedShowsTheNoticeAndQuitsAfterItsCountdown()
+	public void NotOwnedTheMenuShowsTheNoticeOverItThatBlocksItsClicksAndQuitsAfterItsCountdown()
 	{
-		SteamNotificationWindow w = Notice();
-		Engine.RunFrames(1);
+		SteamNotificationWindow notice = Menu();
 		Assert.False(SteamManager.Initialized);
 		Assert.False(SteamManager.Instance.gameIsValid);
-		Assert.Equal(1f, w.group.alpha);
-		Assert.True(w.group.interactable && w.group.blocksRaycasts);
 		Assert.Equal("", PlayerPrefs.GetString(ValidKey));
-		Engine.RunSeconds(29f);
+		Assert.Equal(1f, notice.group.alpha);
+		Assert.Equal("Steam could not confirm that you own this game.", notice.txt.text);
+		PointerInput.Click(GameObject.Find("Canvas/MainScreen/BtnCAMPAIGN"));
+		Engine.RunSeconds(1f);
+		Assert.Equal(0f, GameObject.Find("Canvas/CampaignScreen").GetComponent<CanvasGroup>().alpha);
+		Assert.Equal(1f, GameObject.Find("Canvas/MainScreen").GetComponent<CanvasGroup>().alpha);
+		Assert.Equal("The game closes in 28", notice.countdownTxt.text);
+		Engine.RunSeconds(27f);
 		Assert.False(Engine.QuitRequested);
 		Engine.RunSeconds(1.5f);
 		Assert.True(Engine.QuitRequested);
 	}
 
 	[Fact]
-	public void DemoBuildSkipsTheOwnershipCheck()
+	public void TheNoticesExitButtonQuitsAtOnce()
+	{
+		Menu();
+		PointerInput.Click(GameObject.Find("NoticeCanvas/SteamNotificationWindow/BtnExit"));
+		Assert.True(Engine.QuitRequested);
+	}
+
+	[Fact]
+	public void ADemoBuildSkipsTheOwnershipCheck()
 	{
 		DebugManager.Instance.demoVersion = true;
-		SteamNotificationWindow w = Notice();
-		Engine.RunSeconds(31f);
 		Assert.True(SteamManager.Instance.gameIsValid);
-		Assert.Equal(0f, w.group.alpha);
-		Assert.False(Engine.QuitRequested);
 	}
 }

@@ -3,6 +3,10 @@
 // Unity's input module does it: each frame the enabled EventSystem casts the mouse through every enabled camera's PhysicsRaycaster and sends
 // enter/exit, down/up/click (clickCount counts quick clicks) to the first object up from the collider hit that handles them. The raycaster
 // does not hit triggers (the game's range volumes would cover the buildings). A handler's exception is logged and the frame goes on.
+// Raycast blocking as Unity's: the topmost graphic under the pointer takes it. Nothing is laid out, so a panel counts as covering the
+// screen: an active CanvasGroup that blocks raycasts (with every group above it) and draws a graphic of its own (its background) takes
+// the clicks and hovers meant for what it is drawn over - the 3D world, UI of a canvas with a lower sortingOrder, UI before it in its
+// own canvas (later in the hierarchy = on top). Its own controls are reached; keys are not raycast and always reach the game.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -73,6 +77,7 @@ namespace UnityEngine.EventSystems
 					if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit h, cam.farClipPlane, r.eventMask, QueryTriggerInteraction.Ignore) && h.distance < nearest)
 					{ nearest = h.distance; hit = h.collider.gameObject; }
 				}
+			if (hit != null && PointerInput.Blocker(hit) != null) hit = null; // UI drawn over the world takes the pointer
 			if (hovered != null && !hovered.activeInHierarchy) hovered = null;
 			if (hit != hovered)
 			{
@@ -159,6 +164,29 @@ namespace UnityEngine.EventSystems
 			return new PointerEventData(EventSystem.current) { button = button, clickCount = clickCount, position = p, pressPosition = p };
 		}
 
+		// The panel drawn over go (UI, or an object of the 3D world) that takes a pointer meant for it, by the blocking rule above; null: none.
+		public static GameObject Blocker(GameObject go)
+		{
+			if (go == null) return null;
+			Canvas canvas = go.GetComponentInParent<Canvas>();
+			foreach (CanvasGroup g in Object.FindObjectsOfType<CanvasGroup>())
+			{
+				Canvas over = g.GetComponentInParent<Canvas>();
+				if (!g.isActiveAndEnabled || over == null || !over.isActiveAndEnabled || g.GetComponent<UI.Graphic>() == null || g.gameObject.GetComponentsInParent<CanvasGroup>().Any(p => p.enabled && !p.blocksRaycasts)) continue;
+				if (canvas == null || over != canvas && over.sortingOrder > canvas.sortingOrder) return g.gameObject;
+				string a = Order(g.transform), b = Order(go.transform); // a panel and what is in it (or around it): the click reaches it
+				if (over == canvas && !a.StartsWith(b, StringComparison.Ordinal) && !b.StartsWith(a, StringComparison.Ordinal) && string.CompareOrdinal(a, b) > 0) return g.gameObject;
+			}
+			return null;
+		}
+		// The drawing order of a canvas's UI: depth first, later siblings over earlier ones.
+		static string Order(Transform t)
+		{
+			string order = "";
+			for (; t != null; t = t.parent) order = t.GetSiblingIndex().ToString("D6") + "/" + order;
+			return order;
+		}
+
 		// Sends to the active and enabled behaviours of go that implement the handler; an exception is logged, as Unity's ExecuteEvents does.
 		static bool Send<T>(GameObject go, PointerEventData data, Action<T, PointerEventData> call) where T : class
 		{
@@ -196,6 +224,7 @@ namespace UnityEngine.EventSystems
 
 		public static void Enter(GameObject go)
 		{
+			go = Blocker(go) ?? go;
 			if (Over != null && Over != go) Exit(Over);
 			Over = go;
 			Send<IPointerEnterHandler>(go, Data(PointerEventData.InputButton.Left, 0), (h, d) => h.OnPointerEnter(d));
@@ -207,9 +236,10 @@ namespace UnityEngine.EventSystems
 			Send<IPointerExitHandler>(go, Data(PointerEventData.InputButton.Left, 0), (h, d) => h.OnPointerExit(d));
 		}
 
-		// Enter, down, up, click and exit on go: a press and release of the button over it (clickCount 2: a double click).
+		// Enter, down, up, click and exit on go (or the panel drawn over it): a press and release of the button over it (clickCount 2: a double click).
 		public static void Click(GameObject go, PointerEventData.InputButton button = PointerEventData.InputButton.Left, int clickCount = 1)
 		{
+			go = Blocker(go) ?? go;
 			Enter(go);
 			var data = Data(button, clickCount);
 			Send<IPointerDownHandler>(go, data, (h, d) => h.OnPointerDown(d));

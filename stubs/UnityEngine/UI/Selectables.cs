@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI controls (engine not rebuilt): Selectable, Button, Toggle, Slider, Dropdown, InputField, ScrollRect keep their values and fire their events as Unity does.
 // The player's input that is not a click comes through Enter (the start program's `type` and the tests): text typed and ended with Return,
-// a dropdown option chosen, a slider moved.
+// a dropdown option chosen, a slider moved; not when a panel is drawn over the control (PointerInput.Blocker).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -61,7 +61,7 @@ namespace UnityEngine.UI
 		}
 		public void SetValueWithoutNotify(float input) { this.current = this.Clamp(input); }
 		// Stand-in extra: the player drags the handle to the value.
-		public void Enter(string value) { if (this.IsActive() && this.interactable) PointerInput.Run(() => this.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture)); }
+		public void Enter(string value) { if (this.IsActive() && this.interactable && PointerInput.Blocker(this.gameObject) == null) PointerInput.Run(() => this.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture)); }
 	}
 
 	public class Dropdown : Selectable, IPointerClickHandler
@@ -84,7 +84,7 @@ namespace UnityEngine.UI
 		// Stand-in extra: the player opens the list and picks the option with that text (or at that index).
 		public void Enter(string option)
 		{
-			if (!this.IsActive() || !this.interactable) return;
+			if (!this.IsActive() || !this.interactable || PointerInput.Blocker(this.gameObject) != null) return;
 			int i = this.options.FindIndex(o => o.text == option);
 			if (i < 0 && !int.TryParse(option, out i)) return;
 			PointerInput.Run(() => this.value = i);
@@ -116,7 +116,7 @@ namespace UnityEngine.UI
 		// Stand-in extra: the player selects the field, types the text over what it held and ends the edit with Return.
 		public void Enter(string typed)
 		{
-			if (!this.IsActive() || !this.interactable) return;
+			if (!this.IsActive() || !this.interactable || PointerInput.Blocker(this.gameObject) != null) return;
 			this.Select();
 			PointerInput.Run(() => this.text = typed);
 			PointerInput.Run(() => this.onEndEdit.Invoke(this.current));
