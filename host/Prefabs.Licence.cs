@@ -17,7 +17,8 @@ public static partial class Scenes
 		{
 			CanvasGroup group = Group(s, N + name); // hidden: alpha 0, no raycasts
 			group.interactable = false;
-			UI(s, N + name, "Image"); // the full-screen background
+			var rect = (RectTransform)UI(s, N + name, "Image").transform; // the background, stretched over the screen
+			(rect.anchorMin, rect.anchorMax, rect.sizeDelta) = (Vector2.zero, Vector2.one, Vector2.zero);
 			Component w = s.Add(N + name, type);
 			s.Set(w, "group", group);
 			((Button)UI(s, N + name + "/BtnExit", "Button")).onClick.AddListener(() => w.SendMessage("Exit"));

@@ -3,10 +3,11 @@
 // Unity's input module does it: each frame the enabled EventSystem casts the mouse through every enabled camera's PhysicsRaycaster and sends
 // enter/exit, down/up/click (clickCount counts quick clicks) to the first object up from the collider hit that handles them. The raycaster
 // does not hit triggers (the game's range volumes would cover the buildings). A handler's exception is logged and the frame goes on.
-// Raycast blocking as Unity's: the topmost graphic under the pointer takes it. Nothing is laid out, so a panel counts as covering the
-// screen: an active CanvasGroup that blocks raycasts (with every group above it) and draws a graphic of its own (its background) takes
-// the clicks and hovers meant for what it is drawn over - the 3D world, UI of a canvas with a lower sortingOrder, UI before it in its
-// own canvas (later in the hierarchy = on top). Its own controls are reached; keys are not raycast and always reach the game.
+// Raycast blocking as Unity's: the topmost graphic under the pointer takes it. Nothing is laid out, so only a full-screen panel is known
+// to be under the pointer: an active CanvasGroup that blocks raycasts (with every group above it), draws a graphic of its own (its
+// background) and is stretched over its canvas (anchors 0..1 up to the canvas) takes the clicks and hovers meant for what it is drawn
+// over - the 3D world, UI of a canvas with a lower sortingOrder, UI before it in its own canvas (later in the hierarchy = on top).
+// Its own controls are reached; keys are not raycast and always reach the game.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -172,12 +173,18 @@ namespace UnityEngine.EventSystems
 			foreach (CanvasGroup g in Object.FindObjectsOfType<CanvasGroup>())
 			{
 				Canvas over = g.GetComponentInParent<Canvas>();
-				if (!g.isActiveAndEnabled || over == null || !over.isActiveAndEnabled || g.GetComponent<UI.Graphic>() == null || g.gameObject.GetComponentsInParent<CanvasGroup>().Any(p => p.enabled && !p.blocksRaycasts)) continue;
+				if (!g.isActiveAndEnabled || over == null || !over.isActiveAndEnabled || g.GetComponent<UI.Graphic>() == null || !Stretched(g.transform, over) || g.gameObject.GetComponentsInParent<CanvasGroup>().Any(p => p.enabled && !p.blocksRaycasts)) continue;
 				if (canvas == null || over != canvas && over.sortingOrder > canvas.sortingOrder) return g.gameObject;
 				string a = Order(g.transform), b = Order(go.transform); // a panel and what is in it (or around it): the click reaches it
 				if (over == canvas && !a.StartsWith(b, StringComparison.Ordinal) && !b.StartsWith(a, StringComparison.Ordinal) && string.CompareOrdinal(a, b) > 0) return g.gameObject;
 			}
 			return null;
+		}
+		static bool Stretched(Transform t, Canvas canvas)
+		{
+			for (; t != canvas.transform; t = t.parent)
+				if (!(t is RectTransform r) || r.anchorMin != Vector2.zero || r.anchorMax != Vector2.one) return false;
+			return true;
 		}
 		// The drawing order of a canvas's UI: depth first, later siblings over earlier ones.
 		static string Order(Transform t)
