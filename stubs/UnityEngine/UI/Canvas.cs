@@ -1,4 +1,6 @@
 // Stand-in for Unity's canvas and layout components (engine not rebuilt): Canvas, CanvasGroup, CanvasScaler, ContentSizeFitter hold their values; no layout is computed.
+// The input module reads the canvases' sortingOrder and the groups' blocksRaycasts for raycast blocking (EventSystems.cs).
+using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
@@ -10,6 +12,10 @@ namespace UnityEngine
 
 	public class CanvasGroup : Behaviour
 	{
+		// The groups made (destroyed ones are dropped when met): the input module looks for panels that block raycasts among them.
+		internal static readonly List<CanvasGroup> all = new List<CanvasGroup>();
+		static CanvasGroup() { Engine.OnReset += all.Clear; }
+		public CanvasGroup() { all.Add(this); }
 		public float alpha { get; set; } = 1f;
 		public bool interactable { get; set; } = true;
 		public bool blocksRaycasts { get; set; } = true;

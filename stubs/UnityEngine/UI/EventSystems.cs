@@ -170,10 +170,12 @@ namespace UnityEngine.EventSystems
 		{
 			if (go == null) return null;
 			Canvas canvas = go.GetComponentInParent<Canvas>();
-			foreach (CanvasGroup g in Object.FindObjectsOfType<CanvasGroup>())
+			CanvasGroup.all.RemoveAll(g => g == null);
+			foreach (CanvasGroup g in CanvasGroup.all)
 			{
+				if (!g.blocksRaycasts || !g.isActiveAndEnabled || g.GetComponent<UI.Graphic>() == null) continue;
 				Canvas over = g.GetComponentInParent<Canvas>();
-				if (!g.isActiveAndEnabled || over == null || !over.isActiveAndEnabled || g.GetComponent<UI.Graphic>() == null || !Stretched(g.transform, over) || g.gameObject.GetComponentsInParent<CanvasGroup>().Any(p => p.enabled && !p.blocksRaycasts)) continue;
+				if (over == null || !over.isActiveAndEnabled || !Stretched(g.transform, over) || g.gameObject.GetComponentsInParent<CanvasGroup>().Any(p => p.enabled && !p.blocksRaycasts)) continue;
 				if (canvas == null || over != canvas && over.sortingOrder > canvas.sortingOrder) return g.gameObject;
 				string a = Order(g.transform), b = Order(go.transform); // a panel and what is in it (or around it): the click reaches it
 				if (over == canvas && !a.StartsWith(b, StringComparison.Ordinal) && !b.StartsWith(a, StringComparison.Ordinal) && string.CompareOrdinal(a, b) > 0) return g.gameObject;
