@@ -215,8 +215,13 @@ public static partial class Scenes
 		(ui.skirmishScreen, ui.enemyPool, ui.enemySetcards) = (screen, EnemyPoolData(), ScriptableObject.CreateInstance<DataSetcards>());
 		(ui.dlcDropdown, ui.difficultyDropdown, ui.gameModeDropdown) = ((UIDifficultyDropdownExtension)UI(s, K + "DLC", "UIDifficultyDropdownExtension"),
 			(UIDifficultyDropdownExtension)UI(s, K + "Difficulty", "UIDifficultyDropdownExtension"), (UIDifficultyDropdownExtension)UI(s, K + "GameMode", "UIDifficultyDropdownExtension"));
-		ui.difficultyDropdown.AddOptions(new List<string> { "02", "03", "04" });
 		ui.gameModeDropdown.AddOptions(new List<string> { "WAVES", "OUTBREAK" });
+		ui.dlcDropdown.onValueChanged.AddListener(ui.SelectDLC);
+		ui.gameModeDropdown.onValueChanged.AddListener(ui.SetGameMode);
+		// the difficulty: its handler lists the data folders and loads the chosen one
+		var difficulty = (UIDifficultySelection)s.Add(K + "Difficulty", "UIDifficultySelection");
+		(difficulty.dropdown, difficulty.mouseOver) = (ui.difficultyDropdown, (Image)UI(s, K + "Difficulty/MouseOver", "Image"));
+		ui.difficultyDropdown.onValueChanged.AddListener(difficulty.SetDropdownValue);
 		foreach (string f in new[] { "txtSeed", "txtMass", "txtCrew", "txtHubs", "txtPresetName" }) typeof(SkirmishUI).GetField(f).SetValue(ui, UI(s, K + f, "InputField"));
 		foreach (string f in new[] { "mapListContent", "contentStandard", "contentSpecial", "contentBoss", "presetListContent" }) typeof(SkirmishUI).GetField(f).SetValue(ui, UI(s, K + f, "RectTransform"));
 		s.Inactive(K + "Templates");
