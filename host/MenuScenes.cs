@@ -239,7 +239,22 @@ public static partial class Scenes
 		EnemyWeights(ui.normalEnemyWeightsModel, new[] { 30, 25, 20, 10, 10, 5 }, new[] { 10, 15, 20, 25, 15, 15 });
 		EnemyWeights(ui.specialEnemyWeightsModel, new[] { 30, 25, 20, 15, 10 }, new[] { 10, 15, 25, 25, 25 });
 		EnemyWeights(ui.bossEnemyWeightsModel, new[] { 50, 30, 20 }, new[] { 20, 30, 50 });
-		foreach (var b in new[] { ("BtnPlay", "StartSkirmishGame"), ("BtnGenerate", "GenerateBasedOnSeed"), ("BtnPresets", "ShowPresetsList"), ("BtnLoadPreset", "LoadPreset") })
+		ui.txtSeed.onValueChanged.AddListener(ui.SetSeed);
+		// a toggle per enemy class: off leaves that class out of the mix (its sliders' group faded)
+		foreach (var t in new (string, string, string, UnityEngine.Events.UnityAction<bool>)[] { ("Standard", "useStanardEnemiesToggle", "standardEnemiesGroup", ui.SetUseNormalEnemies),
+			("Special", "useSpecialEnemiesToggle", "specialEnemiesGroup", ui.SetUseSpecialEnemies), ("Boss", "useBossEnemiesToggle", "bossEnemiesGroup", ui.SetUseBossEnemies) })
+		{
+			var toggle = (Toggle)UI(s, K + "Use" + t.Item1, "Toggle");
+			toggle.isOn = true;
+			toggle.onValueChanged.AddListener(t.Item4);
+			s.Set(ui, t.Item2, toggle);
+			s.Set(ui, t.Item3, UI(s, K + "content" + t.Item1, "CanvasGroup"));
+		}
+		// the preset's delete confirmation
+		ui.deletePresetGroup = Group(s, K + "DeletePreset");
+		ui.txtDeletePreset = (Text)UI(s, K + "DeletePreset/Name", "Text");
+		foreach (var b in new[] { ("BtnPlay", "StartSkirmishGame"), ("BtnGenerate", "GenerateBasedOnSeed"), ("BtnPresets", "ShowPresetsList"), ("BtnLoadPreset", "LoadPreset"),
+			("DeletePreset/BtnYes", "ConfirmDeletePreset"), ("DeletePreset/BtnNo", "CloseDeletePreset") })
 			((Button)UI(s, K + b.Item1, "Button")).onClick.AddListener(() => ui.SendMessage(b.Item2));
 		return ui;
 	}

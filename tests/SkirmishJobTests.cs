@@ -18,6 +18,7 @@ public class SkirmishJobTests : IDisposable
 	{
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", persistent);
 		Engine.Reset();
+		SteamManager.Instance.gameIsValid = true;
 		SingletonRegister.singletons.Clear(); // the game's register of kept scene roots outlives a reset
 		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
 		Scenes.Register();
@@ -40,27 +41,37 @@ public class SkirmishJobTests : IDisposable
 		return UnityEngine.Object.FindObjectOfType<SkirmishUI>();
 	}
 
+	static T Find<T>(string path) where T : Component { return GameObject.Find(path).GetComponent<T>(); }
+
 	[Fact]
-	public void ASkirmishStartsOnTheChosenMapWithWavesOfItsEnemyMix()
+	public void ASkirmishStartsOnTheChosenMapWithWavesOfItsTypedSeedAndEnemyMix()
 	{
 		SkirmishUI ui = Setup();
 		Transform maps = GameObject.Find(K + "mapListContent").transform;
 		Assert.Equal(3, maps.childCount);
 		Assert.Equal("DUST AT TWIN CRATERS", maps.GetChild(1).GetComponentInChildren<Text>().text);
-		ui.SetSeed("1234"); // typed into the seed field
+		Assert.Equal(new[] { "Campaign", "Marsform" }, Find<Dropdown>(K + "DLC").options.Select(o => o.text));
+		Find<Dropdown>(K + "Difficulty").Enter("Challenging");
+		Click(K + "UseSpecial");
+		Click(K + "UseBoss");
+		Find<InputField>(K + "txtSeed").Enter("1234");
 		Click(K + "BtnGenerate");
-		Assert.True(ui.tmpWeights.Sum(w => w.weight) > 0);
+		ui.contentStandard.GetComponentsInChildren<Slider>().First(x => x.name == "WALKER").Enter("40");
 		PointerInput.Click(maps.GetChild(1).gameObject);
 		Assert.Equal("02", LevelName.Instance.level);
 		Click(K + "BtnPlay", 8f);
 		Assert.Equal("Init", SceneManager.GetActiveScene().name);
 		Assert.True(LevelName.Instance.skirmishMode);
+		Assert.Equal("03_Challenging", DBSystemManager.Instance.loadedDataFolderID);
 		var saved = JsonConvert.DeserializeObject<SkirmishSettings>(File.ReadAllText(Path.Combine(persistent, "Skirmish", "Last Game.json")));
 		Assert.Equal(1234, saved.seed);
+		Assert.Equal(40, saved.weights.Single(w => w.id == "WALKER").weight);
 		Wave waves = WaveManager.Instance.waves;
 		Assert.Equal(2, waves.spawners.Count);
 		var mixed = saved.weights.Where(w => w.weight > 0).Select(w => w.id).ToList();
-		var spawned = waves.spawners.SelectMany(sp => sp.groups).SelectMany(g => g.enemySlots).Select(e => WaveManager.Instance.enemyPoolData.enemies[e.selectedEnemy].ID).ToList();
+		var pool = WaveManager.Instance.enemyPoolData.enemies;
+		Assert.All(mixed, id => Assert.Contains(pool.Single(e => e.ID == id).type, new[] { WaveEnemyPool.enemyType.weak, WaveEnemyPool.enemyType.normal }));
+		var spawned = waves.spawners.SelectMany(sp => sp.groups).SelectMany(g => g.enemySlots).Select(e => pool[e.selectedEnemy].ID).ToList();
 		Assert.NotEmpty(spawned);
 		Assert.All(spawned, id => Assert.Contains(id, mixed));
 
@@ -74,26 +85,38 @@ public class SkirmishJobTests : IDisposable
 	}
 
 	[Fact]
-	public void ANamedPresetIsSavedWithTheGameAndLoadsBackItsSetup()
+	public void ANamedPresetIsSavedWithTheGameLoadsBackItsSetupAndIsDeleted()
 	{
 		SkirmishUI ui = Setup();
-		ui.txtPresetName.text = "HARD";
-		ui.SetSeed("777");
+		Find<InputField>(K + "txtPresetName").Enter("HARD");
+		Find<InputField>(K + "txtSeed").Enter("777");
 		Click(K + "BtnGenerate");
 		string mix = JsonConvert.SerializeObject(ui.tmpWeights);
-		ui.txtMass.text = "5000";
+		Find<Dropdown>(K + "GameMode").Enter("Outbreak");
 		Click(K + "BtnPlay", 1f);
-		Assert.True(File.Exists(Path.Combine(persistent, "Skirmish", "HARD.json")));
+		string file = Path.Combine(persistent, "Skirmish", "HARD.json");
+		Assert.True(File.Exists(file));
 
 		Engine.Reset(); // the game started again
+		SteamManager.Instance.gameIsValid = true;
 		ui = Setup();
 		Assert.Contains("HARD", ui.availablePresets);
-		ui.SetSeed("1");
+		Find<InputField>(K + "txtSeed").Enter("1");
 		Click(K + "BtnGenerate");
 		Click(K + "BtnPresets");
 		Click(K + "BtnLoadPreset");
 		Assert.Equal("777", ui.txtSeed.text);
 		Assert.Equal("HARD", ui.txtSelectedPreset.text);
 		Assert.Equal(mix, JsonConvert.SerializeObject(ui.tmpWeights));
+		Assert.Equal(1, ui.gameModeDropdown.value);
+
+		Click(K + "BtnPresets");
+		Transform entry = ui.presetListContent.Cast<Transform>().Single(e => e.gameObject.activeSelf && e.GetComponentInChildren<Text>().text == "HARD");
+		PointerInput.Click(entry.Find("Delete").gameObject);
+		Engine.RunSeconds(0.5f);
+		Assert.Equal("HARD", ui.txtDeletePreset.text);
+		Click(K + "DeletePreset/BtnYes");
+		Assert.False(File.Exists(file));
+		Assert.DoesNotContain("HARD", ui.availablePresets);
 	}
 }
