@@ -205,6 +205,7 @@ public static partial class Scenes
 		s.Set(UI(s, O + "Templates/Language", "UIBtnMainMenuOptionsSetLanguage"), "txtCurrentLanguage", UI(s, O + "Templates/Language/Text", "Text"));
 		s.Add(O + "Templates/Language/Text", "Localize");
 		s.Set(node, "languageBtn", s.Object(O + "Templates/Language"));
+		TwitchOptions(s, node); // host/Twitch.cs
 	}
 
 	/// <summary>The skirmish setup of the main menu: maps of the DLC folders, enemy mix (a slider per enemy), seed, mass, crew, hubs, presets.</summary>

@@ -231,10 +231,8 @@ public static partial class Scenes
 		waves.enemyPoolData = generator.enemyPool = EnemyPoolData();
 		generator.waveManager = waves;
 		s.Add(C + "UICanvasOverlay", "Canvas");
-		var twitch = (TwitchManager)s.Add(C + "TwitchManager", "TwitchManager");
-		twitch.twitchUI = (TwitchUI)Wire(s, C + "TwitchManager", "TwitchUI");
-		s.Add(C + "TwitchManager", "TwitchChatClient");
 		Transform canvas = UIManager.Instance.mainCanvasGo.transform;
+		Twitch(s, C + "TwitchManager", canvas); // host/Twitch.cs
 		((UIWaveCounter)Wire(s, C + "WaveCounter", "UIWaveCounter")).transform.SetParent(canvas, false);
 		((UIEnemyKillcountBar)Wire(s, C + "KillCounter", "UIEnemyKillcountBar")).transform.SetParent(canvas, false);
 		foreach (var (name, at, points) in new[] { ("North", new Vector3(0f, 0f, 70f), new[] { new Vector3(0f, 0f, 45f), new Vector3(0f, 0f, 20f) }),
