@@ -1,5 +1,5 @@
 // Stand-in for the TwitchChatter asset: a chat client that never connects to Twitch. Messages sent to a channel are only recorded; the chat
-// messages it delivers to its listeners are those fed to it on this machine with Receive (by a test or the start program).
+// messages it delivers to its listeners are those fed to it on this machine with Receive (by a test).
 using System.Collections.Generic;
 using TwitchChatter;
 using UnityEngine;
