@@ -23,7 +23,12 @@ public class TwitchTests : IDisposable
 		Scenes.Register();
 	}
 
-	public void Dispose() { Engine.Reset(); if (Directory.Exists(persistent)) Directory.Delete(persistent, true); }
+	public void Dispose()
+	{
+		Engine.Reset();
+		(TwitchManager.twitchMode, TwitchManager.twitchWavePollActive) = (false, false); // the game's statics outlive a reset: the next test's game starts afresh
+		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
+	}
 
 	static void Click(string path, float seconds = 1f)
 	{
