@@ -179,6 +179,7 @@ public static partial class Scenes
 			((Button)UI(s, "Canvas/LoadScreen/" + b.Item1, "Button")).onClick.AddListener(() => load.SendMessage(b.Item2));
 		s.Set(skirmish, "skirmishUI", Skirmish(s, screens["Skirmish"]));
 		Options(s, options);
+		MenuCaptions(s);
 	}
 
 	/// <summary>The options screen's parts its node fills in: a toggle per on/off option, the mouse controls, the resolution and
@@ -186,14 +187,18 @@ public static partial class Scenes
 	static void Options(Builder s, Component node)
 	{
 		const string O = "Canvas/OptionsScreen/";
-		s.Set(s.Add("AudioManager", "AudioManager"), "masterMixer", new UnityEngine.Audio.AudioMixer());
+		s.Set(s.Add("AudioManager", "AudioManager"), "masterMixer", Mixer);
 		string[] toggles = { "fullscreen", "antialiasing", "ambientOcclusion", "bloom", "shadows", "volumetricLights", "screendEdgePan", "invertRotation", "invertPanning", "infoboxes", "dof", "twitch" };
 		string[] kinds = { "fullscreen", "antialiasing", "ambientocclusion", "bloom", "shadows", "volumetricLights", "edgepan", "invertrotation", "invertpanning", "infoboxes", "dof", "twitchMode" };
+		string[] clicks = { "ToggleFullscreen", "ToggleAntiAliasing", "ToggleAmbienOcclusion", "ToggleBloom", "ToggleShadows", "ToggleVolumetricLights", "ToggleEdgePan", "ToggleInvertRotation", "ToggleInverPanning", "ToggleInfoboxes", "ToggleDOF", "ToggleTwitchMode" };
 		for (int i = 0; i < toggles.Length; i++)
 		{
 			var toggle = (UIBtnMainMenuOptionsToggle)UI(s, O + toggles[i], "UIBtnMainMenuOptionsToggle");
 			toggle.toggle = Enum.Parse<UIBtnMainMenuOptionsToggle.OptionsToggle>(kinds[i]);
 			s.Set(node, toggles[i] + "Toggle", toggle);
+			(toggle.txtBtn, toggle.onClickEvent) = ((Text)UI(s, O + toggles[i] + "/Text", "Text"), new UnityEngine.Events.UnityEvent()); // its on/off text; a click calls its toggle
+			string click = clicks[i];
+			toggle.onClickEvent.AddListener(() => toggle.SendMessage(click));
 		}
 		var rotate = (UIBtnMainMenuOptionsSetControl)UI(s, O + "MouseRotate", "UIBtnMainMenuOptionsSetControl");
 		var pan = (UIBtnMainMenuOptionsSetControl)UI(s, O + "MousePan", "UIBtnMainMenuOptionsSetControl");
@@ -205,6 +210,7 @@ public static partial class Scenes
 		s.Set(UI(s, O + "Templates/Language", "UIBtnMainMenuOptionsSetLanguage"), "txtCurrentLanguage", UI(s, O + "Templates/Language/Text", "Text"));
 		s.Add(O + "Templates/Language/Text", "Localize");
 		s.Set(node, "languageBtn", s.Object(O + "Templates/Language"));
+		OptionsControls(s, node); // lists, sliders, controls, Apply/Reset, hotkeys (host/MenuScenes.Options.cs)
 	}
 
 	/// <summary>The skirmish setup of the main menu: maps of the DLC folders, enemy mix (a slider per enemy), seed, mass, crew, hubs, presets.</summary>
@@ -252,7 +258,7 @@ public static partial class Scenes
 	static void CampaignMap(Builder s)
 	{
 		const string M = "MissionMap/", C = "MissionCanvas/";
-		GameObject cam = s.Add(M + "Camera", "Camera", "PostProcessingBehaviour").gameObject;
+		GameObject cam = s.Add(M + "Camera", "Camera", "PostProcessingBehaviour", "SetCameraOptions").gameObject;
 		s.Set(s.Add(M + "DLCManager", "DLCManager"), "dlcFolder", "DLC");
 		var manager = (MissionMenuManager)s.Add(M + "MissionMenuManager", "MissionMenuManager");
 		manager.mappointFX = (Image)UI(s, C + "MapPointFX", "Image");

@@ -84,10 +84,12 @@ public static partial class Scenes
 		wind.ambientSource = ambience.AddComponent<AudioSource>();
 		wind.navigation = Object.FindObjectOfType<CameraNavigation>();
 		wind.cameraPos = wind.navigation.mainCam.transform;
-		wind.windClip = new AudioClip { name = "Wind", length = 60f };
+		wind.windClip = new AudioClip { name = "Wind", length = float.PositiveInfinity }; // looped in the scene (the stand-in source has no loop)
 		wind.storageRoomClip = new AudioClip { name = "StorageRoom", length = 60f };
+		wind.ambientSource.clip = wind.windClip; // the source holds the wind and plays on awake; AudioAmbientVolume raises its volume once landed
 		ambience.transform.SetParent(wind.cameraPos, false);
 		ambience.SetActive(true);
+		wind.ambientSource.Play();
 		// the level's colour correction on the camera, and the developer tools of a mission (shown in dev mode after F11)
 		GameObject cam = wind.navigation.mainCam.gameObject;
 		var grading = cam.AddComponent<ColorCorrectionManager>(); // its file is read at Start
