@@ -34,7 +34,7 @@ public static partial class Scenes
 		GameObject blocker = s.Inactive(O + "RaycastBlocker"); // a click beside an open list or slider closes it
 		UI(s, O + "RaycastBlocker", "UIBtnMainMenuOptionsHideOverlay");
 		var lines = (RectTransform)UI(s, O + "Lines", "RectTransform");
-		Text Value(string control) { return (Text)UI(s, O + control + "/Value", "Text"); }
+		Text Value(string control) { return s.Object(O + control + "/Value").GetComponent<Text>() ?? (Text)UI(s, O + control + "/Value", "Text"); }
 		RectTransform List(string control) { return (RectTransform)UI(s, O + control + "/List", "RectTransform"); }
 
 		// resolution and language: their entries are made from the templates when the screen opens

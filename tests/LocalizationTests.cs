@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -8,58 +9,40 @@ using Xunit;
 
 public class LocalizationTests
 {
-	static Text LocalizedText(string term)
+	static void Click(GameObject go)
 	{
-		Text text = new GameObject(term).AddComponent<Text>();
-		text.gameObject.AddComponent<Localize>().Term = term;
-		return text;
+		Assert.NotNull(go);
+		PointerInput.Click(go);
+		Engine.RunSeconds(0.5f);
 	}
 
-	static void NewWorld()
+	static string Shown(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
+
+	[Fact]
+	public void ALanguageChosenOnTheOptionsScreenShowsTheMenuInItAndHoldingF8ShowsEnglish()
 	{
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", Path.Combine(Path.GetTempPath(), "mars-localization-tests"));
 		Engine.Reset();
+		SteamManager.Instance.gameIsValid = true;
 		LocalizationManager.CurrentLanguage = "English";
-	}
-
-	[Fact]
-	public void LanguageChosenInOptionsShowsTextsInThatLanguage()
-	{
-		NewWorld();
-		Text back = LocalizedText("Global/BACK");
-		Assert.Equal("Back", back.text);
-		var button = new GameObject("German").AddComponent<UIBtnMainMenuOptionsSetLanguage>();
-		button.language = "German";
-		button.txtSelectedLanguage = new GameObject("selected").AddComponent<Text>();
-		button.languageDropdown = new GameObject("dropdown").AddComponent<RectTransform>();
-		button.raycastBlocker = new GameObject("blocker");
-
-		button.OnPointerDown(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
-
+		Scenes.Register();
+		Engine.LoadScene(1);
+		Engine.RunSeconds(1f);
+		Assert.Equal(("Campaign", "Options"), (Shown("Canvas/MainScreen/BtnCAMPAIGN/Text"), Shown("Canvas/MainScreen/BtnOPTIONS/Text")));
+		Click(GameObject.Find("Canvas/MainScreen/BtnOPTIONS"));
+		Assert.Equal("ENGLISH", Shown("Canvas/OptionsScreen/Language/Value"));
+		Click(GameObject.Find("Canvas/OptionsScreen/Language"));
+		Click(GameObject.Find("Canvas/OptionsScreen/Language/List").GetComponentsInChildren<UIBtnMainMenuOptionsSetLanguage>().Single(l => l.language == "German").gameObject);
 		Assert.Equal("German", LocalizationManager.CurrentLanguage);
-		Assert.Equal("DEUTSCH", button.txtSelectedLanguage.text);
-		Assert.Equal("Zurück", back.text);
-		Assert.Equal("Hub", LocalizationManager.GetTranslation("Buildings/HUBTITLE"));
-		Assert.Null(LocalizationManager.GetTranslation("Buildings/NOSUCHTERM"));
+		Assert.Equal(("DEUTSCH", "Zurück", "Kampagne"), (Shown("Canvas/OptionsScreen/Language/Value"), Shown("Canvas/OptionsScreen/BtnBack/Text"), Shown("Canvas/MainScreen/BtnCAMPAIGN/Text")));
+
+		Input.SimulateKeyHold(KeyCode.F8);
+		Engine.RunFrames(2);
+		Assert.Equal("Campaign", Shown("Canvas/MainScreen/BtnCAMPAIGN/Text"));
+		Input.SimulateKeyRelease(KeyCode.F8);
+		Engine.RunFrames(2);
+		Assert.Equal("Kampagne", Shown("Canvas/MainScreen/BtnCAMPAIGN/Text"));
 		Engine.Reset();
 		Assert.Equal("German", LocalizationManager.CurrentLanguage);
-	}
-
-	[Fact]
-	public void HoldingF8ShowsEnglishUntilReleased()
-	{
-		NewWorld();
-		LocalizationManager.CurrentLanguage = "French";
-		LocalizationManager.CurrentLanguage = "Klingon";
-		Text apply = LocalizedText("Global/APPLY");
-		Assert.Equal("Appliquer", apply.text);
-		Assert.NotNull(LanguageSwitcher.Instance);
-
-		Input.SimulateKeyDown(KeyCode.F8);
-		Engine.Frame();
-		Assert.Equal("Apply", apply.text);
-		Engine.Frame();
-		Assert.Equal("French", LocalizationManager.CurrentLanguage);
-		Assert.Equal("Appliquer", apply.text);
 	}
 }

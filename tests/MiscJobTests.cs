@@ -15,6 +15,7 @@ public class MiscJobTests : IDisposable
 	{
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", persistent);
 		Engine.Reset();
+		SteamManager.Instance.gameIsValid = true;
 		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
 		Scenes.Register();
 	}
@@ -183,8 +184,13 @@ public class MiscJobTests : IDisposable
 	{
 		Mission(() =>
 		{
-			OptionsManager.Options options = OptionsManager.Instance.options;
-			(options.masterVolume, options.musicVolume, options.soundFXVolume, options.voiceVolume, options.uiVolume) = (-3f, -9f, -12f, -4f, -5f);
+			Click("Canvas/MainScreen/BtnOPTIONS");
+			Engine.RunSeconds(1f);
+			foreach (var (volume, value) in new[] { ("Master", "-3"), ("Music", "-9"), ("SoundFX", "-12"), ("Voice", "-4"), ("UI", "-5") })
+			{
+				Click("Canvas/OptionsScreen/" + volume); // opens its slider
+				GameObject.Find("Canvas/OptionsScreen/" + volume + "/Slider").GetComponent<UnityEngine.UI.Slider>().Enter(value);
+			}
 		});
 		Assert.Equal(new[] { -3f, -9f, -12f, -5f, -4f, -4f }, new[] { "MasterVolume", "MusicVolume", "SFXVolume", "UIVolume", "VoiceVolume", "SystemVoiceVolume" }.Select(Mixer));
 		Click("Canvas/TimeControl/btnPause");
@@ -201,11 +207,10 @@ public class MiscJobTests : IDisposable
 		var music = UnityEngine.Object.FindObjectOfType<AudioMusicStreamer>();
 		Assert.Equal(-1, music.currentTrack);
 		Engine.RunSeconds(3f); // the loader starts the game
-		Assert.Equal(0, music.currentTrack);
+		Assert.Equal((0, "Music0", true), (music.currentTrack, music.musicSource.clip.name, music.musicSource.isPlaying));
 		Assert.Equal(1f, music.musicSource.volume);
-		Input.SimulateKeyDown(KeyCode.Period);
-		Engine.RunFrames(3);
-		Assert.Equal(1, music.currentTrack);
+		Engine.RunSeconds(60f); // the track ends: the next one plays
+		Assert.Equal((1, "Music1", true), (music.currentTrack, music.musicSource.clip.name, music.musicSource.isPlaying));
 		EventManager.instance.Raise(new GameOverEvent(true));
 		Engine.RunSeconds(2.9f);
 		Assert.Equal(1f, music.musicSource.volume);
@@ -218,14 +223,14 @@ public class MiscJobTests : IDisposable
 	{
 		Mission();
 		var wind = UnityEngine.Object.FindObjectOfType<AudioAmbientVolume>();
-		EventManager.instance.Raise(new LanderLandedEvent());
-		Transform cam = wind.cameraPos;
-		cam.localPosition = new Vector3(0f, 60f, 0f);
-		Engine.Frame();
-		Assert.Equal(0.3f, wind.ambientSource.volume, 3);
-		cam.localPosition = new Vector3(0f, 40f, 0f);
-		Engine.Frame();
-		Assert.Equal(1f / 6f - 0.2f, wind.ambientSource.volume, 3);
+		Assert.Equal(("Wind", true, 0f), (wind.ambientSource.clip.name, wind.ambientSource.isPlaying, wind.ambientSource.volume));
+		Assert.True(CombatJobTests.Until<LanderLandedEvent>(40f));
+		Engine.RunFrames(2);
+		float landed = wind.ambientSource.volume;
+		for (int i = 0; i < 30; i++) { Input.SimulateAxis("Mouse ScrollWheel", -1f); Engine.Frame(); } // zoom out
+		Engine.RunSeconds(1f);
+		Assert.True(wind.ambientSource.volume > landed + 0.1f, wind.ambientSource.volume + " after " + landed);
+		Assert.Equal((wind.cameraPos.localPosition.y - 30f) / 60f - 0.2f, wind.ambientSource.volume, 3);
 		EventManager.instance.Raise(new ChangeAmbientClipEvent(ChangeAmbientClipEvent.Type.room));
 		Assert.Equal("StorageRoom", wind.ambientSource.clip.name);
 		Assert.True(wind.ambientSource.isPlaying);

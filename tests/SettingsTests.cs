@@ -1,36 +1,28 @@
-// Job 4 (options and hotkeys) through the menu's own handlers, a level's start values from its data, the dev-mode switch.
+// Job 4 (options and hotkeys) on the main menu's options screen, a level's start values from its data, the dev-mode switch.
 using System;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
+using UnityEngine.PostProcessing;
+using UnityEngine.UI;
 using Xunit;
 
 public class SettingsTests
 {
 	static readonly string persistent = Path.Combine(Path.GetTempPath(), "mars-settings-tests");
-	static Action build;
 
 	public SettingsTests()
 	{
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", persistent);
 		Engine.Reset();
 		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
-		Engine.RegisterScene(90, "SettingsTest", () => build());
-	}
-
-	// Loads a scene made of the given objects, with the inspector fields filled as the engine does for scenes.
-	static void Load(Action _build)
-	{
-		build = _build;
-		Engine.LoadScene("SettingsTest");
 	}
 
 	static T Add<T>(string name) where T : Component { return new GameObject(name).AddComponent<T>(); }
-
-	static PointerEventData LeftClick() { return new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left }; }
 
 	static void Press(params KeyCode[] keys)
 	{
@@ -38,61 +30,92 @@ public class SettingsTests
 		Engine.RunFrames(2);
 	}
 
-	[Fact]
-	public void QualityChosenInTheMenuIsAppliedSavedAndLoadedBack()
+	// From the preload scene to the main menu, its options screen opened by its button.
+	static void OptionsScreen()
 	{
-		UIBtnMainMenuOptionsSetQuality quality = null;
-		UIBtnMainMenuOptionsApply apply = null;
-		Load(() =>
-		{
-			Add<OptionsManager>("OptionsManager");
-			quality = Add<UIBtnMainMenuOptionsSetQuality>("Low");
-			apply = Add<UIBtnMainMenuOptionsApply>("Apply");
-		});
-		quality.index = 1;
-		quality.OnPointerDown(LeftClick());
-		Assert.Equal(1, QualitySettings.GetQualityLevel());
-		apply.OnPointerDown(LeftClick());
+		Scenes.Register();
+		Engine.LoadScene(1);
+		Engine.RunSeconds(1f);
+		Click("Canvas/MainScreen/BtnOPTIONS");
+	}
+
+	static void Click(string path) { Click(GameObject.Find(path)); }
+	static void Click(GameObject go)
+	{
+		Assert.NotNull(go);
+		PointerInput.Click(go);
+		Engine.RunSeconds(0.5f);
+	}
+
+	static string Shown(string path) { return GameObject.Find(path).GetComponent<Text>().text; }
+
+	static float Mixer(string name) { AudioManager.Instance.masterMixer.GetFloat(name, out float v); return v; }
+
+	[Fact]
+	public void OptionsSetOnTheScreenAreAppliedSavedByApplyAndReadAtTheNextStart()
+	{
+		SteamManager.Instance.gameIsValid = true;
+		OptionsScreen();
+		const string O = "Canvas/OptionsScreen/";
+		Click(O + "bloom");
+		Assert.False(Camera.main.GetComponent<PostProcessingBehaviour>().profile.bloom.enabled);
+		Assert.Equal("OFF", Shown(O + "bloom/Text"));
+		Click(O + "Quality");
+		Click(O + "Quality/List/LOW");
+		Assert.Equal((1, "LOW"), (QualitySettings.GetQualityLevel(), Shown(O + "Quality/Value")));
+		Click(O + "Resolution");
+		Click(GameObject.Find(O + "Resolution/List").GetComponentsInChildren<UIBtnMainMenuOptionsSetResolution>().Single(r => r.txtCurrentResolution.text == "1280 x 720 @ 60").gameObject);
+		Assert.Equal((1280, "1280 x 720"), (Screen.width, Shown(O + "Resolution/Value")));
+		Click(O + "Music");
+		GameObject.Find(O + "Music/Slider").GetComponent<Slider>().Enter("-30");
+		Assert.Equal((-30f, "50%"), (Mixer("MusicVolume"), Shown(O + "Music/Value")));
+		Click(O + "BtnApply");
+		JObject saved = JObject.Parse(File.ReadAllText(Path.Combine(persistent, "options.json")));
+		Assert.Equal((1, 0, false, -30f), ((int)saved["options"]["preset"], (int)saved["options"]["selectedResolution"], (bool)saved["options"]["bloom"], (float)saved["options"]["musicVolume"]));
 
 		Engine.Reset();
+		SteamManager.Instance.gameIsValid = true;
 		QualitySettings.SetQualityLevel(4);
-		OptionsManager options = Add<OptionsManager>("OptionsManager");
-		Assert.Equal(1, options.options.preset);
-		Assert.Equal(1, QualitySettings.GetQualityLevel());
+		Screen.SetResolution(1920, 1080, true);
+		OptionsScreen();
+		Assert.Equal((1, 1280), (QualitySettings.GetQualityLevel(), Screen.width));
+		Assert.False(Camera.main.GetComponent<PostProcessingBehaviour>().profile.bloom.enabled);
+		Assert.Equal(("OFF", "LOW", "50%", -30f), (Shown(O + "bloom/Text"), Shown(O + "Quality/Value"), Shown(O + "Music/Value"), Mixer("MusicVolume")));
 	}
 
 	[Fact]
-	public void AHotkeyRebindInTheMenuMovesTheActionToTheNewKeys()
+	public void AHotkeySetOnTheScreenMovesTheActionToTheNewKeysAndIsRemovedOrResetThere()
 	{
-		UIKeyBinding binding = null;
-		UIBtnMainMenuOptionsSetHotkey button = null;
+		SteamManager.Instance.gameIsValid = true;
+		OptionsScreen();
 		int pressed = 0;
-		Load(() =>
-		{
-			Add<OptionsManager>("OptionsManager");
-			binding = Add<UIKeyBinding>("ScreenshotBinding");
-			binding.id = "SCREENSHOTKEY";
-			binding.OnKeyPress = new UnityEvent();
-			binding.OnKeyPress.AddListener(() => pressed++);
-			button = Add<UIBtnMainMenuOptionsSetHotkey>("ScreenshotHotkey");
-			button.id = "SCREENSHOTKEY";
-		});
+		UIKeyBinding binding = Add<UIKeyBinding>("ScreenshotBinding"); // what listens to the hotkey in a mission
+		binding.id = "SCREENSHOTKEY";
+		binding.OnKeyPress = new UnityEvent();
+		binding.OnKeyPress.AddListener(() => pressed++);
 		Engine.Frame();
-		Press(KeyCode.F9);
-		Assert.Equal(1, pressed);
-
-		button.OnPointerClick(LeftClick());
+		const string H = "Canvas/OptionsScreen/Hotkeys/SCREENSHOTKEY";
+		Click("Canvas/OptionsScreen/BtnHotkeys");
+		Assert.Equal("F9", Shown(H + "/Label"));
+		Click(H);
 		Press(KeyCode.LeftShift, KeyCode.K);
-		Assert.Equal(KeyCode.LeftShift, OptionsManager.Instance.hotkeysDict["SCREENSHOTKEY"].firstKeycode);
-		Assert.Equal(KeyCode.K, OptionsManager.Instance.hotkeysDict["SCREENSHOTKEY"].secondKeycode);
-		Assert.Equal("LEFT SHIFT + K", button.label.text);
-		pressed = 0;
+		Assert.Equal("LEFT SHIFT + K", Shown(H + "/Label"));
+		pressed = 0; // the keys just set count as a press
 		Press(KeyCode.F9);
 		Press(KeyCode.K);
 		Press(KeyCode.LeftShift);
 		Assert.Equal(0, pressed);
 		Press(KeyCode.LeftShift, KeyCode.K);
 		Assert.Equal(1, pressed);
+		Click(H + "/Remove");
+		Assert.Equal("NONE", Shown(H + "/Label"));
+		Press(KeyCode.LeftShift, KeyCode.K);
+		Assert.Equal(1, pressed);
+		Click("Canvas/OptionsScreen/Hotkeys/BtnReset");
+		Click("Canvas/OptionsScreen/Hotkeys/BtnBack");
+		Press(KeyCode.F9);
+		Assert.Equal(("F9", 2), (Shown(H + "/Label"), pressed));
+		Assert.Equal(KeyCode.F9, (KeyCode)(int)JObject.Parse(File.ReadAllText(Path.Combine(persistent, "options.json")))["hotkeys"]["SCREENSHOTKEY"]["firstKeycode"]);
 	}
 
 	[Fact]
