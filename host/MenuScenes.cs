@@ -415,10 +415,12 @@ public static partial class Scenes
 		end.btnContinue.gameObject.SetActive(false);
 	}
 
-	/// <summary>The environment bundles of the levels (art not shipped): the navigation volume the grid covers and the lights.</summary>
+	/// <summary>The environment bundles of the levels (art not shipped): the navigation volume the grid covers and the lights. The Marsform
+	/// base environment (DLC/Marsform/Base, "_Environment_Base") that a user map shapes is one of them.</summary>
 	static Func<string, UnityEngine.Object> Environment(string path)
 	{
-		if (System.IO.Path.GetFileName(path) != "environment.mrlb" || !System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(path))) return null;
+		bool marsformBase = path.EndsWith(System.IO.Path.Combine("DLC", "Marsform", "Base", "environment.mrlb"));
+		if (System.IO.Path.GetFileName(path) != "environment.mrlb" || !marsformBase && !System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(path))) return null;
 		return name =>
 		{
 			var holder = new GameObject("_Bundle");

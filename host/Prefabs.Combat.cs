@@ -200,7 +200,8 @@ public static partial class Scenes
 
 	// The wave system: the wave manager with its enemy list and skirmish generator, the spawner pool with the prefabs of a spawner
 	// (its screen indicator with the call-early button), a path and a waypoint, and the level's spawners as its environment holds
-	// them ("_Spawners": north and east of the landing point, each with a path of two waypoints); the wave and kill counters.
+	// them ("_Spawners": north and east of the landing point, each with a path of two waypoints; none on a Marsform map); the wave and
+	// kill counters.
 	static void Waves(Builder s)
 	{
 		const string C = "_Combat/";
@@ -237,6 +238,7 @@ public static partial class Scenes
 		Transform canvas = UIManager.Instance.mainCanvasGo.transform;
 		((UIWaveCounter)Wire(s, C + "WaveCounter", "UIWaveCounter")).transform.SetParent(canvas, false);
 		((UIEnemyKillcountBar)Wire(s, C + "KillCounter", "UIEnemyKillcountBar")).transform.SetParent(canvas, false);
+		if (LevelName.Instance.skirmishMode && LevelName.Instance.dlcName != "Campaign") return; // a Marsform map brings its own (UGCManager)
 		foreach (var (name, at, points) in new[] { ("North", new Vector3(0f, 0f, 70f), new[] { new Vector3(0f, 0f, 45f), new Vector3(0f, 0f, 20f) }),
 			("East", new Vector3(70f, 0f, 0f), new[] { new Vector3(45f, 0f, 0f), new Vector3(20f, 0f, 0f) }) })
 		{

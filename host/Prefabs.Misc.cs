@@ -88,15 +88,17 @@ public static partial class Scenes
 		wind.storageRoomClip = new AudioClip { name = "StorageRoom", length = 60f };
 		ambience.transform.SetParent(wind.cameraPos, false);
 		ambience.SetActive(true);
-		// the level's colour correction on the camera, and the developer tools of a mission (shown in dev mode after F11)
+		// the level's colour correction on the camera, and the developer tools of a mission (shown in dev mode after F11); a Marsform
+		// map has no level folder to keep one in, so it plays with the camera's own grading
 		GameObject cam = wind.navigation.mainCam.gameObject;
-		var grading = cam.AddComponent<ColorCorrectionManager>(); // its file is read at Start
-		(grading.cc, grading.bcg) = (cam.AddComponent<Colorful.SCurveContrast>(), cam.AddComponent<Colorful.BrightnessContrastGamma>());
+		bool levelFolder = System.IO.Directory.Exists(System.IO.Path.Combine(Application.streamingAssetsPath, "DLC", LevelName.Instance.dlcName, "Levels", LevelName.Instance.level));
+		var grading = levelFolder ? cam.AddComponent<ColorCorrectionManager>() : null; // its file is read at Start
+		if (levelFolder) (grading.cc, grading.bcg) = (cam.AddComponent<Colorful.SCurveContrast>(), cam.AddComponent<Colorful.BrightnessContrastGamma>());
 		var tools = new GameObject("DevTools");
 		var waves = tools.AddComponent<WaveEditor>();
 		(waves.manager, waves.spawnerPool, waves.waveUploader) = (Object.FindObjectOfType<WaveManager>(), Object.FindObjectOfType<SpawnerPool>(), tools.AddComponent<WaveDataUploaderDownloader>());
 		waves.columnColors = new[] { Color.cyan, Color.yellow, Color.green, Color.white, Color.grey, Color.red };
-		tools.AddComponent<ColorCorrectionEditor>().manager = grading;
+		if (levelFolder) tools.AddComponent<ColorCorrectionEditor>().manager = grading;
 		GameObject uplink = Prefab("UPLINK");
 		var link = uplink.AddComponent<ConnectUplinkBuilding>();
 		link.building = uplink.GetComponent<Building>();

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using Marsform;
 using Newtonsoft.Json;
@@ -7,7 +8,8 @@ using VolumetricFogAndMist;
 
 // The user-made map (a Marsform .mform file) that a skirmish plays: reads LevelName's levelFilePath; once the base environment's
 // terrain is in the scene it shapes it, lays the map's fog of war on the main camera's fog, builds the "_Spawners" group
-// (per spawner one path through its waypoints) and the build grid of the map's size, which goes on to the pathfinding grid.
+// (per spawner one path through its waypoints), turns the map's crystals into resource fields (BuildResourcesSkirmish) and builds
+// the build grid of the map's size, which goes on to the pathfinding grid.
 public class UGCManager : MonoBehaviour
 {
 	public static bool nightLevel;
@@ -58,6 +60,10 @@ public class UGCManager : MonoBehaviour
 			float[] c = data.fogOfWarData.fogColor;
 			fog.color = new Color(c[0], c[1], c[2], c[3]);
 		}
+
+		// the map's crystals are the skirmish's resource fields
+		ResourcesManager.Instance.resourceFields = new ResourcesManager.ResourceFields { fields = new List<Vector3>(data.crystalData.crystals) };
+		ResourcesManager.Instance.BuildResourcesSkirmish();
 
 		GameObject group = new GameObject("_Spawners");
 		for (int i = 0; i < data.spawnerData.spawners.Count; i++)
