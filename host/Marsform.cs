@@ -58,7 +58,7 @@ public static partial class Scenes
 		Btn(C + "NewWindow/BtnCancel", ui.CloseNewWindow);
 		// save as: the new name typed, save
 		ui.saveAsWindow = s.Inactive(C + "SaveAsWindow");
-		ui.saveAsTxt = Field(C + "SaveAsWindow/ProjectName", out _);
+		ui.saveAsTxt = Field(C + "SaveAsWindow/SaveAsName", out _);
 		Btn(C + "SaveAsWindow/BtnSave", ui.SaveAsProject);
 		Btn(C + "SaveAsWindow/BtnCancel", ui.CloseSaveAs);
 		// the file browser's window (the package is not rebuilt): a project of the maps folder is opened by its name

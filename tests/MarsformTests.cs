@@ -1,5 +1,5 @@
 // Job 25: the Marsform map editor, reached from the main menu: a new map named, shaped with the brush, given a spawner with a
-// waypoint and a resource field, saved, loaded back, and played as a skirmish; a brush stroke undone; the noise stack.
+// waypoint and a resource field, saved, loaded back, and played as a skirmish; the noise stack and erosion.
 using System;
 using System.IO;
 using System.Linq;
@@ -131,5 +131,24 @@ public class MarsformTests : IDisposable
 		bool Enemies() => Object.FindObjectsOfType<AgentBehaviour.Agent>().Any(a => a.gameObject.activeInHierarchy);
 		for (int k = 0; k < 40 && !Enemies(); k++) Engine.RunSeconds(2f); // the first wave comes at its time
 		Assert.True(Enemies());
+	}
+
+	[Fact]
+	public void ANoiseLayerAddedGeneratesTheTerrainAndErosionWearsItDown()
+	{
+		NewProject("Ridge");
+		float[,] flat = Heights();
+		Click(C + "Toolbar/BtnTopology");
+		Click(I + "Topology/Noise/BtnAddPerlin");
+		Click(I + "Topology/Noise/BtnGenerate");
+		float[,] noisy = Heights();
+		Assert.NotEqual(flat, noisy);
+		Click(I + "Topology/Noise/Content/NoiseNode(Clone)/Delete");
+		Assert.Empty(Object.FindObjectOfType<MarsformNoiseGenerator>().stack);
+
+		Click(C + "Toolbar/BtnTerraform");
+		Click(I + "Terraform/BtnErode", 30);
+		Assert.NotEqual(noisy, Heights());
+		Assert.False(Object.FindObjectOfType<MarsformEditorUI>().progressWindow.activeSelf);
 	}
 }
