@@ -169,6 +169,9 @@ public static partial class Scenes
 		// 4 build grid: its size is the handle's radius (x 10 m), shown as a grid or as the mesh
 		se.buildGird.radius = 6f; // a 60 m build grid, as the missions have
 		se.buildGridMesh.transform.localScale = new Vector3(6f, 1f, 6f);
+		(se.gps = s.Object("_BuildGrid").GetComponent<GridProjectionSystem>()).gridLayer = "GridGlobal"; // the grid shown over the terrain
+		se.gps.projectionLayer = 1 << LayerMask.NameToLayer("Terrain");
+		se.gps.gridMaterialOK = se.gps.gridMaterialNotOK = new Material((Shader)null) { name = "BuildGrid" };
 		Btn(I + "BuildGrid/BtnGenerate", se.GenerateGrid);
 		Btn(I + "BuildGrid/BtnReset", se.ResetGrid);
 
