@@ -2,7 +2,6 @@
 // the toolbar that opens the inspectors, their controls, the list entries of spawners, waypoints, crystals and noise layers,
 // the workshop's publish window and popups. Each control is wired to the editor's method as the scene's inspector holds it.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using Marsform;
 using TorsaNex.Steam.UI;
