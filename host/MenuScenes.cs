@@ -339,6 +339,7 @@ public static partial class Scenes
 		s.Set(manager, "loadingSceneContainer", s.Object("XX_loadingScreen"));
 		s.Set(manager, "camera", s.Add(R + "Camera", "Camera", "AudioListener").gameObject);
 		s.Set(manager, "btnBack", s.Inactive(R + "Canvas/BtnBack"));
+		((Button)UI(s, R + "Canvas/BtnBack", "Button")).onClick.AddListener(((LoadingMissionSceneManager)manager).QuitGame); // back to the map, the mission aborted
 		foreach (string t in new[] { "txtContinue", "txtBriefing", "txtProgress", "txtResourceFields", "txtMass", "txtPowerStations", "txtCrewMembers", "txtWaves" })
 			s.Set(manager, t, UI(s, R + "Canvas/" + t, "Text"));
 		s.Set(manager, "imageBlack", UI(s, R + "Canvas/Black", "Image"));
@@ -408,6 +409,28 @@ public static partial class Scenes
 		var back = (UIButtonBackToMissionMenu)s.Add(E + "btnContinue", "UIButtonBackToMissionMenu");
 		(back.rect, back.endscreen) = (end.btnContinue, end);
 		end.btnContinue.gameObject.SetActive(false);
+		((UIButtonRestart)s.Add(E + "btnReplay", "UIButtonRestart")).rect = end.btnReplay;
+		((Button)s.Add(E + "btnSkip", "Button")).onClick.AddListener(end.Skip);
+		// the outro's text boxes (Tobin's and Sasha's), made in the mission panel as the outro's lines come
+		s.Inactive(E + "Templates");
+		foreach (string c in new[] { "tobin", "sasha" })
+		{
+			typeof(UIEndscreen2).GetField(c + "TextBox").SetValue(end, UI(s, E + "Templates/" + c, "CanvasGroup").gameObject);
+			UI(s, E + "Templates/" + c + "/Text", "Text");
+		}
+		end.missionPanel = UI(s, E + "MissionPanel", "RectTransform").gameObject;
+		if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "02_missionScene") return; // the campaign map has no outro
+
+		// the mission's outro: the victory screen's EnableOutroEvent starts its dialog, whose lines (terms "<level>/OUTRO") the end screen
+		// shows; when they have played the dialog raises SkipOutroEvent and the end screen goes on to the badge and unlocks
+		s.Object("CanvasDialog").tag = "canvasDialog";
+		s.Add("CanvasDialog", "Canvas", "CanvasDialog");
+		var outro = new Flow(s, "OutroFlow");
+		var dialog = (calnelio.FlowReactor.Dialog)outro.Node("Outro", "Dialog");
+		(dialog.isOutro, dialog.waitForEvent, dialog.playlist) = (true, true, LevelName.Instance.levelID);
+		dialog.dialogKeys.Add(new calnelio.FlowReactor.Dialog.DialogKeys { key = "OUTRO", character = calnelio.FlowReactor.Dialog.Character.tobin });
+		outro.Next(outro.Node("OnOutro", "OnEnableOutroEventListener"), dialog);
+		outro.Next(dialog, outro.Node("End", "Node"));
 	}
 
 	/// <summary>The environment bundles of the levels (art not shipped): the navigation volume the grid covers and the lights.</summary>

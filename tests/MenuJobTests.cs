@@ -15,6 +15,7 @@ public class MenuJobTests : IDisposable
 	{
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", persistent);
 		Engine.Reset();
+		SteamManager.Instance.gameIsValid = true;
 		SingletonRegister.singletons.Clear(); // the game's register of kept scene roots outlives a reset
 		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
 		Scenes.Register();
@@ -113,6 +114,8 @@ public class MenuJobTests : IDisposable
 		Click("Canvas/NewGameScreen/BtnStart", 6f);
 		Assert.Equal("03_intro", Active);
 		Assert.True(File.Exists(Path.Combine(persistent, "Save", "Profiles", "0", "ARES.mrp")));
+		Click("Canvas/BtnSkip", 0.5f);
+		Assert.Equal("02_missionScene", Active);
 
 		Boot();
 		Click("Canvas/MainScreen/BtnCAMPAIGN");
@@ -131,7 +134,7 @@ public class MenuJobTests : IDisposable
 	}
 
 	[Fact]
-	public void ContinueTakesTheNewestProfileAndDeletingOneLeavesTheOthers()
+	public void ContinueTakesTheNewestProfileAndDeleteRemovesTheSelectedOne()
 	{
 		Boot();
 		ProfileManager.Instance.CreateNewProfile("ARES");
@@ -147,11 +150,17 @@ public class MenuJobTests : IDisposable
 		Click("Canvas/CampaignScreen/BtnLOADGAME");
 		Transform list = GameObject.Find("Canvas/LoadScreen/List/Content").transform;
 		Assert.Equal(2, list.childCount);
-		Click("Canvas/LoadScreen/List/Content/Profile(Clone)/Delete");
+		PointerInput.Click(list.GetChild(1).gameObject); // ARES, played before ZEUS
+		Click("Canvas/LoadScreen/BtnDelete");
+		Assert.Equal("ARES", GameObject.Find("Canvas/DeleteScreen/Title").GetComponent<UnityEngine.UI.Text>().text);
+		Click("Canvas/DeleteScreen/BtnYes");
+		Assert.False(Directory.Exists(Path.Combine(persistent, "Save", "Profiles", "0")));
+		Assert.True(File.Exists(Path.Combine(persistent, "Save", "Profiles", "1", "ZEUS.mrp")));
+		Assert.Equal(1, list.childCount);
+		Click("Canvas/LoadScreen/List/Content/Profile(Clone)/Delete"); // an entry's own delete mark
 		Click("Canvas/LoadScreen/Confirm/BtnYes");
 		Assert.False(Directory.Exists(Path.Combine(persistent, "Save", "Profiles", "1")));
-		Assert.True(File.Exists(Path.Combine(persistent, "Save", "Profiles", "0", "ARES.mrp")));
-		Assert.Equal(1, list.childCount);
+		Assert.Equal(0, list.childCount);
 	}
 
 	[Fact]
@@ -170,6 +179,10 @@ public class MenuJobTests : IDisposable
 		Assert.Equal("BORDERZONE", LevelName.Instance.levelID);
 		Click("MissionCanvas/MissionPanel/Content/BtnSTARTMISSION");
 		Assert.Equal("XX_loadingScene", Active);
+		Engine.RunSeconds(5f);
+		Click("XX_loadingScreen/Canvas/BtnBack", 6f); // back from the briefing: the mission is not started
+		Assert.Equal("02_missionScene", Active);
+		Assert.NotNull(GameObject.Find("MissionCanvas/LevelSelectPanel/BORDERZONE"));
 	}
 
 	[Fact]
@@ -186,6 +199,7 @@ public class MenuJobTests : IDisposable
 		Assert.NotNull(GameObject.Find("_Environment/_NavigationVolume"));
 		Assert.NotNull(GameObject.Find("GridHost"));
 		Assert.Equal("1500", GameObject.Find("XX_loadingScreen/Canvas/txtMass").GetComponent<UnityEngine.UI.Text>().text);
+		Assert.StartsWith("Commander, the lander is on its way down", GameObject.Find("XX_loadingScreen/Canvas/txtBriefing").GetComponent<UnityEngine.UI.Text>().text);
 		Assert.False(started);
 		Press(KeyCode.Space, 2f);
 		EventManager.instance.RemoveListener(start);
@@ -196,7 +210,9 @@ public class MenuJobTests : IDisposable
 	[Fact]
 	public void APerkChosenOnTheMapIsActiveInTheMissionAndItsMeteoritesFall()
 	{
-		Map(1, false, 12); // mission 13 won in full: "duck and cover"
+		Profile.Data data = Map(1, false, 12); // mission 13 won in full: "duck and cover"
+		Assert.Contains(data.achievementsUnlocked, a => a.ID == "ACH_FIRSTPERK");
+		Assert.DoesNotContain(data.achievementsUnlocked, a => a.ID == "ACH_ALLPERKS");
 		Click("MissionCanvas/LevelSelectPanel/BORDERZONE");
 		Click("MissionCanvas/MissionPanel/Content/BtnPerks");
 		const string layout = "MissionCanvas/PerksScreen/Layout";
@@ -219,22 +235,24 @@ public class MenuJobTests : IDisposable
 	}
 
 	[Fact]
-	public void WinningAMissionShowsItsBadgeUnlocksTheNextAndGoesBackToTheMap()
+	public void WinningAMissionPlaysTheOutroThenShowsItsBadgeUnlocksTheNextAndGoesBackToTheMap()
 	{
 		Profile.Data data = Map(1);
 		StartMission("BORDERZONE");
-		bool outro = false;
-		EventManager.EventDelegate<EnableOutroEvent> listen = e => outro = true;
-		EventManager.instance.AddListener(listen);
-		EventManager.instance.Raise(new GameOverEvent(false)); // the last wave is cleared
-		Engine.RunSeconds(3f);
-		EventManager.instance.RemoveListener(listen);
-		Assert.True(outro);
-		EventManager.instance.Raise(new SkipOutroEvent()); // the mission's outro dialog ends
-		Engine.RunSeconds(15f);
+		for (int left = WaveManager.Instance.maxEnemies; left > 0; left--) WaveManager.Instance.RemoveFromEnemyList(null); // the last wave is killed
+		Assert.True(CombatJobTests.Until<EnableOutroEvent>(5f));
+		Assert.StartsWith("Good work, Commander.", Get("EndCanvas/EndScreen/MissionPanel").GetComponentInChildren<UnityEngine.UI.Text>().text);
+		bool skipped = false;
+		EventManager.EventDelegate<SkipDialogEvent> skip = e => skipped = true;
+		EventManager.instance.AddListener(skip);
+		Click("EndCanvas/EndScreen/btnSkip", 15f);
+		EventManager.instance.RemoveListener(skip);
+		Assert.True(skipped);
 		Assert.True(data.levelProgress[1].unlocked);
 		Profile.DifficultyProgress played = data.levelProgress[0].difficulties.Find(d => d.id == LevelName.Instance.levelDifficultyID);
 		Assert.True(played.landerOK && played.crewOK && played.buildingsOK);
+		for (int left = WaveManager.Instance.maxEnemies2; left > 0; left--) WaveManager.Instance.RemoveEnemyFromSecondList(); // the bodies despawn: game over again
+		Engine.RunSeconds(3f);
 		Assert.True(Get("EndCanvas/EndScreen/Badge").activeSelf);
 		Click("EndCanvas/EndScreen/btnContinue", 6f);
 		Assert.Equal("02_missionScene", Active);
@@ -301,15 +319,22 @@ public class MenuJobTests : IDisposable
 	}
 
 	[Fact]
-	public void ADefeatUnlocksNothingAndOffersAReplay()
+	public void ADefeatUnlocksNothingAndReplayStartsTheMissionAgain()
 	{
 		Profile.Data data = Map(1);
 		StartMission("BORDERZONE");
-		EventManager.instance.Raise(new GameOverEvent(true)); // the lander falls
+		Assert.True(CombatJobTests.Until<LanderLandedEvent>(30f));
+		Building lander = BuildManager.Instance.landerBuildingInfo.building;
+		for (int i = 0; i < 4; i++) EventManager.instance.Raise(new HitEvent(lander.GetOriginalFloat("_Health") / 4f, 0f, lander.instanceIDINT, null, HitEvent.SenderID.enemy)); // the enemies bring the lander down
 		Engine.RunSeconds(8f);
 		Assert.False(data.levelProgress[1].unlocked);
-		Assert.NotNull(GameObject.Find("EndCanvas/EndScreen/btnReplay"));
 		Assert.NotNull(GameObject.Find("EndCanvas/EndScreen/btnContinue"));
 		Assert.False(Get("EndCanvas/EndScreen/Badge").activeSelf);
+		Click("EndCanvas/EndScreen/btnReplay", 6f);
+		Assert.Equal("Init", Active);
+		Assert.False(UIManager.Instance.endScreenVisible);
+		Press(KeyCode.Space, 2f);
+		Assert.Null(GameObject.Find("XX_loadingScreen"));
+		Assert.True(CombatJobTests.Until<LanderLandedEvent>(30f));
 	}
 }

@@ -372,8 +372,11 @@ public class UIManager : MonoBehaviour
 		this.mainBldScript.StartCoroutine(this.mainBldScript.CallForReinforcementIE(_level));
 	}
 
+	// a win raises game over again when the last body despawns: the screen already shown stays
 	void GameOver(GameOverEvent _event)
 	{
+		if (this.endScreenVisible)
+			return;
 		this.endScreenVisible = true;
 		this.endscreen.victory = !_event.defeat;
 		this.endscreen.Reset();

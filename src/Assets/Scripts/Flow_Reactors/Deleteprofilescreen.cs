@@ -42,6 +42,7 @@ namespace calnelio.FlowReactor
 
 		public override void DoNode<T>(T param)			
 		{
+			profileIndex = (int)(object)param;
 			DG.Tweening.Sequence seq = DOTween.Sequence();
 			
 			seq.Append(loadScreen.DOFade(0, 0.2f)).OnComplete(delegate()

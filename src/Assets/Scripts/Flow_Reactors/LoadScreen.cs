@@ -243,7 +243,7 @@ namespace calnelio.FlowReactor
 				
 				case "DELETE":
 					isOpen = false;
-					flowReactor.DoNextNode<int>(1, 2, this);
+					flowReactor.DoNextNode<int>(profileIndex, 2, this);
 					break;
 			}
 		}
