@@ -211,6 +211,7 @@ public class MenuJobTests : IDisposable
 	public void APerkChosenOnTheMapIsActiveInTheMissionAndItsMeteoritesFall()
 	{
 		Profile.Data data = Map(1, false, 12); // mission 13 won in full: "duck and cover"
+		Engine.RunSeconds(4f); // the achievements found on entering the map unlock one after the other
 		Assert.Contains(data.achievementsUnlocked, a => a.ID == "ACH_FIRSTPERK");
 		Assert.DoesNotContain(data.achievementsUnlocked, a => a.ID == "ACH_ALLPERKS");
 		Click("MissionCanvas/LevelSelectPanel/BORDERZONE");
