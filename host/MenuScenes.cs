@@ -411,6 +411,7 @@ public static partial class Scenes
 		end.btnContinue.gameObject.SetActive(false);
 		((UIButtonRestart)s.Add(E + "btnReplay", "UIButtonRestart")).rect = end.btnReplay;
 		((Button)s.Add(E + "btnSkip", "Button")).onClick.AddListener(end.Skip);
+		end.btnSkip.gameObject.SetActive(false); // shown while a victory's outro plays
 		// the outro's text boxes (Tobin's and Sasha's), made in the mission panel as the outro's lines come
 		s.Inactive(E + "Templates");
 		foreach (string c in new[] { "tobin", "sasha" })
