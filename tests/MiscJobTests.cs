@@ -162,6 +162,7 @@ public class MiscJobTests : IDisposable
 	public void CountedAchievementsKeepTheirScoreAfterTheMissionButMissionCountsStartAgain()
 	{
 		Mission();
+		Engine.RunSeconds(2f); // the savegame check (none to load) readies the game again 2 s after the set-up
 		EventManager.instance.Raise(new AchievementEvent("ACH_2500KILLS"));
 		EventManager.instance.Raise(new AchievementEvent("ACH_CONSTRUCTOR", true));
 		Engine.RunSeconds(1.5f);
@@ -251,18 +252,34 @@ public class MiscJobTests : IDisposable
 		Assert.Equal("Quit", hits.Last()["screenName"]);
 	}
 
+	// F5 saves the level into StreamingAssets/SaveGame; F6 restarts it through the loading screen and loads that save once ready.
 	[Fact]
-	public void F6ReloadsTheLevel()
+	public void F5SavesTheLevelAndF6RestartsItWithTheSavedHubAndCredits()
 	{
+		string data = StreamingCopy();
 		Mission();
-		int restarts = 0;
-		EventManager.EventDelegate<OnGameRestartEvent> restart = e => restarts++;
-		EventManager.instance.AddListener(restart);
-		Input.SimulateKeyDown(KeyCode.F6);
+		Assert.True(CombatJobTests.Until<LanderLandedEvent>(30f));
+		Input.SimulateMouse(Camera.main.WorldToScreenPoint(new Vector3(21f, 0f, 9f)));
+		Press(KeyCode.H);
 		Engine.RunFrames(4);
-		EventManager.instance.RemoveListener(restart);
-		Assert.Equal(1, restarts);
+		Input.SimulateMouse(Input.mousePosition, 0);
+		Engine.RunSeconds(6f);
+		Vector3 at = BuildManager.Instance.buildedBuildings.Last().building.transform.position;
+		Click("Canvas/TimeControl/btnPause");
+		int credits = ResourcesManager.Instance.prop.credits;
+		Press(KeyCode.F5);
+		Assert.Single(Directory.GetFiles(Path.Combine(data, "SaveGame"), "01_*.mrsave"));
+		ResourcesManager.Instance.prop.credits = 0;
+		Press(KeyCode.F6);
 		Assert.Equal("XX_loadingScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.True(CombatJobTests.Until<OnGameInitSetupReady>(20f));
+		var save = UnityEngine.Object.FindObjectOfType<SaveManager>();
+		for (float end = Time.time + 5f; !save.savepointLoaded && Time.time < end; ) Engine.Frame();
+		Assert.True(save.savepointLoaded);
+		Assert.Equal(credits, ResourcesManager.Instance.prop.credits);
+		Building hub = BuildManager.Instance.buildingsContainer.GetComponentsInChildren<Building>().Single();
+		Assert.Equal(("HUB_1", at), (hub.dataID[0], hub.transform.position));
+		Assert.Equal(1, BuildManager.Instance.buildedHubCount);
 	}
 
 	[Fact]

@@ -9,15 +9,25 @@ using Steamworks;
 
 public class SaveManager : MonoBehaviour
 {
-    public bool loadSaveGame;
+    public static bool loadSaveGame;
     public bool savepointLoaded;
     public LevelSave levelSave;
 
     private static string saveContent = string.Empty;
     private string lastSavedFile = string.Empty;
     public string fileExtension = ".mrsave";
-    public string fileToLoad = string.Empty;
+    public static string fileToLoad = string.Empty;
 
+
+    private void OnEnable()
+    {
+        EventManager.instance.AddListener<OnGameInitSetupReady>(CheckLoadSaveGame);
+    }
+
+    private void OnDisable()
+    {
+        EventManager.instance.RemoveListener<OnGameInitSetupReady>(CheckLoadSaveGame);
+    }
 
     private void Update()
     {
@@ -36,6 +46,40 @@ public class SaveManager : MonoBehaviour
 
     public void SaveLevel(int _spawnerIndex, int _groupIndex)
     {
+        List<LevelSave.BuildingSave> _buildings = new List<LevelSave.BuildingSave>();
+        List<Building> _saved = new List<Building>();
+        for (int i = 0; i < BuildManager.Instance.buildedBuildings.Count; i++)
+        {
+            Building _building = BuildManager.Instance.buildedBuildings[i].building;
+            if (_building == null || _building.isLander || _saved.Contains(_building))
+            {
+                continue; // the level brings its lander
+            }
+            _saved.Add(_building);
+            _buildings.Add(new LevelSave.BuildingSave(_building.dataID[0], _building.transform.position, _building.currentLevel, _building.currentCrewCount, _building.GetFloat("_Health")));
+        }
+
+        ResourcesManager.Properties _prop = ResourcesManager.Instance.prop;
+        LevelSave.ResourcesSave _resources = new LevelSave.ResourcesSave(LevelManager.Instance.levelProperties.startEnergy, BuildManager.Instance.buildedHubCount,
+            _prop.credits, _prop.creditsProduction, _prop.crewPool, _prop.crewAvailable, _prop.crewInAction);
+
+        List<int> _groups = new List<int>();
+        int _savepointTime = 0;
+        for (int i = 0; i < WaveManager.Instance.waves.spawners.Count; i++)
+        {
+            Wave.Spawner _spawner = WaveManager.Instance.waves.spawners[i];
+            _groups.Add(_spawner.currentGroup);
+            if (i == _spawnerIndex && _spawner.currentSlot == 0 && _spawner.countdown > 0 && _spawner.currentGroup < _spawner.groups.Count && _spawner.groups[_spawner.currentGroup].enemySlots.Count > 0)
+            {
+                _savepointTime = (int)(_spawner.groups[_spawner.currentGroup].enemySlots[0].timeDelay - _spawner.countdown); // time gone of the group's first wait
+            }
+        }
+
+        levelSave = new LevelSave(_savepointTime, DateTime.Now.ToString(), LevelName.Instance.level, _buildings, _resources, new LevelSave.WaveSave(_groups));
+        string _folder = Path.Combine(Application.streamingAssetsPath, "SaveGame");
+        Directory.CreateDirectory(_folder);
+        lastSavedFile = LevelName.Instance.level + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + fileExtension;
+        SaveToFile(Path.Combine(_folder, lastSavedFile));
     }
 
     public void LoadLevel(string _file)
@@ -135,6 +179,7 @@ public class SaveManager : MonoBehaviour
         yield return new WaitForSeconds(2);
         if (loadSaveGame && fileToLoad != string.Empty)
         {
+            loadSaveGame = false;
             string _pathF = Path.Combine(Path.Combine(Application.streamingAssetsPath, "SaveGame"), fileToLoad);
             LoadLevel(_pathF);
         }
