@@ -15,6 +15,7 @@ public static partial class Scenes
 	{
 		s.Add("OptionsManager/_AchievementManager", "AchievementManager");
 		s.Set(s.Add("OptionsManager/_AnalyticsManager", "AnalyticsManager"), "isEnabled", true); // the stand-ins record what is sent
+		ScreenshotKey(s); // F9 (host/Prefabs.Ingame.cs)
 	}
 
 	/// <summary>Call from the main menu's build: its developer tools (shown in dev mode after F11; the DLC window on F12).</summary>
@@ -62,6 +63,7 @@ public static partial class Scenes
 		s.Add("_SaveManager", "SaveManager"); // F6 reloads the level; LoadLevel reads a .mrsave
 		foreach (var (window, type) in new[] { ("ResearchWindow", "UIResearchWindow"), ("ProductionWindow", "UIResearchWindow"), ("AchievementWindow", "UIAchievementWindow") })
 			s.Set(s.Object("Canvas/" + window).GetComponent(type), "timeToWait", 3f); // shown 3 s before they fade
+		IngameOptions(s); // the options window's buttons, screenshot mode, the F12 overlay (host/Prefabs.Ingame.cs)
 		SceneManager.sceneLoaded -= MiscPrefabs;
 		SceneManager.sceneLoaded += MiscPrefabs;
 	}
@@ -97,6 +99,7 @@ public static partial class Scenes
 		(waves.manager, waves.spawnerPool, waves.waveUploader) = (Object.FindObjectOfType<WaveManager>(), Object.FindObjectOfType<SpawnerPool>(), tools.AddComponent<WaveDataUploaderDownloader>());
 		waves.columnColors = new[] { Color.cyan, Color.yellow, Color.green, Color.white, Color.grey, Color.red };
 		tools.AddComponent<ColorCorrectionEditor>().manager = grading;
+		IngameDevTools(tools, wind.navigation); // resource painter, camera settings, mission-20 debug, data tables (host/Prefabs.Ingame.cs)
 		GameObject uplink = Prefab("UPLINK");
 		var link = uplink.AddComponent<ConnectUplinkBuilding>();
 		link.building = uplink.GetComponent<Building>();

@@ -282,6 +282,46 @@ public class MiscJobTests : IDisposable
 		Assert.Equal(1, BuildManager.Instance.buildedHubCount);
 	}
 
+	// Escape opens the options window once landed; its screenshot mode pauses the game, F9 writes the picture (hiding the mode
+	// meanwhile) into StreamingAssets/Screenshots, and the mode's back button resumes the game.
+	[Fact]
+	public void TheOptionsWindowOpensScreenshotModeWhereF9WritesAPicture()
+	{
+		string data = StreamingCopy();
+		Mission();
+		Assert.True(CombatJobTests.Until<LanderLandedEvent>(30f));
+		Press(KeyCode.Escape);
+		Click("Canvas/OptionsWindow/BtnScreenshotMode");
+		GameObject mode = UIManager.Instance.screenshotMode;
+		Assert.True(mode.activeSelf && !UIManager.Instance.optionsWindow.activeSelf);
+		Assert.Equal(0f, Time.timeScale);
+		Input.SimulateKeyDown(KeyCode.F9);
+		Engine.RunFrames(1);
+		Assert.False(mode.activeSelf);
+		Engine.RunFrames(2);
+		string shot = Assert.Single(Directory.GetFiles(Path.Combine(data, "Screenshots"), "*.png"));
+		Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(shot).Take(4));
+		Engine.RunSeconds(0.6f);
+		Assert.True(mode.activeSelf);
+		Click("Canvas/ScreenshotMode/BtnBack");
+		Assert.False(mode.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	// The options window's button back to the campaign map saves the profile and goes there through the generic loading screen.
+	[Fact]
+	public void LeavingTheMissionFromTheOptionsWindowReturnsToTheCampaignMap()
+	{
+		Mission();
+		Assert.True(CombatJobTests.Until<LanderLandedEvent>(30f));
+		Press(KeyCode.Escape);
+		Click("Canvas/OptionsWindow/BtnMissionMap");
+		Engine.RunSeconds(5f);
+		Assert.Equal("02_missionScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<MissionMenuManager>());
+		Assert.Null(UnityEngine.Object.FindObjectOfType<SceneLoaderInit>());
+	}
+
 	[Fact]
 	public void ASavegamePlacesItsBuildingsAndSetsResourcesAndWaves()
 	{
