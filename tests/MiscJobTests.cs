@@ -15,6 +15,7 @@ public class MiscJobTests : IDisposable
 	{
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", persistent);
 		Engine.Reset();
+		SteamManager.Instance.gameIsValid = true;
 		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
 		Scenes.Register();
 	}
@@ -372,6 +373,30 @@ public class MiscJobTests : IDisposable
 		Engine.RunFrames(3);
 		Assert.Equal("02", LevelName.Instance.level);
 		Assert.Equal("XX_loadingScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
+
+	// In dev mode the console (F11 shows its button) takes typed commands: "ls cmd" lists the DebugManager's methods, another line is
+	// sent to the DebugManager's object (Start raises the debug mode again).
+	[Fact]
+	public void TheConsoleListsTheDebugCommandsAndSendsOneToTheDebugManager()
+	{
+		CommandLineReader.DevMode = true;
+		Engine.LoadScene(1);
+		Engine.RunSeconds(1f);
+		var logged = new System.Collections.Generic.List<string>();
+		Application.logMessageReceived += (text, stack, type) => logged.Add(text);
+		int debugMode = 0;
+		EventManager.EventDelegate<DebugModeEvent> onDebug = e => debugMode++;
+		EventManager.instance.AddListener(onDebug);
+		Press(KeyCode.F11);
+		Gui("Console");
+		GUI.Type("command", "ls cmd");
+		Engine.RunFrames(2);
+		Assert.Contains("Void Update()", logged);
+		GUI.Type("command", "Start");
+		Engine.RunFrames(2);
+		EventManager.instance.RemoveListener(onDebug);
+		Assert.Equal(2, debugMode);
 	}
 
 	[Fact]
