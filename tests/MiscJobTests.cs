@@ -1,4 +1,4 @@
-// Jobs 18 (research), 23 (achievements), 27 (audio), 29 (developer tools), 32 (analytics) and 33 (savegame reload).
+// Jobs 18 (research), 23 (achievements), 27 (audio), 28 (leave the mission, screenshots), 29 (developer tools), 32 (analytics) and 33 (savegame).
 using System;
 using System.IO;
 using System.Linq;
@@ -255,7 +255,7 @@ public class MiscJobTests : IDisposable
 
 	// F5 saves the level into StreamingAssets/SaveGame; F6 restarts it through the loading screen and loads that save once ready.
 	[Fact]
-	public void F5SavesTheLevelAndF6RestartsItWithTheSavedHubAndCredits()
+	public void F5SavesTheLevelAndF6RestartsItWithTheSavedHubCreditsAndWaveTime()
 	{
 		string data = StreamingCopy();
 		Mission();
@@ -264,10 +264,12 @@ public class MiscJobTests : IDisposable
 		Press(KeyCode.H);
 		Engine.RunFrames(4);
 		Input.SimulateMouse(Input.mousePosition, 0);
-		Engine.RunSeconds(6f);
+		Engine.RunSeconds(10f); // the hub is built and the first wave counts down
 		Vector3 at = BuildManager.Instance.buildedBuildings.Last().building.transform.position;
 		Click("Canvas/TimeControl/btnPause");
 		int credits = ResourcesManager.Instance.prop.credits;
+		float left = WaveManager.Instance.waves.spawners[0].countdown;
+		Assert.True(left > 0f);
 		Press(KeyCode.F5);
 		Assert.Single(Directory.GetFiles(Path.Combine(data, "SaveGame"), "01_*.mrsave"));
 		ResourcesManager.Instance.prop.credits = 0;
@@ -281,6 +283,7 @@ public class MiscJobTests : IDisposable
 		Building hub = BuildManager.Instance.buildingsContainer.GetComponentsInChildren<Building>().Single();
 		Assert.Equal(("HUB_1", at), (hub.dataID[0], hub.transform.position));
 		Assert.Equal(1, BuildManager.Instance.buildedHubCount);
+		Assert.InRange(WaveManager.Instance.waves.spawners[0].groups[0].enemySlots[0].timeDelay, left - 1f, left + 1f); // the wave waits what was left
 	}
 
 	// Escape opens the options window once landed; its screenshot mode pauses the game, F9 writes the picture (hiding the mode
