@@ -1,4 +1,4 @@
-// Jobs 18 (research), 23 (achievements), 27 (audio), 29 (developer tools), 32 (analytics) and 33 (savegame reload).
+// Jobs 18 (research), 23 (achievements), 27 (audio), 28 (leave the mission, screenshots), 29 (developer tools), 32 (analytics) and 33 (savegame).
 using System;
 using System.IO;
 using System.Linq;
@@ -163,6 +163,7 @@ public class MiscJobTests : IDisposable
 	public void CountedAchievementsKeepTheirScoreAfterTheMissionButMissionCountsStartAgain()
 	{
 		Mission();
+		Engine.RunSeconds(2f); // the savegame check (none to load) readies the game again 2 s after the set-up
 		EventManager.instance.Raise(new AchievementEvent("ACH_2500KILLS"));
 		EventManager.instance.Raise(new AchievementEvent("ACH_CONSTRUCTOR", true));
 		Engine.RunSeconds(1.5f);
@@ -256,18 +257,77 @@ public class MiscJobTests : IDisposable
 		Assert.Equal("Quit", hits.Last()["screenName"]);
 	}
 
+	// F5 saves the level into StreamingAssets/SaveGame; F6 restarts it through the loading screen and loads that save once ready.
 	[Fact]
-	public void F6ReloadsTheLevel()
+	public void F5SavesTheLevelAndF6RestartsItWithTheSavedHubCreditsAndWaveTime()
+	{
+		string data = StreamingCopy();
+		Mission();
+		Assert.True(CombatJobTests.Until<LanderLandedEvent>(30f));
+		Input.SimulateMouse(Camera.main.WorldToScreenPoint(new Vector3(21f, 0f, 9f)));
+		Press(KeyCode.H);
+		Engine.RunFrames(4);
+		Input.SimulateMouse(Input.mousePosition, 0);
+		Engine.RunSeconds(10f); // the hub is built and the first wave counts down
+		Vector3 at = BuildManager.Instance.buildedBuildings.Last().building.transform.position;
+		Click("Canvas/TimeControl/btnPause");
+		int credits = ResourcesManager.Instance.prop.credits;
+		float left = WaveManager.Instance.waves.spawners[0].countdown;
+		Assert.True(left > 0f);
+		Press(KeyCode.F5);
+		Assert.Single(Directory.GetFiles(Path.Combine(data, "SaveGame"), "01_*.mrsave"));
+		ResourcesManager.Instance.prop.credits = 0;
+		Press(KeyCode.F6);
+		Assert.Equal("XX_loadingScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.True(CombatJobTests.Until<OnGameInitSetupReady>(20f));
+		var save = UnityEngine.Object.FindObjectOfType<SaveManager>();
+		for (float end = Time.time + 5f; !save.savepointLoaded && Time.time < end; ) Engine.Frame();
+		Assert.True(save.savepointLoaded);
+		Assert.Equal(credits, ResourcesManager.Instance.prop.credits);
+		Building hub = BuildManager.Instance.buildingsContainer.GetComponentsInChildren<Building>().Single();
+		Assert.Equal(("HUB_1", at), (hub.dataID[0], hub.transform.position));
+		Assert.Equal(1, BuildManager.Instance.buildedHubCount);
+		Assert.InRange(WaveManager.Instance.waves.spawners[0].groups[0].enemySlots[0].timeDelay, left - 1f, left + 1f); // the wave waits what was left
+	}
+
+	// Escape opens the options window once landed; its screenshot mode pauses the game, F9 writes the picture (hiding the mode
+	// meanwhile) into StreamingAssets/Screenshots, and the mode's back button resumes the game.
+	[Fact]
+	public void TheOptionsWindowOpensScreenshotModeWhereF9WritesAPicture()
+	{
+		string data = StreamingCopy();
+		Mission();
+		Assert.True(CombatJobTests.Until<LanderLandedEvent>(30f));
+		Press(KeyCode.Escape);
+		Click("Canvas/OptionsWindow/BtnScreenshotMode");
+		GameObject mode = UIManager.Instance.screenshotMode;
+		Assert.True(mode.activeSelf && !UIManager.Instance.optionsWindow.activeSelf);
+		Assert.Equal(0f, Time.timeScale);
+		Input.SimulateKeyDown(KeyCode.F9);
+		Engine.RunFrames(1);
+		Assert.False(mode.activeSelf);
+		Engine.RunFrames(2);
+		string shot = Assert.Single(Directory.GetFiles(Path.Combine(data, "Screenshots"), "*.png"));
+		Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(shot).Take(4));
+		Engine.RunSeconds(0.6f);
+		Assert.True(mode.activeSelf);
+		Click("Canvas/ScreenshotMode/BtnBack");
+		Assert.False(mode.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	// The options window's button back to the campaign map saves the profile and goes there through the generic loading screen.
+	[Fact]
+	public void LeavingTheMissionFromTheOptionsWindowReturnsToTheCampaignMap()
 	{
 		Mission();
-		int restarts = 0;
-		EventManager.EventDelegate<OnGameRestartEvent> restart = e => restarts++;
-		EventManager.instance.AddListener(restart);
-		Input.SimulateKeyDown(KeyCode.F6);
-		Engine.RunFrames(4);
-		EventManager.instance.RemoveListener(restart);
-		Assert.Equal(1, restarts);
-		Assert.Equal("XX_loadingScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.True(CombatJobTests.Until<LanderLandedEvent>(30f));
+		Press(KeyCode.Escape);
+		Click("Canvas/OptionsWindow/BtnMissionMap");
+		Engine.RunSeconds(5f);
+		Assert.Equal("02_missionScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<MissionMenuManager>());
+		Assert.Null(UnityEngine.Object.FindObjectOfType<SceneLoaderInit>());
 	}
 
 	[Fact]
@@ -320,6 +380,30 @@ public class MiscJobTests : IDisposable
 		Engine.RunFrames(3);
 		Assert.Equal("02", LevelName.Instance.level);
 		Assert.Equal("XX_loadingScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+	}
+
+	// In dev mode the console (F11 shows its button) takes typed commands: "ls cmd" lists the DebugManager's methods, another line is
+	// sent to the DebugManager's object (Start raises the debug mode again).
+	[Fact]
+	public void TheConsoleListsTheDebugCommandsAndSendsOneToTheDebugManager()
+	{
+		CommandLineReader.DevMode = true;
+		Engine.LoadScene(1);
+		Engine.RunSeconds(1f);
+		var logged = new System.Collections.Generic.List<string>();
+		Application.logMessageReceived += (text, stack, type) => logged.Add(text);
+		int debugMode = 0;
+		EventManager.EventDelegate<DebugModeEvent> onDebug = e => debugMode++;
+		EventManager.instance.AddListener(onDebug);
+		Press(KeyCode.F11);
+		Gui("Console");
+		GUI.Type("command", "ls cmd");
+		Engine.RunFrames(2);
+		Assert.Contains("Void Update()", logged);
+		GUI.Type("command", "Start");
+		Engine.RunFrames(2);
+		EventManager.instance.RemoveListener(onDebug);
+		Assert.Equal(2, debugMode);
 	}
 
 	[Fact]
