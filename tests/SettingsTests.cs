@@ -11,7 +11,7 @@ using UnityEngine.PostProcessing;
 using UnityEngine.UI;
 using Xunit;
 
-public class SettingsTests
+public class SettingsTests : IDisposable
 {
 	static readonly string persistent = Path.Combine(Path.GetTempPath(), "mars-settings-tests");
 
@@ -21,6 +21,8 @@ public class SettingsTests
 		Engine.Reset();
 		if (Directory.Exists(persistent)) Directory.Delete(persistent, true);
 	}
+
+	public void Dispose() { Screen.SetResolution(1920, 1080, true); } // the screen outlives a reset
 
 	static T Add<T>(string name) where T : Component { return new GameObject(name).AddComponent<T>(); }
 
