@@ -168,7 +168,8 @@ public static partial class Scenes
 		return w;
 	}
 
-	// A level's model: a box of the building's size standing on the ground (its corner at the building's origin), hit by the enemies.
+	// A level's model: a box of the building's size standing on the ground (its corner at the building's origin), hit by the enemies,
+	// clicked by the player.
 	static GameObject Model(Builder s, string path, string id, Building b)
 	{
 		float size = Mathf.Max(1f, DBSystemManager.Instance.ReturnFloatValue(b.dbSystemID, id, "_Size"));
@@ -177,6 +178,7 @@ public static partial class Scenes
 		box.center = new Vector3(size / 2f, 1.5f, size / 2f);
 		s.Add(path, "MeshRenderer");
 		((BuildingHit)s.Add(path, "BuildingHit")).building = b;
+		s.Add(path, "BuildingPointerEvents"); // a click on the model opens the building's ring (it reads its building from the parent)
 		box.gameObject.layer = Layer("Buildings");
 		box.gameObject.tag = "building";
 		return box.gameObject;
@@ -297,6 +299,7 @@ public static partial class Scenes
 		s.Add(W + "Lander/Level1", "MeshRenderer");
 		var hit = (BuildingHit)s.Add(W + "Lander/Level1", "BuildingHit");
 		hit.building = lander;
+		s.Add(W + "Lander/Level1", "BuildingPointerEvents");
 		lander.levels.Add(new Building.localLevel { go = new List<GameObject> { box.gameObject }, matGo = new List<Material> { new Material((Shader)null) }, meshRenderer = box.GetComponent<MeshRenderer>() });
 		lander.prop.centerObject = s.Object(W + "Lander/Center");
 		lander.warningIndicator = Warning(s, W + "Lander");

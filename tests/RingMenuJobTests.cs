@@ -1,4 +1,4 @@
-// Job 11 (ring menu on a building) in a mission: a machine gun built from a hub, its ring menu opened as a click on it opens it,
+// Job 11 (ring menu on a building) in a mission: a machine gun built from a hub, its ring menu opened by a click on it,
 // then its upgrade, sell and repair buttons clicked as the player clicks them.
 using System;
 using System.IO;
@@ -44,8 +44,9 @@ public class RingMenuJobTests : IDisposable
 		for (int i = 0; i < 2; i++) { Input.SimulateKeyDown(KeyCode.F); Engine.RunFrames(3); }
 		Engine.RunSeconds(8f);
 		Building gun = BuildManager.Instance.buildedBuildings.Last().building;
-		UIManager.Instance.OpenRingMenu(gun, gun.levels[0].go[0].transform); // as BuildingPointerEvents does on a press of its collider
+		Input.SimulateMouse(Camera.main.WorldToScreenPoint(gun.levels[0].go[0].GetComponent<Collider>().bounds.center), 0); // the player clicks the gun
 		Engine.RunSeconds(0.5f);
+		Assert.True(UIManager.Instance.ringMenuDefence.isOpen);
 		return gun;
 	}
 
