@@ -31,6 +31,7 @@ public static partial class Scenes
 			Component n = this.s.Add(this.path + "/Main/" + name, type ?? name);
 			this.s.Set(n, "flowReactor", this.fr);
 			this.s.Set(n, "ID", n.gameObject.GetInstanceID());
+			this.s.Set(n, "nextNode", new List<calnelio.FlowReactor.Node>()); // as Unity keeps it (an end node has no outputs)
 			Append(this.sq, "nodes", n);
 			return n;
 		}

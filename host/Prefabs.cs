@@ -416,8 +416,7 @@ public static partial class Scenes
 		world.gameObject.SetActive(true);
 		lander.currentCrewCount = level.levelProperties.startCrewPool + level.additionalCrew; // the crew the level starts with waits in the lander
 		while (world.childCount > 0) world.GetChild(0).SetParent(null, true);
-		GameObject canvas = GameObject.Find("Canvas");
-		if (canvas != null) select.transform.SetParent(canvas.transform, false);
+		if (ui != null) select.transform.SetParent(ui.mainCanvas.transform, false); // the mission's canvas (not a kept loading screen's)
 		global.Generate(false, false, false, string.Empty);
 	}
 
@@ -475,17 +474,21 @@ public static partial class Scenes
 
 	// The camera tutorial (shown in a profile's first mission or where the level asks for it): a flow of its steps, each waiting for
 	// its control (pan, screen edge, rotate, zoom, reset); space skips to the end. It runs in a mission (the scene the level loads),
-	// not on the campaign map.
+	// not on the campaign map, from the mission's start.
 	static void CameraTutorial(Builder s, bool run)
 	{
-		GameObject canvas = GameObject.Find("Canvas");
 		var group = (CanvasGroup)s.Add("CameraTutorial", "RectTransform", "CanvasGroup").GetComponent<CanvasGroup>();
 		group.alpha = 0f;
 		((CameraTutorialManager)s.Add("CameraTutorial", "CameraTutorialManager")).group = group;
 		group.gameObject.SetActive(false);
-		if (canvas != null) group.transform.SetParent(canvas.transform, false);
+		if (UIManager.Instance != null) group.transform.SetParent(UIManager.Instance.mainCanvas.transform, false);
 		GameObject root = s.Inactive("CameraTutorialFlow");
 		var flow = new Flow(s, "CameraTutorialFlow");
+		// it waits for the mission's start (the briefing left, the fly-in begun), as the game's mission flows do
+		var wait = (calnelio.FlowReactor.WaitForConditions)flow.Node("WaitForStartGame", "WaitForConditions");
+		wait.conditions.Add(new calnelio.FlowReactor.WaitForConditions.Conditions { value = "STARTGAME" });
+		Component started = flow.Node("OnStartGame", "OnStartGameEventListener");
+		s.Set(started, "id", "STARTGAME");
 		Component start = flow.Node("StartCameraTutorial");
 		s.Set(start, "cameraTutorialPrefab", group.gameObject);
 		s.Set(start, "cameraTutorialCanvasGroup", group);
@@ -504,6 +507,8 @@ public static partial class Scenes
 			steps.Add(node);
 		}
 		Component exit = steps[steps.Count - 1];
+		flow.Next(started, wait);
+		flow.Next(wait, start);
 		flow.Next(start, steps[0], exit);
 		for (int i = 0; i < steps.Count - 1; i++) flow.Next(steps[i], steps[i + 1], exit);
 		root.SetActive(run);

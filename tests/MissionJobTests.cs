@@ -1,5 +1,6 @@
 // Jobs 8 (camera), 9 (placing a building), 10 (construction and power), 12 (economy) and 13 (crew) in a mission: the level
-// scene Init loads the mission scene, the environment and the grid, then starts the game; the player's keys and clicks drive it.
+// scene Init loads the mission scene, the environment and the grid, then starts the game (a new player's first mission is started
+// from the campaign map through its loading screen); the player's keys and clicks drive it, rings open by a click on the building.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,19 +35,28 @@ public class MissionJobTests : IDisposable
 		Time.timeScale = 1f;
 	}
 
-	// The first campaign level (as the campaign map chose it) gets ready, the game starts 3 s later and the camera flies in for 7 s;
-	// a new player first goes through the preload scene and makes a profile.
-	static void Started(bool newPlayer = false)
+	// The first campaign level (as the campaign map chose it) gets ready, the game starts 3 s later and the camera flies in for 7 s.
+	static void Started()
 	{
-		if (newPlayer)
-		{
-			Engine.LoadScene(1);
-			Engine.RunSeconds(1f);
-			ProfileManager.Instance.CreateNewProfile("Tester");
-		}
 		Engine.LoadScene("Init");
 		LevelName.Instance.dlcName = "Campaign";
 		Engine.RunSeconds(11f);
+	}
+
+	// A new player's way in: from the main menu a new profile, on the campaign map the first mission started, its loading screen
+	// building the level; the briefing waits for Space.
+	static void Briefing()
+	{
+		Engine.LoadScene(1);
+		Engine.RunSeconds(1f);
+		ProfileManager.Instance.CreateNewProfile("Tester");
+		Engine.LoadScene("02_missionScene");
+		Engine.RunSeconds(2f);
+		PointerInput.Click(GameObject.Find("MissionCanvas/LevelSelectPanel/BORDERZONE"));
+		Engine.RunSeconds(1f);
+		PointerInput.Click(GameObject.Find("MissionCanvas/MissionPanel/Content/BtnSTARTMISSION"));
+		Engine.RunSeconds(5f);
+		Assert.Equal("Init", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 	}
 
 	static BuildManager Build { get { return BuildManager.Instance; } }
@@ -83,6 +93,15 @@ public class MissionJobTests : IDisposable
 		EndBuildMode();
 		Engine.RunSeconds(5.5f);
 		return hub;
+	}
+
+	// A click on the building's model opens its ring menu (its opening tween and the credits tick that refreshes its buttons run).
+	static void OpenRing(Building building)
+	{
+		Point(building.levels[building.currentLevel].go[0].GetComponent<Collider>().bounds.center);
+		Click();
+		Engine.RunSeconds(1.1f);
+		Assert.Same(building, UIManager.Instance.selectedScript);
 	}
 
 	// The crew tool (F) with the pointer over the building: a crew member leaves the lander for it.
@@ -131,23 +150,43 @@ public class MissionJobTests : IDisposable
 	}
 
 	[Fact]
-	public void ANewPlayersFirstMissionShowsTheCameraTutorialWhichWaitsForTheControlsAndSpaceSkipsIt()
+	public void ANewPlayersFirstMissionFromTheMapShowsTheCameraTutorialAfterTheBriefingTheButtonsItTeachesMoveTheCameraAndSpaceEndsIt()
 	{
-		Started(true);
-		var manager = UnityEngine.Object.FindObjectOfType<CameraTutorialManager>();
+		Engine.Reset();
+		SteamManager.Instance.gameIsValid = true;
+		SingletonRegister.singletons.Clear(); // the game's register of kept scene roots outlives a reset
+		Scenes.Register();
+		Briefing();
+		var manager = UIManager.Instance.mainCanvas.GetComponentsInChildren<CameraTutorialManager>(true)[0]; // on the mission's canvas
 		var flow = GameObject.Find("CameraTutorialFlow").GetComponent<calnelio.FlowReactor.FlowReactor>();
+		Assert.False(manager.gameObject.activeSelf); // not behind the briefing
+		Input.SimulateMouse(new Vector3(960f, 540f));
+		Input.SimulateKeyDown(KeyCode.Space);
+		Engine.RunSeconds(11f);
+		Assert.NotNull(UnitSelection.Instance); // the selection box lives on the mission's canvas, not on the loading screen's
 		Assert.Equal(1f, manager.group.alpha);
 		var pan = (calnelio.FlowReactor.CameraNavigationTutorial)flow.currentNode;
 		Assert.Equal(calnelio.FlowReactor.CameraNavigationTutorial.TutorialSteps.cameraPan, pan.tutorialStep);
-		Input.SimulateMouse(new Vector3(960f, 540f), 1);
-		Engine.RunSeconds(1f);
-		Assert.True(pan.imgRing.fillAmount > 0f);
-		Assert.Same(pan, flow.currentNode); // one short press is not enough
+		Input.SimulateMouseHold(1); // the right button held through the pan step
+		Engine.RunSeconds(2f);
+		Input.SimulateMouseRelease(1);
+		Input.SimulateMouse(new Vector3(Screen.width - 1, 540f)); // the pointer at the screen's edge
+		Engine.RunSeconds(2.5f);
+		Input.SimulateMouse(new Vector3(960f, 540f));
+		Assert.Equal(calnelio.FlowReactor.CameraNavigationTutorial.TutorialSteps.cameraRotate, ((calnelio.FlowReactor.CameraNavigationTutorial)flow.currentNode).tutorialStep);
+		Input.SimulateMouseHold(2); // the middle button rotates, as the tutorial teaches
+		Engine.RunFrames(2);
+		Input.SimulateAxis("Mouse X", 10f);
+		Engine.RunSeconds(2f);
+		Input.SimulateMouseRelease(2);
+		Assert.NotEqual(0f, CameraNavigation.Instance.transform.localEulerAngles.y, 1);
+		Assert.Equal(calnelio.FlowReactor.CameraNavigationTutorial.TutorialSteps.cameraZoom, ((calnelio.FlowReactor.CameraNavigationTutorial)flow.currentNode).tutorialStep);
 
 		Input.SimulateKeyDown(KeyCode.Space);
-		Engine.RunSeconds(1f);
+		Engine.RunSeconds(1.5f);
 		Assert.False(manager.isActive);
 		Assert.Equal(0f, manager.group.alpha);
+		Assert.Null(flow.currentNode); // the flow ran out past its exit
 	}
 
 	[Fact]
@@ -210,9 +249,9 @@ public class MissionJobTests : IDisposable
 
 		EndBuildMode();
 		Assert.False(Build.buildMode);
-		UIManager.Instance.OpenRingMenu(hub, hub.transform); // the player clicked the hub
-		Engine.RunSeconds(1.1f); // the credits tick refreshes the construction buttons
-		Point(new Vector3(29f, 0f, 15f));
+		OpenRing(hub);
+		Point(new Vector3(29f, 0f, 15f)); // the pointer leaves the hub for the ring's button
+		Engine.RunFrames(2);
 		PointerInput.Click(GameObject.Find("Canvas/RingMenuHub/BtnMACHINEGUN_1"));
 		Engine.RunFrames(6);
 		Assert.Equal("MACHINEGUN_1", Build.currentLinkID);
@@ -294,8 +333,7 @@ public class MissionJobTests : IDisposable
 	public void TheLandersInfirmaryIsBuiltFromItsRingMenuOverItsBuildTime()
 	{
 		Started();
-		UIManager.Instance.OpenRingMenu(Lander, Lander.transform);
-		Engine.RunSeconds(1.1f);
+		OpenRing(Lander);
 		GameObject button = GameObject.Find("Canvas/RingMenuLander/BtnInfirmary");
 		Assert.Equal(UIButton.ButtonStates.Active, button.GetComponent<UIButton>().buttonState);
 		PointerInput.Click(button);
@@ -313,8 +351,7 @@ public class MissionJobTests : IDisposable
 	{
 		Started();
 		int crew = Lander.currentCrewCount;
-		UIManager.Instance.OpenRingMenu(Lander, Lander.transform); // the player clicked the lander
-		Engine.RunSeconds(1.1f);
+		OpenRing(Lander);
 		GameObject button = GameObject.Find("Canvas/RingMenuLander/BtnCrew1");
 		Assert.Equal(UIButton.ButtonStates.Active, button.GetComponent<UIButton>().buttonState);
 		PointerInput.Click(button);
@@ -357,8 +394,7 @@ public class MissionJobTests : IDisposable
 	{
 		Started();
 		Hub hub = BuiltHub();
-		UIManager.Instance.OpenRingMenu(hub.building, hub.transform);
-		Engine.RunSeconds(1.1f);
+		OpenRing(hub.building);
 		var mass = UnityEngine.Object.FindObjectOfType<UIMassResourceLink>();
 		GameObject button = GameObject.Find("Canvas/RingMenuHub/BtnROCKET_1");
 		PointerInput.Enter(button);

@@ -32,8 +32,8 @@ public class OptionsManager : MonoBehaviour
 		public bool invertRotation;
 		public bool invertPanning;
 		public bool infoboxes = true;
-		public int cameraRotation = 1;
-		public int cameraPan = 2;
+		public int cameraRotation = 2;
+		public int cameraPan = 1;
 		public int sendCrew;
 		public int abortSendCrew = 1;
 		public bool twitchModeActive;
