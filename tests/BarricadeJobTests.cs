@@ -1,5 +1,5 @@
 // Job 9 for the barricade wall: the lander's ring menu's barricade button starts the drag-to-build tool; a press and release on the
-// global build grid builds a wall piece there and charges its cost; a right click ends the tool; the wall's ring menu sells walls by click.
+// global build grid builds a wall piece there and charges its cost; a right click ends the tool; the wall's ring menu (a click on the wall) sells walls by click.
 using System;
 using System.IO;
 using System.Linq;
@@ -19,7 +19,7 @@ public class BarricadeJobTests
 		LevelName.Instance.dlcName = "Campaign";
 		Engine.RunSeconds(11f);
 		Building lander = BuildManager.Instance.landerBuildingInfo.building;
-		UIManager.Instance.OpenRingMenu(lander, lander.transform);
+		Input.SimulateMouse(Camera.main.WorldToScreenPoint(lander.transform.position + Vector3.up * 3f), 0); // a click on the lander opens its ring
 		Engine.RunSeconds(1.1f);
 		PointerInput.Click(GameObject.Find("Canvas/RingMenuLander/BtnBARRICADE"));
 		Engine.RunFrames(3);
@@ -37,8 +37,9 @@ public class BarricadeJobTests
 		Assert.Null(UnityEngine.Object.FindObjectOfType<BarricadeBuildSystem>());
 		Assert.False(BuildManager.Instance.buildMode);
 		Assert.True(wall.isBuilded);
-		UIManager.Instance.OpenRingMenu(wall, wall.transform);
+		Input.SimulateMouse(Camera.main.WorldToScreenPoint(new Vector3(11f, 1f, 21f)), 0); // a click on the wall opens its ring
 		Engine.RunSeconds(1.1f);
+		Assert.True(UIManager.Instance.ringMenuWall.isOpen);
 		PointerInput.Click(GameObject.Find("Canvas/RingMenuWall/btnSell"));
 		Engine.RunFrames(3);
 		Input.SimulateMouse(Camera.main.WorldToScreenPoint(new Vector3(11f, 1f, 21f)), 0);

@@ -73,10 +73,12 @@ public class MiscJobTests : IDisposable
 		return b;
 	}
 
+	// The player clicks the building's model: its ring menu opens.
 	static void Open(Building b)
 	{
-		UIManager.Instance.OpenRingMenu(b, b.levels[0].go[0].transform);
+		Input.SimulateMouse(Camera.main.WorldToScreenPoint(b.levels[0].go[0].GetComponent<Collider>().bounds.center), 0);
 		Engine.RunFrames(20);
+		Assert.Same(b, UIManager.Instance.selectedScript);
 	}
 
 	static void Click(string path) { PointerInput.Click(GameObject.Find(path)); Engine.Frame(); }
