@@ -40,6 +40,7 @@ public class DefenceJobTests
 		TechManager2.Instance.techslots.SelectMany(t => t.technologies).First(t => t.id == "DRONES_1").isResearched = true;
 		Place(KeyCode.H, new Vector3(21f, 0f, 9f));
 		Building tower = Place(KeyCode.G, new Vector3(27f, 0f, 5f)); // unmanned: its flamethrower stays cold, the mines work alone
+		UnityEngine.Random.InitState(15); // the mine field's layout (and the crawlers' walk) the same on every run
 		CommandManager.Instance.Execute(CommandManager.Instance.cmdInstallSpecialUpgrades, new Command.CommandParams(tower, "drones", 0, false));
 		Engine.RunSeconds(DBSystemManager.Instance.ReturnFloatValue("DBDefence", "MINES", "_BuildTime") + 1f);
 		Assert.True(tower.isMinesInstalled);
