@@ -187,6 +187,7 @@ public class MissionJobTests : IDisposable
 		Assert.False(manager.isActive);
 		Assert.Equal(0f, manager.group.alpha);
 		Assert.Null(flow.currentNode); // the flow ran out past its exit
+		OpenRing(Lander); // the camera the player sees clicks the lander
 	}
 
 	[Fact]
