@@ -484,7 +484,7 @@ public static partial class Scenes
 		if (UIManager.Instance != null) group.transform.SetParent(UIManager.Instance.mainCanvas.transform, false);
 		GameObject root = s.Inactive("CameraTutorialFlow");
 		var flow = new Flow(s, "CameraTutorialFlow");
-		// it waits for the mission's start (the briefing left, the fly-in begun), as the game's mission flows do
+		// it waits for the mission's start (the briefing left, the fly-in begun); then StartCameraTutorial shows it or passes it by
 		var wait = (calnelio.FlowReactor.WaitForConditions)flow.Node("WaitForStartGame", "WaitForConditions");
 		wait.conditions.Add(new calnelio.FlowReactor.WaitForConditions.Conditions { value = "STARTGAME" });
 		Component started = flow.Node("OnStartGame", "OnStartGameEventListener");
