@@ -168,7 +168,8 @@ public static partial class Scenes
 		return w;
 	}
 
-	// A level's model: a box of the building's size standing on the ground (its corner at the building's origin), hit by the enemies.
+	// A level's model: a box of the building's size standing on the ground (its corner at the building's origin), hit by the enemies,
+	// clicked by the player.
 	static GameObject Model(Builder s, string path, string id, Building b)
 	{
 		float size = Mathf.Max(1f, DBSystemManager.Instance.ReturnFloatValue(b.dbSystemID, id, "_Size"));
@@ -177,6 +178,7 @@ public static partial class Scenes
 		box.center = new Vector3(size / 2f, 1.5f, size / 2f);
 		s.Add(path, "MeshRenderer");
 		((BuildingHit)s.Add(path, "BuildingHit")).building = b;
+		s.Add(path, "BuildingPointerEvents"); // a click on the model opens the building's ring (it reads its building from the parent)
 		box.gameObject.layer = Layer("Buildings");
 		box.gameObject.tag = "building";
 		return box.gameObject;
@@ -297,6 +299,7 @@ public static partial class Scenes
 		s.Add(W + "Lander/Level1", "MeshRenderer");
 		var hit = (BuildingHit)s.Add(W + "Lander/Level1", "BuildingHit");
 		hit.building = lander;
+		s.Add(W + "Lander/Level1", "BuildingPointerEvents");
 		lander.levels.Add(new Building.localLevel { go = new List<GameObject> { box.gameObject }, matGo = new List<Material> { new Material((Shader)null) }, meshRenderer = box.GetComponent<MeshRenderer>() });
 		lander.prop.centerObject = s.Object(W + "Lander/Center");
 		lander.warningIndicator = Warning(s, W + "Lander");
@@ -413,8 +416,7 @@ public static partial class Scenes
 		world.gameObject.SetActive(true);
 		lander.currentCrewCount = level.levelProperties.startCrewPool + level.additionalCrew; // the crew the level starts with waits in the lander
 		while (world.childCount > 0) world.GetChild(0).SetParent(null, true);
-		GameObject canvas = GameObject.Find("Canvas");
-		if (canvas != null) select.transform.SetParent(canvas.transform, false);
+		if (ui != null) select.transform.SetParent(ui.mainCanvas.transform, false); // the mission's canvas (not a kept loading screen's)
 		global.Generate(false, false, false, string.Empty);
 	}
 
@@ -472,17 +474,21 @@ public static partial class Scenes
 
 	// The camera tutorial (shown in a profile's first mission or where the level asks for it): a flow of its steps, each waiting for
 	// its control (pan, screen edge, rotate, zoom, reset); space skips to the end. It runs in a mission (the scene the level loads),
-	// not on the campaign map.
+	// not on the campaign map, from the mission's start.
 	static void CameraTutorial(Builder s, bool run)
 	{
-		GameObject canvas = GameObject.Find("Canvas");
 		var group = (CanvasGroup)s.Add("CameraTutorial", "RectTransform", "CanvasGroup").GetComponent<CanvasGroup>();
 		group.alpha = 0f;
 		((CameraTutorialManager)s.Add("CameraTutorial", "CameraTutorialManager")).group = group;
 		group.gameObject.SetActive(false);
-		if (canvas != null) group.transform.SetParent(canvas.transform, false);
+		if (UIManager.Instance != null) group.transform.SetParent(UIManager.Instance.mainCanvas.transform, false);
 		GameObject root = s.Inactive("CameraTutorialFlow");
 		var flow = new Flow(s, "CameraTutorialFlow");
+		// it waits for the mission's start (the briefing left, the fly-in begun); then StartCameraTutorial shows it or passes it by
+		var wait = (calnelio.FlowReactor.WaitForConditions)flow.Node("WaitForStartGame", "WaitForConditions");
+		wait.conditions.Add(new calnelio.FlowReactor.WaitForConditions.Conditions { value = "STARTGAME" });
+		Component started = flow.Node("OnStartGame", "OnStartGameEventListener");
+		s.Set(started, "id", "STARTGAME");
 		Component start = flow.Node("StartCameraTutorial");
 		s.Set(start, "cameraTutorialPrefab", group.gameObject);
 		s.Set(start, "cameraTutorialCanvasGroup", group);
@@ -501,6 +507,8 @@ public static partial class Scenes
 			steps.Add(node);
 		}
 		Component exit = steps[steps.Count - 1];
+		flow.Next(started, wait);
+		flow.Next(wait, start);
 		flow.Next(start, steps[0], exit);
 		for (int i = 0; i < steps.Count - 1; i++) flow.Next(steps[i], steps[i + 1], exit);
 		root.SetActive(run);
