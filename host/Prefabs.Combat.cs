@@ -58,8 +58,9 @@ public static partial class Scenes
 		s.Inactive("_Combat");
 		Waves(s);
 		Superweapons(s);
+		LanderShield(s);
 		Monolith(s);
-		MonolithSlot(s);
+		if (LevelName.Instance.levelID == "THERISING" && !LevelName.Instance.skirmishMode) MonolithSlot(s); // the final mission's
 		Transform combat = s.Object("_Combat").transform;
 		combat.gameObject.SetActive(true);
 		while (combat.childCount > 0) combat.GetChild(0).SetParent(null, true);
@@ -77,6 +78,26 @@ public static partial class Scenes
 		if (scene.name != "02_missionScene" || SceneManager.GetActiveScene().name == scene.name) return;
 		Building lander = BuildManager.Instance.landerBuildingInfo.building;
 		if (lander.levels[0].go[0].GetComponent<BuildingShield>() == null) BuildingShield(lander);
+		// the lander's body (its shield widens it), the shield's broken dome in the prefab database
+		GameObject model = lander.levels[0].go[0];
+		if (model.GetComponent<CapsuleCollider>() == null)
+		{
+			var body = model.AddComponent<CapsuleCollider>();
+			(body.center, body.radius, body.height) = (new Vector3(0f, 3f, 0f), 4f, 6f);
+		}
+		DBSystemManager.Instance.ReturnRootDictionaryFromDB("DBGameObjects")["LANDERSHIELD"].dataDamagedGameObject = Prefab("LANDERSHIELDDAMAGED");
+	}
+
+	// The lander's shield (its ring's shield button): a dome rising over the lander while it is built, and the broken dome that
+	// sinks when the shield falls.
+	static void LanderShield(Builder s)
+	{
+		var dome = (SphereCollider)s.Add(P + "LANDERSHIELD", "SphereCollider");
+		(dome.radius, dome.isTrigger) = (6f, true); // its size for the construction site; clicks go through to the lander
+		s.Add(P + "LANDERSHIELD", "MeshRenderer");
+		s.Add(P + "LANDERSHIELDDAMAGED", "MeshRenderer");
+		prefabs["LANDERSHIELD"] = dome.gameObject;
+		prefabs["LANDERSHIELDDAMAGED"] = s.Object(P + "LANDERSHIELDDAMAGED");
 	}
 
 	/// <summary>The shield over a building's model (the extractors' barrier perk and the shield superweapon raise it).</summary>
@@ -175,8 +196,42 @@ public static partial class Scenes
 		gravity.layerMask = Mask("Terrain");
 		anim.agent = agent;
 		s.Add(path, weapon == WeaponTypesZombies.weaponTypes.melee ? "ZombieAttack" : weapon == WeaponTypesZombies.weaponTypes.crystal ? "ZombieCrystalAttack" : "ZombieShockwaveAttack");
+		if (id == "SHOCKER") Shockwave(s, path, agent, fsm, anim);
+		if (id == "BOMBER") JetPack(s, path, agent, fsm, anim);
 		prefabs[id] = agent.gameObject;
 		return agent.gameObject;
+	}
+
+	// The shocker's attack (ShockwaveFX, its fsm's external attack): a building in its shock range stops it for the shockwave
+	// animation, whose events send the shockwave (buildings shut down, crew stunned) and start it walking again.
+	static void Shockwave(Builder s, string path, Agent agent, AgentFSM fsm, AgentAnimations anim)
+	{
+		var fx = (ShockwaveFX)Wire(s, path, "ShockwaveFX");
+		(fx.agent, fx.agentCrowd, fx.agentFSM, fx.agentAnimations, fx.shockwavePlaneMaterial) = (agent, agent.agentCrowd, fsm, anim, new Material((Shader)null));
+		fsm.externalAttack = true;
+		fsm.externalAttackEvent.AddListener(fx.ExternalAttack);
+		anim.animator = (Animation)s.Add(path, "Animation"); // the clips' events reach the shocker's own components
+		anim.chooseRandomAttackAnimation = false;
+		var shock = new AnimationClip { name = "ShockerShockwave" };
+		foreach (var e in new[] { (0.6f, "HitSparks"), (1f, "DoShockwave"), (2f, "StartWalk") }) shock.AddEvent(new AnimationEvent { time = e.Item1, functionName = e.Item2 });
+		anim.walkAnimations.Add(new AgentAnimations.AnimationGroup { animation = new AnimationClip { name = "ShockerWalk" } });
+		anim.attackAnimations.Add(new AgentAnimations.AnimationGroup { animation = new AnimationClip { name = "ShockerAttack" } });
+		anim.attackAnimations.Add(new AgentAnimations.AnimationGroup { animation = shock });
+	}
+
+	// The bomber's jet pack (ZombieJetPackAttack, its fsm's external attack): a building ahead in its range may draw it up into the
+	// air; it flies at it and explodes there. Its range rings are shown by its UIUnit.
+	static void JetPack(Builder s, string path, Agent agent, AgentFSM fsm, AgentAnimations anim)
+	{
+		var ui = (UIUnit)s.Add(path, "UIUnit");
+		(ui.isEnemy, ui.agent, ui.meshEnemy, ui.matEnemy) = (true, agent, agent.mesh, new Material((Shader)null));
+		foreach (string engine in new[] { "engineR", "engineL" }) s.Add(path + "/engineParentObj/" + engine, "JetEnginesRandomAnimation");
+		var jet = (ZombieJetPackAttack)Wire(s, path, "ZombieJetPackAttack");
+		(jet.uiunit, jet.targetMask, jet.parentObj) = (ui, Mask("Buildings", "Hub", "Lander"), agent.transform);
+		(jet.engineR, jet.engineL) = (s.Object(path + "/engineParentObj/engineR").GetComponent<JetEnginesRandomAnimation>(), s.Object(path + "/engineParentObj/engineL").GetComponent<JetEnginesRandomAnimation>());
+		(jet.agent, jet.agentFSM, jet.agentCrowd, jet.agentPath, jet.agentAnimations, jet.agentGravity) = (agent, fsm, agent.agentCrowd, agent.agentPath, anim, agent.agentGravity);
+		fsm.externalAttack = true;
+		fsm.externalAttackEvent.AddListener(jet.ExternalAttack);
 	}
 
 	// The UI pool's prefabs the fights use: an enemy's and a monolith's health bar, the float text of a reward, the orbital laser count.
@@ -395,11 +450,17 @@ public static partial class Scenes
 				}
 				(mg.machinegunSound, mg.minigunSoundLoopStart, mg.minigunSoundLoop, mg.minigunSoundLoopEnd) = ("MachinegunShot", "MinigunStart", "MinigunLoop", "MinigunEnd");
 				mg.minigun.SetActive(false);
+				// the minigun (special upgrade) sits on the head: it turns with the Y axis, aims with its own X axis and fires from its barrel
+				mg.minigun.transform.SetParent(aim.YAxis, false);
+				mg.minigunXRotate.transform.SetParent(mg.minigun.transform, false);
+				mg.minigunRotate.transform.SetParent(mg.minigunXRotate.transform, false);
+				mg.minigunShootPosition.transform.SetParent(mg.minigunRotate.transform, false);
+				foreach (ParticleSystem p in new[] { mg.minigunFires, mg.minigunFireStart, mg.minigunBulletParticles }) p.transform.SetParent(mg.minigunShootPosition.transform, false);
 				break;
 			case Rocket rocket:
 				rocket.bullet = projectiles["Rocket"];
 				for (int i = 0; i < 2; i++) rocket.shootPositions.Add(s.Object(path + "/YAxis/XAxis/Launcher" + i));
-				rocket.shootPositionsMortar.Add(rocket.mortarShootPosition);
+				for (int i = 0; i < 2; i++) rocket.shootPositionsMortar.Add(s.Object(path + "/YAxis/XAxis/MortarLauncher" + i)); // the mortar head's two rocket launchers
 				(rocket.shootSoundFX, rocket.aimSoundFX) = ("RocketShot", "RocketAim");
 				foreach (GameObject g in new[] { rocket.mortarX, rocket.mortarY, rocket.mortarGun, rocket.mortarGunBarrel }) g.SetActive(false);
 				break;

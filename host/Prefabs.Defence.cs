@@ -1,5 +1,5 @@
-// The turrets' FPS mode (FPSControllerSetup: the player takes over a turret in first person) and the drone tower's mines special
-// upgrade (MinesSpawning: the mine field it lays around its center, and the mine prefab).
+// The turrets' FPS mode (FPSControllerSetup: the player takes over a turret in first person), the repair drone and the drone tower's
+// mines special upgrade (MinesSpawning: the mine field it lays around its center, and the mine prefab).
 using UnityEngine;
 
 public static partial class Scenes
@@ -9,11 +9,20 @@ public static partial class Scenes
 		if (kind == "MACHINEGUN") FPSPrefabs(s);
 		var setup = building.fpsControllerSetup = building.gameObject.AddComponent<FPSControllerSetup>();
 		(setup.controller, setup.center, setup.building) = (s.Object(P + "FPSController"), building.prop.centerObject, building);
-		// the level model turns with the head (FPSControllerSetup takes the view's rotation from its TurretAim): a resting copy
-		var aim = building.levels[0].go[0].AddComponent<calnelio.TurretSystem.TurretAim>();
-		aim.YAxis = building.transform.Find("Turret/YAxis");
-		aim.enabled = aim.GetComponent<calnelio.TurretSystem.TurretAI>().enabled = false;
+		// each level model turns with the head (FPSControllerSetup takes the view's rotation from its TurretAim): a resting copy
+		foreach (Building.localLevel level in building.levels)
+		{
+			var aim = level.go[0].AddComponent<calnelio.TurretSystem.TurretAim>();
+			aim.YAxis = building.transform.Find("Turret/YAxis");
+			aim.enabled = aim.GetComponent<calnelio.TurretSystem.TurretAI>().enabled = false;
+			aim.GetComponent<calnelio.TurretSystem.TurretTargetChecker>().targetLayers = new System.Collections.Generic.List<LayerMask>();
+		}
 		if (kind == "DRONES") Mines(s, building);
+		// the repair drone (level 3): flies around the tower and mends it, its sparks and flicker light on it
+		string d = P + "RepairDrone";
+		if (s.Object(d).GetComponentInChildren<ParticleSystem>(true) == null) s.Add(d + "/Sparks", "ParticleSystem", "Light");
+		var drone = building.gameObject.AddComponent<RepairDrone>();
+		(drone.building, drone.dronePrefab) = (building, s.Object(d));
 	}
 
 	// The FPS cockpit: view and gun cameras, the gun model, health bar, crosshair and gunfire; it shoots what is under the crosshair.

@@ -475,6 +475,7 @@ namespace UnityEngine
 			object copy = t.IsValueType ? v : t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) is ConstructorInfo ci
 				? ci.Invoke(null) : RuntimeHelpers.GetUninitializedObject(t);
 			foreach (FieldInfo f in Fields(t, false)) f.SetValue(copy, CloneValue(f.GetValue(v), map, depth + 1));
+			if (v is Events.ICalls calls) calls.CopyCallsTo(copy, d => map.TryGetValue(d.Target, out object m) ? Delegate.CreateDelegate(d.GetType(), m, d.Method) : d);
 			return copy;
 		}
 	}

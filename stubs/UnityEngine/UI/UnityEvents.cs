@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Events (engine not rebuilt): UnityEvent and UnityAction, listeners added in code and invoked in order.
+// Stand-in for Unity's UnityEngine.Events (engine not rebuilt): UnityEvent and UnityAction, listeners added in code and invoked in order;
+// Instantiate keeps the calls to methods of objects (as Unity keeps an event's persistent calls), retargeted to the copy.
 using System;
 using System.Collections.Generic;
 
@@ -9,12 +10,19 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
+	// Instantiate copies the calls to a method of an object (what the inspector holds), retargeted to the copy's own objects.
+	internal interface ICalls { void CopyCallsTo(object copy, Func<Delegate, Delegate> retarget); }
+
 	[Serializable]
-	public abstract class UnityEventBase<TAction> where TAction : Delegate
+	public abstract class UnityEventBase<TAction> : ICalls where TAction : Delegate
 	{
 		protected readonly List<TAction> calls = new List<TAction>();
 		public void AddListener(TAction call) { this.calls.Add(call); }
 		protected TAction[] Calls() { return this.calls.ToArray(); }
+		void ICalls.CopyCallsTo(object copy, Func<Delegate, Delegate> retarget)
+		{
+			foreach (TAction c in this.calls) if (c.Target is Object) ((UnityEventBase<TAction>)copy).calls.Add((TAction)retarget(c));
+		}
 	}
 
 	[Serializable]
