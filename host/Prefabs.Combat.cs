@@ -71,6 +71,31 @@ public static partial class Scenes
 	{
 		SceneManager.sceneLoaded -= CombatWorld;
 		SceneManager.sceneLoaded += CombatWorld;
+		SuperweaponRing(s);
+		DefenceRing(s); // host/Prefabs.Defence.cs
+	}
+
+	// The armory's ring: its production tree (UIManagerSuperweapons) with a button per superweapon; a click on one starts its
+	// production in the armory (UITechtreeSuperweaponButton).
+	static void SuperweaponRing(Builder s)
+	{
+		const string R = "Canvas/RingMenuSuperweapon/";
+		var menu = s.Object(R + "techtree").transform.parent.GetComponent<RingMenuSuperweapon>();
+		if (menu == null) return;
+		(menu.freezeID, menu.shieldID, menu.orbitlaserID, menu.nukeID, menu.dbSystemID) = ("FREEZERAY", "SHIELD", "ORBITLASER", "ATOMBOMB", "DBDefence");
+		menu.techtree = s.Add(R + "techtree", "RectTransform").gameObject;
+		var tree = (UIManagerSuperweapons)s.Add(R + "techtree", "UIManagerSuperweapons");
+		tree.techtree = (Image)s.Add(R + "techtree", "Image");
+		foreach (var (field, kind, id) in new[] { ("btnFreezeSuperweapon", RingMenuSuperweapon.SuperweaponButton.freezeray, "FREEZERAY"),
+			("btnShieldSuperweapon", RingMenuSuperweapon.SuperweaponButton.shield, "SHIELD"), ("btnOrbitlaserSuperweapon", RingMenuSuperweapon.SuperweaponButton.orbitlaser, "ORBITLASER"),
+			("btnNukeSuperweapon", RingMenuSuperweapon.SuperweaponButton.nuke, "ATOMBOMB") })
+		{
+			var button = (UIButton)s.Add(R + "techtree/" + field, "RectTransform", "UIButton").GetComponent<UIButton>();
+			typeof(RingMenuSuperweapon).GetField(field).SetValue(menu, button);
+			var click = (UITechtreeSuperweaponButton)s.Add(R + "techtree/" + field, "UITechtreeSuperweaponButton");
+			(click.buttonID, click.ID, click.dbSystemID, click.button, click.ringMenu) = (kind, id, "DBDefence", button, menu);
+			tree.treeButtons.Add(new UIManagerSuperweapons.TechtreeButtons { button = button, id = id, dbSystemID = "DBDefence" });
+		}
 	}
 
 	static void CombatWorld(Scene scene, LoadSceneMode mode)
@@ -318,21 +343,22 @@ public static partial class Scenes
 		LayerMask enemies = Mask("Enemy", "EnemyNoCollider", "EnemyBomber");
 		var nuke = (Atombomb)Wire(s, P + "ATOMBOMB", "Atombomb");
 		nuke.building = SuperweaponCursor(s, "ATOMBOMB", 1);
+		nuke.building.senderID = HitEvent.SenderID.atombomb; // its hits carry the weapon (the atom-bomb rules of the enemies' hits and achievements)
 		nuke.layerMask = enemies | Mask("Buildings", "Hub", "Unit", "Lander", "Monolith");
 		nuke.bomb.SetActive(false);
 		var freeze = (Freezeray)Wire(s, P + "FREEZERAY", "Freezeray");
-		freeze.building = SuperweaponCursor(s, "FREEZERAY", 1);
+		(freeze.building = SuperweaponCursor(s, "FREEZERAY", 1)).senderID = HitEvent.SenderID.freezeray;
 		freeze.layerMask = enemies;
 		var shield = (Shield)Wire(s, P + "SHIELD", "Shield");
 		shield.building = SuperweaponCursor(s, "SHIELD", 1);
 		shield.layerMask = Mask("Buildings", "Hub", "Lander");
 		var beam = (Orbitlaser)Wire(s, P + "OrbitlaserBeam", "Orbitlaser");
 		beam.building = SuperweaponCursor(s, "OrbitlaserBeam", 2);
-		beam.building.dataID = new[] { "ORBITLASER" };
+		(beam.building.dataID, beam.building.senderID) = (new[] { "ORBITLASER" }, HitEvent.SenderID.orbitlaser);
 		beam.activator = beam.GetComponent<ActivateSuperweaponOnClick>();
 		(beam.layerMask, beam.hitLayerMask) = (Mask("Terrain"), enemies | Mask("Buildings", "Unit"));
 		var orbit = (Orbitlaser2)Wire(s, P + "ORBITLASER", "Orbitlaser2");
-		orbit.building = SuperweaponCursor(s, "ORBITLASER", 0);
+		(orbit.building = SuperweaponCursor(s, "ORBITLASER", 0)).senderID = HitEvent.SenderID.orbitlaser;
 		(orbit.orbitlaserPrefab, orbit.layerMask, orbit.pointerLayerMask, orbit.unitCountGO) = (beam.gameObject, enemies, Mask("Terrain"), null);
 
 		var manager = (SuperweaponManager)s.Add("_Combat/_SuperweaponManager", "SuperweaponManager");

@@ -25,6 +25,17 @@ public static partial class Scenes
 		(drone.building, drone.dronePrefab) = (building, s.Object(d));
 	}
 
+	// The defence ring's "hell yeah" button (shown with the HELLYEAH perk): a click takes the player into the turret (EnableHellYeah).
+	static void DefenceRing(Builder s)
+	{
+		const string H = "Canvas/RingMenuDefence/hellYeah";
+		var menu = s.Object(H).transform.parent.GetComponent<RingMenuDefence>();
+		if (menu == null) return;
+		s.Add(H, "RectTransform", "UIButton");
+		((UnityEngine.UI.Button)s.Add(H, "Button")).onClick.AddListener(menu.EnableHellYeah);
+		menu.hellYeah = s.Object(H);
+	}
+
 	// The FPS cockpit: view and gun cameras, the gun model, health bar, crosshair and gunfire; it shoots what is under the crosshair.
 	// The level keeps an "AudioListener" (off while in the cockpit); the hit particles FPSBloodHit4..8 join the Particles pool.
 	static void FPSPrefabs(Builder s)

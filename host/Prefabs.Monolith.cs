@@ -1,4 +1,4 @@
-// The final mission's monolith slot, made in code (art is blank): the mission manager (Mission20Debug: collected monoliths from the
+// The final mission's monolith slot (THERISING only), made in code (art is blank): the mission manager (Mission20Debug: collected monoliths from the
 // profile, the installed count, its info panel) and a slot (MonolithSlotPointerEvents) south of the landing point. A crew-tool click
 // on the slot opens its ring of install buttons (left, right, both); a button sends a crew member to the slot's fence, who installs
 // the monoliths over _InstallTime (a timer over the slot); then the slot's monoliths show and the manager counts them.
@@ -22,6 +22,8 @@ public static partial class Scenes
 		{
 			var install = (MonolithSlotInstall)s.Add(P + "RingMenuMonolith/" + type, "MonolithSlotInstall");
 			(install.type, install.button) = (type, (UIButton)Wire(s, P + "RingMenuMonolith/" + type, "UIButton"));
+			var click = ((Button)s.Add(P + "RingMenuMonolith/" + type, "Button")).onClick; // a click installs on its side
+			click.AddListener(type == MonolithSlotPointerEvents.InstalledMonolith.left ? install.InstallLeft : type == MonolithSlotPointerEvents.InstalledMonolith.right ? install.InstallRight : install.InstallBoth);
 		}
 
 		const string S = "_Combat/MonolithSlot";

@@ -367,7 +367,7 @@ public static partial class Scenes
 		resources.resourceFields = new ResourcesManager.ResourceFields();
 		resources.resourcefieldObject = resources.resourcefieldObjectSkirmish = s.Object(P + "ResourceField");
 		var crew = (CrewDistributionSystem)s.Add(W + "CrewDistributionSystem", "CrewDistributionSystem");
-		crew.spherecastLayerMask = Mask("Buildings", "BuildingsInvisible", "Lander", "Hub", "Monolith", "Enemy", "EnemyNoCollider");
+		crew.spherecastLayerMask = Mask("Buildings", "BuildingsInvisible", "Lander", "Hub", "Monolith", "MonolithSlot", "Enemy", "EnemyNoCollider");
 		crew.raycastLayerMask = Mask("Terrain", "GridGlobal");
 		crew.matPath = new Material((Shader)null);
 		crew.selectionProjector = (Projector)s.Add(W + "CrewDistributionSystem/Selection", "Projector");

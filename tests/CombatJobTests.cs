@@ -22,12 +22,12 @@ public class CombatJobTests
 		StartLevel();
 	}
 
-	// Loads the level scene for the kept campaign level and runs until its set-up is ready.
-	internal static void StartLevel()
+	// Loads the level scene for the kept campaign level and runs until its set-up is ready (the mission's id, its data level 01's).
+	internal static void StartLevel(string id = "BORDERZONE")
 	{
-		var level = new GameObject("LevelName").AddComponent<LevelName>();
-		UnityEngine.Object.DontDestroyOnLoad(level.gameObject);
-		level.dlcName = "Campaign";
+		LevelName level = LevelName.Instance; // the menu's, else a new one
+		if (level.transform.parent == null) UnityEngine.Object.DontDestroyOnLoad(level.gameObject);
+		(level.dlcName, level.levelID) = ("Campaign", id);
 		Engine.LoadScene("Init");
 		Until<OnGameInitSetupReady>(5f);
 	}
@@ -176,7 +176,16 @@ public class CombatJobTests
 		Building armory = Manned(KeyCode.Y);
 		Assert.True(armory.isEnabled);
 		Assert.Equal(armory, SuperweaponManager.Instance.superweaponBuilding);
-		SuperweaponManager.Instance.Unlock("ATOMBOMB", armory);
+		ResourcesManager.Instance.prop.credits = 2000;
+		Input.SimulateKeyDown(KeyCode.F); // the crew tool off
+		Engine.RunFrames(3);
+		Point(armory.prop.centerObject.transform.position + Vector3.up);
+		Click();
+		Engine.RunSeconds(0.5f);
+		GameObject produce = UIManager.Instance.ringMenuSuperweapon.btnNukeSuperweapon.gameObject;
+		Assert.True(produce.activeInHierarchy);
+		PointerInput.Click(produce);
+		Assert.Equal(500, ResourcesManager.Instance.prop.credits);
 		Assert.True(Until<UnlockSpecialWeaponsEvent>(100f));
 		Assert.True(SuperweaponManager.Instance.isResearched("ATOMBOMB"));
 		GameObject button = GameObject.Find("SuperweaponPanel/superweaponPanel/BtnATOMBOMB");
@@ -190,13 +199,18 @@ public class CombatJobTests
 		Point(new Vector3(0f, 0f, 6f));
 		Engine.RunSeconds(0.5f);
 		Assert.True((cursor.transform.position - new Vector3(0f, 0f, 6f)).magnitude < 0.5f);
+		var hits = new List<HitEvent.SenderID>();
+		EventManager.EventDelegate<HitEvent> onHit = e => hits.Add(e.senderID);
+		EventManager.instance.AddListener(onHit);
 		Click();
 		Assert.False(SuperweaponManager.Instance.isResearched("ATOMBOMB"));
 		Engine.RunSeconds(DBSystemManager.Instance.ReturnFloatValue("DBDefence", "ATOMBOMB", "_BuildTime") - 1f); // the bomb is on its way
 		List<Agent> near = Enemies().Where(a => a.tag != "deactive" && (a.transform.position - cursor.transform.position).magnitude < 15f).ToList();
 		Assert.NotEmpty(near);
 		Engine.RunSeconds(3f);
+		EventManager.instance.RemoveListener(onHit);
 		Assert.All(near, a => Assert.Equal("deactive", a.tag));
+		Assert.Contains(HitEvent.SenderID.atombomb, hits);
 		Assert.True(cursor == null);
 	}
 

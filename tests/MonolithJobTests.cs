@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Events;
 using Xunit;
 
@@ -12,12 +13,12 @@ public class MonolithJobTests
 	{
 		Environment.SetEnvironmentVariable("MARS_PERSISTENT", Path.Combine(Path.GetTempPath(), "mars-monolith-tests"));
 		Engine.Reset();
+		SteamManager.Instance.gameIsValid = true;
 		Scenes.Register();
 		Engine.LoadScene(1); // the menu, with a profile that has collected level 02's monolith
 		Engine.RunSeconds(1f);
 		ProfileManager.Instance.CreateNewProfile("ARES");
 		ProfileManager.Instance.GetCurrentProfile().levelProgress[1].monolithOK = true;
-		CombatJobTests.StartLevel();
 	}
 
 	static bool Until<T>(float seconds) where T : GameEvent { return CombatJobTests.Until<T>(seconds); }
@@ -25,7 +26,9 @@ public class MonolithJobTests
 	[Fact]
 	public void EnemyHitsThatEmptyTheMonolithsHealthLoseIt()
 	{
+		CombatJobTests.StartLevel();
 		Assert.True(Until<LanderLandedEvent>(30f));
+		Assert.Null(UnityEngine.Object.FindObjectOfType<MonolithSlotPointerEvents>()); // the slot is the final mission's only
 		Monolith monolith = UnityEngine.Object.FindObjectOfType<Monolith>();
 		bool lost = false;
 		EventManager.instance.AddListener<MonolithLostEvent>(e => lost = true);
@@ -43,17 +46,20 @@ public class MonolithJobTests
 	}
 
 	[Fact]
-	public void AnInstallButtonOfTheSlotSendsACrewMemberWhoInstallsACollectedMonolith()
+	public void TheCrewToolOnTheFinalMissionsSlotOpensItsRingWhoseInstallButtonSendsACrewMemberToInstallACollectedMonolith()
 	{
+		CombatJobTests.StartLevel("THERISING");
 		Assert.True(Until<LanderLandedEvent>(30f));
 		MonolithSlotPointerEvents slot = UnityEngine.Object.FindObjectOfType<MonolithSlotPointerEvents>();
 		Mission20Debug mission = slot.missionManager;
 		Assert.Equal((1, 1), (mission.collectedMonoliths, mission.monolithLeft));
-		slot.OpenRing(0); // as the crew tool's click on the slot opens it
+		Input.SimulateKeyDown(KeyCode.F); // the crew tool, then a click on the slot
+		Engine.RunFrames(3);
+		Input.SimulateMouse(Camera.main.WorldToScreenPoint(slot.GetComponent<Collider>().bounds.center), 0);
 		Engine.RunFrames(20);
 		var buttons = UnityEngine.Object.FindObjectsOfType<MonolithSlotInstall>();
 		Assert.Equal(UIButton.ButtonStates.Deactive, buttons.First(b => b.type == MonolithSlotPointerEvents.InstalledMonolith.both).button.buttonState);
-		buttons.First(b => b.type == MonolithSlotPointerEvents.InstalledMonolith.left).InstallLeft();
+		PointerInput.Click(buttons.First(b => b.type == MonolithSlotPointerEvents.InstalledMonolith.left).gameObject);
 		Assert.Equal((2, 0), (mission.installedMonoliths, mission.monolithLeft));
 		Assert.True(Until<InstallMonolithEvent>(30f));
 		Assert.True(Until<Mission20MonolithInstalledEvent>(slot.installCountdown + 2f));
