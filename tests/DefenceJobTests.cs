@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Commands;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Events;
 using Xunit;
 
@@ -33,6 +34,54 @@ public class DefenceJobTests
 		return b;
 	}
 
+	// A button of a building's ring, opened by a click on the building.
+	static void RingButton(Building b, string button)
+	{
+		Point(b.levels[b.currentLevel].go[0].GetComponent<Collider>().bounds.center);
+		Click();
+		Engine.RunSeconds(0.5f);
+		PointerInput.Click(GameObject.Find("Canvas/RingMenuDefence/" + button));
+	}
+
+	// A manned machine gun upgraded twice from its ring, then given its minigun and repair drone there: the minigun on its head
+	// shoots the enemies in its range, the drone mends the damage at the repair's price.
+	[Fact]
+	public void AMachineGunsMinigunAndRepairDroneFromItsRingShootAndMend()
+	{
+		foreach (var tech in TechManager2.Instance.techslots.SelectMany(t => t.technologies)) tech.isResearched = true; // as the techcenter's research leaves them
+		(UplinkManager.Instance.uplinkReady, UplinkManager.Instance.readyForResearch) = (true, true); // as a manned uplink leaves it
+		ResourcesManager.Instance.prop.credits = 5000;
+		Place(KeyCode.H, new Vector3(21f, 0f, 9f));
+		Building gun = Place(KeyCode.Alpha1, new Vector3(29f, 0f, 15f));
+		Input.SimulateKeyDown(KeyCode.F);
+		Engine.RunFrames(3);
+		Point(gun.prop.centerObject.transform.position + Vector3.up);
+		Click();
+		Input.SimulateKeyDown(KeyCode.F);
+		Engine.RunSeconds(10f);
+		for (int level = 2; level <= 3; level++)
+		{
+			RingButton(gun, "btnUpgrade");
+			Engine.RunSeconds(DBSystemManager.Instance.ReturnFloatValue("DBDefence", "MACHINEGUN_" + level, "_BuildTime") + 1f);
+		}
+		Assert.Equal(2, gun.currentLevel);
+		RingButton(gun, "btnSpecialUpgrade");
+		Engine.RunSeconds(DBSystemManager.Instance.ReturnFloatValue("DBDefence", "MINIGUN", "_BuildTime") + 1f);
+		Assert.True(gun.isMinigunInstalled);
+		RingButton(gun, "btnRepairDrone");
+		Assert.True(gun.isRepairDoneActive);
+		float full = gun.GetOriginalFloat("_Health");
+		gun.SetFloat("_Health", full - 50f);
+		int killed = 0;
+		EventManager.EventDelegate<KilledEvent> onKilled = e => killed += e.id == "CRAWLER" ? 1 : 0;
+		EventManager.instance.AddListener(onKilled);
+		WaveManager.Instance.SpawnEarly(1);
+		Engine.RunSeconds(25f);
+		EventManager.instance.RemoveListener(onKilled);
+		Assert.Equal(3, killed); // the group called early
+		Assert.Equal(full, gun.GetFloat("_Health"));
+	}
+
 	[Fact]
 	public void MinesLaidByTheDroneTowersUpgradeBlowUpAnEnemyWalkingOverThem()
 	{
@@ -53,15 +102,22 @@ public class DefenceJobTests
 		Assert.NotEmpty(hits);
 		Assert.Contains(UnityEngine.Object.FindObjectsOfType<AgentBehaviour.Agent>(), a => a.dataID == "CRAWLER" && a.tag == "deactive"); // a mine kills a crawler
 	}
-	// The defence ring's "hell yeah" button puts the player into a machine gun (unmanned here, so only the player shoots): the mouse turns the view, holding the
-	// button shoots what is under the crosshair (twice the turret's strength); Escape leaves.
+	// The defence ring's "hell yeah" button (the HELLYEAH perk chosen for the mission) puts the player into a machine gun (unmanned here, so only the
+	// player shoots): the mouse turns the view, holding the button shoots what is under the crosshair (twice the turret's strength); Escape leaves.
 	[Fact]
 	public void ATurretTakenOverInFPSModeShootsTheEnemyUnderTheCrosshair()
 	{
+		DBSystemManager.Instance.SetFloatValue(PerksManager.Instance.dbSystemID, "HELLYEAH", "_Active", 1f);
 		Place(KeyCode.H, new Vector3(21f, 0f, 9f));
 		Building gun = Place(KeyCode.Alpha1, new Vector3(29f, 0f, 15f));
+		for (int i = 0; i < 2; i++) { Input.SimulateKeyDown(KeyCode.F); Engine.RunFrames(3); } // the crew tool ends the build mode, then itself
 		WaveManager.Instance.SpawnEarly(1);
-		gun.fpsControllerSetup.EnableFPSController();
+		Point(gun.levels[0].go[0].GetComponent<Collider>().bounds.center);
+		Click();
+		Engine.RunSeconds(0.5f);
+		GameObject hellYeah = UIManager.Instance.ringMenuDefence.hellYeah;
+		Assert.True(hellYeah.activeInHierarchy);
+		PointerInput.Click(hellYeah);
 		Engine.RunSeconds(1f);
 		FPSController fps = UnityEngine.Object.FindObjectOfType<FPSController>();
 		Assert.True(UIManager.Instance.FPSMode);
