@@ -253,6 +253,29 @@ public class CombatJobTests
 		Assert.Equal(walker.GetOriginalFloat("_Health") - 30f, walker.agentHit.health);
 	}
 
+	// The bomber's jet pack carries it to the lander ahead of it, where it explodes; the shocker stops by a building in its shock range
+	// for its shockwave, which shuts the building down.
+	[Fact]
+	public void ABomberFliesAtTheLanderAndExplodesAndAShockersShockwaveHitsTheBuildingsInItsRange()
+	{
+		Assert.True(Until<LanderLandedEvent>(30f));
+		Building lander = BuildManager.Instance.landerBuildingInfo.building;
+		float full = lander.GetFloat("_Health");
+		Place(KeyCode.H, new Vector3(21f, 0f, 9f));
+		Building gun = Place(KeyCode.Alpha1, new Vector3(29f, 0f, 15f));
+		var shocked = new List<int>();
+		EventManager.EventDelegate<ShockwaveHitEvent> onShock = e => shocked.Add(e.colliderID);
+		EventManager.instance.AddListener(onShock);
+		SpawnPool pool = PoolManager.Pools["Enemies"];
+		Transform bomber = pool.Spawn(pool.prefabs["BOMBER"], new Vector3(0f, 0f, -15f), Quaternion.identity);
+		pool.Spawn(pool.prefabs["SHOCKER"], gun.prop.centerObject.transform.position + new Vector3(0f, 0f, 7f), Quaternion.identity);
+		Engine.RunSeconds(10f); // the shockwave comes every _ShockInterval (5 s)
+		EventManager.instance.RemoveListener(onShock);
+		Assert.False(bomber.gameObject.activeSelf);
+		Assert.Equal(full - bomber.GetComponent<Agent>().GetOriginalFloat("_JetpackStrength"), lander.GetFloat("_Health"));
+		Assert.Contains(gun.instanceIDINT, shocked);
+	}
+
 	[Fact]
 	public void KillingTheLastEnemyWinsTheMission()
 	{
@@ -267,6 +290,29 @@ public class CombatJobTests
 		Engine.RunSeconds(5f);
 		EventManager.instance.RemoveListener(onOver);
 		Assert.False(over.defeat);
+	}
+
+	// The lander's ring (a click on the lander) raises its shield for its price; the shield takes the hits until it falls.
+	[Fact]
+	public void TheLandersShieldFromItsRingTakesTheHitsUntilItFalls()
+	{
+		Assert.True(Until<LanderLandedEvent>(30f));
+		Building lander = BuildManager.Instance.landerBuildingInfo.building;
+		float full = lander.GetFloat("_Health"), shield = lander.GetOriginalFloat("_ShieldHealth");
+		ResourcesManager.Instance.prop.credits = 1000;
+		Point(lander.levels[0].go[0].GetComponent<Collider>().bounds.center);
+		Click();
+		Engine.RunSeconds(0.5f);
+		PointerInput.Click(UIManager.Instance.ringMenuLander.btnShield.gameObject);
+		Assert.Equal(1000 - (int)lander.GetFloat("_ShieldCosts"), ResourcesManager.Instance.prop.credits);
+		Engine.RunSeconds(lander.GetFloat("_ShieldBuildTime") + 1f);
+		Assert.True(lander.buildingHit.isShieldActive);
+		EventManager.instance.Raise(new HitEvent(shield - 1f, 0f, lander.instanceIDINT, null, HitEvent.SenderID.enemy));
+		Assert.Equal(full, lander.GetFloat("_Health"));
+		EventManager.instance.Raise(new HitEvent(1f, 0f, lander.instanceIDINT, null, HitEvent.SenderID.enemy));
+		Assert.False(lander.buildingHit.isShieldActive);
+		EventManager.instance.Raise(new HitEvent(100f, 0f, lander.instanceIDINT, null, HitEvent.SenderID.enemy));
+		Assert.Equal(full - 100f, lander.GetFloat("_Health"));
 	}
 
 	[Fact]
