@@ -75,7 +75,7 @@ public static partial class Scenes
 		DefenceRing(s); // host/Prefabs.Defence.cs
 	}
 
-	// The armory's ring: its production tree (UIManagerSuperweapons) with a button per superweapon; a click on one starts its
+	// The armory's ring: its production tree (kept by UIManagerSuperweapons) with a button per superweapon; a click on one starts its
 	// production in the armory (UITechtreeSuperweaponButton).
 	static void SuperweaponRing(Builder s)
 	{
@@ -84,7 +84,7 @@ public static partial class Scenes
 		if (menu == null) return;
 		(menu.freezeID, menu.shieldID, menu.orbitlaserID, menu.nukeID, menu.dbSystemID) = ("FREEZERAY", "SHIELD", "ORBITLASER", "ATOMBOMB", "DBDefence");
 		menu.techtree = s.Add(R + "techtree", "RectTransform").gameObject;
-		var tree = (UIManagerSuperweapons)s.Add(R + "techtree", "UIManagerSuperweapons");
+		var tree = (UIManagerSuperweapons)s.Add("UIManagerSuperweapons", "UIManagerSuperweapons"); // found while the ring is closed too
 		tree.techtree = (Image)s.Add(R + "techtree", "Image");
 		foreach (var (field, kind, id) in new[] { ("btnFreezeSuperweapon", RingMenuSuperweapon.SuperweaponButton.freezeray, "FREEZERAY"),
 			("btnShieldSuperweapon", RingMenuSuperweapon.SuperweaponButton.shield, "SHIELD"), ("btnOrbitlaserSuperweapon", RingMenuSuperweapon.SuperweaponButton.orbitlaser, "ORBITLASER"),
