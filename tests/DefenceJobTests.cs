@@ -85,7 +85,6 @@ public class DefenceJobTests
 	[Fact]
 	public void MinesLaidByTheDroneTowersUpgradeBlowUpAnEnemyWalkingOverThem()
 	{
-		UnityEngine.Random.InitState(2); // the same mine spots (the field's sampling is random) and enemy walk each run
 		// the drone tower researched, as the techcenter's research leaves it
 		TechManager2.Instance.techslots.SelectMany(t => t.technologies).First(t => t.id == "DRONES_1").isResearched = true;
 		Place(KeyCode.H, new Vector3(21f, 0f, 9f));
