@@ -22,12 +22,12 @@ public class CombatJobTests
 		StartLevel();
 	}
 
-	// Loads the level scene for the kept campaign level and runs until its set-up is ready.
-	internal static void StartLevel()
+	// Loads the level scene for the kept campaign level and runs until its set-up is ready (the mission's id, its data level 01's).
+	internal static void StartLevel(string id = "BORDERZONE")
 	{
-		var level = new GameObject("LevelName").AddComponent<LevelName>();
-		UnityEngine.Object.DontDestroyOnLoad(level.gameObject);
-		level.dlcName = "Campaign";
+		LevelName level = LevelName.Instance; // the menu's, else a new one
+		if (level.transform.parent == null) UnityEngine.Object.DontDestroyOnLoad(level.gameObject);
+		(level.dlcName, level.levelID) = ("Campaign", id);
 		Engine.LoadScene("Init");
 		Until<OnGameInitSetupReady>(5f);
 	}
@@ -176,7 +176,16 @@ public class CombatJobTests
 		Building armory = Manned(KeyCode.Y);
 		Assert.True(armory.isEnabled);
 		Assert.Equal(armory, SuperweaponManager.Instance.superweaponBuilding);
-		SuperweaponManager.Instance.Unlock("ATOMBOMB", armory);
+		ResourcesManager.Instance.prop.credits = 2000;
+		Input.SimulateKeyDown(KeyCode.F); // the crew tool off
+		Engine.RunFrames(3);
+		Point(armory.prop.centerObject.transform.position + Vector3.up);
+		Click();
+		Engine.RunSeconds(0.5f);
+		GameObject produce = UIManager.Instance.ringMenuSuperweapon.btnNukeSuperweapon.gameObject;
+		Assert.True(produce.activeInHierarchy);
+		PointerInput.Click(produce);
+		Assert.Equal(500, ResourcesManager.Instance.prop.credits);
 		Assert.True(Until<UnlockSpecialWeaponsEvent>(100f));
 		Assert.True(SuperweaponManager.Instance.isResearched("ATOMBOMB"));
 		GameObject button = GameObject.Find("SuperweaponPanel/superweaponPanel/BtnATOMBOMB");
@@ -190,13 +199,18 @@ public class CombatJobTests
 		Point(new Vector3(0f, 0f, 6f));
 		Engine.RunSeconds(0.5f);
 		Assert.True((cursor.transform.position - new Vector3(0f, 0f, 6f)).magnitude < 0.5f);
+		var hits = new List<HitEvent.SenderID>();
+		EventManager.EventDelegate<HitEvent> onHit = e => hits.Add(e.senderID);
+		EventManager.instance.AddListener(onHit);
 		Click();
 		Assert.False(SuperweaponManager.Instance.isResearched("ATOMBOMB"));
 		Engine.RunSeconds(DBSystemManager.Instance.ReturnFloatValue("DBDefence", "ATOMBOMB", "_BuildTime") - 1f); // the bomb is on its way
 		List<Agent> near = Enemies().Where(a => a.tag != "deactive" && (a.transform.position - cursor.transform.position).magnitude < 15f).ToList();
 		Assert.NotEmpty(near);
 		Engine.RunSeconds(3f);
+		EventManager.instance.RemoveListener(onHit);
 		Assert.All(near, a => Assert.Equal("deactive", a.tag));
+		Assert.Contains(HitEvent.SenderID.atombomb, hits);
 		Assert.True(cursor == null);
 	}
 
@@ -239,6 +253,29 @@ public class CombatJobTests
 		Assert.Equal(walker.GetOriginalFloat("_Health") - 30f, walker.agentHit.health);
 	}
 
+	// The bomber's jet pack carries it to the lander ahead of it, where it explodes; the shocker stops by a building in its shock range
+	// for its shockwave, which shuts the building down.
+	[Fact]
+	public void ABomberFliesAtTheLanderAndExplodesAndAShockersShockwaveHitsTheBuildingsInItsRange()
+	{
+		Assert.True(Until<LanderLandedEvent>(30f));
+		Building lander = BuildManager.Instance.landerBuildingInfo.building;
+		float full = lander.GetFloat("_Health");
+		Place(KeyCode.H, new Vector3(21f, 0f, 9f));
+		Building gun = Place(KeyCode.Alpha1, new Vector3(29f, 0f, 15f));
+		var shocked = new List<int>();
+		EventManager.EventDelegate<ShockwaveHitEvent> onShock = e => shocked.Add(e.colliderID);
+		EventManager.instance.AddListener(onShock);
+		SpawnPool pool = PoolManager.Pools["Enemies"];
+		Transform bomber = pool.Spawn(pool.prefabs["BOMBER"], new Vector3(0f, 0f, -15f), Quaternion.identity);
+		pool.Spawn(pool.prefabs["SHOCKER"], gun.prop.centerObject.transform.position + new Vector3(0f, 0f, 7f), Quaternion.identity);
+		Engine.RunSeconds(10f); // the shockwave comes every _ShockInterval (5 s)
+		EventManager.instance.RemoveListener(onShock);
+		Assert.False(bomber.gameObject.activeSelf);
+		Assert.Equal(full - bomber.GetComponent<Agent>().GetOriginalFloat("_JetpackStrength"), lander.GetFloat("_Health"));
+		Assert.Contains(gun.instanceIDINT, shocked);
+	}
+
 	[Fact]
 	public void KillingTheLastEnemyWinsTheMission()
 	{
@@ -253,6 +290,29 @@ public class CombatJobTests
 		Engine.RunSeconds(5f);
 		EventManager.instance.RemoveListener(onOver);
 		Assert.False(over.defeat);
+	}
+
+	// The lander's ring (a click on the lander) raises its shield for its price; the shield takes the hits until it falls.
+	[Fact]
+	public void TheLandersShieldFromItsRingTakesTheHitsUntilItFalls()
+	{
+		Assert.True(Until<LanderLandedEvent>(30f));
+		Building lander = BuildManager.Instance.landerBuildingInfo.building;
+		float full = lander.GetFloat("_Health"), shield = lander.GetOriginalFloat("_ShieldHealth");
+		ResourcesManager.Instance.prop.credits = 1000;
+		Point(lander.levels[0].go[0].GetComponent<Collider>().bounds.center);
+		Click();
+		Engine.RunSeconds(0.5f);
+		PointerInput.Click(UIManager.Instance.ringMenuLander.btnShield.gameObject);
+		Assert.Equal(1000 - (int)lander.GetFloat("_ShieldCosts"), ResourcesManager.Instance.prop.credits);
+		Engine.RunSeconds(lander.GetFloat("_ShieldBuildTime") + 1f);
+		Assert.True(lander.buildingHit.isShieldActive);
+		EventManager.instance.Raise(new HitEvent(shield - 1f, 0f, lander.instanceIDINT, null, HitEvent.SenderID.enemy));
+		Assert.Equal(full, lander.GetFloat("_Health"));
+		EventManager.instance.Raise(new HitEvent(1f, 0f, lander.instanceIDINT, null, HitEvent.SenderID.enemy));
+		Assert.False(lander.buildingHit.isShieldActive);
+		EventManager.instance.Raise(new HitEvent(100f, 0f, lander.instanceIDINT, null, HitEvent.SenderID.enemy));
+		Assert.Equal(full - 100f, lander.GetFloat("_Health"));
 	}
 
 	[Fact]
