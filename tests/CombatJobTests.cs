@@ -100,11 +100,11 @@ public class CombatJobTests
 		Assert.Equal(0f, DBSystemManager.Instance.ReturnFloatValue("DBBuildingsTemp", dead.instanceIDSTRING, "_Health"));
 	}
 
-	static void Point(Vector3 at) { Input.SimulateMouse(Camera.main.WorldToScreenPoint(at)); }
-	static void Click() { Input.SimulateMouse(Input.mousePosition, 0); Engine.RunFrames(3); }
+	internal static void Point(Vector3 at) { Input.SimulateMouse(Camera.main.WorldToScreenPoint(at)); }
+	internal static void Click() { Input.SimulateMouse(Input.mousePosition, 0); Engine.RunFrames(3); }
 
 	// A building chosen by its hotkey and placed by a click; the construction finished.
-	static Building Place(KeyCode key, Vector3 at)
+	internal static Building Place(KeyCode key, Vector3 at)
 	{
 		Point(at);
 		Input.SimulateKeyDown(key);

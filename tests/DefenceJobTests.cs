@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Events;
 using Xunit;
+using static CombatJobTests;
 
 public class DefenceJobTests
 {
@@ -18,20 +19,6 @@ public class DefenceJobTests
 		float start = Time.time;
 		CombatJobTests.StartLevel();
 		Assert.True(CombatJobTests.Until<LanderLandedEvent>(40f - (Time.time - start)));
-	}
-
-	static void Point(Vector3 at) { Input.SimulateMouse(Camera.main.WorldToScreenPoint(at)); }
-	static void Click() { Input.SimulateMouse(Input.mousePosition, 0); Engine.RunFrames(3); }
-
-	static Building Place(KeyCode key, Vector3 at)
-	{
-		Point(at);
-		Input.SimulateKeyDown(key);
-		Engine.RunFrames(6);
-		Click();
-		Building b = BuildManager.Instance.buildedBuildings.Last().building;
-		Engine.RunSeconds(b.GetOriginalFloat("_BuildTime") + 0.5f);
-		return b;
 	}
 
 	// A button of a building's ring, opened by a click on the building.

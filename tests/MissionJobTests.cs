@@ -8,6 +8,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static CombatJobTests;
 
 public class MissionJobTests : IDisposable
 {
@@ -64,8 +65,6 @@ public class MissionJobTests : IDisposable
 	static int Credits { get { return ResourcesManager.Instance.prop.credits; } }
 	static Building Lander { get { return Build.landerBuildingInfo.building; } }
 
-	static void Point(Vector3 at) { Input.SimulateMouse(Camera.main.WorldToScreenPoint(at)); }
-	static void Click() { Input.SimulateMouse(Input.mousePosition, 0); Engine.RunFrames(3); }
 
 	// Selects a building by its hotkey with the pointer over a place, lets the ghost follow, then clicks there.
 	static Building Place(KeyCode key, Vector3 at)
