@@ -458,6 +458,7 @@ public static partial class Scenes
 		var dialog = (calnelio.FlowReactor.Dialog)outro.Node("Outro", "Dialog");
 		(dialog.isOutro, dialog.waitForEvent, dialog.playlist) = (true, true, LevelName.Instance.levelID);
 		dialog.dialogKeys.Add(new calnelio.FlowReactor.Dialog.DialogKeys { key = "OUTRO", character = calnelio.FlowReactor.Dialog.Character.tobin });
+		DarkTonic.MasterAudio.MasterAudio.ClipLengths["OUTRO"] = 8f; // its voice line (silent): the player can skip it while it plays
 		outro.Next(outro.Node("OnOutro", "OnEnableOutroEventListener"), dialog);
 		outro.Next(dialog, outro.Node("End", "Node"));
 	}

@@ -100,6 +100,8 @@ public class MarsformTests : IDisposable
 		Click(I + "ResourceFields/BtnAdd");
 		Click(C + "Topbar/BtnSave", 3);
 
+		var errors = new System.Collections.Generic.List<string>();
+		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
 		Click(C + "Topbar/BtnLoad");
 		GameObject.Find(C + "FileBrowser/FileName").GetComponent<InputField>().Enter("Crater");
 		Engine.RunFrames(3);
@@ -110,6 +112,11 @@ public class MarsformTests : IDisposable
 		Assert.True(Vector3.Distance(new Vector3(-40, 0, 30), Assert.Single(spawner.waypoints).go.transform.position) < 2f);
 		Assert.Single(se.crystals);
 		Assert.False(Object.FindObjectOfType<MarsformEditorUI>().progressWindow.activeSelf);
+		Click(C + "Toolbar/BtnSpawners"); // the loaded map's handles are live: dragged, and the toolbar switches tools
+		Drag(spawner.go.transform.position, new Vector3(-60, 0, 40));
+		Assert.True(Vector3.Distance(new Vector3(-60, 0, 40), spawner.go.transform.position) < 2f);
+		Click(C + "Toolbar/BtnResourceFields");
+		Assert.Empty(errors);
 
 		Click(C + "Topbar/BtnLeave");
 		Engine.RunSeconds(2f);

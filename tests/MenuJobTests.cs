@@ -182,6 +182,11 @@ public class MenuJobTests : IDisposable
 		Engine.RunSeconds(5f);
 		Click("XX_loadingScreen/Canvas/BtnBack", 6f); // back from the briefing: the mission is not started
 		Assert.Equal("02_missionScene", Active);
+		Engine.RunSeconds(2f);
+		Click("MissionCanvas/LevelSelectPanel/BORDERZONE");
+		Click("MissionCanvas/MissionPanel/Content/BtnSTARTMISSION", 5f);
+		Click("XX_loadingScreen/Canvas/BtnBack", 6f); // and back again, as often as the player likes
+		Assert.Equal("02_missionScene", Active);
 		Assert.NotNull(GameObject.Find("MissionCanvas/LevelSelectPanel/BORDERZONE"));
 	}
 

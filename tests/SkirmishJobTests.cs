@@ -94,6 +94,8 @@ public class SkirmishJobTests : IDisposable
 		Click(K + "BtnGenerate");
 		string mix = JsonConvert.SerializeObject(ui.tmpWeights);
 		Find<Dropdown>(K + "GameMode").Enter("Outbreak");
+		Find<InputField>(K + "txtMass").Enter("4200");
+		Find<InputField>(K + "txtHubs").Enter("5");
 		Click(K + "BtnPlay", 1f);
 		string file = Path.Combine(persistent, "Skirmish", "HARD.json");
 		Assert.True(File.Exists(file));
@@ -110,6 +112,7 @@ public class SkirmishJobTests : IDisposable
 		Assert.Equal("HARD", ui.txtSelectedPreset.text);
 		Assert.Equal(mix, JsonConvert.SerializeObject(ui.tmpWeights));
 		Assert.Equal(1, ui.gameModeDropdown.value);
+		Assert.Equal(("4200", "5"), (ui.txtMass.text, ui.txtHubs.text));
 
 		Click(K + "BtnPresets");
 		Transform entry = ui.presetListContent.Cast<Transform>().Single(e => e.gameObject.activeSelf && e.GetComponentInChildren<Text>().text == "HARD");

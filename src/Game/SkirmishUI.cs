@@ -365,6 +365,7 @@ public class SkirmishUI : MonoBehaviour {
         }
 
         dlcDropdown.AddOptions(_dropdownData);
+        dlcDropdown.SetValueWithoutNotify(selectedDLC);
 
         yield return null;
     }
@@ -1684,9 +1685,6 @@ public class SkirmishUI : MonoBehaviour {
     private void AssignValues() {
         seed = skirmishSettings.seed;
         txtSeed.text = seed.ToString();
-        txtMass.text = skirmishSettings.mass.ToString();
-        txtHubs.text = skirmishSettings.hubCount.ToString();
-        txtCrew.text = skirmishSettings.crew.ToString();
 
         for (int i = 0; i < dlcs.Count; i++) {
             if (dlcs[i].id == skirmishSettings.dlc) {
@@ -1727,6 +1725,9 @@ public class SkirmishUI : MonoBehaviour {
                 SetGameMode(2);
                 break;
         }
+        txtMass.text = skirmishSettings.mass.ToString();
+        txtHubs.text = skirmishSettings.hubCount.ToString();
+        txtCrew.text = skirmishSettings.crew.ToString();
 
         if (availablePresets[selectedPreset] == "Last Game") {
             txtSelectedPreset.text = LocalizationManager.GetTranslation("Skirmish/LASTGAME");

@@ -17,12 +17,14 @@ namespace DarkTonic.MasterAudio
 		public static string PlaylistClip { get; private set; }
 		public static bool PlaylistPlaying { get; private set; }
 		public static float PlaylistVolume { get; private set; } = 1f;
+		// Stand-in extra: the silent placeholder length (seconds) of a group's clip, as the start program gives it; a group without one ends on the next frame.
+		public static readonly Dictionary<string, float> ClipLengths = new Dictionary<string, float>();
 
 		static MasterAudio()
 		{
 			Engine.OnReset += () =>
 			{
-				groups.Clear(); groupVolumes.Clear(); pausedBuses.Clear(); busMixerGroups.Clear();
+				groups.Clear(); groupVolumes.Clear(); pausedBuses.Clear(); busMixerGroups.Clear(); ClipLengths.Clear();
 				PlaylistName = PlaylistClip = null; PlaylistPlaying = false; PlaylistVolume = 1f;
 			};
 		}
@@ -58,6 +60,7 @@ namespace DarkTonic.MasterAudio
 				go.transform.SetParent(root, false);
 				v = go.AddComponent<SoundGroupVariation>();
 				v.groupName = sType;
+				if (ClipLengths.TryGetValue(sType, out float length)) v.VarAudio.clip = new AudioClip { name = sType, length = length };
 				vars.Add(v);
 			}
 			v.Play(volume * GetGroupVolume(sType), source, position ?? (source != null ? source.position : root.position), follow);

@@ -122,6 +122,7 @@ public class AudioManager : MonoBehaviour
     private void Start()
     {
         SetReverb(false);
+        if (setVolumeAtStart) UpdateVolume();
 	}
 
 	private void OnEnable()

@@ -54,6 +54,8 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			inFrame = true;
+			foreach (var d in doomed.ToArray()) // what input between frames destroyed is gone before this frame's coroutines resume, as in Unity
+				if (d.Value <= Time.time) { doomed.Remove(d); DestroyNow(d.Key); }
 			Input.NextFrame();
 			Time.frameCount++;
 			Time.unscaledDeltaTime = FrameTime;

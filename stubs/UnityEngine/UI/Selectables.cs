@@ -81,6 +81,7 @@ namespace UnityEngine.UI
 			get { return this.current; }
 			set { int v = Mathf.Clamp(value, 0, this.options.Count - 1); if (v != this.current) { this.current = v; this.onValueChanged.Invoke(v); } }
 		}
+		public void SetValueWithoutNotify(int input) { this.current = Mathf.Clamp(input, 0, this.options.Count - 1); }
 		// Stand-in extra: the player opens the list and picks the option with that text (or at that index).
 		public void Enter(string option)
 		{

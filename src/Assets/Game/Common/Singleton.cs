@@ -6,6 +6,7 @@ public class Singleton : MonoBehaviour
 
     public static Singleton instance = null;
     public string id = "";
+    private bool counted = true;
 
     void Awake()
     {
@@ -32,9 +33,16 @@ public class Singleton : MonoBehaviour
             if (_c > 1)
             {
                 SingletonRegister.singletons.RemoveAt(index);
+                counted = false;
                 Destroy(this.gameObject);
             }
         }
+    }
+
+    //---an object that is gone drops its id, so the next one with that id is not taken for a copy---
+    void OnDestroy()
+    {
+        if (counted) SingletonRegister.singletons.Remove(id);
     }
 
 }

@@ -219,6 +219,8 @@ namespace calnelio.FlowReactor
 					txtSendCrew.text = LocalizationManager.GetTranslation("Options/RIGHTMOUSEKEY").ToUpper();
 					break;
 			}
+			txtCameraRotation.text = LocalizationManager.GetTranslation(OptionsManager.Instance.options.cameraRotation == 1 ? "Options/RIGHTMOUSEKEY" : "Options/MIDDLEMOUSEKEY").ToUpper();
+			txtCameraPan.text = LocalizationManager.GetTranslation(OptionsManager.Instance.options.cameraPan == 1 ? "Options/RIGHTMOUSEKEY" : "Options/MIDDLEMOUSEKEY").ToUpper();
 
 			txtCurrentQuality.text = LocalizationManager.GetTranslation("Options/" + QualitySettings.names[OptionsManager.Instance.options.preset].ToUpper()).ToUpper();
 
