@@ -82,6 +82,7 @@ public static partial class Scenes
 	static void MainMenu(Builder s)
 	{
 		s.Add("Main Camera", "GaussianBlur");
+		s.Set(s.Add("PlaylistController", "PlaylistController"), "startPlaylistName", "Music"); // the menu's music, from the arrival on
 		s.Add("Canvas", "Canvas", "CanvasScaler");
 		CanvasGroup main = Group(s, "Canvas/MainScreen"), logo = Group(s, "Canvas/Logo");
 		var screens = new Dictionary<string, CanvasGroup>();

@@ -479,10 +479,10 @@ public static partial class Scenes
 	{
 		var group = (CanvasGroup)s.Add("CameraTutorial", "RectTransform", "CanvasGroup").GetComponent<CanvasGroup>();
 		group.alpha = 0f;
-		((CameraTutorialManager)s.Add("CameraTutorial", "CameraTutorialManager")).group = group;
 		group.gameObject.SetActive(false);
 		if (UIManager.Instance != null) group.transform.SetParent(UIManager.Instance.mainCanvas.transform, false);
 		GameObject root = s.Inactive("CameraTutorialFlow");
+		((CameraTutorialManager)s.Add("CameraTutorialFlow", "CameraTutorialManager")).group = group; // on the running flow: its end finds it with the tutorial hidden
 		var flow = new Flow(s, "CameraTutorialFlow");
 		// it waits for the mission's start (the briefing left, the fly-in begun); then StartCameraTutorial shows it or passes it by
 		var wait = (calnelio.FlowReactor.WaitForConditions)flow.Node("WaitForStartGame", "WaitForConditions");

@@ -212,8 +212,14 @@ public class MiscJobTests : IDisposable
 		Engine.RunSeconds(3f); // the loader starts the game
 		Assert.Equal((0, "Music0", true), (music.currentTrack, music.musicSource.clip.name, music.musicSource.isPlaying));
 		Assert.Equal(1f, music.musicSource.volume);
-		Engine.RunSeconds(60f); // the track ends: the next one plays
-		Assert.Equal((1, "Music1", true), (music.currentTrack, music.musicSource.clip.name, music.musicSource.isPlaying));
+		Engine.RunSeconds(60f); // the track ends: the next one of those left plays
+		Assert.Equal((1, "Music2", true), (music.currentTrack, music.musicSource.clip.name, music.musicSource.isPlaying));
+		foreach (string track in new[] { "Music1", "Music3" })
+		{
+			Input.SimulateKeyDown(KeyCode.Period); // the next track
+			Engine.RunFrames(2);
+			Assert.Equal((track, true), (music.musicSource.clip.name, music.musicSource.isPlaying));
+		}
 		EventManager.instance.Raise(new GameOverEvent(true));
 		Engine.RunSeconds(2.9f);
 		Assert.Equal(1f, music.musicSource.volume);

@@ -134,7 +134,7 @@ public class MissionJobTests : IDisposable
 		Engine.RunSeconds(2f);
 		Assert.Equal(40f, nav.mainCam.fieldOfView, 0);
 
-		Input.SimulateKeyDown(KeyCode.C);
+		Input.SimulateKeyDown(KeyCode.V);
 		Engine.RunSeconds(1f);
 		Assert.Equal(Vector3.zero, nav.target.transform.localPosition);
 		Assert.Equal(0f, nav.target.transform.localEulerAngles.y, 1);
@@ -150,6 +150,25 @@ public class MissionJobTests : IDisposable
 	}
 
 	[Fact]
+	public void DraggingWithTheRightButtonHeldPansTheCameraUntilTheButtonIsReleased()
+	{
+		Input.SimulateMouse(new Vector3(960f, 540f));
+		Started();
+		Transform target = CameraNavigation.Instance.target.transform;
+		Input.SimulateMouseHold(1);
+		Engine.RunFrames(2);
+		Assert.Equal(Vector3.zero, target.localPosition); // held still, it stays
+		for (int i = 1; i <= 10; i++) { Input.SimulateMouse(new Vector3(960f - 20f * i, 540f)); Engine.Frame(); } // dragged to the left
+		Input.SimulateMouseRelease(1);
+		Engine.RunFrames(2);
+		Vector3 panned = target.localPosition;
+		Assert.True(panned.magnitude > 1f, panned.ToString());
+		Input.SimulateMouse(new Vector3(960f, 540f));
+		Engine.RunFrames(2);
+		Assert.Equal(panned, target.localPosition); // released, the pointer moves on its own
+	}
+
+	[Fact]
 	public void ANewPlayersFirstMissionFromTheMapShowsTheCameraTutorialAfterTheBriefingTheButtonsItTeachesMoveTheCameraAndSpaceEndsIt()
 	{
 		Engine.Reset();
@@ -157,9 +176,10 @@ public class MissionJobTests : IDisposable
 		SingletonRegister.singletons.Clear(); // the game's register of kept scene roots outlives a reset
 		Scenes.Register();
 		Briefing();
-		var manager = UIManager.Instance.mainCanvas.GetComponentsInChildren<CameraTutorialManager>(true)[0]; // on the mission's canvas
 		var flow = GameObject.Find("CameraTutorialFlow").GetComponent<calnelio.FlowReactor.FlowReactor>();
-		Assert.False(manager.gameObject.activeSelf); // not behind the briefing
+		var manager = flow.GetComponent<CameraTutorialManager>();
+		Assert.Same(UIManager.Instance.mainCanvas.transform, manager.group.transform.parent); // on the mission's canvas
+		Assert.False(manager.group.gameObject.activeSelf); // not behind the briefing
 		Input.SimulateMouse(new Vector3(960f, 540f));
 		Input.SimulateKeyDown(KeyCode.Space);
 		Engine.RunSeconds(11f);

@@ -70,7 +70,7 @@ public class AudioMusicStreamer : MonoBehaviour
 
 	private void StreamMusic2(int _index)
 	{
-		AudioClip _clip = (AudioClip)Resources.Load("Audio/Music/Soundtrack/Music" + _index);
+		AudioClip _clip = (AudioClip)Resources.Load("Audio/Music/Soundtrack/" + tempTracks[_index].track);
 
 		musicSource.clip = _clip;
 		musicSource.Play();

@@ -223,7 +223,7 @@ public class OptionsManager : MonoBehaviour
 		SetHotkey("CAMERARIGHTKEY", KeyCode.D);
 		SetHotkey("CAMERAROTATELEFTKEY", KeyCode.Q);
 		SetHotkey("CAMERAROTATERIGHTKEY", KeyCode.E);
-		SetHotkey("RESETCAMERAKEY", KeyCode.C);
+		SetHotkey("RESETCAMERAKEY", KeyCode.V);
 		SetHotkey("SCREENSHOTKEY", KeyCode.F9);
 		for (int i = 1; i <= 5; i++)
 		{

@@ -270,7 +270,7 @@ public class CameraNavigation : MonoBehaviour {
 
 		// Pan
 
-		if (keyCameraPan.Check() && !locked) {			
+		if (keyCameraPan.CheckKeyDown() && !locked) {			
 			screenPanning = true;
 			lastPosition = Input.mousePosition;	
 			panReady = false;
