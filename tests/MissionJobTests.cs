@@ -45,16 +45,18 @@ public class MissionJobTests : IDisposable
 		Engine.RunSeconds(11f);
 	}
 
-	// A new player's way in: from the main menu a new profile, on the campaign map the first mission started, its loading screen
-	// building the level; the briefing waits for Space.
-	static void Briefing()
+	// A new player's way in: from the main menu a new profile (that has won the first missions with their monoliths, if asked), on the
+	// campaign map the mission started (the first by default), its loading screen building the level; the briefing waits for Space.
+	static void Briefing(string mission = "BORDERZONE", int won = 0)
 	{
 		Engine.LoadScene(1);
 		Engine.RunSeconds(1f);
 		ProfileManager.Instance.CreateNewProfile("Tester");
+		foreach (Profile.Levels level in ProfileManager.Instance.GetCurrentProfile().levelProgress.Take(won))
+			level.difficulties[0].unlocked = level.monolithOK = true;
 		Engine.LoadScene("02_missionScene");
 		Engine.RunSeconds(2f);
-		PointerInput.Click(GameObject.Find("MissionCanvas/LevelSelectPanel/BORDERZONE"));
+		PointerInput.Click(GameObject.Find("MissionCanvas/LevelSelectPanel/" + mission));
 		Engine.RunSeconds(1f);
 		PointerInput.Click(GameObject.Find("MissionCanvas/MissionPanel/Content/BtnSTARTMISSION"));
 		Engine.RunSeconds(5f);
@@ -188,6 +190,24 @@ public class MissionJobTests : IDisposable
 		Assert.Equal(0f, manager.group.alpha);
 		Assert.Null(flow.currentNode); // the flow ran out past its exit
 		OpenRing(Lander); // the camera the player sees clicks the lander
+	}
+
+	[Fact]
+	public void AMissionPastTheThirdAndTheFinalOneStartFromTheMapWithTheirBriefingAndLevelAndSendTheirWaves()
+	{
+		foreach (var (mission, mass) in new[] { ("VALLEYOFTHESHADOW", 2900), ("THERISING", 3700) })
+		{
+			Briefing(mission, 19);
+			Assert.Equal(I2.Loc.LocalizationManager.GetTranslation(mission + "/INTRO"), GameObject.Find("XX_loadingScreen/Canvas/txtBriefing").GetComponent<UnityEngine.UI.Text>().text);
+			Input.SimulateKeyDown(KeyCode.Space);
+			Assert.True(Until<LanderLandedEvent>(30f));
+			Assert.Equal(mass, Credits); // the level's own start values
+			Engine.RunSeconds(8f);
+			PointerInput.Click(WaveManager.Instance.spawnerPool.spawners[0].spawnIndicator.uiIndicator.spawnButton); // the first group called early
+			Engine.RunFrames(5);
+			Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<AgentBehaviour.Agent>().Where(a => a.gameObject.activeInHierarchy));
+		}
+		Assert.Equal(19, UnityEngine.Object.FindObjectOfType<Mission20Debug>().collectedMonoliths); // the final mission's slot
 	}
 
 	[Fact]

@@ -49,7 +49,7 @@ public class SkirmishJobTests : IDisposable
 	{
 		SkirmishUI ui = Setup();
 		Transform maps = GameObject.Find(K + "mapListContent").transform;
-		Assert.Equal(3, maps.childCount);
+		Assert.Equal(19, maps.Cast<Transform>().Count(m => m.gameObject.activeSelf)); // the campaign's maps but the final mission's
 		Assert.Equal("DUST AT TWIN CRATERS", maps.GetChild(1).GetComponentInChildren<Text>().text);
 		Assert.Equal(new[] { "Campaign", "Marsform" }, Find<Dropdown>(K + "DLC").options.Select(o => o.text));
 		Find<Dropdown>(K + "Difficulty").Enter("Challenging");
