@@ -259,21 +259,28 @@ public class MiscJobTests : IDisposable
 		Assert.Equal("Quit", hits.Last()["screenName"]);
 	}
 
-	// F5 saves the level into StreamingAssets/SaveGame; F6 restarts it through the loading screen and loads that save once ready.
+	// F5 saves the level into StreamingAssets/SaveGame; F6 restarts it through the loading screen and loads that save once ready:
+	// the saved buildings stand built where they stood (the mouse moves them no more, a gun goes on the loaded hub's grid), and
+	// the saved credits, production and crew stay after the briefing.
 	[Fact]
 	public void F5SavesTheLevelAndF6RestartsItWithTheSavedHubCreditsAndWaveTime()
 	{
 		string data = StreamingCopy();
 		Mission();
 		Assert.True(CombatJobTests.Until<LanderLandedEvent>(30f));
-		Input.SimulateMouse(Camera.main.WorldToScreenPoint(new Vector3(21f, 0f, 9f)));
-		Press(KeyCode.H);
-		Engine.RunFrames(4);
-		Input.SimulateMouse(Input.mousePosition, 0);
-		Engine.RunSeconds(10f); // the hub is built and the first wave counts down
-		Vector3 at = BuildManager.Instance.buildedBuildings.Last().building.transform.position;
+		Building hub = CombatJobTests.Place(KeyCode.H, new Vector3(21f, 0f, 9f));
+		Building extractor = CombatJobTests.Place(KeyCode.M, new Vector3(30f, 0f, 10f)); // on a resource field
+		Press(KeyCode.F); // the crew tool: a crew member walks from the lander to man it
+		CombatJobTests.Point(extractor.prop.centerObject.transform.position + Vector3.up);
+		CombatJobTests.Click();
+		Engine.RunSeconds(25f);
+		CombatJobTests.Point(new Vector3(-20f, 0f, -20f)); // the pointer off the buildings
+		Vector3 at = hub.transform.position, extractorAt = extractor.transform.position;
 		Click("Canvas/TimeControl/btnPause");
-		int credits = ResourcesManager.Instance.prop.credits;
+		ResourcesManager.Properties prop = ResourcesManager.Instance.prop;
+		var kept = (prop.credits + prop.creditsProduction, prop.creditsProduction, prop.crewPool, prop.crewAvailable, prop.crewInAction);
+		Assert.Equal((5, 1), (prop.creditsProduction, extractor.currentCrewCount));
+		int group = WaveManager.Instance.waves.spawners[0].currentGroup;
 		float left = WaveManager.Instance.waves.spawners[0].countdown;
 		Assert.True(left > 0f);
 		Press(KeyCode.F5);
@@ -282,14 +289,31 @@ public class MiscJobTests : IDisposable
 		Press(KeyCode.F6);
 		Assert.Equal("XX_loadingScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 		Assert.True(CombatJobTests.Until<OnGameInitSetupReady>(20f));
+		var logged = new System.Collections.Generic.List<string>();
+		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) logged.Add(text + stack); };
 		var save = UnityEngine.Object.FindObjectOfType<SaveManager>();
 		for (float end = Time.time + 5f; !save.savepointLoaded && Time.time < end; ) Engine.Frame();
 		Assert.True(save.savepointLoaded);
-		Assert.Equal(credits, ResourcesManager.Instance.prop.credits);
-		Building hub = BuildManager.Instance.buildingsContainer.GetComponentsInChildren<Building>().Single();
-		Assert.Equal(("HUB_1", at), (hub.dataID[0], hub.transform.position));
+		Building[] loaded = BuildManager.Instance.buildingsContainer.GetComponentsInChildren<Building>();
+		Assert.Equal(new[] { ("HUB_1", at), ("EXTRACTOR_1", extractorAt) }, loaded.Select(b => (b.dataID[0], b.transform.position)));
 		Assert.Equal(1, BuildManager.Instance.buildedHubCount);
-		Assert.InRange(WaveManager.Instance.waves.spawners[0].groups[0].enemySlots[0].timeDelay, left - 1f, left + 1f); // the wave waits what was left
+		Wave.Spawner spawner = WaveManager.Instance.waves.spawners[0];
+		Assert.Equal(group, spawner.currentGroup);
+		Assert.InRange(spawner.groups[group].enemySlots[0].timeDelay, left - 1f, left + 1f); // the wave waits what was left
+		prop = ResourcesManager.Instance.prop;
+		(int, int, int, int, int) started = default;
+		EventManager.EventDelegate<OnStartGameEvent> start = e => started = (prop.credits, prop.creditsProduction, prop.crewPool, prop.crewAvailable, prop.crewInAction);
+		EventManager.instance.AddListener(start);
+		Press(KeyCode.Space); // the briefing's "continue"
+		Assert.True(CombatJobTests.Until<LanderLandedEvent>(15f));
+		EventManager.instance.RemoveListener(start);
+		Assert.Equal(kept, started); // the saved ones (and the credit tick's first step), not the level's start
+		CombatJobTests.Point(new Vector3(10f, 0f, -30f)); // the mouse moves on
+		Engine.RunFrames(5);
+		Assert.Equal((at, extractorAt), (loaded[0].transform.position, loaded[1].transform.position));
+		Building gun = CombatJobTests.Place(KeyCode.Alpha1, new Vector3(21f, 0f, 3f)); // on the loaded hub's grid
+		Assert.True(gun.isBuilded && gun.connectedHub == loaded[0].GetComponent<Hub>());
+		Assert.DoesNotContain(logged, l => l.Contains("GridProjection"));
 	}
 
 	// Escape opens the options window once landed; its screenshot mode pauses the game, F9 writes the picture (hiding the mode
@@ -356,7 +380,7 @@ public class MiscJobTests : IDisposable
 		Assert.True(placed[0].isHub && placed[1].isBuilded && placed[1].currentCrewCount == 2);
 		Assert.Same(placed[1], TechManager2.Instance.techcenterBuilding);
 		ResourcesManager.Properties r = ResourcesManager.Instance.prop;
-		Assert.Equal((1234, 5, 8, 6, 2), (r.credits, r.creditsProduction, r.crewPool, r.crewAvailable, r.crewInAction));
+		Assert.Equal((1234, 0, 8, 6, 2), (r.credits, r.creditsProduction, r.crewPool, r.crewAvailable, r.crewInAction)); // production comes from the loaded producers (none here)
 		Assert.Equal(1, WaveManager.Instance.waves.spawners[0].currentGroup);
 		Assert.Equal(50, WaveManager.Instance.waves.spawners[0].groups[1].enemySlots[0].timeDelay);
 	}

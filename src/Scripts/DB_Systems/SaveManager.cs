@@ -135,12 +135,12 @@ public class SaveManager : MonoBehaviour
 
         for (int i = 0; i < _buildingScriptList.Count; i++)
         {
+            EventManager.instance.Raise(new OnBuildEvent(_buildingScriptList[i].instanceIDINT, _buildingScriptList[i].dataID[0])); // placed, as BuildManager places a building
             _buildingScriptList[i].ActivateBuilding(true);
         }
         //set resources
         BuildManager.Instance.buildedHubCount = _tmpLoadLevelSave.resources.usedEnergyNodes;
         ResourcesManager.Instance.prop.credits = _tmpLoadLevelSave.resources.mass;
-        ResourcesManager.Instance.prop.creditsProduction = _tmpLoadLevelSave.resources.massProduction;
         ResourcesManager.Instance.prop.crewAvailable = _tmpLoadLevelSave.resources.crewAvailable;
         ResourcesManager.Instance.prop.crewPool = _tmpLoadLevelSave.resources.crewPool;
         ResourcesManager.Instance.prop.crewInAction = _tmpLoadLevelSave.resources.crewInAction;

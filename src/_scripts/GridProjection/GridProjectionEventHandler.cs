@@ -82,7 +82,7 @@ public class GridProjectionEventHandler : MonoBehaviour
             gpsHub.gridContainer.transform.parent = gpsHub.transform;
             gps.grid.gameObject.layer = LayerMask.NameToLayer("GridHub");
         }
-        else if(_event.id != building.instanceIDINT && !isBuildGrid && !isBarricadeInbetween)
+        else if(_event.id != building.instanceIDINT && !isBuildGrid && !isBarricadeInbetween && gps.grid) // the lander's grid is made at landing, after a savegame's buildings
         {
             gps.enabled = false;
             gps.grid.transform.position = new Vector3(gps.grid.transform.position.x, 0f, gps.grid.transform.position.z);

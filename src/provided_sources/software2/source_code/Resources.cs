@@ -75,9 +75,12 @@ public class ResourcesManager : MonoBehaviour
         prop.crewKilled = 0;
         prop.creditsGatheredTotal = LevelManager.Instance.levelProperties.startMass;
         prop.creditsSpendTotal = 0;
-        prop.credits = LevelManager.Instance.levelProperties.startMass;
-        prop.crewAvailable = LevelManager.Instance.levelProperties.startCrewPool + LevelManager.Instance.additionalCrew;
-        prop.crewPool = LevelManager.Instance.levelProperties.startCrewPool + LevelManager.Instance.additionalCrew; //Max pool size
+        if (!FindObjectOfType<SaveManager>().savepointLoaded) // a loaded savegame keeps its credits and crew
+        {
+            prop.credits = LevelManager.Instance.levelProperties.startMass;
+            prop.crewAvailable = LevelManager.Instance.levelProperties.startCrewPool + LevelManager.Instance.additionalCrew;
+            prop.crewPool = LevelManager.Instance.levelProperties.startCrewPool + LevelManager.Instance.additionalCrew; //Max pool size
+        }
         originalCreditsLevel = LevelManager.Instance.levelProperties.startMass;
         Timing.RunCoroutine(CreditsCounter());
     }
