@@ -52,6 +52,7 @@ public static partial class Scenes
 	{
 		foreach (Building b in prefabs.Values.Select(p => p.GetComponent<Building>()).Where(b => b != null).ToList()) BuildingShield(b);
 		Ranking(Prefab("ARMORY").GetComponent<Building>()); // its crew's rank shortens the production
+		foreach (string id in new[] { "EXTRACTOR_1", "UPLINK" }) Ranking(Prefab(id).GetComponent<Building>()); // their crew's health and rank on the HUD
 		foreach (var e in enemyKinds) Pool(s, "Enemies", Enemy(s, e.id, e.weapon));
 		foreach (string p in particleNames) Pool(s, "Particles", Wire(s, P + p, "ParticleSystem").gameObject);
 		UIPrefabs(s);

@@ -116,7 +116,7 @@ public class CombatJobTests
 	}
 
 	// A building beside the east path, powered by a hub and manned by a crew member sent from the lander with the crew tool.
-	static Building Manned(KeyCode key)
+	internal static Building Manned(KeyCode key)
 	{
 		Place(KeyCode.H, new Vector3(21f, 0f, 9f));
 		Building b = Place(key, new Vector3(29f, 0f, 15f));

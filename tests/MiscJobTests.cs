@@ -59,14 +59,14 @@ public class MiscJobTests : IDisposable
 		Engine.RunSeconds(1f);
 	}
 
-	// A built building of the prefab with two crew, on a built hub.
+	// A built building of the prefab with its crew member, on a built hub.
 	static Building Built(string id)
 	{
 		Building hub = UnityEngine.Object.Instantiate(Scenes.Prefab("HUB_1")).GetComponent<Building>();
 		Engine.Frame();
 		hub.ActivateBuilding(true);
 		Building b = UnityEngine.Object.Instantiate(Scenes.Prefab(id), new Vector3(6f, 0f, 0f), Quaternion.identity).GetComponent<Building>();
-		b.currentCrewCount = 2;
+		b.currentCrewCount = 1;
 		b.connectedHub = hub.GetComponent<Hub>();
 		Engine.Frame();
 		b.ActivateBuilding(true);
@@ -84,13 +84,17 @@ public class MiscJobTests : IDisposable
 
 	static void Click(string path) { PointerInput.Click(GameObject.Find(path)); Engine.Frame(); }
 
+	// The techcenter built by its hotkey and manned by the one member the crew tool (F + click) sends from the lander.
 	[Fact]
 	public void TheTechcenterResearchesTheNextTowerOfTheTree()
 	{
 		Mission();
+		Assert.True(CombatJobTests.Until<LanderLandedEvent>(30f));
 		TechManager2 tech = TechManager2.Instance;
-		Building center = Built("TECHCENTER");
+		Building center = CombatJobTests.Manned(KeyCode.T);
 		Assert.Same(center, tech.techcenterBuilding);
+		Assert.True(center.isEnabled && center.currentCrewCount == 1);
+		Press(KeyCode.F); // the crew tool off
 		ResourcesManager.Instance.prop.credits = 1000;
 		Open(center);
 		Assert.True(tech.isResearched("MACHINEGUN_1") && tech.isUnlocked("ROCKET_1") && !tech.isUnlocked("LASER_1"));
@@ -338,8 +342,8 @@ public class MiscJobTests : IDisposable
 		Mission();
 		string file = Path.Combine(persistent, "test.mrsave");
 		File.WriteAllText(file, @"{""level"":""01"",""savepointTime"":10,
-			""buildings"":[{""ID"":""HUB_1"",""position"":{""x"":10,""y"":0,""z"":10},""crewCount"":0},{""ID"":""TECHCENTER"",""position"":{""x"":16,""y"":0,""z"":10},""crewCount"":2}],
-			""resources"":{""usedEnergyNodes"":1,""mass"":1234,""massProduction"":5,""crewPool"":8,""crewAvailable"":6,""crewInAction"":2},
+			""buildings"":[{""ID"":""HUB_1"",""position"":{""x"":10,""y"":0,""z"":10},""crewCount"":0},{""ID"":""TECHCENTER"",""position"":{""x"":16,""y"":0,""z"":10},""crewCount"":1}],
+			""resources"":{""usedEnergyNodes"":1,""mass"":1234,""massProduction"":5,""crewPool"":8,""crewAvailable"":7,""crewInAction"":1},
 			""wave"":{""spawnersCurrentGroup"":[1,0]}}");
 		var save = UnityEngine.Object.FindObjectOfType<SaveManager>();
 		int ready = 0;
@@ -353,10 +357,10 @@ public class MiscJobTests : IDisposable
 		Building[] placed = BuildManager.Instance.buildingsContainer.GetComponentsInChildren<Building>();
 		Assert.Equal(new[] { "HUB_1", "TECHCENTER" }, placed.Select(b => b.dataID[0]));
 		Assert.Equal(new Vector3(16f, 0f, 10f), placed[1].transform.position);
-		Assert.True(placed[0].isHub && placed[1].isBuilded && placed[1].currentCrewCount == 2);
+		Assert.True(placed[0].isHub && placed[1].isBuilded && placed[1].currentCrewCount == 1);
 		Assert.Same(placed[1], TechManager2.Instance.techcenterBuilding);
 		ResourcesManager.Properties r = ResourcesManager.Instance.prop;
-		Assert.Equal((1234, 5, 8, 6, 2), (r.credits, r.creditsProduction, r.crewPool, r.crewAvailable, r.crewInAction));
+		Assert.Equal((1234, 5, 8, 7, 1), (r.credits, r.creditsProduction, r.crewPool, r.crewAvailable, r.crewInAction));
 		Assert.Equal(1, WaveManager.Instance.waves.spawners[0].currentGroup);
 		Assert.Equal(50, WaveManager.Instance.waves.spawners[0].groups[1].enemySlots[0].timeDelay);
 	}
