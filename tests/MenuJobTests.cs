@@ -251,6 +251,7 @@ public class MenuJobTests : IDisposable
 		bool skipped = false;
 		EventManager.EventDelegate<SkipDialogEvent> skip = e => skipped = true;
 		EventManager.instance.AddListener(skip);
+		Engine.RunSeconds(2f); // the voice line plays on: its skip button stays
 		Click("EndCanvas/EndScreen/btnSkip", 15f);
 		EventManager.instance.RemoveListener(skip);
 		Assert.True(skipped);
