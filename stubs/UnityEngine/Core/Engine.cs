@@ -54,8 +54,7 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			inFrame = true;
-			foreach (var d in doomed.ToArray()) // what input between frames destroyed is gone before this frame's coroutines resume, as in Unity
-				if (d.Value <= Time.time) { doomed.Remove(d); DestroyNow(d.Key); }
+			DestroyDue(); // what input between frames destroyed is gone before this frame's coroutines resume, as in Unity
 			Input.NextFrame();
 			Time.frameCount++;
 			Time.unscaledDeltaTime = FrameTime;
@@ -81,8 +80,7 @@ namespace UnityEngine
 			Each("OnGUI");
 			GUI.ClearPendingButtons();
 			Resume(1);
-			foreach (var d in doomed.ToArray())
-				if (d.Value <= Time.time) { doomed.Remove(d); DestroyNow(d.Key); }
+			DestroyDue();
 			foreach (AsyncOperation op in loads.ToArray())
 			{
 				op.progress = Mathf.Max(op.progress, 0.9f);
@@ -92,6 +90,13 @@ namespace UnityEngine
 				op.Finish();
 			}
 			inFrame = false;
+		}
+
+		// Carries out the Destroy calls whose delay is over.
+		static void DestroyDue()
+		{
+			foreach (var d in doomed.ToArray())
+				if (d.Value <= Time.time) { doomed.Remove(d); DestroyNow(d.Key); }
 		}
 
 		/// <summary>Destroys every object (no callbacks) and clears Time, Input, coroutines, pending loads, the PlayerPrefs cache,
