@@ -55,7 +55,7 @@ public class SkirmishJobTests : IDisposable
 		Find<Dropdown>(K + "Difficulty").Enter("Challenging");
 		Click(K + "UseSpecial");
 		Click(K + "UseBoss");
-		Find<InputField>(K + "txtSeed").Enter("1234");
+		Find<InputField>(K + "txtSeed").Enter("12"); // a seed whose group sizes once fell to zero, so the wave generator never ended
 		Click(K + "BtnGenerate");
 		ui.contentStandard.GetComponentsInChildren<Slider>().First(x => x.name == "WALKER").Enter("40");
 		PointerInput.Click(maps.GetChild(1).gameObject);
@@ -65,7 +65,7 @@ public class SkirmishJobTests : IDisposable
 		Assert.True(LevelName.Instance.skirmishMode);
 		Assert.Equal("03_Challenging", DBSystemManager.Instance.loadedDataFolderID);
 		var saved = JsonConvert.DeserializeObject<SkirmishSettings>(File.ReadAllText(Path.Combine(persistent, "Skirmish", "Last Game.json")));
-		Assert.Equal(1234, saved.seed);
+		Assert.Equal(12, saved.seed);
 		Assert.Equal(40, saved.weights.Single(w => w.id == "WALKER").weight);
 		Wave waves = WaveManager.Instance.waves;
 		Assert.Equal(2, waves.spawners.Count);

@@ -320,7 +320,7 @@ public class ProceduralWaveGenerator : MonoBehaviour
                     _currentCount_tmp++;
                 }
                 float _groupSizeF = ((float)_groupSize);
-                int _groupSizeMin = (int)(_groupSizeF * 0.5f);
+                int _groupSizeMin = Mathf.Max(1, (int)(_groupSizeF * 0.5f));
                 int _groupSizeMax = (int)(_groupSizeF * 3);
                 _groupSize = Random.Range(_groupSizeMin, _groupSizeMax);
             }
@@ -869,7 +869,7 @@ public class ProceduralWaveGenerator : MonoBehaviour
                     _currentCount_tmp++;
                 }
                 float _groupSizeF = ((float)_groupSize);
-                int _groupSizeMin = (int)(_groupSizeF * 0.5f);
+                int _groupSizeMin = Mathf.Max(1, (int)(_groupSizeF * 0.5f));
                 int _groupSizeMax = (int)(_groupSizeF * 3);
                 _groupSize = Random.Range(_groupSizeMin, _groupSizeMax);
             }
