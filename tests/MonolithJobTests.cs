@@ -46,24 +46,39 @@ public class MonolithJobTests
 	}
 
 	[Fact]
-	public void TheCrewToolOnTheFinalMissionsSlotOpensItsRingWhoseInstallButtonSendsACrewMemberToInstallACollectedMonolith()
+	public void TheCrewToolInstallsAllNineteenCollectedMonolithsInTheFinalMissionsSlotsAndTheMissionIsWonWithItsOutro()
 	{
-		CombatJobTests.StartLevel("THERISING");
+		foreach (Profile.Levels level in ProfileManager.Instance.GetCurrentProfile().levelProgress.Take(19)) // missions 1-19 won with their monoliths
+			level.difficulties[0].unlocked = level.monolithOK = true;
+		Engine.LoadScene("02_missionScene");
+		Engine.RunSeconds(2f);
+		PointerInput.Click(GameObject.Find("MissionCanvas/LevelSelectPanel/THERISING"));
+		Engine.RunSeconds(1f);
+		PointerInput.Click(GameObject.Find("MissionCanvas/MissionPanel/Content/BtnSTARTMISSION"));
+		Engine.RunSeconds(5f);
+		Input.SimulateKeyDown(KeyCode.Space);
 		Assert.True(Until<LanderLandedEvent>(30f));
-		MonolithSlotPointerEvents slot = UnityEngine.Object.FindObjectOfType<MonolithSlotPointerEvents>();
-		Mission20Debug mission = slot.missionManager;
-		Assert.Equal((1, 1), (mission.collectedMonoliths, mission.monolithLeft));
-		Input.SimulateKeyDown(KeyCode.F); // the crew tool, then a click on the slot
-		Engine.RunFrames(3);
-		Input.SimulateMouse(Camera.main.WorldToScreenPoint(slot.GetComponent<Collider>().bounds.center), 0);
-		Engine.RunFrames(20);
-		var buttons = UnityEngine.Object.FindObjectsOfType<MonolithSlotInstall>();
-		Assert.Equal(UIButton.ButtonStates.Deactive, buttons.First(b => b.type == MonolithSlotPointerEvents.InstalledMonolith.both).button.buttonState);
-		PointerInput.Click(buttons.First(b => b.type == MonolithSlotPointerEvents.InstalledMonolith.left).gameObject);
-		Assert.Equal((2, 0), (mission.installedMonoliths, mission.monolithLeft));
-		Assert.True(Until<InstallMonolithEvent>(30f));
-		Assert.True(Until<Mission20MonolithInstalledEvent>(slot.installCountdown + 2f));
-		Assert.True(slot.leftMonolith.activeSelf);
-		Assert.Equal((MonolithSlotPointerEvents.InstalledMonolith.left, 2), (slot.installedMonolith, mission.finalInstalledMonoliths));
+		bool achievement = false;
+		EventManager.EventDelegate<AchievementEvent> unlocked = e => achievement |= e.ID == "ACH_ALLMONOLITHSINSTALLED";
+		EventManager.instance.AddListener(unlocked);
+		var slots = UnityEngine.Object.FindObjectsOfType<MonolithSlotPointerEvents>().OrderBy(s => s.name.Length).ThenBy(s => s.name).ToList();
+		Mission20Debug mission = slots[0].missionManager;
+		Assert.Equal((10, 19), (slots.Count, mission.monolithLeft));
+		foreach (MonolithSlotPointerEvents slot in slots) // the crew tool, a click on the slot, then its ring's install button
+		{
+			Input.SimulateKeyDown(KeyCode.F);
+			Engine.RunFrames(3);
+			Input.SimulateMouse(Camera.main.WorldToScreenPoint(slot.GetComponent<Collider>().bounds.center), 0);
+			Engine.RunFrames(20);
+			var side = slot.installedMonolith == MonolithSlotPointerEvents.InstalledMonolith.right ? MonolithSlotPointerEvents.InstalledMonolith.left : MonolithSlotPointerEvents.InstalledMonolith.both;
+			PointerInput.Click(UnityEngine.Object.FindObjectsOfType<MonolithSlotInstall>().First(b => b.monolithSlot == slot && b.type == side).gameObject);
+			Engine.RunSeconds(1f); // its ring closes
+		}
+		Assert.Equal(0, mission.monolithLeft);
+		Assert.True(Until<EnableOutroEvent>(60f));
+		EventManager.instance.RemoveListener(unlocked);
+		Assert.Equal(20, mission.finalInstalledMonoliths);
+		Assert.True(achievement && LevelManager.Instance.monolithOK);
+		Assert.Equal(I2.Loc.LocalizationManager.GetTranslation("THERISING/OUTRO"), GameObject.Find("EndCanvas/EndScreen/MissionPanel").GetComponentInChildren<UnityEngine.UI.Text>().text);
 	}
 }
