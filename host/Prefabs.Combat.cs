@@ -51,8 +51,8 @@ public static partial class Scenes
 	static partial void CombatPrefabs(Builder s)
 	{
 		foreach (Building b in prefabs.Values.Select(p => p.GetComponent<Building>()).Where(b => b != null).ToList()) BuildingShield(b);
-		Ranking(Prefab("ARMORY").GetComponent<Building>()); // its crew's rank shortens the production
-		foreach (string id in new[] { "EXTRACTOR_1", "UPLINK" }) Ranking(Prefab(id).GetComponent<Building>()); // their crew's health and rank on the HUD
+		Ranking(s, Prefab("ARMORY").GetComponent<Building>()); // its crew's rank shortens the production
+		foreach (string id in new[] { "EXTRACTOR_1", "UPLINK" }) Ranking(s, Prefab(id).GetComponent<Building>()); // their crew's health and rank on the HUD
 		foreach (var e in enemyKinds) Pool(s, "Enemies", Enemy(s, e.id, e.weapon));
 		foreach (string p in particleNames) Pool(s, "Particles", Wire(s, P + p, "ParticleSystem").gameObject);
 		UIPrefabs(s);
@@ -136,12 +136,16 @@ public static partial class Scenes
 		shield.psShield.transform.SetParent(model.transform, false);
 	}
 
-	/// <summary>The ranks of a building's crew (filled as crew members arrive): turret kills raise them, production reads them.</summary>
-	static void Ranking(Building b)
+	/// <summary>
+	/// The ranks of a building's crew (filled as crew members arrive): turret kills raise them, production reads them; a ranked crew
+	/// shows the booster (a blank placeholder prefab) on the building.
+	/// </summary>
+	static void Ranking(Builder s, Building b)
 	{
 		if (b.rankingSystem != null) return;
 		b.rankingSystem = b.gameObject.AddComponent<RankingSystem>();
 		b.rankingSystem.building = b;
+		b.rankingSystem.boosterPrefab = s.Object(P + "Booster");
 	}
 
 	/// <summary>Adds a component to the object at path and gives its empty engine fields what a prefab's inspector holds.</summary>
@@ -462,7 +466,7 @@ public static partial class Scenes
 		building.senderID = kind == "MACHINEGUN" ? HitEvent.SenderID.machinegun : kind == "ROCKET" ? HitEvent.SenderID.rocket : kind == "LASER" ? HitEvent.SenderID.laser
 			: kind == "TESLA" ? HitEvent.SenderID.tesla : HitEvent.SenderID.drones;
 		building.levels[0].go[0].GetComponent<BuildingHit>().turretTargetChecker = checker;
-		Ranking(building);
+		Ranking(s, building);
 		DefenceParts(s, kind, building);
 		switch (gun)
 		{

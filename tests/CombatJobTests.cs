@@ -134,14 +134,29 @@ public class CombatJobTests
 		Assert.True(Until<LanderLandedEvent>(30f));
 		Building gun = Manned(KeyCode.Alpha1);
 		Assert.True(gun.isEnabled);
-		int killed = 0;
+		RankingSystem ranks = gun.rankingSystem;
+		ranks.rankingData[0].rankPoints = ranks.upgradePoints * ranks.buildingMultiplier - 10; // a crew two kills short of its first rank
+		int killed = 0, upgraded = 0;
+		var logged = new List<string>();
+		var achievements = new List<string>();
+		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) logged.Add(text); };
 		EventManager.EventDelegate<KilledEvent> onKilled = e => killed++;
+		EventManager.EventDelegate<CrewUpgradeEvent> onUpgrade = e => upgraded++;
+		EventManager.EventDelegate<AchievementEvent> onAchievement = e => achievements.Add(e.ID);
 		EventManager.instance.AddListener(onKilled);
+		EventManager.instance.AddListener(onUpgrade);
+		EventManager.instance.AddListener(onAchievement);
 		WaveManager.Instance.SpawnEarly(1);
 		Engine.RunSeconds(25f);
 		EventManager.instance.RemoveListener(onKilled);
+		EventManager.instance.RemoveListener(onUpgrade);
+		EventManager.instance.RemoveListener(onAchievement);
 		Assert.Equal(3, killed);
 		Assert.All(Enemies().Where(a => a.dataID == "CRAWLER"), a => Assert.Equal("deactive", a.tag));
+		Assert.Equal((1, 1), (ranks.rankingData[0].currentRank, upgraded));
+		Assert.True(gun.transform.Find("Booster(Clone)").gameObject.activeInHierarchy);
+		Assert.Contains("ACH_FIRSTCREWUPGRADE", achievements); // the achievement manager unlocks it (MiscJobTests)
+		Assert.Empty(logged);
 	}
 
 	[Fact]
