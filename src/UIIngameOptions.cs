@@ -12,7 +12,7 @@ public class UIIngameOptions : MonoBehaviour {
     
     public void BackToMissionScene() {
         ProfileManager.Instance.SaveCurrentProfile();
-        LevelName.Instance.sceneToLoad = "02_missionScene";
+        LevelName.Instance.sceneToLoad = LevelName.Instance.skirmishMode ? "01_main" : "02_missionScene";
         StartCoroutine(LevelManager.Instance.LoadGenericLoadingScene());
     }
 }

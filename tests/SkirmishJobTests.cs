@@ -123,4 +123,20 @@ public class SkirmishJobTests : IDisposable
 		Assert.False(File.Exists(file));
 		Assert.DoesNotContain("HARD", ui.availablePresets);
 	}
+
+	// Escape's options window, "mission map" from a running skirmish: back to the skirmish screen, as the end screen does.
+	[Fact]
+	public void LeavingARunningSkirmishFromTheOptionsWindowReturnsToTheSkirmishScreen()
+	{
+		Setup();
+		PointerInput.Click(GameObject.Find(K + "mapListContent").transform.GetChild(1).gameObject);
+		Click(K + "BtnPlay", 8f);
+		Input.SimulateKeyDown(KeyCode.Space); // the briefing's "continue"
+		Assert.True(CombatJobTests.Until<LanderLandedEvent>(30f));
+		Input.SimulateKeyDown(KeyCode.Escape);
+		Engine.RunSeconds(0.5f);
+		Click("Canvas/OptionsWindow/BtnMissionMap", 6f);
+		Assert.Equal("01_main", SceneManager.GetActiveScene().name);
+		Assert.Equal(1f, GameObject.Find(K.TrimEnd('/')).GetComponent<CanvasGroup>().alpha);
+	}
 }
