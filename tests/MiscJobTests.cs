@@ -411,10 +411,9 @@ public class MiscJobTests : IDisposable
 		Press(KeyCode.F11);
 		Assert.True(DebugManager.isDebugModeEnabled);
 		Press(KeyCode.F12);
-		int level = UnityEngine.Object.FindObjectOfType<DLCManager>().dlcs.Single(d => d.id == "Campaign").levels.FindIndex(l => l.id == "02");
-		Gui("Campaign", level.ToString(), "Play");
+		Gui("Campaign", "16", "Play"); // the levels by folder name: "0" is 01
 		Engine.RunFrames(3);
-		Assert.Equal("02", LevelName.Instance.level);
+		Assert.Equal(("17", 16), (LevelName.Instance.level, LevelName.Instance.levelIndex));
 		Assert.Equal("XX_loadingScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 	}
 

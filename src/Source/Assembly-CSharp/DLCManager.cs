@@ -61,6 +61,7 @@ public class DLCManager : MonoBehaviour
         for (int i = 0; i < dlcs.Count; i++)
         {
             var levelPaths = Directory.GetDirectories(Path.Combine(dlcs[i].path, "Levels"));
+            System.Array.Sort(levelPaths);
             for (int j = 0; j < levelPaths.Length; j++)
             {
                dlcs[i].levels.Add(new DLC.DLCLevelInfo(Path.GetFileName(levelPaths[j]), levelPaths[j]));
