@@ -16,6 +16,7 @@ public static partial class Scenes
 			aim.YAxis = building.transform.Find("Turret/YAxis");
 			aim.enabled = aim.GetComponent<calnelio.TurretSystem.TurretAI>().enabled = false;
 			aim.GetComponent<calnelio.TurretSystem.TurretTargetChecker>().targetLayers = new System.Collections.Generic.List<LayerMask>();
+			aim.GetComponent<SphereCollider>().enabled = false; // its checker's range (required with it) is no part of the model: a hub would count the turret twice
 		}
 		if (kind == "DRONES") Mines(s, building);
 		// the repair drone (level 3): flies around the tower and mends it, its sparks and flicker light on it

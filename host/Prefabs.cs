@@ -210,8 +210,8 @@ public static partial class Scenes
 		return snap;
 	}
 
-	// A hub: energy for the buildings in its radius, cable connectors (one per 40 energy) and its build grid, a disc of cells
-	// in which other buildings may stand (merged into one GridHub mesh when the hub is built).
+	// A hub: energy for the buildings in its radius, cable connectors (one per 40 energy of each level, on that level's model) and
+	// its build grid, a disc of cells in which other buildings may stand (merged into one GridHub mesh when the hub is built).
 	static void HubParts(Builder s, Building b)
 	{
 		string path = P + b.dataID[0];
@@ -221,15 +221,16 @@ public static partial class Scenes
 		hub.building = b;
 		hub.layerMask = Mask("Buildings");
 		hub.resourceLayer = Mask("Obstacles");
-		int connectors = (int)DBSystemManager.Instance.ReturnFloatValue("DBGlobal", b.dataID[0], "_EnergyProduction") / 40;
-		for (int i = 0; i < connectors; i++)
+		for (int level = 0; level < b.levels.Count; level++)
 		{
-			GameObject c = s.Object(path + "/Level1/Connector" + i);
-			c.transform.localPosition = b.prop.centerObject.transform.localPosition;
-			c.transform.localRotation = Quaternion.Euler(0f, 360f / connectors * i, 0f);
-			GameObject pos = s.Object(path + "/Level1/Connector" + i + "/CablePos");
-			pos.transform.localPosition = new Vector3(0f, 2f, 1.5f);
-			hub.cablePositions.Add(new Hub.HubCablePositions(c, pos.transform, null));
+			int connectors = (int)DBSystemManager.Instance.ReturnFloatValue("DBGlobal", b.dataID[level], "_EnergyProduction") / 40;
+			for (int i = 0; i < connectors; i++)
+			{
+				string c = (level == 0 ? path + "/Level1" : P + b.dataID[level] + "_Model") + "/Connector" + i;
+				Hub.HubCablePositions connector = Connector(s, c, b, 360f / connectors * i);
+				s.Add(c + "/CablePos", "HubCablePosition"); // an upgraded hub finds its new level's connectors by it
+				if (level == 0) hub.cablePositions.Add(connector);
+			}
 		}
 		var quad = new Mesh { vertices = new[] { new Vector3(-0.5f, 0f, -0.5f), new Vector3(-0.5f, 0f, 0.5f), new Vector3(0.5f, 0f, -0.5f), new Vector3(0.5f, 0f, 0.5f) }, triangles = new[] { 0, 1, 2, 2, 1, 3 } };
 		((MeshFilter)s.Add(P + "GridQuad", "MeshFilter")).sharedMesh = quad;
@@ -252,6 +253,17 @@ public static partial class Scenes
 		events.gpsHub = grid;
 		events.building = b;
 		events.isBuildGrid = true;
+	}
+
+	// A hub's cable connector at its centre, turned by the angle: the cable's end on it and the flare that shows whether it is taken.
+	static Hub.HubCablePositions Connector(Builder s, string path, Building b, float angle)
+	{
+		GameObject c = s.Object(path);
+		c.transform.localPosition = b.prop.centerObject.transform.localPosition;
+		c.transform.localRotation = Quaternion.Euler(0f, angle, 0f);
+		var flare = (LensFlare)s.Add(path + "/CablePos", "LensFlare");
+		flare.transform.localPosition = new Vector3(0f, 2f, 1.5f);
+		return new Hub.HubCablePositions(c, flare.transform, flare);
 	}
 
 	// The cable from a building to its hub's connector: a spline with a tube that grows along it.

@@ -305,6 +305,26 @@ public class MissionJobTests : IDisposable
 		Assert.Equal(80, hub.GetComponent<Hub>().localEnergy);
 		Assert.Equal(1.0, gun.cableGeneratorInstance.GetComponent<Dreamteck.Splines.TubeGenerator>().clipTo, 1);
 		Assert.False(gun.isEnabled); // it waits for its crew
+
+		// upgraded from its ring, level by level: the new model's connectors (one per 40 energy) take the gun's cable again
+		var logged = new List<string>();
+		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) logged.Add(text); };
+		Hub connectors = hub.GetComponent<Hub>();
+		EndBuildMode();
+		foreach ((string level, int count) in new[] { ("HUB_2", 5), ("HUB_3", 7) })
+		{
+			GameObject cable = gun.cableGeneratorInstance;
+			OpenRing(hub);
+			PointerInput.Click(GameObject.Find("Canvas/RingMenuHub/btnUpgrade"));
+			Engine.RunSeconds(DBSystemManager.Instance.ReturnFloatValue("DBGlobal", level, "_BuildTime") + 1.5f);
+			Assert.Equal(level, hub.dataID[hub.currentLevel]);
+			Assert.Equal(count, connectors.cablePositions.Count);
+			Assert.All(connectors.cablePositions, c => Assert.Same(hub.levels[hub.currentLevel].go[0].transform, c.connector.transform.parent));
+			Assert.True(cable == null && gun.cableGeneratorInstance != null);
+			Assert.Equal(count * 40 - 40, connectors.localEnergy); // 40 a connector, less the gun's 40 counted once
+			Assert.Single(connectors.cablePositions, c => c.occupied);
+		}
+		Assert.Empty(logged);
 	}
 
 	[Fact]
