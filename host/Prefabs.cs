@@ -210,8 +210,9 @@ public static partial class Scenes
 		return snap;
 	}
 
-	// A hub: energy for the buildings in its radius, cable connectors (one per 40 energy of each level, on that level's model) and
-	// its build grid, a disc of cells in which other buildings may stand (merged into one GridHub mesh when the hub is built).
+	// A hub: energy for the buildings in its radius, cable connectors (one per 40 energy of each level, on that level's model; the
+	// SUPERCHARGE perk's extra one on the hub) and its build grid, a disc of cells in which other buildings may stand (merged into
+	// one GridHub mesh when the hub is built).
 	static void HubParts(Builder s, Building b)
 	{
 		string path = P + b.dataID[0];
@@ -232,6 +233,8 @@ public static partial class Scenes
 				if (level == 0) hub.cablePositions.Add(connector);
 			}
 		}
+		hub.additionalPosition = Connector(s, path + "/ConnectorSupercharge", b, 0f); // SUPERCHARGE's extra connector
+		hub.additionalPosition.connector.SetActive(false); // until the perk shows it
 		var quad = new Mesh { vertices = new[] { new Vector3(-0.5f, 0f, -0.5f), new Vector3(-0.5f, 0f, 0.5f), new Vector3(0.5f, 0f, -0.5f), new Vector3(0.5f, 0f, 0.5f) }, triangles = new[] { 0, 1, 2, 2, 1, 3 } };
 		((MeshFilter)s.Add(P + "GridQuad", "MeshFilter")).sharedMesh = quad;
 		s.Add(P + "GridQuad", "MeshRenderer");

@@ -2,6 +2,7 @@
 // start program's scenes, clicking the menu's buttons and pressing its keys.
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -238,6 +239,34 @@ public class MenuJobTests : IDisposable
 		EventManager.instance.RemoveListener(shake);
 		Assert.NotNull(GameObject.Find("Meteorite(Clone)"));
 		Assert.True(shakes > 0);
+	}
+
+	// The perk won in the mission of that index picked on the first mission's perk screen, the mission started and its lander landed;
+	// what the game logs from then on is collected.
+	static System.Collections.Generic.List<string> PerkMission(int wonIn, string perk)
+	{
+		Map(1, false, wonIn);
+		Click("MissionCanvas/LevelSelectPanel/BORDERZONE");
+		Click("MissionCanvas/MissionPanel/Content/BtnPerks");
+		PointerInput.Click(Perk("MissionCanvas/PerksScreen/Layout", perk));
+		Click("MissionCanvas/PerksScreen/BtnBack");
+		StartMission("BORDERZONE");
+		Assert.Equal(perk, PerksManager.Instance.activatedPerk);
+		Assert.True(CombatJobTests.Until<LanderLandedEvent>(30f));
+		var logged = new System.Collections.Generic.List<string>();
+		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) logged.Add(text); };
+		return logged;
+	}
+
+	[Fact]
+	public void WithSuperchargeAHubHasOneConnectorMore()
+	{
+		var logged = PerkMission(3, "SUPERCHARGE");
+		Hub hub = CombatJobTests.Place(KeyCode.H, new Vector3(21f, 0f, 9f)).GetComponent<Hub>();
+		Assert.True(hub.building.isBuilded);
+		Assert.Equal(120 / 40 + 1, hub.GetComponentsInChildren<LensFlare>().Length); // the connectors shown
+		Assert.True(hub.additionalPosition.connector.activeInHierarchy);
+		Assert.Empty(logged);
 	}
 
 	[Fact]
