@@ -333,6 +333,7 @@ public static partial class Scenes
 		events.groundDust2 = (ParticleSystem)s.Add(W + "Lander/Level1/GroundDust2", "ParticleSystem");
 		events.landingDecal = s.Object(P + "LandingDecal");
 		events.decalLayer = Mask("Terrain");
+		Ranking(s, lander); // the crew's ranks: RAMBO's special soldiers arrive in it
 		var main = (MainBld)s.Add(W + "Lander", "MainBld");
 		main.building = lander;
 		main.buildingHit = hit;

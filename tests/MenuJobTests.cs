@@ -270,6 +270,28 @@ public class MenuJobTests : IDisposable
 	}
 
 	[Fact]
+	public void WithRamboAReinforcementBringsItsSpecialSoldiersWhomTheLandersCrewCardCounts()
+	{
+		var logged = PerkMission(16, "RAMBO");
+		Building lander = BuildManager.Instance.landerBuildingInfo.building;
+		int crew = lander.currentCrewCount;
+		CombatJobTests.Point(lander.levels[0].go[0].GetComponent<Collider>().bounds.center);
+		CombatJobTests.Click();
+		Engine.RunSeconds(1f);
+		Click("Canvas/RingMenuLander/BtnCrew1");
+		Assert.True(CombatJobTests.Until<ReinforcementArrivedEvent>(35f));
+		Assert.Equal(crew + 1, lander.currentCrewCount);
+		Assert.Equal(1, lander.rankingSystem.rankingData.Count(r => r.currentRank == 1));
+		CombatJobTests.Point(lander.levels[0].go[0].GetComponent<Collider>().bounds.center);
+		CombatJobTests.Click();
+		Engine.RunSeconds(1f);
+		PointerInput.Enter(GameObject.Find("Canvas/RingMenuLander/btnCrewTool"));
+		RingCardManager card = UnityEngine.Object.FindObjectOfType<RingCardManager>();
+		Assert.Equal(("CREW", "1", crew.ToString()), (card.txtTitle.text, card.txtCrewSpecial.text, card.txtCrewNormal.text)); // one special soldier, the others normal
+		Assert.Empty(logged);
+	}
+
+	[Fact]
 	public void WinningAMissionPlaysTheOutroThenShowsItsBadgeUnlocksTheNextAndGoesBackToTheMap()
 	{
 		Profile.Data data = Map(1);
