@@ -103,7 +103,7 @@ public static partial class Scenes
 		var snap = extractor.GetComponentsInChildren<GridProjectionSnapping>(true)[0];
 		(snap.snapLayerMask, snap.snapOffset) = (Mask("GridHub"), extractor.prop.centerObject.transform.localPosition); // onto a resource field's grid
 		ResourceField(s);
-		s.Set(s.Add(P + "EXTRACTOR_1", "ResourceHandler"), "building", extractor);
+		s.Set(s.Add(P + "EXTRACTOR_1", "MassResourceHandler"), "building", extractor); // its production, with TURBO's and Twitch mode's mass
 		BuildingPrefab(s, "TECHCENTER", "DBGlobal", 1, cable).isTechcenter = true;
 		BuildingPrefab(s, "ARMORY", "DBGlobal", 1, cable).isArmory = true;
 		BuildingPrefab(s, "UPLINK", "DBGlobal", 1, cable).isUplink = true;
@@ -330,7 +330,6 @@ public static partial class Scenes
 		main.psStartDust = (ParticleSystem)s.Add(W + "Lander/Level1/StartDust", "ParticleSystem");
 		main.psCapsuleThrusters = new[] { (ParticleSystem)s.Add(W + "Lander/Level1/Thruster", "ParticleSystem") };
 		main.animationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
-		s.Set(s.Add(W + "Lander", "MassResourceHandler"), "building", lander);
 		var grid = (GridProjectionSystem)s.Add(W + "Lander/Grid", "GridProjectionSystem");
 		grid.gridMaterialOK = grid.gridMaterialNotOK = new Material((Shader)null) { name = "GridNotOK" };
 		grid.addMeshCollider = true;
