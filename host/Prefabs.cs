@@ -177,7 +177,8 @@ public static partial class Scenes
 		box.size = new Vector3(size, 3f, size);
 		box.center = new Vector3(size / 2f, 1.5f, size / 2f);
 		s.Add(path, "MeshRenderer");
-		((BuildingHit)s.Add(path, "BuildingHit")).building = b;
+		var hit = (BuildingHit)s.Add(path, "BuildingHit");
+		(hit.building, hit.capsule) = (b, s.Object(P + "Capsule")); // CATAPULT's escape capsule (blank) for a manned building that falls
 		s.Add(path, "BuildingPointerEvents"); // a click on the model opens the building's ring (it reads its building from the parent)
 		box.gameObject.layer = Layer("Buildings");
 		box.gameObject.tag = "building";
@@ -298,7 +299,7 @@ public static partial class Scenes
 		box.gameObject.tag = "building";
 		s.Add(W + "Lander/Level1", "MeshRenderer");
 		var hit = (BuildingHit)s.Add(W + "Lander/Level1", "BuildingHit");
-		hit.building = lander;
+		(hit.building, hit.capsule) = (lander, s.Object(P + "Capsule")); // CATAPULT's escape capsule (blank) when the lander falls
 		s.Add(W + "Lander/Level1", "BuildingPointerEvents");
 		lander.levels.Add(new Building.localLevel { go = new List<GameObject> { box.gameObject }, matGo = new List<Material> { new Material((Shader)null) }, meshRenderer = box.GetComponent<MeshRenderer>() });
 		lander.prop.centerObject = s.Object(W + "Lander/Center");
