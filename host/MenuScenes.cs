@@ -402,6 +402,17 @@ public static partial class Scenes
 		(rock.speed, rock.rigid, rock.destructionDecal) = (40f, (Rigidbody)s.Add("_PerkPrefabs/Meteorite", "Rigidbody"), s.Object("_PerkPrefabs/Crater"));
 		s.Add("_PerkPrefabs/Meteorite", "SphereCollider");
 		meteor.meteorites = new[] { rock.gameObject };
+		// the supply crate of "no worries": dropped on the global build grid (where the crew goes), not on a building; a crew member beside
+		// it opens it for its mass
+		var supply = (SupplycratesManager)meteor.GetComponent("SupplycratesManager");
+		supply.gridLayerMask = Mask("GridGlobal", "Buildings", "Hub", "Lander"); // the global build grid, not its buildings
+		const string C = "_PerkPrefabs/Supplycrate";
+		s.Add(C, "Animation");
+		var crate = (Supplycrate)s.Add(C + "/Crate", "Supplycrate");
+		(crate.supplycrateMesh, crate.supplycrateCollider) = ((MeshRenderer)s.Add(C + "/Crate", "MeshRenderer"), (Collider)s.Add(C + "/Crate", "BoxCollider"));
+		(crate.supplycrateOpenMesh, crate.supplycrateOpenAnim) = (s.Object(C + "/Crate/Open"), (Animation)s.Add(C + "/Crate/Open", "Animation"));
+		(crate.psFX, crate.psLocation, crate.unitLayerMask) = ((ParticleSystem)s.Add(C + "/Crate/FX", "ParticleSystem"), (ParticleSystem)s.Add(C + "/Crate/Location", "ParticleSystem"), Mask("Unit"));
+		supply.supplyCrate = s.Inactive(C); // shown once it has landed
 
 		// the in-game perks window: its button opens it once the perk countdown after landing has run
 		const string W = "PerksCanvas/";
