@@ -18,6 +18,8 @@ public class PerksManager : MonoBehaviour
 	private Rect perksWindow = new Rect(100, 50, Screen.width-200, Screen.height-100);
 	public bool showPerkGUI;
 
+	// the values of DBGlobal and DBDefence that the active perk changed, each with the value it replaced
+	private List<(Dictionary<string, float> values, string key, float value)> perkChangedValues = new List<(Dictionary<string, float>, string, float)>();
 
 	public static PerksManager Instance
 	{
@@ -40,6 +42,7 @@ public class PerksManager : MonoBehaviour
 	void OnDisable()
 	{
 		EventManager.instance.RemoveListener<OnGameInitSetupReady> (ActivatePerkFromProfile);
+		ModifyDataWithPerks(false);
 	}
 
 	public void Awake() 
@@ -146,6 +149,7 @@ public class PerksManager : MonoBehaviour
 			}
 		}
 		activatedPerk = _perkID;
+		ModifyDataWithPerks(true);
 
 	}
 
@@ -194,7 +198,34 @@ public class PerksManager : MonoBehaviour
 		if(_id == "DISABLEPERK")
 			activatedPerk = "DISABLEPERK";
 
+		ModifyDataWithPerks(true);
 		EventManager.instance.Raise(new OnPerkUpdate());
+	}
+
+	// puts back what the last perk changed, then (_apply) changes the values the game reads by the active perk's rules
+	private void ModifyDataWithPerks(bool _apply)
+	{
+		foreach (var _changed in perkChangedValues)
+			_changed.values[_changed.key] = _changed.value;
+		perkChangedValues.Clear();
+		if (!_apply)
+			return;
+
+		foreach (string _system in new string[] { "DBGlobal", "DBDefence" })
+		{
+			foreach (KeyValuePair<string, DBData.DBValues> _root in DBSystemManager.Instance.ReturnRootDictionaryFromDB(_system))
+			{
+				foreach (KeyValuePair<string, float> _value in new List<KeyValuePair<string, float>>(_root.Value.dataValues))
+				{
+					float _newValue = DataGlobalBuildings.ModifyDataWithPerks(_root.Key, _value.Key, _value.Value);
+					if (_newValue != _value.Value)
+					{
+						perkChangedValues.Add((_root.Value.dataValues, _value.Key, _value.Value));
+						_root.Value.dataValues[_value.Key] = _newValue;
+					}
+				}
+			}
+		}
 	}
 
 	public string GetUnlockedPerkIDFromLevelID()

@@ -45,31 +45,31 @@ public class DataGlobalBuildings : MonoBehaviour {
 
     #region PERK LOGIC
 
-    private DataRow ModifyDataWithPerks(DataRow _data) {
+    public static float ModifyDataWithPerks(string ID, string _key, float _value) {
                 
-        float val1 = PerksManager.Instance.GetValue("CHEAPSUPPORT", string.Empty);
-        if (_data.ID.Contains("MAIN") && val1 > -1) {
-            _data._ReinforcementCountdown = _data._ReinforcementCountdown - _data._ReinforcementCountdown * (int)val1 / 100;
+        float val1 = PerksManager.Instance.GetValue("CHEAPSUPPORT", "_ReinforcementCountdown");
+        if (ID.Contains("LANDER") && _key.StartsWith("_ReinforcementCountdown") && val1 > -1) {
+            _value = _value - _value * (int)val1 / 100;
         }
 
         float val2 = PerksManager.Instance.GetValue("SUPERCHARGE", "_Energy");
-        if (_data.ID.Contains("HUB") && val2 > -1) {
-            _data._EnergyProduction += (int)val2;
+        if (ID.Contains("HUB") && _key == "_EnergyProduction" && val2 > -1) {
+            _value += (int)val2;
         }
 
         float val3 = PerksManager.Instance.GetValue("SUPERWEAPONSALE", "_ResearchPrice");
-        if (_data.ID.Contains("ATOMBOMB") || _data.ID.Contains("ORBITLASER") || _data.ID.Contains("FREEZERAY") || _data.ID.Contains("SHIELD")) {
-            if (val3 > -1) {
-                _data._ResearchPrice = _data._ResearchPrice - _data._ResearchPrice * (int)val3 / 100;
+        if (ID.Contains("ATOMBOMB") || ID.Contains("ORBITLASER") || ID.Contains("FREEZERAY") || ID.Contains("SHIELD")) {
+            if ((_key == "_ResearchPrice" || _key == "_ResearchCosts") && val3 > -1) {
+                _value = _value - _value * (int)val3 / 100;
             }
         }
 
         float val4 = PerksManager.Instance.GetValue("POWERUP", "_UpgradeCosts");
-        if (val4 > -1) {
-            _data._UpgradeCosts = _data._UpgradeCosts - _data._UpgradeCosts * (int)val4 / 100;
+        if (_key == "_UpgradeCosts" && val4 > -1) {
+            _value = _value - _value * (int)val4 / 100;
         }
 
-        return _data;
+        return _value;
     }
 
     #endregion
