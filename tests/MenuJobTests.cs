@@ -240,6 +240,105 @@ public class MenuJobTests : IDisposable
 		Assert.True(shakes > 0);
 	}
 
+	// The perks that change what the game reads or bring an effect of their own, each picked on the perk screen and its mission started
+	// from the map: POWERUP takes 20 % off the hub's upgrade, shown and paid; CHEAPSUPPORT 25 % off the reinforcement countdown, shown on
+	// its card and waited; SUPERCHARGE shows one more energy slot (40) on the hub's card; SUPERWEAPONSALE takes 30 % off the freeze ray,
+	// shown and paid; TURBO adds 2 to an extractor's mass; NOWORRIES' crate gives its mass to the crew member sent to it; CATAPULT's
+	// capsule flies off the falling lander.
+	[Fact]
+	public void PerksPickedOnThePerkScreenChangeCostsCountdownEnergyAndMassAndBringTheCrateAndTheCapsule()
+	{
+		Map(1, false, 1, 2, 3, 4, 11, 13, 14);
+		DBSystemManager.Instance.SetFloatValue("DBGlobal", "GAME", "_PerkCountdown", 1f); // the perks window opens a second after landing
+		ResourcesManager.Properties prop = null;
+		UnityEngine.UI.Text preview = null;
+		RingCardManager card = null;
+		void Play(string perk)
+		{
+			if (Active != "02_missionScene") { Engine.LoadScene("02_missionScene"); Engine.RunSeconds(2f); }
+			Click("MissionCanvas/LevelSelectPanel/BORDERZONE");
+			Click("MissionCanvas/MissionPanel/Content/BtnPerks");
+			PointerInput.Click(Perk("MissionCanvas/PerksScreen/Layout", perk));
+			Click("MissionCanvas/PerksScreen/BtnBack");
+			StartMission("BORDERZONE");
+			Assert.True(CombatJobTests.Until<LanderLandedEvent>(30f));
+			(prop, card) = (ResourcesManager.Instance.prop, UnityEngine.Object.FindObjectOfType<RingCardManager>());
+			preview = UnityEngine.Object.FindObjectOfType<UIMassResourceLink>().txtSubtractValue;
+		}
+		void Ring(Building b) { CombatJobTests.Point(b.levels[b.currentLevel].go[0].GetComponent<Collider>().bounds.center); CombatJobTests.Click(); Engine.RunSeconds(1.1f); }
+		void Crew(Vector3 to) { Press(KeyCode.F, 0.1f); CombatJobTests.Point(to); CombatJobTests.Click(); }
+
+		Play("POWERUP");
+		Building hub = CombatJobTests.Place(KeyCode.H, new Vector3(21f, 0f, 9f));
+		Press(KeyCode.F, 0.1f); Press(KeyCode.F, 0.1f); // build mode ended
+		Ring(hub);
+		GameObject upgrade = GameObject.Find("Canvas/RingMenuHub/btnUpgrade");
+		PointerInput.Enter(upgrade);
+		Assert.Equal("-200", preview.text);
+		int credits = prop.credits;
+		PointerInput.Click(upgrade);
+		Assert.Equal(credits - 200, prop.credits);
+
+		Play("CHEAPSUPPORT");
+		Building lander = BuildManager.Instance.landerBuildingInfo.building;
+		int crew = lander.currentCrewCount;
+		Ring(lander);
+		GameObject call = GameObject.Find("Canvas/RingMenuLander/BtnCrew2");
+		PointerInput.Enter(call);
+		Assert.Equal("33.75 /s", card.txtUpdateValue3.text);
+		PointerInput.Click(call);
+		Engine.RunSeconds(33f);
+		Assert.Equal(crew, lander.currentCrewCount);
+		Engine.RunSeconds(1.5f);
+		Assert.Equal(crew + 2, lander.currentCrewCount);
+
+		Play("SUPERCHARGE");
+		Ring(BuildManager.Instance.landerBuildingInfo.building);
+		PointerInput.Enter(GameObject.Find("Canvas/RingMenuLander/BtnHUB_1"));
+		Assert.Equal("4", card.txtUpdateValue1.text);
+		Click("PerksCanvas/BtnPerk"); // switched off in the perks window: back to three
+		PointerInput.Click(Perk("PerksCanvas/PerksWindow/Window/Layout", "DISABLEPERK"));
+		Click("PerksCanvas/PerksWindow/Window/BtnApply");
+		Ring(BuildManager.Instance.landerBuildingInfo.building);
+		PointerInput.Enter(GameObject.Find("Canvas/RingMenuLander/BtnHUB_1"));
+		Assert.Equal("3", card.txtUpdateValue1.text);
+
+		Play("SUPERWEAPONSALE");
+		Building armory = CombatJobTests.Manned(KeyCode.Y);
+		prop.credits = 1500; // saved up
+		Press(KeyCode.F, 0.1f); // the crew tool off
+		Ring(armory);
+		GameObject freeze = UIManager.Instance.ringMenuSuperweapon.btnFreezeSuperweapon.gameObject;
+		PointerInput.Enter(freeze);
+		Assert.Equal("-1050", preview.text);
+		PointerInput.Click(freeze);
+		Assert.Equal(1500 - 1050, prop.credits);
+
+		Play("TURBO");
+		CombatJobTests.Place(KeyCode.H, new Vector3(21f, 0f, 9f));
+		Building extractor = CombatJobTests.Place(KeyCode.M, new Vector3(30f, 0f, 10f)); // on a resource field
+		Crew(extractor.prop.centerObject.transform.position + Vector3.up);
+		Engine.RunSeconds(12f);
+		Assert.Equal(5 + 2, prop.creditsProduction);
+
+		Play("NOWORRIES");
+		UnityEngine.Random.InitState(3); // where the crate drops: in sight
+		GameObject crate = null;
+		for (int i = 0; i < 100 && crate == null; i++) { Engine.RunSeconds(1f); crate = GameObject.Find("Supplycrate(Clone)"); }
+		Assert.NotNull(crate);
+		credits = prop.credits;
+		Crew(crate.transform.position);
+		Engine.RunSeconds(20f);
+		Assert.Equal(credits + 500, prop.credits);
+
+		Play("CATAPULT");
+		lander = BuildManager.Instance.landerBuildingInfo.building;
+		for (int i = 0; i < 4; i++) EventManager.instance.Raise(new HitEvent(lander.GetOriginalFloat("_Health") / 4f, 0f, lander.instanceIDINT, null, HitEvent.SenderID.enemy)); // the enemies bring it down
+		Transform capsule = GameObject.Find("Capsule(Clone)").transform;
+		Engine.RunSeconds(2f);
+		Assert.True(capsule.position.y > 20f);
+	}
+
 	[Fact]
 	public void WinningAMissionPlaysTheOutroThenShowsItsBadgeUnlocksTheNextAndGoesBackToTheMap()
 	{
