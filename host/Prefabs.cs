@@ -103,7 +103,7 @@ public static partial class Scenes
 		var snap = extractor.GetComponentsInChildren<GridProjectionSnapping>(true)[0];
 		(snap.snapLayerMask, snap.snapOffset) = (Mask("GridHub"), extractor.prop.centerObject.transform.localPosition); // onto a resource field's grid
 		ResourceField(s);
-		s.Set(s.Add(P + "EXTRACTOR_1", "ResourceHandler"), "building", extractor);
+		s.Set(s.Add(P + "EXTRACTOR_1", "MassResourceHandler"), "building", extractor); // its production, with TURBO's and Twitch mode's mass
 		BuildingPrefab(s, "TECHCENTER", "DBGlobal", 1, cable).isTechcenter = true;
 		BuildingPrefab(s, "ARMORY", "DBGlobal", 1, cable).isArmory = true;
 		BuildingPrefab(s, "UPLINK", "DBGlobal", 1, cable).isUplink = true;
@@ -177,7 +177,8 @@ public static partial class Scenes
 		box.size = new Vector3(size, 3f, size);
 		box.center = new Vector3(size / 2f, 1.5f, size / 2f);
 		s.Add(path, "MeshRenderer");
-		((BuildingHit)s.Add(path, "BuildingHit")).building = b;
+		var hit = (BuildingHit)s.Add(path, "BuildingHit");
+		(hit.building, hit.capsule) = (b, s.Object(P + "Capsule")); // CATAPULT's escape capsule (blank) for a manned building that falls
 		s.Add(path, "BuildingPointerEvents"); // a click on the model opens the building's ring (it reads its building from the parent)
 		box.gameObject.layer = Layer("Buildings");
 		box.gameObject.tag = "building";
@@ -313,7 +314,7 @@ public static partial class Scenes
 		box.gameObject.tag = "building";
 		s.Add(W + "Lander/Level1", "MeshRenderer");
 		var hit = (BuildingHit)s.Add(W + "Lander/Level1", "BuildingHit");
-		hit.building = lander;
+		(hit.building, hit.capsule) = (lander, s.Object(P + "Capsule")); // CATAPULT's escape capsule (blank) when the lander falls
 		s.Add(W + "Lander/Level1", "BuildingPointerEvents");
 		lander.levels.Add(new Building.localLevel { go = new List<GameObject> { box.gameObject }, matGo = new List<Material> { new Material((Shader)null) }, meshRenderer = box.GetComponent<MeshRenderer>() });
 		lander.prop.centerObject = s.Object(W + "Lander/Center");
@@ -346,7 +347,6 @@ public static partial class Scenes
 		main.psStartDust = (ParticleSystem)s.Add(W + "Lander/Level1/StartDust", "ParticleSystem");
 		main.psCapsuleThrusters = new[] { (ParticleSystem)s.Add(W + "Lander/Level1/Thruster", "ParticleSystem") };
 		main.animationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
-		s.Set(s.Add(W + "Lander", "MassResourceHandler"), "building", lander);
 		var grid = (GridProjectionSystem)s.Add(W + "Lander/Grid", "GridProjectionSystem");
 		grid.gridMaterialOK = grid.gridMaterialNotOK = new Material((Shader)null) { name = "GridNotOK" };
 		grid.addMeshCollider = true;
