@@ -227,7 +227,7 @@ public class MissionJobTests : IDisposable
 			Engine.RunFrames(5);
 			Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<AgentBehaviour.Agent>().Where(a => a.gameObject.activeInHierarchy));
 		}
-		Assert.Equal(19, UnityEngine.Object.FindObjectOfType<Mission20Debug>().collectedMonoliths); // the final mission's slot
+		Assert.Equal(19, UnityEngine.Object.FindObjectOfType<Mission20Debug>().collectedMonoliths); // the final mission's monoliths
 	}
 
 	[Fact]

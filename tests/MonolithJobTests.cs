@@ -1,4 +1,4 @@
-// Job 21 in the mission scene: losing the level's monolith; installing collected monoliths in the final mission's slot.
+// Job 21 in the mission scene: losing the level's monolith; installing the 19 collected monoliths in the final mission's slots, which wins it.
 using System;
 using System.IO;
 using System.Linq;
