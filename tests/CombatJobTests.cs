@@ -43,6 +43,14 @@ public class CombatJobTests
 		return raised;
 	}
 
+	// What the game logs as an error or exception from now on.
+	internal static List<string> Errors()
+	{
+		var errors = new List<string>();
+		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
+		return errors;
+	}
+
 	static List<Agent> Enemies() { return UnityEngine.Object.FindObjectsOfType<Agent>().Where(a => a.gameObject.activeInHierarchy).ToList(); }
 
 	[Fact]
@@ -137,9 +145,8 @@ public class CombatJobTests
 		RankingSystem ranks = gun.rankingSystem;
 		ranks.rankingData[0].rankPoints = ranks.upgradePoints * ranks.buildingMultiplier - 10; // a crew two kills short of its first rank
 		int killed = 0, upgraded = 0;
-		var logged = new List<string>();
+		var logged = Errors();
 		var achievements = new List<string>();
-		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) logged.Add(text); };
 		EventManager.EventDelegate<KilledEvent> onKilled = e => killed++;
 		EventManager.EventDelegate<CrewUpgradeEvent> onUpgrade = e => upgraded++;
 		EventManager.EventDelegate<AchievementEvent> onAchievement = e => achievements.Add(e.ID);

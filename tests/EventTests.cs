@@ -71,8 +71,7 @@ public class EventTests
 	public void WaveAndKillCountersFollowTheWaveEvents()
 	{
 		Engine.Reset();
-		List<string> errors = new List<string>();
-		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
+		List<string> errors = CombatJobTests.Errors();
 		WaveManager waveManager = new GameObject("WaveManager").AddComponent<WaveManager>();
 		UIWaveCounter waveCounter = new GameObject("WaveCounter").AddComponent<UIWaveCounter>();
 		waveCounter.txtWave = new GameObject("txtWave", typeof(RectTransform)).AddComponent<Text>();

@@ -100,8 +100,7 @@ public class MarsformTests : IDisposable
 		Click(I + "ResourceFields/BtnAdd");
 		Click(C + "Topbar/BtnSave", 3);
 
-		var errors = new System.Collections.Generic.List<string>();
-		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
+		var errors = CombatJobTests.Errors();
 		Click(C + "Topbar/BtnLoad");
 		GameObject.Find(C + "FileBrowser/FileName").GetComponent<InputField>().Enter("Crater");
 		Engine.RunFrames(3);

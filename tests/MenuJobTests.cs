@@ -241,11 +241,9 @@ public class MenuJobTests : IDisposable
 		Assert.True(shakes > 0);
 	}
 
-	// The perk won in the mission of that index picked on the first mission's perk screen, the mission started and its lander landed;
-	// what the game logs from then on is collected.
-	static System.Collections.Generic.List<string> PerkMission(int wonIn, string perk)
+	// From the map: the perk picked on the first mission's perk screen, the mission started and its lander landed.
+	static void StartWithPerk(string perk)
 	{
-		Map(1, false, wonIn);
 		Click("MissionCanvas/LevelSelectPanel/BORDERZONE");
 		Click("MissionCanvas/MissionPanel/Content/BtnPerks");
 		PointerInput.Click(Perk("MissionCanvas/PerksScreen/Layout", perk));
@@ -253,9 +251,14 @@ public class MenuJobTests : IDisposable
 		StartMission("BORDERZONE");
 		Assert.Equal(perk, PerksManager.Instance.activatedPerk);
 		Assert.True(CombatJobTests.Until<LanderLandedEvent>(30f));
-		var logged = new System.Collections.Generic.List<string>();
-		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) logged.Add(text); };
-		return logged;
+	}
+
+	// The perk won in the mission of that index picked and its mission started; what the game logs from then on is collected.
+	static System.Collections.Generic.List<string> PerkMission(int wonIn, string perk)
+	{
+		Map(1, false, wonIn);
+		StartWithPerk(perk);
+		return CombatJobTests.Errors();
 	}
 
 	[Fact]
@@ -308,12 +311,7 @@ public class MenuJobTests : IDisposable
 		void Play(string perk)
 		{
 			if (Active != "02_missionScene") { Engine.LoadScene("02_missionScene"); Engine.RunSeconds(2f); }
-			Click("MissionCanvas/LevelSelectPanel/BORDERZONE");
-			Click("MissionCanvas/MissionPanel/Content/BtnPerks");
-			PointerInput.Click(Perk("MissionCanvas/PerksScreen/Layout", perk));
-			Click("MissionCanvas/PerksScreen/BtnBack");
-			StartMission("BORDERZONE");
-			Assert.True(CombatJobTests.Until<LanderLandedEvent>(30f));
+			StartWithPerk(perk);
 			(prop, card) = (ResourcesManager.Instance.prop, UnityEngine.Object.FindObjectOfType<RingCardManager>());
 			preview = UnityEngine.Object.FindObjectOfType<UIMassResourceLink>().txtSubtractValue;
 		}

@@ -47,7 +47,7 @@ public class MissionJobTests : IDisposable
 
 	// A new player's way in: from the main menu a new profile (that has won the first missions with their monoliths, if asked), on the
 	// campaign map the mission started (the first by default), its loading screen building the level; the briefing waits for Space.
-	static void Briefing(string mission = "BORDERZONE", int won = 0)
+	internal static void Briefing(string mission = "BORDERZONE", int won = 0)
 	{
 		Engine.LoadScene(1);
 		Engine.RunSeconds(1f);
@@ -307,8 +307,7 @@ public class MissionJobTests : IDisposable
 		Assert.False(gun.isEnabled); // it waits for its crew
 
 		// upgraded from its ring, level by level: the new model's connectors (one per 40 energy) take the gun's cable again
-		var logged = new List<string>();
-		Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) logged.Add(text); };
+		var logged = Errors();
 		Hub connectors = hub.GetComponent<Hub>();
 		EndBuildMode();
 		foreach ((string level, int count) in new[] { ("HUB_2", 5), ("HUB_3", 7) })

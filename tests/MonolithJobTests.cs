@@ -48,14 +48,7 @@ public class MonolithJobTests
 	[Fact]
 	public void TheCrewToolInstallsAllNineteenCollectedMonolithsInTheFinalMissionsSlotsAndTheMissionIsWonWithItsOutro()
 	{
-		foreach (Profile.Levels level in ProfileManager.Instance.GetCurrentProfile().levelProgress.Take(19)) // missions 1-19 won with their monoliths
-			level.difficulties[0].unlocked = level.monolithOK = true;
-		Engine.LoadScene("02_missionScene");
-		Engine.RunSeconds(2f);
-		PointerInput.Click(GameObject.Find("MissionCanvas/LevelSelectPanel/THERISING"));
-		Engine.RunSeconds(1f);
-		PointerInput.Click(GameObject.Find("MissionCanvas/MissionPanel/Content/BtnSTARTMISSION"));
-		Engine.RunSeconds(5f);
+		MissionJobTests.Briefing("THERISING", 19); // missions 1-19 won with their monoliths, the final one started from the map
 		Input.SimulateKeyDown(KeyCode.Space);
 		Assert.True(Until<LanderLandedEvent>(30f));
 		bool achievement = false;
