@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 using Events;
 using Xunit;
 
-public class MonolithJobTests
+public class MonolithJobTests : IDisposable
 {
 	public MonolithJobTests()
 	{
@@ -20,6 +20,8 @@ public class MonolithJobTests
 		ProfileManager.Instance.CreateNewProfile("ARES");
 		ProfileManager.Instance.GetCurrentProfile().levelProgress[1].monolithOK = true;
 	}
+
+	public void Dispose() { CommandLineReader.DevMode = DebugManager.isDebugModeEnabled = false; }
 
 	static bool Until<T>(float seconds) where T : GameEvent { return CombatJobTests.Until<T>(seconds); }
 
@@ -73,5 +75,30 @@ public class MonolithJobTests
 		Assert.Equal(20, mission.finalInstalledMonoliths);
 		Assert.True(achievement && LevelManager.Instance.monolithOK);
 		Assert.Equal(I2.Loc.LocalizationManager.GetTranslation("THERISING/OUTRO"), GameObject.Find("EndCanvas/EndScreen/MissionPanel").GetComponentInChildren<UnityEngine.UI.Text>().text);
+	}
+
+	// Started with -devmode: F11 shows the Mission-20 tool, whose Level1 sets the platform's mass, raises the base (terrain, lander, a hub
+	// built before) to the first platform in 15 s and starts the platform's waves there; its walkers walk at the base's height.
+	[Fact]
+	public void TheMissionTwentyToolRaisesTheBaseToAPlatformWhereItsWavesWalk()
+	{
+		CommandLineReader.DevMode = true;
+		MissionJobTests.Briefing("THERISING", 19);
+		Input.SimulateKeyDown(KeyCode.Space);
+		Assert.True(Until<LanderLandedEvent>(30f));
+		var errors = CombatJobTests.Errors();
+		Building hub = CombatJobTests.Place(KeyCode.H, new Vector3(21f, 0f, 9f));
+		Input.SimulateKeyDown(KeyCode.F11);
+		Engine.RunFrames(2);
+		GUI.PressButton("Level1");
+		Engine.RunSeconds(17f);
+		Assert.Equal(3000, ResourcesManager.Instance.prop.credits);
+		Terrain terrain = UnityEngine.Object.FindObjectOfType<Terrain>();
+		Assert.Equal((27f, 27f, 27f), (terrain.transform.position.y, BuildManager.Instance.landerBuildingInfo.building.transform.position.y, hub.transform.position.y));
+		Engine.RunSeconds(35f); // the platform's first group
+		var walkers = UnityEngine.Object.FindObjectsOfType<AgentBehaviour.Agent>().Where(a => a.gameObject.activeInHierarchy).ToList();
+		Assert.NotEmpty(walkers);
+		Assert.All(walkers, a => Assert.InRange(a.transform.position.y, 27f, 28f));
+		Assert.Empty(errors);
 	}
 }
