@@ -73,7 +73,7 @@ public static partial class Scenes
 		platform.gameObject.layer = Layer("Ignore Raycast");
 		s.Add("_Combat/Mission20/Fog", "VolumetricFog", "FOWVolume");
 		s.Add("_Combat/Mission20/Lights", "LightManager");
-		m20.mainGroup = s.Object("_World"); // the base: the level's terrain, lander, buildings and camera (host/Prefabs.cs MissionWorld)
+		m20.mainGroup = s.Object("_World"); // the base: the level's terrain, build grid, lander, buildings and camera (host/Prefabs.cs MissionWorld)
 		GameObject spawners = s.Object("_Combat/_Spawners");
 		for (int i = 0; i < 5; i++)
 		{

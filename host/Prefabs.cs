@@ -433,7 +433,7 @@ public static partial class Scenes
 		lander.currentCrewCount = level.levelProperties.startCrewPool + level.additionalCrew; // the crew the level starts with waits in the lander
 		while (world.childCount > 0) world.GetChild(0).SetParent(null, true);
 		Mission20Debug m20 = Object.FindObjectOfType<Mission20Debug>(); // THERISING: the group the Mission-20 tool raises holds the base (the rig stays under "_UI", as CameraNavigation needs)
-		if (m20 != null) foreach (GameObject part in new[] { terrain.transform.parent.gameObject, lander.gameObject, build.buildingsContainer, nav.animationOverride.transform.parent.gameObject }) part.transform.SetParent(m20.mainGroup.transform, true);
+		if (m20 != null) foreach (GameObject part in new[] { terrain.transform.parent.gameObject, global.gameObject, lander.gameObject, build.buildingsContainer, nav.animationOverride.transform.parent.gameObject }) part.transform.SetParent(m20.mainGroup.transform, true);
 		if (ui != null) select.transform.SetParent(ui.mainCanvas.transform, false); // the mission's canvas (not a kept loading screen's)
 		global.Generate(false, false, false, string.Empty);
 	}

@@ -95,7 +95,10 @@ public class MonolithJobTests : IDisposable
 		Assert.Equal(3000, ResourcesManager.Instance.prop.credits);
 		Terrain terrain = UnityEngine.Object.FindObjectOfType<Terrain>();
 		Assert.Equal((27f, 27f, 27f), (terrain.transform.position.y, BuildManager.Instance.landerBuildingInfo.building.transform.position.y, hub.transform.position.y));
-		Engine.RunSeconds(35f); // the platform's first group
+		for (int i = 0; i < 10; i++) { Input.SimulateAxis("Mouse ScrollWheel", -1f); Engine.RunFrames(5); } // zoomed out, the raised base is in view
+		Building raised = CombatJobTests.Place(KeyCode.H, new Vector3(-15f, 27f, -15f)); // built on the raised base's build grid
+		Assert.Equal((3, 27f), (BuildManager.Instance.buildedBuildings.Count, raised.transform.position.y));
+		Engine.RunSeconds(30f); // the platform's first group
 		var walkers = UnityEngine.Object.FindObjectsOfType<AgentBehaviour.Agent>().Where(a => a.gameObject.activeInHierarchy).ToList();
 		Assert.NotEmpty(walkers);
 		Assert.All(walkers, a => Assert.InRange(a.transform.position.y, 27f, 28f));
