@@ -51,7 +51,7 @@ public class CombatJobTests
 		return errors;
 	}
 
-	static List<Agent> Enemies() { return UnityEngine.Object.FindObjectsOfType<Agent>().Where(a => a.gameObject.activeInHierarchy).ToList(); }
+	internal static List<Agent> Enemies() { return UnityEngine.Object.FindObjectsOfType<Agent>().Where(a => a.gameObject.activeInHierarchy).ToList(); }
 
 	[Fact]
 	public void LevelWavesSpawnAlongTheirPathsAndAGroupCanBeCalledEarly()

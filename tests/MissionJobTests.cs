@@ -225,7 +225,7 @@ public class MissionJobTests : IDisposable
 			Engine.RunSeconds(8f);
 			PointerInput.Click(WaveManager.Instance.spawnerPool.spawners[0].spawnIndicator.uiIndicator.spawnButton); // the first group called early
 			Engine.RunFrames(5);
-			Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<AgentBehaviour.Agent>().Where(a => a.gameObject.activeInHierarchy));
+			Assert.NotEmpty(CombatJobTests.Enemies());
 		}
 		Assert.Equal(19, UnityEngine.Object.FindObjectOfType<Mission20Debug>().collectedMonoliths); // the final mission's monoliths
 	}

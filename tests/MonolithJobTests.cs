@@ -78,7 +78,8 @@ public class MonolithJobTests : IDisposable
 	}
 
 	// Started with -devmode: F11 shows the Mission-20 tool, whose Level1 sets the platform's mass, raises the base (terrain, lander, a hub
-	// built before) to the first platform in 15 s and starts the platform's waves there; its walkers walk at the base's height.
+	// built before) to the first platform in 15 s, where a hub can be built, and starts the platform's waves there; its walkers walk at the
+	// base's height.
 	[Fact]
 	public void TheMissionTwentyToolRaisesTheBaseToAPlatformWhereItsWavesWalk()
 	{
@@ -99,7 +100,7 @@ public class MonolithJobTests : IDisposable
 		Building raised = CombatJobTests.Place(KeyCode.H, new Vector3(-15f, 27f, -15f)); // built on the raised base's build grid
 		Assert.Equal((3, 27f), (BuildManager.Instance.buildedBuildings.Count, raised.transform.position.y));
 		Engine.RunSeconds(30f); // the platform's first group
-		var walkers = UnityEngine.Object.FindObjectsOfType<AgentBehaviour.Agent>().Where(a => a.gameObject.activeInHierarchy).ToList();
+		var walkers = CombatJobTests.Enemies();
 		Assert.NotEmpty(walkers);
 		Assert.All(walkers, a => Assert.InRange(a.transform.position.y, 27f, 28f));
 		Assert.Empty(errors);
