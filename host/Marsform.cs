@@ -65,7 +65,7 @@ public static partial class Scenes
 		InputField file = Field(C + "FileBrowser/FileName", out _);
 		file.onEndEdit.AddListener(name =>
 		{
-			if (!Directory.Exists(Path.Combine(ui.fileBrowser.rootPath, name))) return;
+			if (string.IsNullOrWhiteSpace(name) || !Directory.Exists(Path.Combine(ui.fileBrowser.rootPath, name))) return;
 			s.Object(C + "FileBrowser").SetActive(false);
 			ui.mapName = name;
 			ui.LoadProject(Path.Combine(ui.fileBrowser.rootPath, name));
