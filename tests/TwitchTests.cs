@@ -63,6 +63,8 @@ public class TwitchTests : IDisposable
 		var spawned = UnityEngine.Object.FindObjectsOfType<Agent>().Where(a => a.twitchTag != "").ToList();
 		Assert.Equal(new[] { "alice", "bob" }, spawned.Select(a => a.twitchTag).OrderBy(n => n));
 		Assert.Contains(chat.sentMessages, m => m.Key == "marsbase" && m.Value.StartsWith("vote for next wave: #1 for " + I2.Loc.LocalizationManager.GetTranslation("Enemies/" + spawned[0].dataID)));
+		Engine.RunSeconds(1.5f); // the next wave poll opens: its options show their votes and bars again
+		Assert.True(first.progressObjects.activeInHierarchy);
 
 		int credits = ResourcesManager.Instance.prop.credits;
 		Click("Canvas/TwitchSideBar/btnHelp", 0.5f);

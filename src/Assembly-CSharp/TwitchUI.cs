@@ -100,6 +100,7 @@ public class TwitchUI : MonoBehaviour
 			waveOptions[i].gameObject.SetActive(i < _poll.options.Count);
 			if (i < _poll.options.Count)
 			{
+				waveOptions[i].progressObjects.SetActive(true);
 				waveOptions[i].txtTitle.text = "#" + (i + 1) + " " + LocalizationManager.GetTranslation("Enemies/" + _poll.options[i].commandID);
 				SetVotes(waveOptions[i], 0, 0);
 			}
