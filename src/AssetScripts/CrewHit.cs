@@ -101,7 +101,7 @@ public class CrewHit : MonoBehaviour {
 
     void Hit (HitEvent _event)
     {
-        if (_event.colliderID == gameObject.GetInstanceID())
+        if (_event.colliderID == gameObject.GetInstanceID() && !isKilled)
         {
             float health = crew.GetFloat("_Health");
 
@@ -111,6 +111,7 @@ public class CrewHit : MonoBehaviour {
 
             if (health <= 0f)
             {
+                isKilled = true;
                 crew.firstTimeBirth = true;
 
                 MasterAudio.PlaySoundAndForget("unitlost");
