@@ -116,6 +116,8 @@ public class Orbitlaser2 : MonoBehaviour
             Destroy(unitCountGO);
         }
 
+        enabled = false;
+
         if (!_instant)
         {
             Destroy(gameObject, 0.5f);
