@@ -36,6 +36,10 @@ public class Singleton : MonoBehaviour
                 counted = false;
                 Destroy(this.gameObject);
             }
+            else
+            {
+                DontDestroyOnLoad(this.gameObject);
+            }
         }
     }
 
