@@ -37,7 +37,7 @@ public class UIWarningIndicator : MonoBehaviour
 
 	Color colorEnabled = new Color(1f, 1f, 1f, 1f);
 	Color colorDisabled = new Color(1f, 1f, 1f, 0f);
-	Vector3 screenCenter = new Vector3(Screen.width, Screen.height, 0f) * 0.5f;
+	Vector3 screenCenter;
 
 	float warningSoundInterval = 5f;
 
@@ -102,6 +102,7 @@ public class UIWarningIndicator : MonoBehaviour
 		indicatorImage.rectTransform.SetParent(canvas.transform, true);
 		indicatorImage.rectTransform.SetAsFirstSibling();
 		indicatorImage.rectTransform.localScale = new Vector3(1.3f, 1.3f, 1.3f);
+		screenCenter = new Vector3(Screen.width, Screen.height, 0f) * 0.5f;
 		centerRect.width = (Screen.width / 2);
 		centerRect.height = (Screen.height / 2);
 		centerRect.position = new Vector2(screenCenter.x - centerRect.width / 2, screenCenter.y - centerRect.height / 2);
@@ -122,6 +123,7 @@ public class UIWarningIndicator : MonoBehaviour
 	void PlaceIndicators()
 	{
 		targetPosition = transform.position + targetOffset;
+		screenCenter = new Vector3(Screen.width, Screen.height, 0f) * 0.5f;
 		if (mainCamera == null)
 			return;
 
