@@ -1311,7 +1311,7 @@ public class ProceduralWaveGenerator : MonoBehaviour
         int _LastTotalTime = 0;
         if(LevelName.Instance.dlcName == "Campaign")
         {
-            resourceFields = null;
+            resourceFields = new ResourcesManager.ResourceFields();
             string jsonFileName = Path.Combine(Path.Combine(Path.Combine(Path.Combine(Path.Combine(Path.Combine(Application.streamingAssetsPath, "DLC"), LevelName.Instance.dlcName), "Levels"), LevelName.Instance.level), "settings"), "resfieldmap.map");
             if (File.Exists(jsonFileName))
             {
@@ -1506,7 +1506,7 @@ public class ProceduralWaveGenerator : MonoBehaviour
                         else
                         {
                             int _maxDelay = skirmishSettings.maxTimeBetweenWaves;
-                            int _tempTime = ((j - 1) * (1 - _maxDelay) / (_totalWaves - 1)) + _maxDelay;
+                            int _tempTime = ((j - 1) * (1 - _maxDelay) / Mathf.Max(1, _totalWaves - 1)) + _maxDelay;
                             _delay = Random.Range(0, _tempTime);
                         }
                         spawners[spawners.Count - 1].groups[spawners[spawners.Count - 1].groups.Count - 1].enemies.Add(
@@ -1571,7 +1571,7 @@ public class ProceduralWaveGenerator : MonoBehaviour
 
             if (skirmishSettings.gameMode == SkirmishSettings.GameMode.outbreak)
             {
-                int _amountResources = resourceFields.fields.Count / 3;
+                int _amountResources = resourceFields.fields != null ? resourceFields.fields.Count / 3 : 0;
                 int _amountMass = skirmishSettings.mass / 2500;
                 int _amountCrew = skirmishSettings.crew / 5;
                 int _amountHubs = skirmishSettings.hubCount / 3;
