@@ -405,6 +405,9 @@ public class MiscJobTests : IDisposable
 		Gui("Campaign", "1", "Play");
 		Assert.False(DebugManager.isDebugModeEnabled);
 		Assert.Equal("01_main", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		ProfileManager.Instance.CreateNewProfile("Dev"); // the player has been on the campaign map (its difficulty chosen)
+		Engine.LoadScene("02_missionScene");
+		Engine.RunSeconds(2f);
 		CommandLineReader.DevMode = true; // started with -devmode
 		Engine.LoadScene(1);
 		Engine.RunSeconds(1f);
@@ -415,6 +418,13 @@ public class MiscJobTests : IDisposable
 		Engine.RunFrames(3);
 		Assert.Equal(("17", 16), (LevelName.Instance.level, LevelName.Instance.levelIndex));
 		Assert.Equal("XX_loadingScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Engine.RunSeconds(5f);
+		Press(KeyCode.Space);
+		for (int left = WaveManager.Instance.maxEnemies; left > 0; left--) WaveManager.Instance.RemoveFromEnemyList(null); // won: the end screen offers Continue
+		Assert.True(CombatJobTests.Until<EnableOutroEvent>(5f));
+		PointerInput.Click(GameObject.Find("EndCanvas/EndScreen/btnSkip"));
+		Engine.RunSeconds(15f);
+		Assert.NotNull(GameObject.Find("EndCanvas/EndScreen/btnContinue"));
 	}
 
 	// In dev mode the console (F11 shows its button) takes typed commands: "ls cmd" lists the DebugManager's methods, another line is

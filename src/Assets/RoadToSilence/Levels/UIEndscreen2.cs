@@ -574,7 +574,7 @@ public class UIEndscreen2 : MonoBehaviour
             Image monolithImage = null;
 
 
-            var levelProg = ProfileManager.Instance.GetLevelInformation(LevelName.Instance.levelID);
+            var levelProg = ProfileManager.Instance.GetLevelInformation(LevelName.Instance.levelID) ?? lvlInfo;
             var indexID = 0;
             for (int i = 0; i < levelProg.difficulties.Count; i++)
             {
@@ -999,7 +999,7 @@ public class UIEndscreen2 : MonoBehaviour
             btnReplay.gameObject.SetActive(true);
             btnContinue.gameObject.SetActive(true);
 
-            var levelProg = ProfileManager.Instance.GetLevelInformation(LevelName.Instance.levelID);
+            var levelProg = ProfileManager.Instance.GetLevelInformation(LevelName.Instance.levelID) ?? lvlInfo;
             var indexID = 0;
             for (int i = 0; i < levelProg.difficulties.Count; i++)
             {
