@@ -92,6 +92,8 @@ namespace AgentBehaviour
             }
             agentRenderer.material.SetFloat("_FresnelSwitch", 0);
             shieldDeactivated = false;
+            slowdownActive = false;
+            healthbarUpdate = false;
             isKilled = false;
             agentRenderer.enabled = true;
             exploded = false;
