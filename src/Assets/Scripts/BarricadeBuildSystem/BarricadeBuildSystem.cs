@@ -297,6 +297,7 @@ public class BarricadeBuildSystem : MonoBehaviour
         ghostsOK.Clear();
         ghostsNotOK.Clear();
         lastDistance = -1f;
+        totalCosts = (int)price;
     }
 
     void Finalize()
