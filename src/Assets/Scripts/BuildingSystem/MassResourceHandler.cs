@@ -7,6 +7,8 @@ public class MassResourceHandler : MonoBehaviour
 {
     public Building building;
     public bool isActive = false;
+    private int appliedMassBonus = 0;
+    private float appliedMassProduction = 0f;
 
     private void OnEnable()
     {
@@ -36,7 +38,11 @@ public class MassResourceHandler : MonoBehaviour
         if (_newMassProduction > -1)
         {
             _addMass = _newMassProduction;
-            ResourcesManager.Instance.prop.creditsProduction += (int)_addMass;
+        }
+        if (isActive)
+        {
+            ResourcesManager.Instance.prop.creditsProduction += (int)_addMass - appliedMassBonus;
+            appliedMassBonus = (int)_addMass;
         }
     }
 
@@ -100,6 +106,8 @@ public class MassResourceHandler : MonoBehaviour
 
         float _massProduction = building.GetFloat("_MassProduction");
         float _totalMass = _massProduction + (int)_addMass;
+        appliedMassBonus = (int)_addMass;
+        appliedMassProduction = _massProduction;
         if(TwitchManager.twitchMode)
         {
             _totalMass += building.GetFloat("_MassTwitchBoost");
@@ -117,8 +125,12 @@ public class MassResourceHandler : MonoBehaviour
             _addMass = _newMassProduction;
         }
 
-        float _massProduction = building.GetFloat("_MassProduction");
-        float _totalMass = _massProduction + (int)_addMass;
+        float _massProduction = appliedMassProduction;
+        float _totalMass = _massProduction + appliedMassBonus;
+        if(TwitchManager.twitchMode)
+        {
+            _totalMass += building.GetFloat("_MassTwitchBoost");
+        }
 
         if (ResourcesManager.Instance.prop.creditsProduction - (int)_totalMass >= 0)
         {
@@ -141,9 +153,13 @@ public class MassResourceHandler : MonoBehaviour
         {
             if (_event.colliderID == building.instanceIDINT)
             {
+                bool _wasActive = isActive;
                 Disable(new DisableBuildingEvent(_event.colliderID, false));
                 yield return new WaitForSeconds(_event.duration);
-                Enable(new EnableBuildingEvent(_event.colliderID, building.dataID[building.currentLevel]));
+                if (_wasActive)
+                {
+                    Enable(new EnableBuildingEvent(_event.colliderID, building.dataID[building.currentLevel]));
+                }
             }
         }
     }
