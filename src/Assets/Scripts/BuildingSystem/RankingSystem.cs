@@ -141,6 +141,7 @@ public class RankingSystem : MonoBehaviour
             _data = rankingData[rankingData.Count - 1];
             rankingData.RemoveAt(rankingData.Count - 1);
 
+            ModifyDataValues();
             CheckMaterial();
 
             return _data;
@@ -170,13 +171,13 @@ public class RankingSystem : MonoBehaviour
                 {
                     if (building.isDefence)
                     {
-                        float _strength = building.GetFloat("_FireStrength") ;
+                        float _strength = DBSystemManager.Instance.ReturnFloatValue(building.dbSystemID, building.dataID[building.currentLevel], "_FireStrength");
                         _strength *= valueMultiplier;
                         building.SetFloat("_FireStrength", _strength);
                     }
                     else if (building.isExtractor)
                     {
-                        float _strength = building.GetFloat("_MassProduction");
+                        float _strength = DBSystemManager.Instance.ReturnFloatValue(building.dbSystemID, building.dataID[building.currentLevel], "_MassProduction");
                         _strength *= valueMultiplier;
                         building.SetFloat("_MassProduction", _strength);
                     }
