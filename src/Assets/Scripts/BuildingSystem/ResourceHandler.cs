@@ -9,6 +9,7 @@ public class ResourceHandler : MonoBehaviour
     public bool isProducingMass = false;
     public bool isConsumingMass = false;
     public bool resourceHandlerActive = false;
+    private int producedMass = 0;
 
     private void OnEnable()
     {
@@ -43,7 +44,7 @@ public class ResourceHandler : MonoBehaviour
             {
                 resourceHandlerActive = true;
                 yield return new WaitForSeconds(0.5f);
-                if (!isProducingMass)
+                if (resourceHandlerActive && !isProducingMass)
                 {
                     isProducingMass = true;
                     ProduceMass();
@@ -68,7 +69,10 @@ public class ResourceHandler : MonoBehaviour
     {
         if (_event.hasEnergy == false && building.isEnabled && _event.exceptId != building.instanceIDINT)
         {
-            StopProducingMass(building.currentLevel);
+            if (isProducingMass)
+            {
+                StopProducingMass(building.currentLevel);
+            }
             resourceHandlerActive = false;
         }
         else
@@ -93,7 +97,7 @@ public class ResourceHandler : MonoBehaviour
 
     private void Stop(StopResourcesEvent _event)
     {
-        if (_event.id == building.instanceIDINT)
+        if (_event.id == building.instanceIDINT && isProducingMass)
         {
             StopProducingMass(building.currentLevel);
         }
@@ -101,13 +105,14 @@ public class ResourceHandler : MonoBehaviour
 
     private void ProduceMass()
     {
-        ResourcesManager.Instance.prop.creditsProduction += (int)building.GetFloat("_MassProduction");
+        producedMass = (int)building.GetFloat("_MassProduction");
+        ResourcesManager.Instance.prop.creditsProduction += producedMass;
     }
 
     private void StopProducingMass(int _level)
     {
         isProducingMass = false;
-        int _massProduction = (int)building.GetFloat("_MassProduction");
+        int _massProduction = producedMass;
         if ((ResourcesManager.Instance.prop.creditsProduction - _massProduction) >= 0)
         {
             ResourcesManager.Instance.prop.creditsProduction -= _massProduction;
