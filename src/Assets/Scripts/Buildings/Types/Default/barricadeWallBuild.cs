@@ -26,6 +26,7 @@ public class barricadeWallBuild : MonoBehaviour
     private List<GameObject> ghostsBackward = new List<GameObject>();
 
     private float lastLength;
+    private float[] lastLengths = new float[4];
 
     private void OnEnable()
     {
@@ -139,13 +140,14 @@ public class barricadeWallBuild : MonoBehaviour
             }
 
             bool _hitOK = false;
+            bool _hitL = false, _hitR = false, _hitF = false, _hitB = false;
             Vector3 _raycastPos = new Vector3(transform.position.x, transform.position.y + 0.5f, transform.position.z);
             RaycastHit _hitLeft;
             if (Physics.Raycast(_raycastPos, Vector3.left, out _hitLeft, 10, layerMask))
             {
                 if (_hitLeft.collider.transform.tag == "barricade")
                 {
-                    _hitOK = true;
+                    _hitOK = _hitL = true;
                     Vector3 _fwd = _hitLeft.point - _raycastPos;
                     Debug.DrawRay(_raycastPos, _fwd, Color.green);
                     Preview(_hitLeft.distance, Vector3.left, DirectionType.left);
@@ -156,7 +158,7 @@ public class barricadeWallBuild : MonoBehaviour
             {
                 if (_hitRight.collider.transform.tag == "barricade")
                 {
-                    _hitOK = true;
+                    _hitOK = _hitR = true;
                     Vector3 _fwd = _hitRight.point - _raycastPos;
                     Debug.DrawRay(_raycastPos, _fwd, Color.green);
                     Preview(_hitRight.distance, Vector3.right, DirectionType.right);
@@ -167,7 +169,7 @@ public class barricadeWallBuild : MonoBehaviour
             {
                 if (_hitForward.collider.transform.tag == "barricade")
                 {
-                    _hitOK = true;
+                    _hitOK = _hitF = true;
                     Vector3 _fwd = _hitForward.point - _raycastPos;
                     Debug.DrawRay(_raycastPos, _fwd, Color.green);
                     Preview(_hitForward.distance, Vector3.forward, DirectionType.forward);
@@ -178,12 +180,17 @@ public class barricadeWallBuild : MonoBehaviour
             {
                 if (_hitBackward.collider.transform.tag == "barricade")
                 {
-                    _hitOK = true;
+                    _hitOK = _hitB = true;
                     Vector3 _fwd = _hitBackward.point - _raycastPos;
                     Debug.DrawRay(_raycastPos, _fwd, Color.green);
                     Preview(_hitBackward.distance, -Vector3.forward, DirectionType.backward);
                 }
             }
+
+            if (!_hitL) Preview(0, Vector3.left, DirectionType.left);
+            if (!_hitR) Preview(0, Vector3.right, DirectionType.right);
+            if (!_hitF) Preview(0, Vector3.forward, DirectionType.forward);
+            if (!_hitB) Preview(0, -Vector3.forward, DirectionType.backward);
 
             if (!_hitOK)
             {
@@ -197,7 +204,7 @@ public class barricadeWallBuild : MonoBehaviour
 
     private void Preview(float _length, Vector3 _dir, DirectionType _type)
     {
-        if (_length != lastLength)
+        if (_length != lastLengths[(int)_type])
         {
             switch (_type)
             {
@@ -251,6 +258,7 @@ public class barricadeWallBuild : MonoBehaviour
                     break;
             }
             lastLength = _length;
+            lastLengths[(int)_type] = _length;
         }
     }
 
@@ -289,5 +297,6 @@ public class barricadeWallBuild : MonoBehaviour
         ghostsRight = new List<GameObject>();
         ghostsForward = new List<GameObject>();
         ghostsBackward = new List<GameObject>();
+        lastLengths = new float[4];
     }
 }
