@@ -20,7 +20,7 @@ public class DataTextManager : MonoBehaviour
 	}
 	private void Awake()
 	{
-        if (instance)
+        if (instance && instance != this)
         {
             DestroyImmediate(this.gameObject);
         }
