@@ -333,7 +333,7 @@ public class DBSystemEditor : MonoBehaviour
 
         int totalKeyCount;
 
-        for (totalKeyCount = 0; totalKeyCount < keyList.Count && totalKeyCount < (entriesPerPage * (currentPage + 1)); totalKeyCount++)
+        for (totalKeyCount = 0; totalKeyCount < keyList.Count; totalKeyCount++)
         {
 
             keyListSorted.Add(keyList[totalKeyCount]);
@@ -356,12 +356,12 @@ public class DBSystemEditor : MonoBehaviour
 
         GUILayout.BeginVertical("Box", GUILayout.Width(200));
 
-        for (int h = entriesPerPage * currentPage; h < keyListSorted.Count && h < (entriesPerPage * (currentPage + 1)); h++)
+        for (int h = entriesPerPage * currentPage; h < keyListSorted.Count && h < (entriesPerPage * (currentPage + 1)); h += (int)horizontalCount)
         {
 
             GUILayout.BeginHorizontal("Box", GUILayout.Width(200));
 
-            for (int j = (int)horizontalCount * h; j < ((int)horizontalCount * (h + 1)) && j < keyListSorted.Count; j++)
+            for (int j = h; j < (h + (int)horizontalCount) && j < (entriesPerPage * (currentPage + 1)) && j < keyListSorted.Count; j++)
             {
 
                 if (rootSearchKey != string.Empty && !keyListSorted[j].ToLower().Contains(rootSearchKey.ToLower()))
