@@ -12,6 +12,15 @@ public class StateMachine : MonoBehaviour {
 
     private Dictionary<int, string> states = new Dictionary<int, string>();
 
+    private Coroutine fsmRoutine;
+
+    private void StartFSM()
+    {
+        if (fsmRoutine != null)
+            StopCoroutine(fsmRoutine);
+        fsmRoutine = StartCoroutine(FSM());
+    }
+
     void OnEnable()
     {
         EventManager.instance.AddListener<EnableBuildingEvent>(Enable);
@@ -39,7 +48,7 @@ public class StateMachine : MonoBehaviour {
                 }
             }
             
-            StartCoroutine(FSM());
+            StartFSM();
         }
 	}
 
@@ -52,7 +61,7 @@ public class StateMachine : MonoBehaviour {
 
             //RESET
             currentState = machineStates.Idle;
-            StartCoroutine(FSM());
+            StartFSM();
 
         }
         else
