@@ -61,7 +61,7 @@ public class CrystalFX : MonoBehaviour {
 
     private IEnumerator GrowCrystals() {
 
-        tmpObjList = new List<GameObject>();
+        var tmpObjList = new List<GameObject>();
 
         var _dir = target - transform.position;
 
