@@ -7,6 +7,10 @@ public class FireDebriDespawn : MonoBehaviour {
     private float nextUpdate;
     private float updateInterval = 10f;
 
+    void OnEnable() {
+        Start();
+    }
+
     void Start() {
         var emission = psFire.emission;
         emission.enabled = true;
