@@ -72,6 +72,8 @@ public class FireRing : MonoBehaviour
             {
                 StopCoroutine(coroutine);
             }
+
+            isFireEnabled = false;
         }
     }
 
@@ -114,12 +116,31 @@ public class FireRing : MonoBehaviour
         targets.Remove(_key);
     }
 
+    // Remove targets that were destroyed while inside the trigger
+    private void RemoveDestroyedTargets()
+    {
+        List<int> _destroyed = new List<int>();
+        foreach (KeyValuePair<int, Collider> _pair in targets)
+        {
+            if (_pair.Value == null || !_pair.Value.enabled || !_pair.Value.gameObject.activeInHierarchy)
+            {
+                _destroyed.Add(_pair.Key);
+            }
+        }
+
+        foreach (int _destroyedKey in _destroyed)
+        {
+            targets.Remove(_destroyedKey);
+        }
+    }
+
     private IEnumerator Countdown()
     {
         isFireEnabled = true;
         while (targets.Count > 0)
         {
             yield return null;
+            RemoveDestroyedTargets();
         }
 
         float _startTime = Time.time;
