@@ -139,6 +139,7 @@ public class MainBld : MonoBehaviour
         {
             _timeCounter += Time.deltaTime;
             incomingTime -= Time.deltaTime;
+            _stayTime = reinforcementCountdown - (_incomingTime * 2);
             yield return null;
         }
 
@@ -151,6 +152,7 @@ public class MainBld : MonoBehaviour
         if (reinforcementOriginalCountdown <= 45)
             _outgoingTime = 15;
 
+        bool _startDustEnabled = false;
         while (_delta2 < _outgoingTime)
         {
             _delta2 += Time.deltaTime;
@@ -160,8 +162,9 @@ public class MainBld : MonoBehaviour
 
             reinforcementShip.transform.position = Vector3.LerpUnclamped(_origin, _target, _percent);
 
-            if (_delta2 > (_outgoingTime - (_outgoingTime * 0.15f)))
+            if (!_startDustEnabled && _delta2 > (_outgoingTime - (_outgoingTime * 0.15f)))
             {
+                _startDustEnabled = true;
                 EnableStartDust();
             }
             if (_delta2 > (_outgoingTime - (_outgoingTime * 0.05f)))
