@@ -85,6 +85,7 @@ public class MinesSpawning : MonoBehaviour {
             float _adjustedHealth = Mathf.Floor(_newMaximumHealth * _oldHealth / _oldMaxHealth);
 
             _building.SetFloat("_Health", _adjustedHealth);
+            _building.buildingHit.maxHealth = _newMaximumHealth;
         }
 		
         /// ********
