@@ -101,7 +101,7 @@ namespace Marsform
 				clickYPos = Mathf.Lerp(0f, 1f, Mathf.InverseLerp(-0.5f, 0.5f, clickYPos));
 			}
 
-			if (rayTimer < rayTimeInterval)
+			if (rayTimer < rayTimeInterval && !Input.GetMouseButtonUp(0) && !Input.GetMouseButtonDown(0))
 				return;
 			rayTimer = 0;
 
