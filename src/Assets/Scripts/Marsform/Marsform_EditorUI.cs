@@ -166,6 +166,11 @@ namespace Marsform
 
         }
 
+        private void OnDestroy()
+        {
+            FastErosion.onProgress -= SetProgress;
+        }
+
         public void LateUpdate()
         {
             if (tooltipActive)
@@ -252,6 +257,7 @@ namespace Marsform
 
         public void ShowInspector(int _index)
         {
+            bool inspectorVisible = inspectorGroup.alpha == 1f;
             for (int i = 0; i < inspectors.Count; i++)
             {
                 //De-/Activate Inspector
@@ -263,15 +269,18 @@ namespace Marsform
                         if (inspectorGroup.alpha == 1f)
                         {
                             inspectorGroup.DOFade(0, 0.2f);
+                            inspectorVisible = false;
                         }
                         else
                         {
                             inspectorGroup.DOFade(1, 0.2f);
+                            inspectorVisible = true;
                         }
                     }
                     else
                     {
                         inspectorGroup.DOFade(1, 0.2f);
+                        inspectorVisible = true;
                     }
                     currentInspector = i;
                 }
@@ -383,7 +392,7 @@ namespace Marsform
             //handle tutorials
             if (marsformTutorial.tutorialVisible)
             {
-                if ((_index > 0) && (_index < 8) && inspectorGroup.alpha == 1)
+                if ((_index > 0) && (_index < 8) && inspectorVisible)
                 {
                     marsformTutorial.ShowTutorial(_index);
                 }
