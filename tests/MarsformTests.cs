@@ -91,6 +91,13 @@ public class MarsformTests : IDisposable
 		float[,] painted = Heights();
 		Assert.NotEqual(flat, painted);
 
+		Click(C + "Toolbar/BtnFog"); // the fog hidden and shown again keeps its size
+		var fog = Object.FindObjectOfType<MarsformFogEditor>().fog;
+		Vector3 fogSize = fog.fogOfWarSize;
+		Click(I + "Fog/BtnVisibility");
+		Click(I + "Fog/BtnVisibility");
+		Assert.Equal(fogSize, fog.fogOfWarSize);
+
 		Click(C + "Toolbar/BtnSpawners");
 		Click(I + "Spawners/BtnAdd");
 		Drag(Vector3.zero, new Vector3(-80, 0, 60));

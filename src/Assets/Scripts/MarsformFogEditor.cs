@@ -202,7 +202,7 @@ public class MarsformFogEditor : MonoBehaviour
 
     public void ResetFog()
     {
-        SetFirstTimeFog(fog.fogOfWarSize);
+        SetFirstTimeFog(new Vector3(fog.fogOfWarSize.x - 20, 0, fog.fogOfWarSize.z - 20));
     }
 
     public void SetVisibility()
@@ -220,7 +220,7 @@ public class MarsformFogEditor : MonoBehaviour
         {
             fog.ResetFogOfWar();
             fog.fogOfWarCenter = Vector3.zero;
-            fog.fogOfWarSize = new Vector3(fog.fogOfWarSize.x + 20, 0, fog.fogOfWarSize.x + 20);
+            fog.fogOfWarSize = new Vector3(fog.fogOfWarSize.x, 0, fog.fogOfWarSize.x);
             fog.fogOfWarTextureData = tmpFog;
         }
     }
@@ -291,11 +291,13 @@ public class MarsformFogEditor : MonoBehaviour
             if (fogData != null)
             {
                 
-                tmpFog = new Color32[fogData.Length];
+                Color32[] currentFog = fog.fogOfWarTextureData;
+                fogColor = fog.color;
+                tmpFog = new Color32[currentFog.Length];
 
-                for (int i = 0; i < fogData.Length; i++)
+                for (int i = 0; i < currentFog.Length; i++)
                 {
-                    tmpFog[i] = fogData[i];
+                    tmpFog[i] = currentFog[i];
                 }    
             
                 fog.enabled = true;
