@@ -85,8 +85,16 @@ public class MarsformNoiseGenerator : MonoBehaviour
         _inst.transform.SetParent(nodeContent, false);
         Text _text = _inst.GetComponentInChildren<Text>();
         _text.text = (stack.Count + 1).ToString() + ": Ridged noise";
+
+        int _nodeCount = nodeCount;
+        Button selectBtn = _inst.gameObject.transform.Find("Select").GetComponent<Button>();
+        selectBtn.onClick.AddListener(() => SelectNode(_nodeCount + 1));
+        Button deleteBtn = _inst.gameObject.transform.Find("Delete").GetComponent<Button>();
+        deleteBtn.onClick.AddListener(() => RemoveNode(_nodeCount + 1, _inst));
         
         stack.Add(new TerrainNoiseStack(node, noiseRidged, _text));
+
+        nodeCount++;
         
         selectedNode = stack.Count - 1;
     }
@@ -151,9 +159,11 @@ public class MarsformNoiseGenerator : MonoBehaviour
     
     public void RemoveNode(int _index, GameObject _uiElement)
     {
+        _index = stack.FindIndex(s => s.uiText.transform.IsChildOf(_uiElement.transform));
         Debug.Log("delete " + _index);
         Destroy(stack[_index].node);
         stack.RemoveAt(_index);
+        nodeCount--;
         Destroy(_uiElement); 
     }
 }

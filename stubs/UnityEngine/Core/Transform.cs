@@ -67,6 +67,7 @@ namespace UnityEngine
 		public Transform root { get { return this.parentT == null ? this : this.parentT.root; } }
 		public int childCount { get { return this.children.Count; } }
 		public Transform GetChild(int index) { return this.children[index]; }
+		public bool IsChildOf(Transform parent) { return this == parent || (this.parentT != null && this.parentT.IsChildOf(parent)); }
 		public IEnumerator GetEnumerator() { return this.children.ToList().GetEnumerator(); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
