@@ -49,7 +49,7 @@ namespace calnelio.FlowReactor
 			{
 				if (_value == conditions[i])
 				{
-					flowReactor.DoNextNode<string>(_value, 0, this);
+					flowReactor.DoNextNode<string>(_value, i, this);
 				}
 			}
 		}
