@@ -38,10 +38,7 @@ namespace calnelio.FlowReactor
 					diffPos = new List<Vector2>();
 					for (int i = 0; i < sequence.nodes.Count; i++)
 					{
-						if (windowRect.Contains(new Vector2(sequence.nodes[i].windowRect.x, sequence.nodes[i].windowRect.y)))
-						{
-							diffPos.Add(new Vector2(sequence.nodes[i].windowRect.x - windowRect.x, sequence.nodes[i].windowRect.y - windowRect.y));
-						}
+						diffPos.Add(new Vector2(sequence.nodes[i].windowRect.x - windowRect.x, sequence.nodes[i].windowRect.y - windowRect.y));
 					}
 				}
 				if (Event.current.type == EventType.MouseUp)
