@@ -159,6 +159,7 @@ public class TaskManager : MonoBehaviour
         }
         else
         {
+            taskFollow.use2D = _use2D;
             nearestPos = new Vector3(col.bounds.center.x, col.bounds.max.y + 3f, col.bounds.center.z);
         }
 
