@@ -114,17 +114,18 @@ public class TechManager2 : MonoBehaviour
 
 		if (_value > -1)
 		{
+			bool _hasBackup = techtreeIsModified;
 			techtreeIsModified = true;
-			originalTechslot = new List<TechtreeSlot>();
+			if (!_hasBackup) originalTechslot = new List<TechtreeSlot>();
 			for (int i = 0; i < techslots.Count; i++)
 			{
 				for (int j = 0; j < techslots[i].technologies.Count; j++)
 				{
-					if (j == 0)
+					if (!_hasBackup && j == 0)
 					{
 						originalTechslot.Add(new TechtreeSlot(techslots[i].isUnlocked, techslots[i].technologies[j].id, techslots[i].technologies[j].isResearched));
 					}
-					else
+					else if (!_hasBackup)
 					{
 						originalTechslot[originalTechslot.Count - 1].technologies.Add(new TechtreeSlot.Tech(techslots[i].technologies[j].id, techslots[i].technologies[j].isResearched));
 					}
