@@ -121,6 +121,8 @@ namespace calnelio.TurretSystem
 
         private void OnTriggerEnter(Collider _collider)
         {
+            if (doDespawn)
+                return;
 
             if (target && target.transform.tag != "deactive")
             {
@@ -166,7 +168,7 @@ namespace calnelio.TurretSystem
                 if (iterate < maxStrength)
                 {
                     int objInstanceID = _allobjects[i].gameObject.GetInstanceID();
-                    int targetID = target.gameObject.GetInstanceID();
+                    int targetID = target ? target.gameObject.GetInstanceID() : 0;
                     if (objInstanceID != targetID)
                     {
                         _allobjects[i].gameObject.GetComponent<AgentBehaviour.AgentHit>().Hit(strength / 2, 0, sender, HitEvent.SenderID.rocket, buildingSender.rankingSystem);
