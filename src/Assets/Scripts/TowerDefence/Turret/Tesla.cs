@@ -233,9 +233,9 @@ namespace calnelio.TurretSystem
                         teleportTargetIndex = 0;
                     }
 
-                    Collider _teleportTarget = targets[teleportTargetIndex];
+                    Collider _teleportTarget = targets.Count > 0 ? targets[teleportTargetIndex] : null;
                     
-                    if (!_teleportTarget.tag.Contains("crasher") && !_teleportTarget.tag.Contains("mutated") && !_teleportTarget.tag.Contains("shocker"))
+                    if (_teleportTarget != null && !_teleportTarget.tag.Contains("crasher") && !_teleportTarget.tag.Contains("mutated") && !_teleportTarget.tag.Contains("shocker"))
                     {
                         Vector3 preTarget = _teleportTarget.transform.position - _teleportTarget.transform.forward * teleportDistance;
                         //particle at start and end
