@@ -32,6 +32,7 @@ public class UIOffscreenIndicator : MonoBehaviour {
 	public void Setup()
 	{
 		canvas = GameObject.Find ("UICanvasOverlay").GetComponent<Canvas>();
+		offSprite = new GameObject ("offSprite").AddComponent<Image> ();
 		offSprite.rectTransform.SetParent (canvas.transform, true);
 		offSprite.rectTransform.SetAsFirstSibling ();
 
