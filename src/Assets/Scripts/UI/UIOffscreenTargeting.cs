@@ -14,7 +14,7 @@ public class UIOffscreenTargeting : MonoBehaviour
 
 			Vector3 norDirection = dir.normalized;
 
-			Vector3 offset = new Vector3 (norDirection.x * (Screen.width / 2), 0, norDirection.y * (Screen.height / 2));
+			Vector3 offset = new Vector3 (norDirection.x * (Screen.width / 2), norDirection.y * (Screen.height / 2), 0);
 
 			indicator.rectTransform.anchoredPosition = offset;
 		}
