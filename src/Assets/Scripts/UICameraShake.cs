@@ -9,6 +9,10 @@ public class UICameraShake : MonoBehaviour
     public GameObject root;
     public float duration;
     bool stopShaking;
+    bool shaking;
+    Coroutine shakeRoutine;
+    Vector3 shakeRestPos;
+    Vector3 shakeRestRotation;
 
     public AnimationCurve damperCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
 
@@ -61,7 +65,15 @@ public class UICameraShake : MonoBehaviour
                 break;
         }
 
-        StartCoroutine(ShakeComplete(_event.duration, _event.amount));
+        if (shaking)
+        {
+            StopCoroutine(shakeRoutine);
+            root.transform.position = shakeRestPos;
+            root.transform.localRotation = Quaternion.Euler(shakeRestRotation);
+            shaking = false;
+        }
+
+        shakeRoutine = StartCoroutine(ShakeComplete(_event.duration, _event.amount));
 
         if (_event.audioPosition != null)
         {
@@ -76,6 +88,9 @@ public class UICameraShake : MonoBehaviour
 
         Vector3 originalPos = root.transform.position;
         Vector3 originalRotation = root.transform.localRotation.eulerAngles;
+        shakeRestPos = originalPos;
+        shakeRestRotation = originalRotation;
+        shaking = true;
 
         while (_elapsed < _duration)
         {
@@ -106,6 +121,7 @@ public class UICameraShake : MonoBehaviour
 
         root.transform.position = originalPos;
         root.transform.localRotation = Quaternion.Euler(originalRotation);
+        shaking = false;
     }
 
     IEnumerator PlayAudio(Transform _audioPosition)
