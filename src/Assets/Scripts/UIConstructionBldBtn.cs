@@ -157,10 +157,6 @@ public class UIConstructionBldBtn : MonoBehaviour, IPointerEnterHandler, IPointe
                     {
                         isAvailable = false;
                     }
-                    else
-                    {
-                        isAvailable = true;
-                    }
                 }
 
             }
