@@ -246,12 +246,12 @@ public class WaveManager : MonoBehaviour
             return;
         Debug.Log("START WAVE " + LevelManager.Instance.levelProperties.manualStart);
         spawnerEndCount = 0;
-        for (int q = 0; q < waves.spawners.Count; q++)
+        for (int q = 0; waves != null && q < waves.spawners.Count; q++)
         {
             bool isFirstValid = true;
+            spawnGroupTimes.Add(new IndicatorSpawnTime());
             if (!waves.spawners[q].disabled)
             {
-                spawnGroupTimes.Add(new IndicatorSpawnTime());
                 for (int o = 0; o < waves.spawners[q].groups.Count; o++)
                 {
                     if (waves.spawners[q].groups[o].enabled)
@@ -361,7 +361,7 @@ public class WaveManager : MonoBehaviour
             }
         }
         EventManager.instance.Raise(new SetKillCountEvent(maxEnemies));
-        if ((isEnabled == false && waves.spawners.Count == 0) || !fileLoaded)
+        if (waves == null || (isEnabled == false && waves.spawners.Count == 0) || !fileLoaded)
             return;
         waveCoroutine = StartCoroutine(StartWaveIE());
     }
@@ -814,7 +814,7 @@ public class WaveManager : MonoBehaviour
         {
             waves.spawners[_spawner].groups[currentGroup].enemySlots[currentSlot + 1].timeDelay += (int)timeLeft;
         }
-        else if (currentGroup + 1 < waves.spawners[_spawner].groups.Count)
+        else if (currentGroup + 1 < waves.spawners[_spawner].groups.Count && waves.spawners[_spawner].groups[currentGroup + 1].enemySlots != null && waves.spawners[_spawner].groups[currentGroup + 1].enemySlots.Count > 0)
         {
             waves.spawners[_spawner].groups[currentGroup + 1].enemySlots[0].timeDelay += (int)timeLeft;
         }
@@ -900,7 +900,7 @@ public class WaveManager : MonoBehaviour
                     _possibleSpawners[_rndSpawner].spawnRadius));
 
                 for (int l = 0;
-                    l < _possibleSpawners[_rndSpawner].paths[0].waypoints.Count;
+                    _possibleSpawners[_rndSpawner].paths.Count > 0 && l < _possibleSpawners[_rndSpawner].paths[0].waypoints.Count;
                     l++)
                 {
                     _points.Add(new WaypointTempInfo(
@@ -929,10 +929,22 @@ public class WaveManager : MonoBehaviour
                 Agent _agent = _enemy.GetComponent<Agent>();
                 _agent.spawnerMember = _rndSpawner;
                 AgentCrowd _agentCrowd = _agent.agentCrowd;
-                _agentCrowd.targetInfo =
-                    new AgentCrowd.TargetInformation(_finalWaypoints[1]);
+                if (_finalWaypoints.Count > 1)
+                {
+                    _agentCrowd.targetInfo =
+                        new AgentCrowd.TargetInformation(_finalWaypoints[1]);
 
-                _agentPath.currentWaypoint = 1;
+                    _agentPath.currentWaypoint = 1;
+                }
+                else
+                {
+                    _finalWaypoints.Add(BuildManager.Instance.landerBuildingInfo.go.transform.position);
+
+                    _agentCrowd.targetInfo =
+                        new AgentCrowd.TargetInformation(_finalWaypoints[0]);
+
+                    _agentPath.currentWaypoint = 0;
+                }
 
                 yield return 0f;
             }
