@@ -162,6 +162,7 @@ public class ZombieJetPackAttack : MonoBehaviour
 
                 if (randChance <= attackTargetChance)
                 {
+                    targetAttack = true;
                     for (int j = 0; j < noAttackTargets.Count; j++)
                     {
                         if (noAttackTargets[j] == hitColliders[i].gameObject)
