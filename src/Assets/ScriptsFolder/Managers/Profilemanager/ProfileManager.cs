@@ -107,7 +107,7 @@ public class ProfileManager : MonoBehaviour
     void CheckForDuplicate(OnGameInitSetupReady _event)
     {
         GameObject _profileManager = GameObject.Find("_ProfileManager");
-        if (_profileManager.gameObject.GetInstanceID() > gameObject.GetInstanceID())
+        if (_profileManager != null && _profileManager.gameObject.GetInstanceID() > gameObject.GetInstanceID())
         {
             DestroyImmediate(_profileManager.gameObject);
         }
@@ -477,11 +477,18 @@ public class ProfileManager : MonoBehaviour
 
 
         string profilePathComb = Path.Combine(Path.Combine(profilePath, loadedProfileDirectory.ToString()), fileName + profileExtension);
-        var sr = File.CreateText(profilePathComb);
-        sr.WriteLine(usrProfileJSON);
-        sr.Close();
-
-        isSaving = false;
+        try
+        {
+            using (var sr = File.CreateText(profilePathComb))
+            {
+                sr.WriteLine(usrProfileJSON);
+                sr.Close();
+            }
+        }
+        finally
+        {
+            isSaving = false;
+        }
     }
 
     void SaveNewProfile()
@@ -509,10 +516,18 @@ public class ProfileManager : MonoBehaviour
 
         string profilePathComb = Path.Combine(directory.FullName, fileName + profileExtension);
         loadedProfileDirectory = temporaryCount;
-        var sr = File.CreateText(profilePathComb);
-        sr.WriteLine(usrProfileJSON);
-        sr.Close();
-        isSaving = false;
+        try
+        {
+            using (var sr = File.CreateText(profilePathComb))
+            {
+                sr.WriteLine(usrProfileJSON);
+                sr.Close();
+            }
+        }
+        finally
+        {
+            isSaving = false;
+        }
     }
 
     public List<ProfileInformation> GetAllProfiles()
