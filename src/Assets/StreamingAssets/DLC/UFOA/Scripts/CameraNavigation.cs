@@ -186,6 +186,7 @@ public class CameraNavigation : MonoBehaviour {
 		mainCam.gameObject.SetActive (true);
 		if (transform.parent.parent.name != "_UI") {
 			Destroy (gameObject);
+			return;
 		}
 		CameraIntroSequence ();
       
