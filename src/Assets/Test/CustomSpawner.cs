@@ -48,6 +48,7 @@ public class CustomSpawner : MonoBehaviour
             }
             Debug.Log(group.modelUnit.attributes.value);
             group.MoveTo(new Vector3(0, 0, 0), false);
+            groupTransient = group;
         }
         else
         {
@@ -59,6 +60,7 @@ public class CustomSpawner : MonoBehaviour
                 group.Add(go.GetUnitFacade(true));
             }
             group.MoveTo(new Vector3(0, 0, 0));
+            groupTransient = group;
         }
     }
 }
