@@ -85,6 +85,8 @@ public class Formel : MonoBehaviour
         while (true)
         {
             damage = zombieKillEP * (d * (zStrength / zRate)) + damageFinal;
+            if (float.IsNaN(damage) || damage <= damageFinal)
+                break;
             damageFinal = damage;
             if (damage > tHealth - restTimeDamage)
             {
