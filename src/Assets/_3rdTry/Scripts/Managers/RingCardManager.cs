@@ -700,12 +700,12 @@ public class RingCardManager : MonoBehaviour {
                     } else if (_ID.Contains("DRONES")) {
                         float maxDrones = DBSystemManager.Instance.ReturnFloatValue("DBDefence", _ID, "_MaxDrones");
                         float valueTextBefore = Mathf.Abs((fireStregth / fireRate) * maxDrones);
-                        float valueTextAfter = Mathf.Abs((fireStregthup / fireRateup) * maxDrones + 1f);
+                        float valueTextAfter = Mathf.Abs((fireStregthup / fireRateup) * (maxDrones + 1f));
                         txtValue1.text = valueTextBefore.ToString("0.0");
                         txtUpdateValue1.text = "+" + (valueTextAfter - valueTextBefore).ToString("0.0");
                     } else {
                         txtValue1.text = Mathf.Abs((fireStregth * specialMultiplierValues / fireRate) * (fireRate * ammunition)).ToString("0.0");
-                        txtUpdateValue1.text = "+" + Mathf.Abs((fireStregthup * specialMultiplierValues / fireRateup) * (fireRateup * ammunitionup) - (fireStregth * specialMultiplierValues / fireRate) * (fireRate * ammunition)).ToString("0.0");
+                        txtUpdateValue1.text = "+" + Mathf.Abs((fireStregthup / fireRateup) * (fireRateup * ammunitionup) - (fireStregth * specialMultiplierValues / fireRate) * (fireRate * ammunition)).ToString("0.0");
                     }
 
                     txtValue2.text = maxRange.ToString();
