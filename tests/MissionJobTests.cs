@@ -340,6 +340,9 @@ public class MissionJobTests : IDisposable
 		Point(new Vector3(12f, 0f, -6f));
 		Click();
 		Assert.Equal(crew - 1, Lander.currentCrewCount);
+		Point(new Vector3(-35f, 0f, 0f)); // terrain beyond the global build grid: no place, nobody leaves
+		Click();
+		Assert.Equal(crew - 1, Lander.currentCrewCount);
 		CrewMemberFSM walker = GameObject.FindGameObjectsWithTag("crew").Single().GetComponent<CrewMemberFSM>();
 		Engine.RunSeconds(5f);
 		Assert.Equal(CrewMemberFSM.CrewStates.Idle, walker.currentState);

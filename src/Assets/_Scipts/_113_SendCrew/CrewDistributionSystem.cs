@@ -251,7 +251,7 @@ public class CrewDistributionSystem : MonoBehaviour
         groupSelections.TryGetValue(_grp, out _selection);
         if (_selection != null)
         {
-            ActivateFromCrew(_selection);
+            ActivateFromCrew(_selection.FindAll(s => s.selectionTransform != null && s.selectionTransform.gameObject.activeSelf));
         }
     }
 
@@ -263,11 +263,11 @@ public class CrewDistributionSystem : MonoBehaviour
             groupSelections.TryGetValue(_grp, out _selection);
             if (_selection == null)
             {
-                groupSelections.Add(_grp, selection);
+                groupSelections.Add(_grp, new List<Selection>(selection));
             }
             else
             {
-                groupSelections[_grp] = selection;
+                groupSelections[_grp] = new List<Selection>(selection);
             }
         }
     }
@@ -636,6 +636,7 @@ public class CrewDistributionSystem : MonoBehaviour
             {
                 bool hasMonolithSlotClick = false;
                 bool deactivateGroupSelection = false;
+                target = null;
                 if (hasHit)
                 {
                     string _layerName = LayerMask.LayerToName(spherecastHit.collider.gameObject.layer);
@@ -726,6 +727,11 @@ public class CrewDistributionSystem : MonoBehaviour
                     }
                 }
 
+
+                if (target == null)
+                {
+                    return;
+                }
 
                 if (target != null && target.targetBuilding != null && !target.isLander)
                 {
