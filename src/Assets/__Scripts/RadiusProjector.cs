@@ -15,13 +15,14 @@ public class RadiusProjector : MonoBehaviour {
         Vector3[] normals = mesh.normals;
 
         for (int i = 0; i < vertices.Length; i++) {
-            Vector3 rayPos = new Vector3(vertices[i].x, vertices[i].y + 100.0f, vertices[i].z);
+            Vector3 worldVertex = meshRenderer.transform.TransformPoint(vertices[i]);
+            Vector3 rayPos = new Vector3(worldVertex.x, worldVertex.y + 100.0f, worldVertex.z);
             RaycastHit hit;
 
             if (Physics.Raycast(rayPos, -Vector3.up, out hit, 1000.0f, layerMask)) {
                 Vector3 newVertex = new Vector3(hit.point.x, (hit.point.y) + 0.2f, hit.point.z);
 
-                vertices[i] = newVertex;
+                vertices[i] = meshRenderer.transform.InverseTransformPoint(newVertex);
             }
         }
         mesh.vertices = vertices;
