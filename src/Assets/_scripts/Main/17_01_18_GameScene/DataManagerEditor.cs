@@ -24,6 +24,7 @@ public class DataManagerEditor : MonoBehaviour
     private bool isEditorEnabled;
     private bool perkEditorEnabled;
     private bool showModWindow;
+    private int selected = -1;
 
     private Rect dataWindow = new Rect(0, 50, Screen.width, Screen.height - 100);
     private Rect modWindow = new Rect(Screen.width / 2 - 200, Screen.height / 2 - 200, 400, 400);
@@ -705,6 +706,7 @@ public class DataManagerEditor : MonoBehaviour
 
     private void AssignValues(FieldInfo _info, object obj, string _input)
     {
+        if (_input == _info.GetValue(obj).ToString()) return;
         switch (_info.FieldType.ToString())
         {
             default: break;
@@ -744,8 +746,6 @@ public class DataManagerEditor : MonoBehaviour
 
     private void DataModsWindow(int _id)
     {
-        int selected = -1;
-
         if (GUILayout.Button("Load Original Data"))
         {
             LoadData();
