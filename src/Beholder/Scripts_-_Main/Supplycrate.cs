@@ -90,6 +90,7 @@ public class Supplycrate : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
 	
 
 					MasterAudio.PlaySound3DAtTransformAndForget ("SupplycrateOpen", transform);
+					break;
 
 				}
 			}
