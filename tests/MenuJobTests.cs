@@ -382,6 +382,10 @@ public class MenuJobTests : IDisposable
 		Assert.Equal(credits + 500, prop.credits);
 
 		Play("CATAPULT");
+		hub = CombatJobTests.Place(KeyCode.H, new Vector3(21f, 0f, 9f));
+		for (int i = 0; i < 4; i++) EventManager.instance.Raise(new HitEvent(hub.GetOriginalFloat("_Health") / 4f, 0f, hub.instanceIDINT, null, HitEvent.SenderID.enemy)); // a hub has no crew to catapult: it falls
+		Engine.RunSeconds(1f);
+		Assert.True(hub == null);
 		lander = BuildManager.Instance.landerBuildingInfo.building;
 		for (int i = 0; i < 4; i++) EventManager.instance.Raise(new HitEvent(lander.GetOriginalFloat("_Health") / 4f, 0f, lander.instanceIDINT, null, HitEvent.SenderID.enemy)); // the enemies bring it down
 		Transform capsule = GameObject.Find("Capsule(Clone)").transform;

@@ -477,6 +477,19 @@ public class BuildingHit : MonoBehaviour
                     {
                         Catapult();
                     }
+                    else
+                    {
+                        if (building.isWall == false)
+                        {
+                            EventManager.instance.Raise(new OnBuildingsNotOK());
+                        }
+
+                        if (explosionSystem != null)
+                        {
+                            explosionSystem.Explode();
+                        }
+                        CallDestroy();
+                    }
                 }
             }
         }
