@@ -749,6 +749,8 @@ public class CrewMemberFSM : MonoBehaviour, IHandleMessage<UnitNavigationEventMe
                                 if (targetBuilding.currentCrewCount + 1 > targetBuilding.GetFloat("_CrewMax"))
                                 {
                                     target = BuildManager.Instance.landerBuildingInfo.go.transform;
+                                    targetBuilding = BuildManager.Instance.landerBuildingInfo.building;
+                                    targetPosition = BuildManager.Instance.landerBuildingInfo.building.prop.centerObject.transform.position;
                                     ChangeState(CrewStates.MoveToBuilding);
                                 }
                                 //When hub not filled, update crew count and despawn crew
