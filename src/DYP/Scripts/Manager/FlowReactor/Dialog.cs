@@ -401,7 +401,7 @@ namespace calnelio.FlowReactor
                     }
                 }
             }
-            if(_source == null && isOutro == false)
+            if(_source == null || !_source.SoundPlayed)
             {
                 yield return new WaitForSeconds(3f);
                 DialogFinished();
