@@ -200,7 +200,7 @@ public class SkirmishUI : MonoBehaviour {
 
             var orderedFileNames = fileInfo.OrderByDescending(f => f.LastWriteTime).ToArray();
 
-            Array.Reverse(fileInfo);
+            fileInfo = orderedFileNames;
 
             for (int i = 0; i < fileInfo.Length; i++) {
                 availablePresets.Add(Path.GetFileNameWithoutExtension(fileInfo[i].Name));
@@ -1446,16 +1446,22 @@ public class SkirmishUI : MonoBehaviour {
 
         SkirmishSettings _preset = LoadSkirmishSettings(selectedPreset);
 
+        if (_preset == null) {
+            return;
+        }
+
         int _dlcIndex = 0;
 
         for (int i = 0; i < dlcs.Count; i++) {
-            if (dlcs[i].id == skirmishSettings.dlc) {
+            if (dlcs[i].id == _preset.dlc) {
                 _dlcIndex = i;
             }
         }
 
         string previewPath = string.Empty;
-        previewPath = Path.Combine(dlcs[_dlcIndex].levels[_preset.levelIndex].path, "preview.png");
+        if (_preset.levelIndex >= 0 && _preset.levelIndex < dlcs[_dlcIndex].levels.Count) {
+            previewPath = Path.Combine(dlcs[_dlcIndex].levels[_preset.levelIndex].path, "preview.png");
+        }
 
 
         if (File.Exists(previewPath)) {
