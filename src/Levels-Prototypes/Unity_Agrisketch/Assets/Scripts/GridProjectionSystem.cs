@@ -410,12 +410,12 @@ public class GridProjectionSystem : MonoBehaviour {
 			projectionOK = secondaryGridProjectionSystem.projectionOK;
 		}
 
-		if (projectionOK && gridRenderer.material != gridMaterialOK) {
-			gridRenderer.material = gridMaterialOK;
-		} else if (!projectionOK && gridRenderer.material != gridMaterialNotOK) {
-			gridRenderer.material = gridMaterialNotOK;
+		if (projectionOK && gridRenderer.sharedMaterial != gridMaterialOK) {
+			gridRenderer.sharedMaterial = gridMaterialOK;
+		} else if (!projectionOK && gridRenderer.sharedMaterial != gridMaterialNotOK) {
+			gridRenderer.sharedMaterial = gridMaterialNotOK;
 		}
-		gridRenderer.material.mainTextureScale = new Vector2(gridSize.x / cellSize, gridSize.z / cellSize);
+		gridRenderer.sharedMaterial.mainTextureScale = new Vector2(gridSize.x / cellSize, gridSize.z / cellSize);
 
 		mesh.vertices = deformVertices;
 	}
