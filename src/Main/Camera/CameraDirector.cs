@@ -114,7 +114,8 @@ public class CameraDirector : MonoBehaviour
             {
                 var lightManager = FindObjectOfType<LightManager>();
                 lightManager.DimLights(5);
-                DOTween.To(() => timeline[i].pointCenterLight.intensity, x => timeline[i].pointCenterLight.intensity = x, 3, 2);
+                var pointCenterLight = timeline[i].pointCenterLight;
+                DOTween.To(() => pointCenterLight.intensity, x => pointCenterLight.intensity = x, 3, 2);
             }
 
             if(timeline[i].pointCenterLight != null)
