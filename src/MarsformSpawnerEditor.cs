@@ -563,7 +563,8 @@ namespace Marsform
                 RaycastHit hit;
                 Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 
-                if (Physics.Raycast(ray, out hit, Mathf.Infinity, currentLayermask))
+                bool rayHit = Physics.Raycast(ray, out hit, Mathf.Infinity, currentLayermask);
+                if (rayHit)
                 {
                     selectedObject = hit.collider.gameObject;
                 }
@@ -571,7 +572,7 @@ namespace Marsform
                 if (selectedObject != null)
                 {
                     RaycastHit hit2;
-                    if (Physics.Raycast(hit.point, -Vector3.up, out hit2, Mathf.Infinity, terrainLayermask))
+                    if (rayHit && Physics.Raycast(hit.point, -Vector3.up, out hit2, Mathf.Infinity, terrainLayermask))
                     {
                         offsetPos = new Vector3(hit2.point.x, hit2.point.y, hit2.point.z);
                         offsetOK = true;
