@@ -212,7 +212,13 @@ public class MonolithSlotPointerEvents : MonoBehaviour, IPointerExitHandler {
 		CloseRing();
 		float _startTime = Time.time;
 		while(crewArrived == false) {
-			if(Time.time > _startTime + 20f) { isInstalling = false; yield break; }
+			if(Time.time > _startTime + 20f) {
+				isInstalling = false;
+				int _count = _im == InstalledMonolith.both ? 2 : 1;
+				missionManager.installedMonoliths-=_count;
+				missionManager.monolithLeft+=_count;
+				yield break;
+			}
 			yield return null;
 		}
 		crewArrived = false;
