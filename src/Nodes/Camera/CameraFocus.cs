@@ -35,7 +35,7 @@ namespace calnelio.FlowReactor
         public override void DoNode<T>(T param)
         {
             base.DoNode(param);
-            if ((string)(object)param != "SKIP")
+            if ((param as string) != "SKIP")
             {
                 CameraNavigation.Instance.FocusObject(objectToFocus.transform.position);
             }
