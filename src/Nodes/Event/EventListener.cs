@@ -76,6 +76,8 @@ namespace calnelio.FlowReactor
                 {
                     flowReactor.RemoveOutput(_id, i);
                     events.RemoveAt(i);
+                    GUILayout.EndHorizontal();
+                    break;
                 }
                 GUI.enabled = true;
 
