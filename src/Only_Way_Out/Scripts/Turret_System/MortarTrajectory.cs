@@ -34,7 +34,7 @@ public class MortarTrajectory : MonoBehaviour
         trajectoryHeight = DBSystemManager.Instance.ReturnFloatValue("DBDefence", "MORTAR",
             "_TrajectoryHeight");
         damageRadius = DBSystemManager.Instance.ReturnFloatValue("DBDefence", "MORTAR", "_DamageRadius");
-        target = _target.transform.localPosition;
+        target = _target.transform.position;
         startPos = _startPosition;
         transform.position = _startPosition;
         FlyUp();
