@@ -76,7 +76,7 @@ namespace AgentBehaviour
                     if (this.moveToWaypoint && !hasTargetScript)
                     {
                         float sqrMagnitude = (this.tmpTarget.transform.position - base.transform.position).sqrMagnitude;
-                        if (sqrMagnitude > ((this.attackRange + (1f * this.attackRange)) + 1f))
+                        if (sqrMagnitude > (((this.attackRange + (1f * this.attackRange)) + 1f) * ((this.attackRange + (1f * this.attackRange)) + 1f)))
                         {
                             this.tmpTarget = null;
                             this.moveToWaypoint = false;
