@@ -158,7 +158,7 @@ public class AgentAnimations : MonoBehaviour {
 				
 				for(int i = 0; i < attackAnimations.Count; i++){
 					animator.wrapMode = WrapMode.Once;
-					animator.PlayQueued(attackAnimations[i].animation.ToString(), QueueMode.PlayNow);
+					animator.PlayQueued(attackAnimations[i].animation.ToString(), QueueMode.CompleteOthers);
 				}
 			}
 			else
