@@ -264,7 +264,7 @@ public class AgentCrowd : MonoBehaviour
         float div = 1f / agents.Length;
 
         _alignment *= div;
-        _cohesion *= div;
+        _cohesion *= 1f / (_validAgents + 1);
 
 
         _cohesion = (_cohesion - position).normalized;
