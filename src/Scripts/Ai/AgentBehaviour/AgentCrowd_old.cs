@@ -236,6 +236,7 @@ public class AgentCrowd_old : MonoBehaviour
         _alignment = transform.forward;
         _cohesion = transform.position;
         _pursuit = targetInfo.target;
+        int count = 1;
 
         for(int i = 0; i < agents.Length; i++){
                     
@@ -246,9 +247,10 @@ public class AgentCrowd_old : MonoBehaviour
                     _separation += GetSeparationVector(agent.position);
                     _alignment += agent.forward;
                     _cohesion += agent.position;
+                    count++;
                 }
 
-        float div = 1f / agents.Length;
+        float div = 1f / count;
 
         _alignment *= div;
         _cohesion *= div;
@@ -279,7 +281,7 @@ public class AgentCrowd_old : MonoBehaviour
         Vector3 diff = transform.position - target;
         float diffLen = diff.magnitude;
         float scaler = Mathf.Clamp01(1f - diffLen / desiredSeparation);
-        return diff * (scaler / diffLen);
+        return diffLen > 0f ? diff * (scaler / diffLen) : Vector3.zero;
     }
 
         public Vector3 Separate(Vector3[] _boids, Vector3 _position){
