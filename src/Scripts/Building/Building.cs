@@ -304,10 +304,10 @@ public class Building : MonoBehaviour
 				for (var i = 0; i < _c.Length; i++){
 					float _distHub = Vector3.Distance(prop.centerObject.transform.position, _c[i].gameObject.transform.position);
 					if (_distHub < _distanceToHub){
-						_distanceToHub = _distHub;
 
 						Hub _hub = _c[i].transform.parent.GetComponent<Hub>();
-						if (_hub.localEnergy > 0 && _distanceToHub <= DBSystemManager.Instance.ReturnFloatValue("DBGlobal", "HUB", "_HubRadius")){
+						if (_hub.localEnergy > 0 && _distHub <= DBSystemManager.Instance.ReturnFloatValue("DBGlobal", "HUB", "_HubRadius")){
+							_distanceToHub = _distHub;
 							_h = _hub;
 						}
 					}
@@ -964,7 +964,7 @@ public class Building : MonoBehaviour
 
 
 			// reset layer
-			levels[currentLevel].go[0].layer = LayerMask.NameToLayer("Buildings");
+			levels[currentLevel].go[0].layer = LayerMask.NameToLayer(isHub ? "Hub" : isLander ? "Lander" : "Buildings");
 			
 			CheckBarrierPerk(new OnPerkUpdate());
 
