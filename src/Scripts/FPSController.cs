@@ -64,6 +64,7 @@ public class FPSController: MonoBehaviour {
 	private float mouseMoveIntervalCheck = 0.1f;
 	private float lastMouseMoveCheck;
 	private float hitTime;
+	private bool isDestroying;
 		
 	void OnEnable(){
 		EventManager.instance.AddListener<GameOverEvent>(GameOver);
@@ -121,6 +122,10 @@ public class FPSController: MonoBehaviour {
 		}
 
 
+		if (building == null) {
+			DestroyController ();
+			return;
+		}
 		float _currentHealth = building.buildingHit.health;
 		float _maxHealth = building.buildingHit.maxHealth;
 		if (_maxHealth <= 0f || _currentHealth <= 0f) {
@@ -210,7 +215,7 @@ public class FPSController: MonoBehaviour {
 			} else {
 				hitSound = MasterAudio.PlaySound3DAtTransform ("MetalHit1", transform,2f);
 			}
-			hitSoundPlaying = true;
+			hitSoundPlaying = hitSound != null && hitSound.SoundPlayed;
 			if (hitSound != null) {
 				if (hitSound.SoundPlayed) {
 					hitSound.ActingVariation.SoundFinished += HitSoundFinished;
@@ -261,6 +266,9 @@ public class FPSController: MonoBehaviour {
 	}
 
 	void DestroyController(){
+		if (isDestroying)
+			return;
+		isDestroying = true;
 		StartCoroutine (DestroyControllerIE ());
 	}
 	IEnumerator DestroyControllerIE(){
