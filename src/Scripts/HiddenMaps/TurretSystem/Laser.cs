@@ -274,6 +274,7 @@ namespace calnelio.TurretSystem {
                 //find targets nearby first target
                 //attack
                 List<Collider> nearbyTargets = targetChecker.ReturnTargetsInRangeFromPoint(targets[0].transform, 10f);
+                prismaTargets.Clear();
 
                 if (nearbyTargets != null)
                 {
