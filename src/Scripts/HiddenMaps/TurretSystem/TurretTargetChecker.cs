@@ -381,6 +381,20 @@ namespace calnelio.TurretSystem
             return ret;
         }
 
+        //first target that is active, in range and allowed
+
+        private int ReturnAnyTarget()
+        {
+            for (int i = 0; i < targetsInformation.Count; i++)
+            {
+                if (CheckTargetActive(i) && CheckDistance(i) && CheckBomberAttack(i))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
         //which target should be attacked (from the TurretAI)
 
         //Dropship Search
@@ -417,7 +431,7 @@ namespace calnelio.TurretSystem
 
                             if (_lowestHealth == -1)
                             {
-                                _target = 0;
+                                _target = ReturnAnyTarget();
                             }
                             else
                             {
@@ -591,10 +605,11 @@ namespace calnelio.TurretSystem
                             }
                         }
 
-                        if (result == true)
+                        if (result == true && !returnTargets.Contains(targetsInformation[e].targetCollider))
                         {
 
                             target = targetsInformation[e].targetCollider;
+                            break;
 
 
                         }
@@ -653,7 +668,7 @@ namespace calnelio.TurretSystem
 
                                 if (_lowestHealth == -1)
                                 {
-                                    _target = 0;
+                                    _target = ReturnAnyTarget();
                                 }
                                 else
                                 {
