@@ -71,12 +71,11 @@ namespace calnelio.TurretSystem
             {
                 if (Time.time > nextFire + fireRate)
                 {
-                    nextFire = Time.time;
-
-
                     //render preload phase only if preloadtime > 0
                     if (preloadTime <= 0)
                     {
+                        nextFire = Time.time;
+
                         Shoot();
 
                         shotsFired++;
