@@ -261,7 +261,7 @@ public class SkirmishDistributionTest : MonoBehaviour
                 }
 
                 int _lastGroupSize = _groupSize;
-                int _min = (int)(_lastGroupSize * 0.5f);
+                int _min = Mathf.Max(1, (int)(_lastGroupSize * 0.5f));
                 int _max = _lastGroupSize * 3;
                 _groupSize = Random.Range(_min, _max);
 
@@ -486,7 +486,7 @@ public class SkirmishDistributionTest : MonoBehaviour
                         }
                     }
 
-                    int _index = _indexes[Random.Range(0, _indexes.Count)];
+                    int _index = _indexes.Count > 0 ? _indexes[Random.Range(0, _indexes.Count)] : _currentSpawnerIndex;
                     _currentSpawnerIndex = _index;
                     Debug.Log(_index);
                 }
@@ -523,7 +523,7 @@ public class SkirmishDistributionTest : MonoBehaviour
                         }
                     }
 
-                    int _index = _indexes[Random.Range(0, _indexes.Count)];
+                    int _index = _indexes.Count > 0 ? _indexes[Random.Range(0, _indexes.Count)] : _currentSpawnerIndex;
                     _currentSpawnerIndex = _index;
                     Debug.Log(_index);
                 }
@@ -554,7 +554,7 @@ public class SkirmishDistributionTest : MonoBehaviour
             for (int i = 0; i < finalSpawners.Count; i++)
             {
                 Debug.Log(i);
-                finalSpawners[i].groups[0].enemies[0].delay = _totalDelay;
+                if (finalSpawners[i].groups.Count > 0) finalSpawners[i].groups[0].enemies[0].delay = _totalDelay;
             }
         }
         
