@@ -115,7 +115,7 @@ public class SkirmishWaveGenerator_old : MonoBehaviour
         float _cutoff = Mathf.Floor(spawnerCount / 2);
         Debug.Log(_cutoff);
 
-        float _diff = _groupCountHalf / _cutoff;
+        float _diff = _cutoff > 0 ? _groupCountHalf / _cutoff : 0f;
 
         Debug.Log(_diff);
 
