@@ -101,6 +101,11 @@ public class LoadingMissionSceneManager : MonoBehaviour
 
             yield return null;
 
+            for (int i = 0; i < asyncOps.Length; i++)
+            {
+                asyncOps[i].allowSceneActivation = true;
+            }
+
             DoFadeToBlack();
             AudioManager.Instance.SetReverb(false);
         }
