@@ -374,5 +374,10 @@ public class UIUnit : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
         }
 
         rangeObject.gameObject.SetActive(_enabled);
+
+        if (secondaryRange)
+        {
+            rangeObjectSecondary.gameObject.SetActive(_enabled);
+        }
     }
 }
