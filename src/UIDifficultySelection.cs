@@ -18,7 +18,7 @@ public class UIDifficultySelection : MonoBehaviour, UnityEngine.EventSystems.IPo
 		}
 		for (int i = 0; i < list.Count; i++)
 		{
-			string text = LocalizationManager.GetTranslation("Global/" + list[i], true, 0, true, false, null, null).ToUpper();
+			string text = LocalizationManager.GetTranslation("Global/" + list[i], true, 0, true, false, null, null)?.ToUpper();
 			if (text == string.Empty || text == null)
 			{
 				text = list[i].Substring(3, list[i].Length - 3);
