@@ -50,6 +50,7 @@ public class UIFloatTextAnimation : MonoBehaviour {
     }
 
     private void LateUpdate() {
+        if (target == null) return;
         pos = Camera.main.WorldToViewportPoint(target.transform.position);
         textRectTransform.anchorMax = pos;
         textRectTransform.anchorMin = pos;
