@@ -8,8 +8,11 @@ public class UIFollowProjector : MonoBehaviour {
 
     private bool active;
 
+    private bool followUnit;
+
     public void Activate(Transform _target, Building _building) {
         targetSize = _building.GetOriginalFloat("_Size");
+        followUnit = false;
 
         target = _target;
         active = true;
@@ -25,6 +28,7 @@ public class UIFollowProjector : MonoBehaviour {
     }
 
     public void ActivateUnit(Transform _target) {
+        followUnit = true;
         active = true;
         target = _target;
         targetPos = target.transform.position;
@@ -35,7 +39,7 @@ public class UIFollowProjector : MonoBehaviour {
 
     private void Update() {
         if(active && target != null) {
-            targetPos = new Vector3(target.transform.position.x + (targetSize / 2), 10, target.transform.position.z + (targetSize / 2));
+            targetPos = followUnit ? target.transform.position : new Vector3(target.transform.position.x + (targetSize / 2), 10, target.transform.position.z + (targetSize / 2));
             transform.position = targetPos;
         } else {
             Deactivate();
