@@ -865,7 +865,7 @@ public class BuildManager : MonoBehaviour
 
 
         RaycastHit hit;
-        Vector3 point = new Vector3(transform.position.x, transform.position.y + 10, transform.position.z);
+        Vector3 point = new Vector3(_pos.x, _pos.y + 10, _pos.z);
         Vector3 tmpPoint = new Vector3(0, 0, 0);
 
         if (Physics.Raycast(point, -Vector3.up, out hit, 100, layerMask))
