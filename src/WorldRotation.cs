@@ -6,7 +6,7 @@ public class WorldRotation : MonoBehaviour
 	{
 		this.rotationY += Input.GetAxis("Mouse X") * this.speed;
 		this.rotationY = Mathf.Clamp(this.rotationY, this.minY, this.maxY);
-		this.rotationY = Mathf.SmoothDamp(this.world.transform.localEulerAngles.y, this.rotationY, ref this.yVelocity, this.smoothTime);
+		this.rotationY = Mathf.SmoothDamp(this.rotationY + Mathf.DeltaAngle(this.rotationY, this.world.transform.localEulerAngles.y), this.rotationY, ref this.yVelocity, this.smoothTime);
 		this.world.transform.localEulerAngles = new Vector3(this.world.transform.localEulerAngles.x, this.rotationY, this.world.transform.localEulerAngles.z);
 	}
 

@@ -60,6 +60,11 @@ namespace UnityEngine
 			return output;
 		}
 		public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
+		public static float DeltaAngle(float current, float target)
+		{
+			float d = Repeat(target - current, 360f);
+			return d > 180f ? d - 360f : d;
+		}
 		public static float PingPong(float t, float length)
 		{
 			t = Repeat(t, length * 2f);
