@@ -110,7 +110,7 @@ public class RuntimeTerrainEditorTest : MonoBehaviour {
 				if (Physics.Raycast(new Vector3(bounts.min.x + x * oneHeightmapUnitX, bounts.max.y + 0.1f, bounts.min.z + y * oneHeightmapUnitZ), Vector3.down, out rayCastHit, 1000f, layerMask))
 				{
 					//raycast found the collider
-					heightmap[x, y] = rayCastHit.point.y / terrain.terrainData.size.y;
+					heightmap[y, x] = rayCastHit.point.y / terrain.terrainData.size.y;
 				}
 
 				//draw paintObject mesh positions
