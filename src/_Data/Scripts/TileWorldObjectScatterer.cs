@@ -466,7 +466,7 @@ namespace TileWorld
                             }
                         }
 
-                        if (_counter2 >= (creator.width / _cs) - 1)
+                        if (_counter2 >= (creator.height / _cs) - 1)
                         {
                             _colNow += 1;
                             _rowNow = 0;
@@ -600,7 +600,7 @@ namespace TileWorld
                             }
                         }
 
-                        if (_counter2 >= (creator.width / _cs) - 1)
+                        if (_counter2 >= (creator.height / _cs) - 1)
                         {
                             _colNow += 1;
                             _rowNow = 0;
