@@ -188,13 +188,13 @@ namespace AgentBehaviour
 
         private void Flock()
         {
-            var _boids = new[] { agents[0].position, agents[1].position, agents[2].position, agents[3].position };
+            var _boids = new[] { agents[0] != null ? agents[0].position : transform.position, agents[1] != null ? agents[1].position : transform.position, agents[2] != null ? agents[2].position : transform.position, agents[3] != null ? agents[3].position : transform.position };
             var _position = transform.position;
 
             var taskSeparate = UnityTask.Run(() => Separate(_boids, _position));
 
             UnityTask.WaitAll(taskSeparate);
-            separation = (Vector2)taskSeparate.Result;
+            separation = new Vector2(taskSeparate.Result.x, taskSeparate.Result.z);
 
             var taskCohesion = UnityTask.Run(() => Cohesion(_boids, _position));
 
