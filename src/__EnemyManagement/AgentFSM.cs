@@ -214,7 +214,20 @@ namespace AgentBehaviour
 
                             if (agentCrowd.targetInfo.targetScript == null)
                             {
-                                _uID = agentCrowd.targetInfo.targetGameObject.GetComponent<CrewMember>().instanceIDINT;
+                                switch ((LayerMask.LayerToName(agentCrowd.targetInfo.targetGameObject.layer)))
+                                {
+                                    case "Monolith":
+                                        _uID = agentCrowd.targetInfo.targetGameObject.GetComponent<Monolith>().instanceIDINT;
+                                        break;
+
+                                    case "Buildings":
+                                        _uID = agentCrowd.targetInfo.targetGameObject.GetComponent<Building>().instanceIDINT;
+                                        break;
+
+                                    default:
+                                        _uID = agentCrowd.targetInfo.targetGameObject.GetComponent<CrewMember>().instanceIDINT;
+                                        break;
+                                }
                             }
                             else
                             {
