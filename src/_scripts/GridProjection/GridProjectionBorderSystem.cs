@@ -60,6 +60,7 @@ public class GridProjectionBorderSystem : MonoBehaviour
             } 
             else
             {
+                _v.Add(borderEdges[i].v1);
                 _v.Add(borderEdges[i].v2);
             }
         }
