@@ -200,7 +200,7 @@ public class AchievementManager : MonoBehaviour
                         profileLockedAchievements.Remove(achievement.ID);
 
                         Debug.Log("NEW ACHIEVEMENT UNLOCKED " + achievementStack[i].ID);
-                        if (UIManager.Instance != null && !_silent)
+                        if (UIManager.Instance != null && !achievementStack[i].silent)
                         {
 
                             if (!UIManager.Instance.endScreenVisible)
