@@ -80,9 +80,10 @@ namespace calnelio.FlowReactor
 
             PlaySoundResult sr = MasterAudio.PlaySound("newtask");
             
-            if (sr != null)
-                if (sr.SoundPlayed)
-                    sr.ActingVariation.SoundFinished += new SoundGroupVariation.SoundFinishedEventHandler(PlayTaskAudio);
+            if (sr != null && sr.SoundPlayed)
+                sr.ActingVariation.SoundFinished += new SoundGroupVariation.SoundFinishedEventHandler(PlayTaskAudio);
+            else if (waitForAudioToComplete)
+                Finished();
 
             if (!waitForAudioToComplete)
             {
@@ -96,9 +97,10 @@ namespace calnelio.FlowReactor
            
             if(waitForAudioToComplete)
             {
-                if (sr != null)
-                    if (sr.SoundPlayed)
-                        sr.ActingVariation.SoundFinished += new SoundGroupVariation.SoundFinishedEventHandler(Finished);
+                if (sr != null && sr.SoundPlayed)
+                    sr.ActingVariation.SoundFinished += new SoundGroupVariation.SoundFinishedEventHandler(Finished);
+                else
+                    Finished();
             } 
         }
 
