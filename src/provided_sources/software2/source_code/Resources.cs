@@ -266,7 +266,10 @@ public class ResourcesManager : MonoBehaviour
             if (distance < 1)
             {
                 resourceFields.fields.RemoveAt(i);
-                fieldGO.RemoveAt(i);
+                if (i < fieldGO.Count)
+                {
+                    fieldGO.RemoveAt(i);
+                }
             }
         }
     }
