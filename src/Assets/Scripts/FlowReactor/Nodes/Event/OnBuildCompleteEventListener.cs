@@ -86,7 +86,8 @@ namespace calnelio.FlowReactor
             id = GUILayout.TextField(id);
             GUILayout.Label("number of buildings:");
             buildCountString = GUILayout.TextField(buildCountString);
-            int.TryParse(buildCountString, out buildCount);
+            if (!int.TryParse(buildCountString, out buildCount))
+                buildCount = 1;
             registerBeforeCurrent = GUILayout.Toggle(registerBeforeCurrent, "Register before current");
             DefaultGUI(_id, windowRect, flowReactor);
             GUI.DragWindow();
