@@ -36,10 +36,10 @@ namespace calnelio.FlowReactor
         /// <param name="_event">The Event.</param>
         public void CallEvent(ManualGameOverEvent _event)
         {
-            if (registerBeforeCurrent)
-                flowReactor.AddEventToStack(nextNode[0], eventID);
-            else if (nextNode[0] == flowReactor.currentNode && flowReactor.runSerialSequenceIndex == sequenceIndex)
+            if (nextNode[0] == flowReactor.currentNode && flowReactor.runSerialSequenceIndex == sequenceIndex)
                 nextNode[0].OnEvent(eventID);
+            else if (registerBeforeCurrent)
+                flowReactor.AddEventToStack(nextNode[0], eventID);
         }
 
         /// <summary>
