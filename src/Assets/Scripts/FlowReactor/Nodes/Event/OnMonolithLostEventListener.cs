@@ -35,12 +35,12 @@ namespace calnelio.FlowReactor
         /// <param name="_event">The Event.</param>
         public void CallEvent(MonolithLostEvent _event)
         {
-            if (registerBeforeCurrent)
-                flowReactor.AddEventToStack(nextNode[0], string.Empty);
-            else if (nextNode[0] == flowReactor.currentNode && flowReactor.runSerialSequenceIndex == sequenceIndex)
+            if (nextNode[0] == flowReactor.currentNode && flowReactor.runSerialSequenceIndex == sequenceIndex)
             {
                 nextNode[0].OnEvent(string.Empty);
             }
+            else if (registerBeforeCurrent)
+                flowReactor.AddEventToStack(nextNode[0], string.Empty);
         }
 
         /// <summary>
