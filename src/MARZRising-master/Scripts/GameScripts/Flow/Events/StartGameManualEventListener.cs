@@ -27,10 +27,10 @@ namespace calnelio.FlowReactor
 
         public void CallEvent(StartGameManuallyEvent _event)
 		{
-			if(registerBeforeCurrent)
-                flowReactor.AddEventToStack(nextNode[0],eventID);
-			else if(nextNode[0] == flowReactor.currentNode && flowReactor.runSerialSequenceIndex == sequenceIndex)
+			if(nextNode[0] == flowReactor.currentNode && flowReactor.runSerialSequenceIndex == sequenceIndex)
                     nextNode[0].OnEvent(eventID);
+			else if(registerBeforeCurrent)
+                flowReactor.AddEventToStack(nextNode[0],eventID);
 
 		}
 		public override void DoGUI (int _id,GUISkin _editorSkin)
