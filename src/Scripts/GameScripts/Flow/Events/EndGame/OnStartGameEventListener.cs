@@ -25,10 +25,10 @@ namespace calnelio.FlowReactor
 		}
 		public void CallEvent(OnStartGameEvent _event)
 		{
-			if(registerBeforeCurrent)
-				flowReactor.AddEventToStack(nextNode[0],id);
-			else if(nextNode[0] == flowReactor.currentNode && flowReactor.runSerialSequenceIndex == sequenceIndex)
+			if(nextNode[0] == flowReactor.currentNode && flowReactor.runSerialSequenceIndex == sequenceIndex)
 					nextNode[0].OnEvent(id);
+			else if(registerBeforeCurrent)
+				flowReactor.AddEventToStack(nextNode[0],id);
 		}
 		public override void DoGUI (int _id,GUISkin _editorSkin)
 		{
