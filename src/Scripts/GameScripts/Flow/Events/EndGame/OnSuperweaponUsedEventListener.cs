@@ -32,10 +32,10 @@ namespace calnelio.FlowReactor
 			{
 				if(_event.id == ids[i])
 				{
-					if(registerBeforeCurrent)
-						flowReactor.AddEventToStack(nextNode[0],ids[i]);
-					else if(nextNode[0] == flowReactor.currentNode && flowReactor.runSerialSequenceIndex == sequenceIndex)
+					if(nextNode[0] == flowReactor.currentNode && flowReactor.runSerialSequenceIndex == sequenceIndex)
 						nextNode[0].OnEvent(ids[i]);
+					else if(registerBeforeCurrent)
+						flowReactor.AddEventToStack(nextNode[0],ids[i]);
 				}
 			}
 			
