@@ -24,10 +24,10 @@ namespace calnelio.FlowReactor
 		}
 		public void CallEvent(OnWaveSpawnedEvent _event)
 		{
-			if(registerBeforeCurrent)
-				flowReactor.AddEventToStack(nextNode[0],string.Empty);
-			else if(nextNode[0] == flowReactor.currentNode && flowReactor.runSerialSequenceIndex == sequenceIndex)
+			if(nextNode[0] == flowReactor.currentNode && flowReactor.runSerialSequenceIndex == sequenceIndex)
 					nextNode[0].OnEvent(string.Empty);
+			else if(registerBeforeCurrent)
+				flowReactor.AddEventToStack(nextNode[0],string.Empty);
 		}
 		public override void DoGUI (int _id,GUISkin _editorSkin)
 		{
