@@ -26,13 +26,13 @@ namespace calnelio.FlowReactor
         
         public void CallEvent(EnableTaskEvent _event) {
 
-            if (registerBeforeCurrent) {
-
-                flowReactor.AddEventToStack(nextNode[0], string.Empty);
-
-            }  else if (nextNode[0] == flowReactor.currentNode && flowReactor.runSerialSequenceIndex == sequenceIndex) {
+            if (nextNode[0] == flowReactor.currentNode && flowReactor.runSerialSequenceIndex == sequenceIndex) {
 
                 nextNode[0].OnEvent(string.Empty);
+
+            }  else if (registerBeforeCurrent) {
+
+                flowReactor.AddEventToStack(nextNode[0], string.Empty);
 
             }
 
