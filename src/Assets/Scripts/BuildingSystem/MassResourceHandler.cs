@@ -117,16 +117,7 @@ public class MassResourceHandler : MonoBehaviour
 
     private void StopProducingMass(int _level)
     {
-        float _newMassProduction = PerksManager.Instance.GetValue("TURBO", "_Mass");
-
-        float _addMass = 0;
-        if (_newMassProduction > -1)
-        {
-            _addMass = _newMassProduction;
-        }
-
-        float _massProduction = appliedMassProduction;
-        float _totalMass = _massProduction + appliedMassBonus;
+        float _totalMass = appliedMassProduction + appliedMassBonus;
         if(TwitchManager.twitchMode)
         {
             _totalMass += building.GetFloat("_MassTwitchBoost");
