@@ -477,18 +477,7 @@ public class ProfileManager : MonoBehaviour
 
 
         string profilePathComb = Path.Combine(Path.Combine(profilePath, loadedProfileDirectory.ToString()), fileName + profileExtension);
-        try
-        {
-            using (var sr = File.CreateText(profilePathComb))
-            {
-                sr.WriteLine(usrProfileJSON);
-                sr.Close();
-            }
-        }
-        finally
-        {
-            isSaving = false;
-        }
+        WriteProfile(profilePathComb, usrProfileJSON);
     }
 
     void SaveNewProfile()
@@ -516,12 +505,16 @@ public class ProfileManager : MonoBehaviour
 
         string profilePathComb = Path.Combine(directory.FullName, fileName + profileExtension);
         loadedProfileDirectory = temporaryCount;
+        WriteProfile(profilePathComb, usrProfileJSON);
+    }
+
+    void WriteProfile(string _path, string _json)
+    {
         try
         {
-            using (var sr = File.CreateText(profilePathComb))
+            using (var sr = File.CreateText(_path))
             {
-                sr.WriteLine(usrProfileJSON);
-                sr.Close();
+                sr.WriteLine(_json);
             }
         }
         finally
