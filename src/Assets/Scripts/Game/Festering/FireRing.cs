@@ -116,7 +116,7 @@ public class FireRing : MonoBehaviour
         targets.Remove(_key);
     }
 
-    // Remove targets that were destroyed while inside the trigger
+    // Remove targets that died while inside the trigger: destroyed, or killed and returned to the pool
     private void RemoveDestroyedTargets()
     {
         List<int> _destroyed = new List<int>();
