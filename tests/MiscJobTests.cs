@@ -422,7 +422,7 @@ public class MiscJobTests : IDisposable
 		Press(KeyCode.Space);
 		for (int left = WaveManager.Instance.maxEnemies; left > 0; left--) WaveManager.Instance.RemoveFromEnemyList(null); // won: the end screen offers Continue
 		Assert.True(CombatJobTests.Until<EnableOutroEvent>(5f));
-		PointerInput.Click(GameObject.Find("EndCanvas/EndScreen/btnSkip"));
+		Click("EndCanvas/EndScreen/btnSkip");
 		Engine.RunSeconds(15f);
 		Assert.NotNull(GameObject.Find("EndCanvas/EndScreen/btnContinue"));
 	}
