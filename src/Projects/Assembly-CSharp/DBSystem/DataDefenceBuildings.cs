@@ -44,6 +44,7 @@ public class DataDefenceBuildings : MonoBehaviour {
     
         public string ID;
 
+        public float _FireStrength;
         public float _FireRate;
         public float _MinRange;
         public float _MaxRange;
@@ -71,6 +72,7 @@ public class DataDefenceBuildings : MonoBehaviour {
 			DataRow data = new DataRow();
 			data.ID = _data.ID;
 
+            data._FireStrength = _data._FireStrength;
             data._FireRate = _data._FireRate;
             data._MinRange = _data._MinRange;
             data._MaxRange = _data._MaxRange;

@@ -41,6 +41,7 @@ public class TeslaWeapon : MonoBehaviour, IWeapon
             for (int i = 0; i < _targets.Count; i++)
             {
                 int instanceID = _targets[i].gameObject.GetInstanceID();
+                EventManager.instance.Raise(new HitEvent(_data._FireStrength, 0f, instanceID, _sender, HitEvent.SenderID.tesla));
             }
         }
 
