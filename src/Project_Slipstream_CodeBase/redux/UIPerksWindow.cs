@@ -314,7 +314,6 @@ public class UIPerksWindow : MonoBehaviour {
 
 				if (firstTimeOpen) {
 					_perkToCheck	= ProfileManager.Instance.GetSelectedPerkFromLevelID(LevelName.Instance.levelID);
-					firstTimeOpen = false;
 				} else {
 					_perkToCheck	= PerksManager.Instance.activatedPerk;
 				}
@@ -349,6 +348,7 @@ public class UIPerksWindow : MonoBehaviour {
 
 
 		}
+		firstTimeOpen = false;
 
 		txtPerkCount.text = (_unlocked - 1).ToString() + " / 20";
 
