@@ -270,7 +270,8 @@ public class MiscJobTests : IDisposable
 	}
 
 	// F5 saves the level into StreamingAssets/SaveGame; F6 restarts it through the loading screen and loads that save once ready:
-	// the saved buildings stand built where they stood (the mouse moves them no more, a gun goes on the loaded hub's grid), and
+	// the saved buildings stand built where they stood (the mouse moves them no more, a gun goes on the loaded hub's grid), with
+	// the hub's level and the extractor's health, and
 	// the saved credits, production and crew stay after the briefing.
 	[Fact]
 	public void F5SavesTheLevelAndF6RestartsItWithTheSavedHubCreditsAndWaveTime()
@@ -284,6 +285,12 @@ public class MiscJobTests : IDisposable
 		CombatJobTests.Point(extractor.prop.centerObject.transform.position + Vector3.up);
 		CombatJobTests.Click();
 		Engine.RunSeconds(25f);
+		Press(KeyCode.F); // the crew tool closed
+		MissionJobTests.OpenRing(hub); // the hub upgraded from its ring, the extractor hit by an enemy
+		PointerInput.Click(GameObject.Find("Canvas/RingMenuHub/btnUpgrade"));
+		Engine.RunSeconds(DBSystemManager.Instance.ReturnFloatValue("DBGlobal", "HUB_2", "_BuildTime") + 1.5f);
+		extractor.buildingHit.Hit(30f, null);
+		float health = extractor.GetFloat("_Health");
 		CombatJobTests.Point(new Vector3(-20f, 0f, -20f)); // the pointer off the buildings
 		Vector3 at = hub.transform.position, extractorAt = extractor.transform.position;
 		Click("Canvas/TimeControl/btnPause");
@@ -307,6 +314,7 @@ public class MiscJobTests : IDisposable
 		Building[] loaded = BuildManager.Instance.buildingsContainer.GetComponentsInChildren<Building>();
 		Assert.Equal(new[] { ("HUB_1", at), ("EXTRACTOR_1", extractorAt) }, loaded.Select(b => (b.dataID[0], b.transform.position)));
 		Assert.Equal(1, BuildManager.Instance.buildedHubCount);
+		Assert.Equal(("HUB_2", health), (loaded[0].dataID[loaded[0].currentLevel], loaded[1].GetFloat("_Health")));
 		Wave.Spawner spawner = WaveManager.Instance.waves.spawners[0];
 		Assert.Equal(group, spawner.currentGroup);
 		Assert.InRange(spawner.groups[group].enemySlots[0].timeDelay, left - 1f, left + 1f); // the wave waits what was left
@@ -372,7 +380,7 @@ public class MiscJobTests : IDisposable
 		Mission();
 		string file = Path.Combine(persistent, "test.mrsave");
 		File.WriteAllText(file, @"{""level"":""01"",""savepointTime"":10,
-			""buildings"":[{""ID"":""HUB_1"",""position"":{""x"":10,""y"":0,""z"":10},""crewCount"":0},{""ID"":""TECHCENTER"",""position"":{""x"":16,""y"":0,""z"":10},""crewCount"":1}],
+			""buildings"":[{""ID"":""HUB_1"",""position"":{""x"":10,""y"":0,""z"":10},""crewCount"":0,""health"":400},{""ID"":""TECHCENTER"",""position"":{""x"":16,""y"":0,""z"":10},""crewCount"":1,""health"":800}],
 			""resources"":{""usedEnergyNodes"":1,""mass"":1234,""massProduction"":5,""crewPool"":8,""crewAvailable"":7,""crewInAction"":1},
 			""wave"":{""spawnersCurrentGroup"":[1,0]}}");
 		var save = UnityEngine.Object.FindObjectOfType<SaveManager>();

@@ -98,7 +98,7 @@ public class MissionJobTests : IDisposable
 	}
 
 	// A click on the building's model opens its ring menu (its opening tween and the credits tick that refreshes its buttons run).
-	static void OpenRing(Building building)
+	internal static void OpenRing(Building building)
 	{
 		Point(building.levels[building.currentLevel].go[0].GetComponent<Collider>().bounds.center);
 		Click();

@@ -108,6 +108,7 @@ public class SaveManager : MonoBehaviour
             }
             else if (_buildingScript.isHub)
             {
+                _buildingScript.currentLevel = _tmpLoadLevelSave.buildings[i].level; // ActivateBuilding sets a hub's level up, as it does for a hub built at that level
                 Hub _hub = _buildingScript.gameObject.GetComponent<Hub>();
                 BuildManager.Instance.buildedBuildings.Add(new BuildManager.BuildedBuildingsInfo(_buildingScript, _hub, _buildingScript.levels[_buildingScript.currentLevel].go[0], _buildingScript.dataID[0], true));
             }
@@ -137,6 +138,7 @@ public class SaveManager : MonoBehaviour
         {
             EventManager.instance.Raise(new OnBuildEvent(_buildingScriptList[i].instanceIDINT, _buildingScriptList[i].dataID[0])); // placed, as BuildManager places a building
             _buildingScriptList[i].ActivateBuilding(true);
+            _buildingScriptList[i].SetFloat("_Health", _tmpLoadLevelSave.buildings[i].health);
         }
         //set resources
         BuildManager.Instance.buildedHubCount = _tmpLoadLevelSave.resources.usedEnergyNodes;
