@@ -17,8 +17,9 @@ namespace calnelio.FlowReactor
 			sequence = _sq;
 		}
 
-		public void DoGUI()
+		public void DoGUI(GUISkin _editorSkin)
 		{
+			editorSkin = _editorSkin;
 			windowRect = GUILayout.Window(-1, windowRect, DoWindow, "Group", editorSkin.GetStyle("Group"));
 		}
 
