@@ -25,6 +25,9 @@ public class DataManagerEditor : MonoBehaviour
     private bool perkEditorEnabled;
     private bool showModWindow;
     private int selected = -1;
+    private object typedRow; // the float cell last typed into shows its text ("1." until the next digit), not its value
+    private FieldInfo typedField;
+    private string typedText;
 
     private Rect dataWindow = new Rect(0, 50, Screen.width, Screen.height - 100);
     private Rect modWindow = new Rect(Screen.width / 2 - 200, Screen.height / 2 - 200, 400, 400);
@@ -237,7 +240,7 @@ public class DataManagerEditor : MonoBehaviour
                 }
                 else
                 {
-                    sValue = GUILayout.TextField(value.ToString(), GUILayout.Width(150));
+                    sValue = GUILayout.TextField(obj == typedRow && info == typedField ? typedText : value.ToString(), GUILayout.Width(150));
                 }
 
                 AssignValues(info, obj, sValue);
@@ -351,7 +354,7 @@ public class DataManagerEditor : MonoBehaviour
                 }
                 else
                 {
-                    sValue = GUILayout.TextField(value.ToString(), GUILayout.Width(150));
+                    sValue = GUILayout.TextField(obj == typedRow && info == typedField ? typedText : value.ToString(), GUILayout.Width(150));
                 }
 
                 AssignValues(info, obj, sValue);
@@ -466,7 +469,7 @@ public class DataManagerEditor : MonoBehaviour
                 }
                 else
                 {
-                    sValue = GUILayout.TextField(value.ToString(), GUILayout.Width(150));
+                    sValue = GUILayout.TextField(obj == typedRow && info == typedField ? typedText : value.ToString(), GUILayout.Width(150));
                 }
 
                 AssignValues(info, obj, sValue);
@@ -571,7 +574,7 @@ public class DataManagerEditor : MonoBehaviour
                 }
                 else
                 {
-                    sValue = GUILayout.TextField(value.ToString(), GUILayout.Width(150));
+                    sValue = GUILayout.TextField(obj == typedRow && info == typedField ? typedText : value.ToString(), GUILayout.Width(150));
                 }
 
                 AssignValues(info, obj, sValue);
@@ -679,7 +682,7 @@ public class DataManagerEditor : MonoBehaviour
                 }
                 else
                 {
-                    sValue = GUILayout.TextField(value.ToString(), GUILayout.Width(150));
+                    sValue = GUILayout.TextField(obj == typedRow && info == typedField ? typedText : value.ToString(), GUILayout.Width(150));
                 }
 
                 AssignValues(info, obj, sValue);
@@ -740,6 +743,7 @@ public class DataManagerEditor : MonoBehaviour
                 float sFloatInput = 0.0f;
                 float.TryParse(_input, out sFloatInput);
                 _info.SetValue(obj, sFloatInput);
+                typedRow = obj; typedField = _info; typedText = _input;
                 break;
         }
     }
